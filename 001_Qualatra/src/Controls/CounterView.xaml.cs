@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Qualatra.Controls
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CounterView : ContentView
+    {
+        /// <summary>
+        /// The label binds to Count on the inherited BindingContext, not on this view.
+        /// </summary>
+        public CounterView()
+        {
+            InitializeComponent();
+        }
+    }
+}

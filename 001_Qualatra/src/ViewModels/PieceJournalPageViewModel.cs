@@ -1,0 +1,451 @@
+using Prism.Commands;
+using Prism.Common;
+using Prism.Navigation;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using Qualatra.Core.Entities;
+using Qualatra.Core.Entities.Extra;
+using Qualatra.Core.Entities.Filters;
+using Qualatra.Core.Helpers;
+using Qualatra.Core.Interfaces;
+using Qualatra.Core.Security;
+using Qualatra.Core.Services;
+using Qualatra.Core.Services.Data;
+using Qualatra.Infrastructure.Interfaces;
+using Qualatra.Infrastructure.ViewModels;
+
+namespace Qualatra.ViewModels
+{
+    public class PieceJournalPageViewModel : ListViewModel<Piece>
+    {
+        private readonly IPieceDataService pieceDataService;
+        private readonly IPrintingService printingService;
+        private readonly ILicenseManager licenseManager;
+        private readonly IUserManagerService userManager;
+        private readonly IShareService shareService;
+
+        private int pieceTypeId = 0;
+        private readonly bool alwaysAskForPieceType;
+        private readonly bool alwaysShowDispoInfos;
+        private PiecesFilters filters;
+        private DelegateCommand askForPieceTypeCommand;
+        private DelegateCommand<object> clonePieceCommand;
+        private Piece currentPiece;
+        private DelegateCommand<object> transformToBlCommand;
+        protected override string AddPageName => Pages.PieceEditPage;
+
+        protected override string EditPageName => Pages.PieceEditPage;
+
+        protected override string ShowPageName => Pages.PieceShowPage;
+
+        public PiecesFilters Filters
+        {
+            get => filters;
+            set => SetProperty(ref filters, value);
+        }
+
+        protected override Constants.SrcSynch DataToSynch => Constants.SrcSynch.Pieces;
+
+        public PieceJournalPageViewModel(
+                                         IDependencyAg dependencyAg,
+                                         IPieceDataService pieceDataService) : base(dependencyAg)
+        {
+            this.pieceDataService = pieceDataService;
+            printingService = dependencyAg.PrintingService;
+            licenseManager = dependencyAg.LicenseManager;
+            userManager = dependencyAg.UserManager;
+            shareService = dependencyAg.ShareService;
+            Title = Constants.TitleJournal;
+            alwaysAskForPieceType = AppSettings.AlwaysAskForPieceType;
+            alwaysShowDispoInfos = AppSettings.AlwaysShowDispoInfos;
+            Filters = new PiecesFilters();
+        }
+
+        protected override Expression<Func<Piece, object>>[] GetIncludes()
+            => new Expression<Func<Piece, object>>[] { piece => piece.Tiers, piece => piece.Type };
+
+        /// <summary>
+        /// Count and GetItems use the same filter expressions, so the total count matches the paged
+        /// results.
+        /// </summary>
+        protected override int GetItemCount() => pieceDataService.Count(GetWhereArray());
+
+        protected override IEnumerable<Piece> GetItems(int start = 0)
+            => DataService.Get(GetWhereArray(), OrderBy(), GetSortOrder(), start, Constants.PageSize, GetIncludes());
+
+        protected override IList<Expression<Func<Piece, bool>>> GetWhereArray()
+        {
+            return Filters.GetWhereFiltersArray();
+        }
+
+        public DelegateCommand AskForPieceTypeCommand
+            => askForPieceTypeCommand ?? (askForPieceTypeCommand = new DelegateCommand(async () =>
+            {
+                var p = new NavParams()
+                {
+                    { Constants.SrcParam, Constants.HomeParameter}
+                };
+
+                var dialogParams = new NavParams
+                {
+                    { Constants.NavParams, p},
+                    { Constants.DialogTypeParams, Constants.PieceListViewPage},
+                    { Constants.TitleParams, Constants.NewPieceTitle},
+                    { Constants.CustomPopupPage, Constants.PopupFullListPage }
+                };
+
+                var result = await NavService.Navigate(Pages.PleaseWaitDialog, dialogParams, useModalNavigation: true);
+
+                if (result.Success)
+                {
+                    // A zero, negative or null operation code keeps the previously chosen piece
+                    // type, but the list is still refreshed.
+                    if (result.OperationCode > 0)
+                    {
+                        pieceTypeId = result.OperationCode.Value;
+                    }
+                    this.Refresh();
+                }
+            }));
+
+        private void ReloadList()
+        {
+            this.Load();
+        }
+
+        public DelegateCommand<object> ClonePieceCommand
+            => clonePieceCommand ?? (clonePieceCommand = new DelegateCommand<object>(AddClone, CanClone));
+
+        /// <summary>
+        /// Cloning is enabled when there is either a command argument or a selected entity. This
+        /// matches how AddClone picks its target.
+        /// </summary>
+        private bool CanClone(object arg) => arg != null || SelectedEntity != null;
+
+        private async void AddClone(object obj)
+        {
+            // The license is checked before the target piece is resolved, so a denied license
+            // shows a toast and nothing opens.
+            var r = await licenseManager.CanAccess(Constants.Context.New_Piece);
+            if (!r.Success)
+            {
+                NotifUserService.DisplayToast(Constants.LicenseTitle, r.GetAllMessagesFormatted());
+                return;
+            }
+
+            // A piece passed as the command argument wins over the list selection. If neither is
+            // present, currentPiece keeps the piece from an earlier clone or transform.
+            if (obj is Piece piece)
+            {
+                currentPiece = piece;
+            }
+            else if (SelectedEntity != null)
+            {
+                currentPiece = SelectedEntity;
+            }
+
+            if (currentPiece != null)
+            {
+                OpenCloneEditor();
+            }
+        }
+
+        private async void OpenCloneEditor()
+        {
+            var parameters = new NavParams()
+            {
+                { Constants.DataParams, currentPiece},
+                { Constants.ToCloneParam , true}
+            };
+            await NavService.NavigateAsync(Pages.PieceEditPage, parameters);
+        }
+
+        private void OnPieceTypeSelected(int typeId)
+        {
+            pieceTypeId = typeId;
+            AddPieceOfType();
+        }
+
+        protected override void CollectData(INavigationParameters parameters)
+        {
+            base.CollectData(parameters);
+
+            // Only back navigation is handled here. The checks run in a fixed order and the first
+            // matching key wins, so a returned piece type outranks a selected id, a filter or
+            // print parameters.
+            if (parameters.GetNavigationMode() == NavigationMode.Back)
+            {
+                if (parameters.Any())
+                {
+                    if (parameters.ContainsKey(Constants.PieceTypeId))
+                    {
+                        // The value is cast straight to int, so a caller must store an int under
+                        // this key or the cast throws.
+                        var typeId = (int)parameters[Constants.PieceTypeId];
+                        OnPieceTypeSelected(typeId);
+                        return;
+                    }
+
+                    if (parameters.ContainsKey(Constants.SelectedEntityIdParam))
+                    {
+                        SelectItem((int)parameters[Constants.SelectedEntityIdParam]);
+                        return;
+                    }
+
+                    var paramsFilterName = string.Format(Constants.FilterKey, Constants.FilterContext.Pieces);
+                    if (parameters.ContainsKey(paramsFilterName))
+                    {
+                        // The whole filter object is replaced rather than merged, and the list is
+                        // reloaded to apply it.
+                        Filters = (PiecesFilters)parameters[paramsFilterName];
+                        ReloadList();
+                        return;
+                    }
+
+                    if (parameters.ContainsKey(Constants.PrintParams))
+                    {
+                        var pp = (PrintParams)parameters[Constants.PrintParams];
+                        PrintPiece(pp.EntityId, pp);
+                    }
+
+                    return;
+                }
+
+                // Simple refresh
+                this.Load();
+            }
+        }
+
+        public async override void DisplayFilers()
+        {
+            var result = await NavService.Navigate(Pages.PopupFilter, new NavParams()
+                    {
+                        { Constants.FilterPiece, Filters }
+                    });
+
+            if (result.Success)
+            {
+                // Taking Filters from the popup result with "as" means a missing or mistyped value
+                // sets Filters to null.
+                var obj = result.Parameters[Constants.NavParams] as PiecesFilters;
+
+                Filters = obj;
+            }
+        }
+
+        private async void SelectItem(int id)
+        {
+            // ItemSelected holds the id only while the edit page is open, and it is set back to 0
+            // once navigation completes.
+            ItemSelected = id;
+            await NavService.NavigateAsync(AddPageName, new NavParams()
+                    {
+                        { Constants.EntityIdParam, id }
+                    });
+
+            ItemSelected = 0;
+        }
+
+        protected override async void AddItem()
+        {
+            var res = await licenseManager.CanAccess(Constants.Context.New_Piece);
+            if (!res.Success)
+            {
+                NotifUserService.DisplayToast(Constants.LicenseTitle, res.GetAllMessagesFormatted());
+                return;
+            }
+
+            var parameters = new NavParams()
+            {
+                { Constants.PieceTypeId, pieceTypeId },
+                { Constants.SrcParam, Constants.HomeParameter }
+            };
+
+            await NavService.NavigateAsync(AddPageName, parameters);
+        }
+
+        private async void AddPieceOfType()
+        {
+            if (!CanAccessPieceType())
+            {
+                // Access denied
+                await NavService.GoBackAsync();
+                return;
+            }
+
+            var parameters = new NavParams
+            {
+                { Constants.TitleParams, Constants.LivreTitleNew},
+                { Constants.PieceTypeId, pieceTypeId },
+                { Constants.SrcParam, Constants.HomeParameter }
+            };
+
+            var result = await NavService.NavigateAsync(Pages.PieceEditPage, parameters);
+            if (result.Success)
+            {
+                // Reading ResultsParams with "as" gives null when the key holds some other type.
+                var results = result.Parameters[Constants.ResultsParams] as OperationResults<Piece>;
+
+                if (results.Success)
+                {
+                    Refresh();
+                }
+            }
+        }
+
+        private bool CanAccessPieceType()
+        {
+            // Admins skip both the type lookup and the per-flag rights checks.
+            if (userManager.IsAdminConnected)
+            {
+                return true;
+            }
+
+            // Only an exact match on pieceTypeId counts; with no type chosen (pieceTypeId 0) or a
+            // type missing from AuxHelpers.PieceTypes, non-admins are refused without a toast, and
+            // AddPieceOfType then navigates back.
+            var piece = AuxHelpers.PieceTypes.FirstOrDefault(IsSelectedPieceType);
+            if (piece == null)
+            {
+                return false;
+            }
+
+            var canAccessFiscal = userManager.CanAccess(nameof(Constants.Context.Piece_Fiscale), false);
+            var canAccessSpecial = userManager.CanAccess(nameof(Constants.Context.Piece_Speciale), false);
+            var canAccessStock = userManager.CanAccess(nameof(Constants.Context.Piece_de_Stock), false);
+
+            // A type can carry several flags at once, and each flag it carries needs its own
+            // right. For example, a fiscal stock type needs both the fiscal and the stock right,
+            // and lacking either one denies access.
+            if ((piece.IsPieceFisc && !canAccessFiscal)
+                || (piece.IsSpecial && !canAccessSpecial)
+                || (piece.IsStock && !canAccessStock))
+            {
+                NotifUserService.DisplayToast(Constants.AccessDeniedTitle, Constants.AccessDenied);
+                return false;
+            }
+
+            return true;
+        }
+
+        protected override async void DeleteItem(object obj)
+        {
+            // A non-Piece argument clears SelectedEntity before returning, so the list selection
+            // is lost.
+            SelectedEntity = obj as Piece;
+
+            if (SelectedEntity == null)
+            {
+                return;
+            }
+
+            // The prompt shows the piece id so the user can confirm which document is being
+            // deleted.
+            var confirm = await NotifUserService.DisplayPrompt(Constants.DeleteTitle, $"{Constants.PromptDelete1}{Constants.SpaceChar}{SelectedEntity.Id}{Constants.DotChar}");
+            if (!confirm)
+            {
+                return;
+            }
+
+            // The list is refreshed only after the delete has been awaited, so the removed row
+            // does not come back.
+            await DataService.DeleteAsync(SelectedEntity);
+            Refresh();
+            NotifUserService.DisplayToast(Constants.DeleteTitle, Constants.OperationOk);
+        }
+
+        protected override void RaiseCanExecuteChanges()
+        {
+            base.RaiseCanExecuteChanges();
+            // The clone command depends on SelectedEntity, so it must be re-evaluated whenever the
+            // base class raises its commands.
+            ClonePieceCommand.RaiseCanExecuteChanged();
+        }
+
+        public DelegateCommand<object> TransformToBlCommand
+            => transformToBlCommand ?? (transformToBlCommand = new DelegateCommand<object>(TransformToBl));
+
+        private async void TransformToBl(object obj)
+        {
+            // Unlike AddClone, this resets currentPiece first, so an earlier piece is never reused
+            // here.
+            currentPiece = obj as Piece;
+
+            if (currentPiece == null && (SelectedEntity != null))
+            {
+                currentPiece = SelectedEntity;
+            }
+
+            if (currentPiece != null)
+            {
+                var parameters = new NavParams
+                {
+                    { Constants.DataParams, currentPiece},
+                    { Constants.PieceTypeId, pieceTypeId}
+                };
+                var result = await NavService.NavigateAsync(Pages.PieceEditPage, parameters, useModalNavigation: true);
+
+                if (!result.Success)
+                {
+                    NotifUserService.DisplayToast(Constants.TitleError, Constants.PieceEditError);
+                }
+            }
+        }
+
+        protected override async void PrintItem(object obj)
+        {
+            SelectedEntity = obj as Piece;
+
+            if (SelectedEntity == null)
+            {
+                return;
+            }
+
+            // Printing itself starts only when the popup returns PrintParams through back
+            // navigation; CollectData then calls PrintPiece.
+            var condions = NavService.Navigate(Pages.PrintingPopupPage, new NavParams
+            {
+                { Constants.PrintParams, new PrintParams()
+                    {
+                        EntityId = SelectedEntity.Id,
+                        PreviewOption = PreviewMode.Custom,
+                        TemplateToAskType = Constants.DocumentType.Standard,
+                        ToClose = false,
+                        EntityType = EntityType.Piece
+                    }
+                }
+            });
+
+            await condions;
+        }
+
+        private void PrintPiece(int entityId, PrintParams printParams)
+        {
+            // Failures are reported as a toast, and a successful print shows no message.
+            var p = printingService.PrintPiece(entityId, printParams);
+
+            if (!p.Success)
+            {
+                NotifUserService.DisplayToast(Constants.TitlePrint, p.GetAllMessagesFormatted());
+            }
+        }
+
+        protected override void Share(object obj)
+        {
+            // An explicit Piece argument wins over the list selection.
+            var piece = obj as Piece ?? SelectedEntity;
+
+            // No item selected
+            if (piece == null)
+            {
+                return;
+            }
+
+            shareService.SharePiece(piece.Id);
+        }
+
+        private bool IsSelectedPieceType(PieceType type) => type.Id == pieceTypeId;
+    }
+}

@@ -1,0 +1,24 @@
+using Qualatra.Models;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Qualatra.Infrastructure.Values;
+using Qualatra.Definitions;
+
+namespace Qualatra.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PopTypeTiersOptionsPage : PopupPage
+    {
+        /// <summary>
+        /// Parameterless so Prism's ViewModelLocator can create the page and autowire its view
+        /// model.
+        /// </summary>
+        public PopTypeTiersOptionsPage()
+        {
+            // Loads the compiled XAML; bindings to Items and SelectedItem need the autowired view
+            // model.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace App.Licensing
+{
+	internal sealed class IndexedExpression : Expression2
+	{
+		private readonly int tag;
+
+		private readonly IntLiteral target;
+
+		private readonly IntLiteral argument;
+
+		private readonly IntLiteral receiver;
+
+		/// <summary>
+		/// The tag is wrapped as a fresh IntLiteral and always placed first, ahead of the three
+		/// stored literals.
+		/// </summary>
+		public override IExpressionNode ToExpression()
+		{
+			return new ExpressionNode(new Expression2[]
+			{
+				new IntLiteral(this.tag),
+				this.target,
+				this.argument,
+				this.receiver
+			});
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System.Net.Http;
+using Qualatra.Core.Interfaces;
+
+namespace Qualatra.Droid.Services
+{
+    public class HttpClientHandlerService : IHttpClientHandlerService
+    {
+        public HttpClientHandler GetInsecureHandler()
+        {
+            var handler = new HttpClientHandler
+            {
+                ServerCertificateCustomValidationCallback = (httpRequestMessage, certificate, chain, policyErrors) => true
+            };
+            return handler;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Qualatra.Core.Helpers
+{
+    public static class DebugServerIpAddresses
+    {
+        public static string Current = "192.168.8.10";
+    }
+}
