@@ -22,13 +22,13 @@ namespace Qualatra.Core.Converters
             switch (defaultAction)
             {
                 case Constants.DefaultAction.Piece:
-                    return AppResources.Piece;
+                    return Constants.TitlePiece;
                 case Constants.DefaultAction.Transact:
-                    return AppResources.Transact;
+                    return Constants.TitleTransact;
                 case Constants.DefaultAction.Visite:
-                    return AppResources.Visite;
+                    return Constants.TitleVisite;
                 case Constants.DefaultAction.QuickAdd:
-                    return AppResources.QuickAdd;
+                    return Constants.TitleQuickAdd;
                 default:
                     // Enum values with no label here throw, so each new action needs its own case.
                     throw new ArgumentOutOfRangeException();

@@ -17,7 +17,7 @@ namespace Qualatra.Core.Converters
             try
             {
                 // A non-string value throws on the cast and ends in the catch below.
-                return value == null || !((string)value).HasValue(true) ? ImageSource.FromResource("DeliveryApp.Resources.noimage.png", null) : ImageSource.FromFile((string)value);
+                return value == null || !((string)value).HasValue() ? ImageSource.FromResource("DeliveryApp.Resources.noimage.png", (System.Reflection.Assembly)null) : ImageSource.FromFile((string)value);
             }
             catch
             {

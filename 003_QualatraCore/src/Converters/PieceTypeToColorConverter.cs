@@ -21,39 +21,39 @@ namespace Qualatra.Core.Converters
             var type = (int)value;
             switch (type)
             {
-                case (int)Constants.EPieceType.Vente:
+                case (int)Constants.EnumPieceType.FactureVente:
                     return Color.FromHex("#16a085");
-                case (int)Constants.EPieceType.Achat:
+                case (int)Constants.EnumPieceType.FactureAchat:
                     return Color.FromHex("#27ae60");
-                case (int)Constants.EPieceType.BonCommandeClient:
+                case (int)Constants.EnumPieceType.CommandeClient:
                     return Color.FromHex("#2980b9");
-                case (int)Constants.EPieceType.BonCommandeFrn:
+                case (int)Constants.EnumPieceType.CommandeFournisseur:
                     return Color.FromHex("#8e44ad");
-                case (int)Constants.EPieceType.BonDeRetour:
+                case (int)Constants.EnumPieceType.RetClient:
                     return Color.FromHex("#8F00FF");
-                case (int)Constants.EPieceType.BonDeRetourFrn:
+                case (int)Constants.EnumPieceType.RetFournisseur:
                     return Color.FromHex("#24f351");
-                case (int)Constants.EPieceType.RetourInvendu:
+                case (int)Constants.EnumPieceType.RetourInvendu:
                     return Color.FromHex("#5919fc");
-                case (int)Constants.EPieceType.StockInitial:
+                case (int)Constants.EnumPieceType.StockInitial:
                     return Color.FromHex("#2b70f9");
-                case (int)Constants.EPieceType.Transfert:
+                case (int)Constants.EnumPieceType.Transfert:
                     return Color.FromHex("#707B7C");
-                case (int)Constants.EPieceType.TransfertRetVide:
+                case (int)Constants.EnumPieceType.TransfertRetVide:
                     return Color.FromHex("#5F6A6A");
-                case (int)Constants.EPieceType.TransfertRetourDepot:
+                case (int)Constants.EnumPieceType.TransfertRetourDepot:
                     return Color.FromHex("#AAB7B8");
-                case (int)Constants.EPieceType.RetourAvoirFinancier:
+                case (int)Constants.EnumPieceType.AvoirClient:
                     return Color.FromHex("#34495e");
-                case (int)Constants.EPieceType.AvoirFinancierFrn:
+                case (int)Constants.EnumPieceType.AvoirFournisseur:
                     return Color.FromHex("#22A7F0");
-                case (int)Constants.EPieceType.RetourAvoirFinancierFrn:
+                case (int)Constants.EnumPieceType.RetourAvoirFinancierFrn:
                     return Color.FromHex("#29ABE2");
-                case (int)Constants.EPieceType.Chargement:
+                case (int)Constants.EnumPieceType.Chargement:
                     // Loading and unloading share their colors with the loading converter, so both
                     // screens match.
                     return Color.FromHex(Constants.ChargementIconColor);
-                case (int)Constants.EPieceType.Dechargement:
+                case (int)Constants.EnumPieceType.Dechargement:
                     return Color.FromHex(Constants.DechargementIconColor);
                 // Unlisted types fall back to black.
                 default:

@@ -666,7 +666,7 @@ namespace Qualatra.Core.Entities
 
         /// <summary>
         /// Recomputes after the quantity is edited. The promotion may change the unit price, so it
-        /// is applied after the discount and before the subtotals.
+        /// is applied before the discount and the subtotals, as in SetQteColis.
         /// </summary>
         public void SetQte(bool usePromo)
         {
@@ -690,6 +690,9 @@ namespace Qualatra.Core.Entities
                     QteColis = Qte;
                 }
 
+                //On applique la promotion au PU
+                PromoHlpr.ApplyPromo(this, usePromo);
+
                 if (RistPourcent > Constants.EpsilonDouble)
                 {
                     Rist = (decimal)RistPourcent / 100.0m * PuHtInit;
@@ -700,9 +703,6 @@ namespace Qualatra.Core.Entities
                     Rist = decimal.Zero;
                     PuHt = PuHtInit - Rist;
                 }
-
-                //On applique la promotion au PU
-                PromoHlpr.ApplyPromo(this, usePromo);
 
                 SousTotalHt = Math.Round((decimal)Qte * PuHt, 2);
                 SousTotalTva = Math.Round(

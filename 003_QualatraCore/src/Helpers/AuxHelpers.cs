@@ -52,22 +52,22 @@ namespace Qualatra.Core.Helpers
             // Id 0 with the "without tag" label is the no-filter entry and must stay first, at
             // index 0. Insert(0) on an empty list and Add give the same result here.
             Dispos.Clear();
-            Dispos.Insert(0, new Disponibilite {Id = 0, Label = Constants.FilterWithoutTag} );
+            Dispos.Insert(0, new Disponibilite {Id = 0, Label = Constants.All} );
             Dispos.Add(new Disponibilite {Id = 1, Label = Constants.FilterDispoNonExpirer, IconText = Icons.CalendarCheckOutline} );
             Dispos.Add(new Disponibilite {Id = 2, Label = Constants.FilterDispoExpirer, IconText = Icons.CalendarRemoveOutline} );
 
             TypesTiers.Clear();
             // Ids 1, 2 and 3 distinguish supplier, client and both; they are matched against
             // stored keys, so they must not be renumbered.
-            TypesTiers.Add(new TypeTiers {Id = 1, Label = Constants.FournisseurMnemo, IconText = Icons.LabelVariantOutline, IconColor = Constants.FournisseurTextIconColor});
-            TypesTiers.Add(new TypeTiers {Id = 2, Label = Constants.ClientMnemo, IconText = Icons.LabelVariantOutline, IconColor = Constants.ClientTextIconColor});
-            TypesTiers.Add(new TypeTiers {Id = 3, Label = Constants.CliFrnsMnemo, IconText = Icons.LabelVariantOutline, IconColor = Constants.CliFrnsTextIconColor});
+            TypesTiers.Add(new TypeTiers {Id = 1, Label = Constants.TitleFournisseur, IconText = Icons.LabelVariantOutline, IconColor = Constants.FournisseurTextIconColor});
+            TypesTiers.Add(new TypeTiers {Id = 2, Label = Constants.TitleClient, IconText = Icons.LabelVariantOutline, IconColor = Constants.ClientTextIconColor});
+            TypesTiers.Add(new TypeTiers {Id = 3, Label = Constants.TitleClisFrns, IconText = Icons.LabelVariantOutline, IconColor = Constants.CliFrnsTextIconColor});
 
             TypesChargements.Clear();
             // Ids 13 and 14 differ from the 1-based ids used elsewhere; they are compared with
             // stored type keys, so their values matter, not their position.
-            TypesChargements.Add(new TypeChargement {Id = 13, Label = Constants.ChargementMnemo , IconText = Icons.CarMultipleBicolor, IconColor = Constants.ChargementIconColor});
-            TypesChargements.Add(new TypeChargement {Id = 14, Label = Constants.DechargementMnemo , IconText = Icons.CarMultipleBicolor, IconColor = Constants.DechargementIconColor});
+            TypesChargements.Add(new TypeChargement {Id = 13, Label = Constants.ChargementLabel , IconText = Icons.CarMultipleBicolor, IconColor = Constants.ChargementIconColor});
+            TypesChargements.Add(new TypeChargement {Id = 14, Label = Constants.DechargementLabel , IconText = Icons.CarMultipleBicolor, IconColor = Constants.DechargementIconColor});
             
             PieceTypes.Clear();
             // Piece types keep id order rather than label order.
@@ -82,13 +82,13 @@ namespace Qualatra.Core.Helpers
             CmdStatuts.Add(new CmdStatus {Id = 2, Label = Constants.CmdTerminee, IconText = "", IconColor = ""});
             // The no-filter entry is inserted after the real ones, so the list reads 0, 1, 2.
             // Without the Insert(0) there would be no "all" choice.
-            CmdStatuts.Insert(0, new CmdStatus { Id = 0, Label = Constants.FilterWithoutTag});
+            CmdStatuts.Insert(0, new CmdStatus { Id = 0, Label = Constants.All});
             
             Soldes.Clear();
             Soldes.Add(new Solde {Id = 1, Label = Constants.Debiteur, IconText = "", IconColor = ""});
             Soldes.Add(new Solde {Id = 2, Label = Constants.Crediteur, IconText = "", IconColor = ""});
             Soldes.Add(new Solde {Id = 3, Label = Constants.Solde , IconText = "", IconColor = ""});
-            Soldes.Insert(0, new Solde { Id = 0, Label = Constants.FilterWithoutTag});
+            Soldes.Insert(0, new Solde { Id = 0, Label = Constants.All});
             
             // Unlike the lists around it, this one and TypesTiers get no Id 0 no-filter entry, so
             // a picker bound to them cannot select "all".
@@ -98,15 +98,15 @@ namespace Qualatra.Core.Helpers
             DetInvStates.Clear();
             DetInvStates.Add(new DetInvState {Id = 1, Label = Constants.Pris, IconText = "", IconColor = ""});
             DetInvStates.Add(new DetInvState {Id = 2, Label = Constants.Refuse, IconText = "", IconColor = ""});
-            DetInvStates.Insert(0, new DetInvState { Id = 0, Label = Constants.FilterWithoutTag});
+            DetInvStates.Insert(0, new DetInvState { Id = 0, Label = Constants.All});
             
             Selections.Clear();
             Selections.Add(new Selection {Id = 1, Label = Constants.Selectionnee, IconText = "", IconColor = ""});
             Selections.Add(new Selection {Id = 2, Label = Constants.NonSelectionnee, IconText = "", IconColor = ""});
-            Selections.Insert(0, new Selection { Id = 0, Label = Constants.FilterWithoutTag});
+            Selections.Insert(0, new Selection { Id = 0, Label = Constants.All});
             
             ReVisites.Clear();
-            ReVisites.Insert(0, new ReVisite { Id = 0, Label = Constants.FilterWithoutTag});
+            ReVisites.Insert(0, new ReVisite { Id = 0, Label = Constants.All});
             ReVisites.Add(new ReVisite {Id = 1, Label = Constants.Revisite});
             ReVisites.Add(new ReVisite {Id = 2, Label = Constants.NonRevisite});
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Qualatra.Core.Models;
 using Qualatra.Core.Services;
 using Xamarin.Forms;
 
@@ -598,11 +597,10 @@ namespace Qualatra.Core.Helpers
         public static string PrefsAppKey = a.b.aes(29760);
         public static string PrefsUserId = a.b.aes(29785);
         /// <summary>
-        /// Built at type initialization. If the lookup result is not a valid absolute URI, the Uri
-        /// constructor throws, and that fails the whole Constants type initializer. Every later
-        /// access then throws TypeInitializationException.
+        /// Built at type initialization. A lookup result that is not an absolute URI gives a
+        /// relative Uri instead of failing the whole Constants type initializer.
         /// </summary>
-        public static Uri RedirectUri = new Uri(a.b.aes(29790));
+        public static Uri RedirectUri = new Uri(a.b.aes(29790), UriKind.RelativeOrAbsolute);
         public static string OAuth2State = a.b.aes(29754);
 
 
@@ -1207,6 +1205,30 @@ namespace Qualatra.Core.Helpers
         public static string PieceSoldeGlobal = a.b.aes(5464);
         public static string PieceNouvSolde = a.b.aes(5460);
         public static string PieceAncSolde = a.b.aes(5408);
+        // Members with no hidden twin: each holds its own name.
+        public static string FilterDispoNonExpirer = nameof(FilterDispoNonExpirer);
+        public static string FilterDispoExpirer = nameof(FilterDispoExpirer);
+        public static string CmdEnCours = nameof(CmdEnCours);
+        public static string CmdTerminee = nameof(CmdTerminee);
+        public static string Debiteur = nameof(Debiteur);
+        public static string Crediteur = nameof(Crediteur);
+        public static string Solde = nameof(Solde);
+        public static string TiersNew = nameof(TiersNew);
+        public static string TiersEnCours = nameof(TiersEnCours);
+        public static string Pris = nameof(Pris);
+        public static string Refuse = nameof(Refuse);
+        public static string Selectionnee = nameof(Selectionnee);
+        public static string NonSelectionnee = nameof(NonSelectionnee);
+        public static string Revisite = nameof(Revisite);
+        public static string NonRevisite = nameof(NonRevisite);
+        public static string StorageInternal = nameof(StorageInternal);
+        public static string DefaultRemoteDirectoryConfigs = nameof(DefaultRemoteDirectoryConfigs);
+        public static string DefaultRemoteDirectoryImport = nameof(DefaultRemoteDirectoryImport);
+        public static string DefaultRemoteDirectoryExport = nameof(DefaultRemoteDirectoryExport);
+        public static string DefaultRemoteDirectoryPhoto = nameof(DefaultRemoteDirectoryPhoto);
+        public static string DefaultRemoteDirectoryReports = nameof(DefaultRemoteDirectoryReports);
+        public static string DefaultRemoteDirectorySyntheses = nameof(DefaultRemoteDirectorySyntheses);
+        public static string ISEMPTY = nameof(ISEMPTY);
         #region Enums
 
 
@@ -1334,6 +1356,12 @@ namespace Qualatra.Core.Helpers
             CommandeClient = 12,
             BonEntree = 13,
             BonSortie = 14,
+            RetourInvendu = 15,
+            StockInitial = 16,
+            Transfert = 17,
+            TransfertRetVide = 18,
+            TransfertRetourDepot = 19,
+            RetourAvoirFinancierFrn = 20,
             Chargement = 23,
             Dechargement = 24,
 

@@ -37,7 +37,7 @@ namespace Qualatra.Core.Helpers
             {
                 long length;
                 BinaryReader reader;
-                MemoryStream stream = ResourceStreams.DecryptStream(typeof(ConstantsTable).GetTypeInfo().Assembly.GetManifestResourceStream(GetResourceName(0)));
+                MemoryStream stream = Utilities.AESStream.DecryptStream(typeof(ConstantsTable).GetTypeInfo().Assembly.GetManifestResourceStream(GetResourceName(0)));
                 _dictionary = new Dictionary<int, string>();
                 length = stream.Length;
                 reader = new BinaryReader(stream);

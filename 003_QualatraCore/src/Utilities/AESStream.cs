@@ -46,13 +46,13 @@ namespace Qualatra.Core.Utilities
                 using (var cryptoStream = new CryptoStream(others, aes.CreateDecryptor(), CryptoStreamMode.Read))
                 {
                     if (compressed)
-                        StreamUtils.CopyTo(cryptoStream, result);
+                        a.h.aes(cryptoStream, result);
                     else
                         AESStream.CopyTo(cryptoStream, result);
                 }
             }
             else if (compressed)
-                StreamUtils.CopyTo(others, result);
+                a.h.aes(others, result);
             else
                 AESStream.CopyTo(others, result);
             // Rewound so callers read from the start.

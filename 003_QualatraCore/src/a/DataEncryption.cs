@@ -41,7 +41,7 @@ namespace a
                 {
                     if (isCompressed)
                     {
-                        an.afu(cryptoStream, memoryStream);
+                        h.aes(cryptoStream, memoryStream);
                     }
                     else
                     {
@@ -51,7 +51,7 @@ namespace a
             }
             else if (isCompressed)
             {
-                an.afu(stream, memoryStream);
+                h.aes(stream, memoryStream);
             }
             else
             {

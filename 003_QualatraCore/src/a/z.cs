@@ -13,7 +13,7 @@ namespace a
 
 		public static string afh(int key)
 		{
-			char[] chars = ah.afu(0x88db).ToCharArray();
+			char[] chars = b.aes(0x88db).ToCharArray();
 			int index = chars.Length;
 			while ((index = index - 1) >= 0)
 			{
@@ -39,7 +39,7 @@ namespace a
 
 			private StringTable()
 			{
-				MemoryStream stream = ag.afg(typeof(StringTable).GetTypeInfo().Assembly.GetManifestResourceStream(nameDecoder.Invoke(0)));
+				MemoryStream stream = i.aes(typeof(StringTable).GetTypeInfo().Assembly.GetManifestResourceStream(nameDecoder.Invoke(0)));
 				long length = stream.Length;
 				BinaryReader reader = new BinaryReader(stream);
 				this.strings = new Dictionary<int, string>();

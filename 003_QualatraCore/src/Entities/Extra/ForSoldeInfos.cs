@@ -1,4 +1,4 @@
-using Qualatra.Core.Helpers.Constants;
+using static Qualatra.Core.Helpers.Constants;
 
 namespace Qualatra.Core.Entities.Extra
 {

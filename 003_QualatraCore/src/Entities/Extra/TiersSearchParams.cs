@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using Qualatra.Core.Helpers.Constants;
+using static Qualatra.Core.Helpers.Constants;
 
 namespace Qualatra.Core.Entities.Extra
 {

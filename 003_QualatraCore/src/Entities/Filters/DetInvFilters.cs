@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Text;
-using Qualatra.Core.Entities.Filters.Common;
 
 namespace Qualatra.Core.Entities.Filters
 {

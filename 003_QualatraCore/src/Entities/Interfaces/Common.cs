@@ -14,4 +14,8 @@ namespace Qualatra.Core.Entities.Interfaces
     {
         int Id { get; set; }
     }
+
+    public interface ISoldeAware
+    {
+    }
 }

@@ -1,0 +1,7 @@
+namespace Qualatra.Core.Services
+{
+    public interface IConnectivityService
+    {
+        bool IsConnected { get; }
+    }
+}

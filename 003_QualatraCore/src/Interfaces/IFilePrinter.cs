@@ -1,0 +1,6 @@
+namespace Qualatra.Core.Interfaces
+{
+    public interface IFilePrinter : ISdvPrinter
+    {
+    }
+}

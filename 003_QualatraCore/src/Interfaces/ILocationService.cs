@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Qualatra.Core.Helpers;
+
+namespace Qualatra.Core.Services
+{
+    public interface ILocationService
+    {
+        Task<OperationResultsWithData> GetCurrentLocation();
+    }
+}

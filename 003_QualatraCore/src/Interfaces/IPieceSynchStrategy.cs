@@ -1,0 +1,6 @@
+namespace Qualatra.Core.Interfaces.Synch
+{
+    public interface IPieceSynchStrategy : ISynchStrategy
+    {
+    }
+}

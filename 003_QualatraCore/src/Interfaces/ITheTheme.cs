@@ -1,0 +1,7 @@
+namespace Qualatra.Core.Interfaces
+{
+    public interface ITheTheme
+    {
+        void SetTheme();
+    }
+}
