@@ -1229,6 +1229,25 @@ namespace Qualatra.Core.Helpers
         public static string DefaultRemoteDirectoryReports = nameof(DefaultRemoteDirectoryReports);
         public static string DefaultRemoteDirectorySyntheses = nameof(DefaultRemoteDirectorySyntheses);
         public static string ISEMPTY = nameof(ISEMPTY);
+        // Read by Infrastructure services, no hidden twin: each holds its own name; FilePattern matches every file.
+        public static string FilePattern = "*";
+        public static string ProceesEnded = nameof(ProceesEnded);
+        public static string ExtBackupDatabaseFilename = nameof(ExtBackupDatabaseFilename);
+        public static string bddName = nameof(bddName);
+        public static string InvFilename = nameof(InvFilename);
+        public static string TiersJsonFilename = nameof(TiersJsonFilename);
+        public static string TransactionsSynchSucc = nameof(TransactionsSynchSucc);
+        public static string OperationFailedWithReason = nameof(OperationFailedWithReason);
+        public static string DataStorageFlavorNoSupported = nameof(DataStorageFlavorNoSupported);
+        public static string ReportsVarHtmlPieceExtension = nameof(ReportsVarHtmlPieceExtension);
+        public static string ReportsVarHtmlTransactionExtension = nameof(ReportsVarHtmlTransactionExtension);
+        public static string ConfirmOk = nameof(ConfirmOk);
+        // Read by the Droid FileHelper (the local logo's file name), no hidden twin.
+        public static string LogoName = nameof(LogoName);
+        // Prefs keys of the vendor licence FTP (ApiService), no hidden twin.
+        public static string PrefsLicFtpHost = nameof(PrefsLicFtpHost);
+        public static string PrefsLicFtpUser = nameof(PrefsLicFtpUser);
+        public static string PrefsLicFtpPassword = nameof(PrefsLicFtpPassword);
         #region Enums
 
 
@@ -1440,7 +1459,9 @@ namespace Qualatra.Core.Helpers
             NtSuccess,
             NtProblem,
             NtNormal,
-            NtExit
+            NtExit,
+            Warning,
+            Debug
         }
 
         public enum PermissionEnum
@@ -1559,7 +1580,34 @@ namespace Qualatra.Core.Helpers
             SimpleOneColumn = 0,
             SimpleTwoColumns = 2,
             PhotoOneColumn = 4,
-            PhotoTwoColumns = 8
+            PhotoTwoColumns = 8,
+            // The list styles the pages offer (flags: ListingBasePage keeps those whose bits are in
+            // a page's ListingStyles); QuikAdd, ProduitListing and invent are their pages' sets.
+            T1T2 = 1 << 4,
+            P1T2 = 1 << 5,
+            I2P1T1 = 1 << 6,
+            Grid = 1 << 7,
+            Clean = 1 << 8,
+            GridClean = 1 << 9,
+            Row = 1 << 10,
+            Min = 1 << 11,
+            ListingTransactionView = 1 << 12,
+            ManagePieceEd = 1 << 13,
+            LigneList = 1 << 14,
+            Cell2Column = 1 << 15,
+            Cells2IconColumn = 1 << 16,
+            ProduitListing = LigneList | Cell2Column | Cells2IconColumn,
+            List12 = 1 << 17,
+            Card04 = 1 << 18,
+            Card08 = 1 << 19,
+            QuikAdd = List12 | Card04 | Card08,
+            LinearCard = 1 << 20,
+            LinearCardRounded = 1 << 21,
+            GridCard = 1 << 22,
+            box2 = 1 << 23,
+            list2 = 1 << 24,
+            collectedBox = 1 << 25,
+            invent = box2 | list2 | collectedBox
         }
 
         public enum SynchType

@@ -4,8 +4,6 @@ using Qualatra.Core.Interfaces;
 using Qualatra.Core.Security;
 using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
-using Qualatra.Core.Services.TS;
-using Qualatra.Infrastructure.Services.TS;
 using Prism.Events;
 using Prism.Navigation;
 

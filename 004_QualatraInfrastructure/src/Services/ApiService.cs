@@ -18,9 +18,17 @@ namespace Qualatra.Infrastructure.Services
 {
     public class ApiService : IApiService
     {
-        private string _ftpHost = "ftp.vendor.example";
-        private string _ftpUsername = "app@vendor.example";
-        private string _ftpPassword = "<FTP_PASSWORD>";
+        private readonly IPrefsService prefsService;
+
+        public ApiService(IPrefsService prefsService)
+        {
+            this.prefsService = prefsService;
+        }
+
+        // The vendor licence FTP: settings override the built-in host ("host[:port]"), user and password.
+        private string _ftpHost => prefsService.GetString(Constants.PrefsLicFtpHost, "ftp.vendor.example");
+        private string _ftpUsername => prefsService.GetString(Constants.PrefsLicFtpUser, "app@vendor.example");
+        private string _ftpPassword => prefsService.GetString(Constants.PrefsLicFtpPassword, "<FTP_PASSWORD>");
         private int _timeout = 15000;
 
         public async Task<OperationResults> RequestLicense(LicRequest request)

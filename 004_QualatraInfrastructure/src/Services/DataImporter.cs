@@ -125,8 +125,8 @@ namespace Qualatra.Infrastructure.Services
                 // Products are imported before the records that refer to them. Sales documents and
                 // load documents resolve products by origin key, so changing this order would drop
                 // lines or fail the loads.
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.CheckProd
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Chargements
+                    or Constants.DataToGet.Commandes)
                 {
                     var prodsFiles = Directory.GetFiles(_fPath).Where(x => Path.GetExtension(x) == Constants.extProd).ToList();
                     if (prodsFiles.Any())
@@ -141,8 +141,8 @@ namespace Qualatra.Infrastructure.Services
 
                 // Customers have to be present before sales documents, which look up their
                 // customer by origin key.
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Client
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Tiers
+                    or Constants.DataToGet.Commandes)
                 {
                     var tiersFiles = Directory.GetFiles(_fPath).Where(x => Path.GetExtension(x) == Constants.extTiers).ToList();
                     if (tiersFiles.Any())
@@ -153,8 +153,8 @@ namespace Qualatra.Infrastructure.Services
                     }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.CheckProd
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Chargements
+                    or Constants.DataToGet.Commandes)
                 {
                     var colFiles = Directory.GetFiles(_fPath).Where(x => Path.GetExtension(x) == Constants.extColi).ToList();
                     if (colFiles.Any())
@@ -166,8 +166,8 @@ namespace Qualatra.Infrastructure.Services
 
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.CheckProd
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Chargements
+                    or Constants.DataToGet.Commandes)
                 {
                     // Only the first file with this extension is imported, while products,
                     // customers, packaging, documents and price history take every matching file.
@@ -182,7 +182,7 @@ namespace Qualatra.Infrastructure.Services
                 }
 
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Commandes)
                 {
                     var taxesFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extTva);
                     if (taxesFile.HasValue(1))
@@ -194,7 +194,7 @@ namespace Qualatra.Infrastructure.Services
                         }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Commandes)
                 {
                     var promosFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extPromo);
                     if (promosFile.HasValue(1))
@@ -206,7 +206,7 @@ namespace Qualatra.Infrastructure.Services
                         }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Commandes)
                 {
                     var regionFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extRegion);
                     if (regionFile.HasValue(1))
@@ -218,7 +218,7 @@ namespace Qualatra.Infrastructure.Services
                         }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Commandes)
                 {
                     var modesFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extMode);
                     if (modesFile.HasValue(1))
@@ -232,7 +232,7 @@ namespace Qualatra.Infrastructure.Services
 
                 // Sales documents come after products, customers, packaging, taxes and modes,
                 // because each line resolves those references while it is being imported.
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Commandes)
                 {
                     var piecesFiles = Directory.GetFiles(_fPath).Where(x => Path.GetExtension(x) == Constants.extPce).ToList();
                     if (piecesFiles.Any())
@@ -255,8 +255,8 @@ namespace Qualatra.Infrastructure.Services
                         }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.CheckProd
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Chargements
+                    or Constants.DataToGet.Commandes)
                 {
                     var fmlFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extFam);
                     if (fmlFile.HasValue(1))
@@ -268,8 +268,8 @@ namespace Qualatra.Infrastructure.Services
                         }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.CheckProd
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Chargements
+                    or Constants.DataToGet.Commandes)
                 {
                     var mrqFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extMrq);
                     if (mrqFile.HasValue(1))
@@ -281,8 +281,8 @@ namespace Qualatra.Infrastructure.Services
                         }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.CheckProd
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Chargements
+                    or Constants.DataToGet.Commandes)
                 {
                     var sfmlFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extSfam);
                     if (sfmlFile.HasValue(1))
@@ -294,8 +294,8 @@ namespace Qualatra.Infrastructure.Services
                         }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.CheckProd
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Chargements
+                    or Constants.DataToGet.Commandes)
                 {
                     var emplFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extEmpl);
                     if (emplFile.HasValue(1))
@@ -307,8 +307,8 @@ namespace Qualatra.Infrastructure.Services
                         }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.CheckProd
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Chargements
+                    or Constants.DataToGet.Commandes)
                 {
                     var statutFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extStatut);
                     if (statutFile.HasValue(1))
@@ -320,9 +320,9 @@ namespace Qualatra.Infrastructure.Services
                         }
                 }
 
-                // Load and unload documents are imported only for a full import or a product
-                // check.
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.CheckProd)
+                // Load and unload documents are imported only for a full import or a loadings
+                // import.
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Chargements)
                 {
                     var inputpieceFiles = Directory.GetFiles(_fPath).Where(x => Path.GetExtension(x) == Constants.extChrg2).ToList();
                     if (inputpieceFiles.Any())
@@ -333,8 +333,8 @@ namespace Qualatra.Infrastructure.Services
                     }
                 }
 
-                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Catalog or Constants.DataToGet.CheckProd
-                    or Constants.DataToGet.Settings)
+                if (_importInfos.DataToGet is Constants.DataToGet.All or Constants.DataToGet.Nomonclature or Constants.DataToGet.Chargements
+                    or Constants.DataToGet.Commandes)
                 {
                     var histoPriceFiles = Directory.GetFiles(_fPath).Where(x => Path.GetExtension(x) == Constants.extHis).ToList();
                     if (histoPriceFiles.Any())
@@ -491,10 +491,10 @@ namespace Qualatra.Infrastructure.Services
             {
                 // In a full copy every mapped record is inserted without checking for existing
                 // ones, so rows already in the database stay alongside the new ones.
-                case Constants.SynchType.FullCopy:
+                case Constants.SynchType.Clean:
                     _dataService.AddBulk(entities);
                     break;
-                case Constants.SynchType.MergeCopy:
+                case Constants.SynchType.Update:
                     ImportWithMergeSynchData(entities, type);
                     break;
                 default:
@@ -540,10 +540,11 @@ namespace Qualatra.Infrastructure.Services
 
         private string GetProdTiersType<TEntity>()
         {
+            // The lookup field is the head-office key that both records carry.
             if (typeof(TEntity) == typeof(Produit))
-                return Constants.ProdType;
+                return nameof(Produit.OriginId);
             if (typeof(TEntity) == typeof(Tiers))
-                return Constants.ProdType;
+                return nameof(Tiers.OriginId);
             return string.Empty;
         }
 
@@ -700,7 +701,7 @@ namespace Qualatra.Infrastructure.Services
                              };
                              // Each line works out its own amounts before it is added, because
                              // CalcTotals sums values that the lines have already computed.
-                             pieceDet.Calc();
+                             pieceDet.Calc(false);
                              piece.Details.Add(pieceDet);
                          });
                          // Stamp duty rate and cap must be set before CalcTotals, since the totals
@@ -782,7 +783,7 @@ namespace Qualatra.Infrastructure.Services
                                 Colisage = null,
                                 Qte = d.Qte
                             };
-                            det.Calc();
+                            det.Calc(false);
                             pce.Details.Add(det);
                         });
                         pce.CalcTotals();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Qualatra.Core.Entities;
 using Qualatra.Core.Entities.Extra;
-using Qualatra.Core.Enum;
 using Qualatra.Core.Extensions;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;

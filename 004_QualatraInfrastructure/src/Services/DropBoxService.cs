@@ -87,7 +87,7 @@ namespace Qualatra.Infrastructure.Services
                 {
                     if (string.IsNullOrEmpty(this.appSettings.DbxRefreshToken))
                     {
-                        this.notifUserService.DisplayToast(Constants.DbxTitle, Constants.MustConnectDbxAccount, Constants.NotifType.Error,
+                        this.notifUserService.DisplayToast(Constants.DbxTitle, Constants.MustConnectDbxAccount, Constants.NotifType.NtProblem,
                             Constants.ToastPos.Bottom);
                         return null;
                     }
@@ -356,7 +356,7 @@ namespace Qualatra.Infrastructure.Services
 
                 // The extension filter is compared exactly against Path.GetExtension of the
                 // lower-cased remote path, so it needs its leading dot and lower case.
-                var list = await this.DownloadFilesRecursiveAsync(this.appSettings.RemoteDirectoryPhotoPath, folderName, Constants.ZipFormat);
+                var list = await this.DownloadFilesRecursiveAsync(this.appSettings.RemoteDirectoryPhotoPath, folderName, Constants.ZipFileExt);
 
                 return list;
             }

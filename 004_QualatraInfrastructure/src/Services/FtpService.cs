@@ -39,7 +39,7 @@ namespace Qualatra.Infrastructure.Services
 
         public async Task<OperationResults> UploadFiles(string pattern,
                                                         Constants.ActionToDoOnExistingFiles actionToDoOnExistingFiles =
-                    Constants.ActionToDoOnExistingFiles.DeleteAndOverWrite) {
+                    Constants.ActionToDoOnExistingFiles.OverwriteAll) {
             var result = new OperationResults();
             if (!_connectivityService.IsConnected) {
                 deleteBackupFiles(pattern);
@@ -93,7 +93,7 @@ namespace Qualatra.Infrastructure.Services
         }
         public async Task<OperationResults> UploadFiles(IEnumerable<string> files,
                                                         Constants.ActionToDoOnExistingFiles actionToDoOnExistingFiles
-                    = Constants.ActionToDoOnExistingFiles.OverWriteOnlyIfDateDiffers) {
+                    = Constants.ActionToDoOnExistingFiles.OverwriteOlder) {
             var result = new OperationResults();
             try {
                 using (var ftp = new Ftp()) {
@@ -370,7 +370,7 @@ namespace Qualatra.Infrastructure.Services
                         result.Success = false;
                         return result;
                     }
-                    var pattern = Constants.ZipPackageExt;
+                    var pattern = Constants.ZipFileExt;
 
 
                     var res = _fileHelper.DeleteAllFiles(localFolder, pattern);
@@ -601,7 +601,7 @@ namespace Qualatra.Infrastructure.Services
                         result.AddMessage(Constants.NoDataToImport);
                         return result;
                     }
-                    result = _fileHelper.CreatePathFrom(Constants.AppDirs.App, Constants.ReportsDir ?? "");
+                    result = _fileHelper.CreatePathFrom(Constants.AppDirs.IntAppDir, Constants.ReportsDir ?? "");
                     if (!result.Success) {
                         return result;
                     }
@@ -669,8 +669,8 @@ namespace Qualatra.Infrastructure.Services
         public async Task<OperationResults> GetSyntheses(bool synchAll = true) {
             var result = new OperationResults();
             try {
-                switch (_appSettings.DataStorage) {
-                    case Constants.DataStorageDefModels.RetrieveFromFtpServer:
+                switch (_appSettings.DataStorage?.ToLower()) {
+                    case Constants.DataStorageFtp:
 
                         Directory.CreateDirectory(_fileHelper.GetSynthDataDir());
                         if (synchAll) {
@@ -760,7 +760,7 @@ namespace Qualatra.Infrastructure.Services
                     await ftp.ConnectAsync(_appSettings.Server);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
                     var backFileName = "File_test.txt";
-                    var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Constants.TestConnectionText));
+                    var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Constants.TestConnection));
                     await ftp.PutFileAsync(stream, backFileName);
                     var bkFile = new MemoryStream();
                     await ftp.GetFileAsync(backFileName, bkFile);

@@ -45,7 +45,7 @@ namespace Qualatra.Infrastructure.Services
         }        
 
         /// <summary>
-        /// Error, Warning and Debug get fixed colours; any other type uses the light-on-dark
+        /// NtProblem, Warning and Debug get fixed colours; any other type uses the light-on-dark
         /// default.
         /// </summary>
         public void DisplayToast(string title, string message, Constants.NotifType notifType, Constants.ToastPos pos = Constants.ToastPos.Bottom, long? durationMillis = null)
@@ -58,7 +58,7 @@ namespace Qualatra.Infrastructure.Services
 
             switch (notifType)
             {
-                case Constants.NotifType.Error:
+                case Constants.NotifType.NtProblem:
                     {
                         config.MessageTextColor = Color.White;
                         config.BackgroundColor = Color.DarkGreen;
@@ -68,7 +68,7 @@ namespace Qualatra.Infrastructure.Services
                     {
                         config.MessageTextColor = Color.White;
                         config.BackgroundColor = Color.Red;
-                        // Debug and default toasts last 3 seconds; Error and Warning keep the
+                        // Debug and default toasts last 3 seconds; NtProblem and Warning keep the
                         // library default.
                         config.SetDuration(TimeSpan.FromSeconds(3));
                     }

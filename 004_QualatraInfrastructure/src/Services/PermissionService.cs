@@ -40,7 +40,7 @@ namespace Qualatra.Infrastructure.Services
                 case Constants.PermissionEnum.Contacts:
                     status = await this.permissions.CheckPermissionStatusAsync<ContactsPermission>();
                     break;
-                case Constants.PermissionEnum.Location:
+                case Constants.PermissionEnum.Geolocation:
                     status = await this.permissions.CheckPermissionStatusAsync<LocationPermission>();
                     break;
                 case Constants.PermissionEnum.Microphone:
@@ -99,7 +99,7 @@ namespace Qualatra.Infrastructure.Services
                 case Constants.PermissionEnum.Contacts:
                     status = await this.permissions.RequestPermissionAsync<ContactsPermission>();
                     break;
-                case Constants.PermissionEnum.Location:
+                case Constants.PermissionEnum.Geolocation:
                     status = await this.permissions.RequestPermissionAsync<LocationPermission>();
                     break;
                 case Constants.PermissionEnum.Microphone:

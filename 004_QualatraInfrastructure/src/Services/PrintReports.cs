@@ -80,7 +80,7 @@ namespace Qualatra.Infrastructure.Services
 
             if (_prefsService.GetBool(Constants.PrefsRemoveDiacritics, false))
             {
-                stringResult = _diacritics.RemoveDiacritics(stringResult, null);
+                stringResult = _diacritics.RemoveDiacritics(stringResult);
             }
 
             if (_prefsService.GetBool(Constants.PrefsAlwaysPrintInUppercase, false))
@@ -173,11 +173,11 @@ namespace Qualatra.Infrastructure.Services
             var result = new OperationResults();
             try
             {
-                switch (_appSettings.DataStorage)
+                switch (_appSettings.DataStorage?.ToLower())
                 {
                     case Constants.DataStorageFtp:
                         return await _ftpService.GetReportsPerso();
-                    case Constants.DataStorageDropBox:
+                    case Constants.DataStorageDbx:
                         return await _dropBoxService.GetReportsPerso();
                     default:
                         result.Success = false;
@@ -200,11 +200,11 @@ namespace Qualatra.Infrastructure.Services
             var result = new OperationResults();
             try
             {
-                switch (_appSettings.DataStorage)
+                switch (_appSettings.DataStorage?.ToLower())
                 {
                     case Constants.DataStorageFtp:
                         return await _ftpService.GetLogoAsync();
-                    case Constants.DataStorageDropBox:
+                    case Constants.DataStorageDbx:
                         return await _dropBoxService.GetLogoAsync();
                     default:
                         result.Success = false;
@@ -259,7 +259,7 @@ namespace Qualatra.Infrastructure.Services
                     Directory.GetFiles(userFolderReportsPerso).ToList().ForEach(fileName =>
                     {
                         //generated filename has json extension
-                        if (File.Exists(fileName) && fileName.EndsWith(Constants.ReportsVarFile))
+                        if (File.Exists(fileName) && fileName.EndsWith(Constants.extJson))
                         {
                             PrintModels models = JsonConvert.DeserializeObject<PrintModels>(File.ReadAllText(fileName), settings);
                             MergeRptModelsVariables(models);

@@ -262,9 +262,9 @@ namespace Qualatra.Infrastructure.Services
                 var outputByteArray = new List<byte>();
                 // All three placeholder kinds are collected into one list. ReplaceImageOrQrOrStuff
                 // sorts them by position, so the order of these calls does not matter.
-                var tmp2 = this.ExtractElt(content, metaBars, HolderType.BARCODE1IMAGE);
-                var tmp3 = this.ExtractElt(content, metaBars, HolderType.BARCODE1);
-                var tmp4 = this.ExtractElt(content, metaBars, HolderType.QR);
+                var tmp2 = this.ExtractElt(content, metaBars, HolderType.img);
+                var tmp3 = this.ExtractElt(content, metaBars, HolderType.bc);
+                var tmp4 = this.ExtractElt(content, metaBars, HolderType.qrCode);
 
                 // When no placeholder is found, the whole text is parsed in one pass. The
                 // segmenting path needs at least one placeholder, because it reads the first entry
@@ -336,7 +336,7 @@ namespace Qualatra.Infrastructure.Services
                         DataLen = content.Substring(0, newStart).Length,
                         StartIdx = 0,
                         EndIdx = content.Substring(0, newStart).Length - 1,
-                        HldrType = HolderType.STRING
+                        HldrType = HolderType.str
                     });
                 }
                 else if (i == newSize - 1)
@@ -354,7 +354,7 @@ namespace Qualatra.Infrastructure.Services
                         DataLen = content.Substring(newStart, len).Length,
                         StartIdx = newStart,
                         EndIdx = content.Length - 1,
-                        HldrType = HolderType.STRING
+                        HldrType = HolderType.str
                     });
                 }
                 else
@@ -373,7 +373,7 @@ namespace Qualatra.Infrastructure.Services
                         DataLen = content.Substring(normalizeEnd, len).Length,
                         StartIdx = normalizeEnd,
                         EndIdx = normalizeList[i].StartIdx,
-                        HldrType = HolderType.STRING
+                        HldrType = HolderType.str
                     });
                 }
             }
@@ -389,23 +389,23 @@ namespace Qualatra.Infrastructure.Services
            {
                switch (x.HldrType)
                {
-                   case HolderType.STRING:
+                   case HolderType.str:
                        if (Utils.Parse(x.Data, outputByteArrayTmp))
                            outputByteArray.AddRange(outputByteArrayTmp);
                        break;
-                   case HolderType.BARCODE1:
+                   case HolderType.bc:
                        // A placeholder whose barcode, image or QR cannot be built adds no bytes,
                        // and printing continues without it.
                        var barcodeBytes = this._getBarcodeBytes(x.Data);
                        if (barcodeBytes != null)
                            outputByteArray.AddRange(barcodeBytes.ToList());
                        break;
-                   case HolderType.BARCODE1IMAGE:
+                   case HolderType.img:
                        var imageBytes = this._getImageBytes(x.Data);
                        if (imageBytes != null)
                            outputByteArray.AddRange(imageBytes.ToList());
                        break;
-                   case HolderType.QR:
+                   case HolderType.qrCode:
                        var qrBytes = _getQrBytes(x.Data);
 
                        if (qrBytes != null)
@@ -427,9 +427,9 @@ namespace Qualatra.Infrastructure.Services
         {
             var regexp = holderType switch
             {
-                HolderType.BARCODE1 => new Regex(ResourceStrings.GetString(3073)),
-                HolderType.QR => new Regex(ResourceStrings.GetString(3095)),
-                HolderType.BARCODE1IMAGE => new Regex(ResourceStrings.GetString(3083)),
+                HolderType.bc => new Regex(ResourceStrings.GetString(3073)),
+                HolderType.qrCode => new Regex(ResourceStrings.GetString(3095)),
+                HolderType.img => new Regex(ResourceStrings.GetString(3083)),
                 _ => null,
             };
 
@@ -696,7 +696,7 @@ namespace Qualatra.Infrastructure.Services
             // GetOrderByFunction.
             var orderBy = printParams.OrderBy.HasValue(1) ? printParams.OrderBy : "p.designation";
 
-            if (printParams.TypeSort == Sorted.Ascending)
+            if (printParams.TypeSort == Sorted.ASC)
             {
                 dtoMapped.Details.OrderBy(GetOrderByFunction(orderBy)).ToList().ForEach(x => sTab.Append(GetPieceDetailText(x)));
             }
@@ -711,11 +711,11 @@ namespace Qualatra.Infrastructure.Services
             var metaBars = new List<meta>();
             var outputByteArray = new List<byte>();
 
-            var tmp1 = this.ExtractElt(sContent, metaBars, HolderType.BARCODE1IMAGE);
+            var tmp1 = this.ExtractElt(sContent, metaBars, HolderType.img);
 
-            var tmp2 = ExtractElt(sContent, metaBars, HolderType.BARCODE1);
+            var tmp2 = ExtractElt(sContent, metaBars, HolderType.bc);
 
-            var tmp3 = ExtractElt(sContent, metaBars, HolderType.QR);
+            var tmp3 = ExtractElt(sContent, metaBars, HolderType.qrCode);
 
             if (tmp2 == 0 && tmp1 == 0 && tmp3 == 0)
                 Utils.Parse(sContent, outputByteArray);
@@ -969,7 +969,7 @@ namespace Qualatra.Infrastructure.Services
 
             switch (type)
             {
-                case PrinterType.BLUETOOTH:
+                case PrinterType.BluetoothPrinter:
                     tmp = this.bluetoothPrinter;
                     var bluetoothId = printParams.DeviceId.HasValue(1) ? printParams.DeviceId : this.appSettings.BluetoothDeviceAddress;
                     var bluetoothSuccess = !string.IsNullOrEmpty(bluetoothId);
@@ -982,7 +982,7 @@ namespace Qualatra.Infrastructure.Services
                     }
                     break;
 
-                case PrinterType.NETWORK:
+                case PrinterType.NetworkPrinter:
                     tmp = this.networkPrinter;
                     var networkSuccess = !string.IsNullOrEmpty(ipAdress);
 
@@ -994,7 +994,7 @@ namespace Qualatra.Infrastructure.Services
                     }
                     break;
 
-                case PrinterType.IMPRIMANTE:
+                case PrinterType.FilePrinter:
                     tmp = this.filePrinter;
                     break;
 
@@ -1047,9 +1047,9 @@ namespace Qualatra.Infrastructure.Services
                 var content = this.ReplaceContentTokensCodeBarre(this.printModel.Content, entity);
                 var metaBars = new List<meta>();
                 var outputByteArray = new List<byte>();
-                var tmp2 = this.ExtractElt(content, metaBars, HolderType.BARCODE1IMAGE);
-                var tmp3 = this.ExtractElt(content, metaBars, HolderType.BARCODE1);
-                var tmp4 = this.ExtractElt(content, metaBars, HolderType.QR);
+                var tmp2 = this.ExtractElt(content, metaBars, HolderType.img);
+                var tmp3 = this.ExtractElt(content, metaBars, HolderType.bc);
+                var tmp4 = this.ExtractElt(content, metaBars, HolderType.qrCode);
 
                 if (tmp3 == 0 && tmp2 == 0 && tmp4 == 0)
                     Utils.Parse(content, outputByteArray);

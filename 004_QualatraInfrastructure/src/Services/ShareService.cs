@@ -145,11 +145,11 @@ namespace Qualatra.Infrastructure.Services
                 {
                     if (piece.Type.IsCalcSoldeTiers)
                     {
-                        if (piece.Tiers.Type == TiersType.Person || piece.Tiers.Type == TiersType.Company)
+                        if (piece.Tiers.Type == (int)Constants.TiersTypeEnum.Clis || piece.Tiers.Type == (int)Constants.TiersTypeEnum.ClisFrns)
                         {
-                            // Person and Company tiers undo the piece as balance minus net plus
-                            // payment, other types use the opposite signs; the new balance is old
-                            // plus net in both branches.
+                            // Customer tiers (types 2 and 3, as in PrintingService.CalculSolde) undo
+                            // the piece as balance minus net plus payment, other types use the
+                            // opposite signs; the new balance is old plus net in both branches.
                             oldsolde = piece.Tiers.Solde - piece.Net + piece.Versement;
                             newsolde = oldsolde + piece.Net;
                         }

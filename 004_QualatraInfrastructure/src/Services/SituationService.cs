@@ -54,10 +54,10 @@ namespace Qualatra.Infrastructure.Services
             // Customer balances grow positive as they owe more, so the limit is an upper bound.
             // Supplier balances grow negative, so their limit is a lower bound and SoldeMax is
             // expected to be negative.
-            if (infos.TypeTiers == Constants.TiersTypeEnum.Client) {
+            if (infos.TypeTiers == Constants.TiersTypeEnum.Clis) {
                 if (soldeCaclculation > tiers.SoldeMax)
                     error = true;
-            } else if (infos.TypeTiers == Constants.TiersTypeEnum.Frn) {
+            } else if (infos.TypeTiers == Constants.TiersTypeEnum.Frns) {
                 if (soldeCaclculation < tiers.SoldeMax)
                     error = true;
             } else {
@@ -79,7 +79,7 @@ namespace Qualatra.Infrastructure.Services
             if (error)
             {
                 results.Success = false;
-                results.AddMessage(Constants.SoldeServerMaxDepasser);
+                results.AddMessage(Constants.SoldeMaxDepasse);
                 return results;
             }
 
@@ -114,12 +114,12 @@ namespace Qualatra.Infrastructure.Services
 
             bool error = false;
 
-            if (tiers.Type == (int)Constants.TiersTypeEnum.Client)
+            if (tiers.Type == (int)Constants.TiersTypeEnum.Clis)
             {
                 if (soldeCaclculation > tiers.SoldeMax)
                     error = true;
             }
-            else if (tiers.Type == (int)Constants.TiersTypeEnum.Frn)
+            else if (tiers.Type == (int)Constants.TiersTypeEnum.Frns)
             {
                 if (soldeCaclculation < tiers.SoldeMax)
                     error = true;
@@ -149,7 +149,7 @@ namespace Qualatra.Infrastructure.Services
             if (error)
             {
                 results.Success = false;
-                results.AddMessage(Constants.SoldeServerMaxDepasser);
+                results.AddMessage(Constants.SoldeMaxDepasse);
                 return results;
             }
 
@@ -174,7 +174,7 @@ namespace Qualatra.Infrastructure.Services
             // Runs after all batches are written, so every batch update is flushed to the database
             // file together.
             Checkpoint();
-            notifUserService.DisplayToast(Constants.miSituationTitle, Constants.CalcSituSuccessfully, Constants.NotifType.Success);
+            notifUserService.DisplayToast(Constants.miSituationTitle, Constants.CalcSituSuccessfully, Constants.NotifType.NtSuccess);
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace Qualatra.Infrastructure.Services
                         // dropped without being written.
                         if (res is null)
                         {
-                            notifUserService.DisplayToast(Constants.Appname, Constants.DataCannotBeNull, Constants.NotifType.Danger);
+                            notifUserService.DisplayToast(Constants.Appname, Constants.DataCannotBeNull, Constants.NotifType.NtProblem);
                             return;
                         }
                         CalcTotaux(res);
@@ -243,19 +243,19 @@ namespace Qualatra.Infrastructure.Services
                     Tiers res = GetById<Tiers>(tiersId);
                     if (res is null)
                     {
-                        notifUserService.DisplayToast(Constants.Appname, Constants.DataCannotBeNull, Constants.NotifType.Danger);
+                        notifUserService.DisplayToast(Constants.Appname, Constants.DataCannotBeNull, Constants.NotifType.NtProblem);
                         return;
                     }
                     CalcTotaux(res);
                     if (!Update(res))
                     {
-                        notifUserService.DisplayToast(Constants.Appname, Constants.PbUpdateSoldeTiers, Constants.NotifType.Danger);
+                        notifUserService.DisplayToast(Constants.Appname, Constants.PbUpdateSoldeTiers, Constants.NotifType.NtProblem);
                     }
                 }).ConfigureAwait(continueOnCapturedContext: true);
             }
             catch (Exception exc)
             {
-                notifUserService.DisplayToast(Constants.Appname, exc.Message, Constants.NotifType.Danger);
+                notifUserService.DisplayToast(Constants.Appname, exc.Message, Constants.NotifType.NtProblem);
             }
         }
 
@@ -271,7 +271,7 @@ namespace Qualatra.Infrastructure.Services
             List<Expression<Func<Piece, bool>>> expressions = new List<Expression<Func<Piece, bool>>>
             {
                 x => x.Tiers.Id == tiersId,
-                x => x.Type.Id == (int)Constants.PieceTypeEnum.Liv,
+                x => x.Type.Id == (int)Constants.EnumPieceType.Livraison,
             };
 
             var selectors = new Expression<Func<Piece, object>>[]
@@ -296,7 +296,7 @@ namespace Qualatra.Infrastructure.Services
             expressions = new List<Expression<Func<Piece, bool>>>
             {
                 x => x.Tiers.Id == tiersId,
-                x => x.Type.Id == (int)Constants.PieceTypeEnum.RetCli,
+                x => x.Type.Id == (int)Constants.EnumPieceType.RetClient,
             };
             tiers.CountRetCli = Get(expressions, selectors).Count();
             tiers.TotalRetCli = Get(expressions, selectors).Sum(a => a.Net);
@@ -305,7 +305,7 @@ namespace Qualatra.Infrastructure.Services
             expressions = new List<Expression<Func<Piece, bool>>>
             {
                 x => x.Tiers.Id == tiersId,
-                x => x.Type.Id == (int)Constants.PieceTypeEnum.Rec,
+                x => x.Type.Id == (int)Constants.EnumPieceType.Reception,
             };
             tiers.CountReception = Get(expressions, selectors).Count();
             tiers.TotalReception = Get(expressions, selectors).Sum(a => a.Net);
@@ -314,7 +314,7 @@ namespace Qualatra.Infrastructure.Services
             expressions = new List<Expression<Func<Piece, bool>>>
             {
                 x => x.Tiers.Id == tiersId,
-                x => x.Type.Id == (int)Constants.PieceTypeEnum.RetFrs,
+                x => x.Type.Id == (int)Constants.EnumPieceType.RetFournisseur,
             };
             tiers.CountRetFournisseur = Get(expressions, selectors).Count();
             tiers.TotalRetFournisseur = Get(expressions, selectors).Sum(a => a.Net);
@@ -323,7 +323,7 @@ namespace Qualatra.Infrastructure.Services
             expressions = new List<Expression<Func<Piece, bool>>>
             {
                 x=>x.Tiers.Id == tiersId,
-                x=>x.Type.Id==(int)Constants.PieceTypeEnum.Be,
+                x=>x.Type.Id==(int)Constants.EnumPieceType.BonEntree,
             };
             // Entry and exit vouchers are counted and totalled here but take no part in any Solde
             // formula below.
@@ -333,7 +333,7 @@ namespace Qualatra.Infrastructure.Services
             expressions = new List<Expression<Func<Piece, bool>>>
             {
                 x=>x.Tiers.Id == tiersId,
-                x=>x.Type.Id==(int)Constants.PieceTypeEnum.Bs,
+                x=>x.Type.Id==(int)Constants.EnumPieceType.BonSortie,
             };
             tiers.CountBs = Get(expressions, selectors).Count();
             tiers.TotalBs = Get(expressions, selectors).Sum(a => a.Net);
@@ -346,14 +346,14 @@ namespace Qualatra.Infrastructure.Services
             var transacExpressions = new List<Expression<Func<Transact, bool>>>
             {
                 x=>x.Tiers.Id == tiersId,
-                x=>x.Type == (int)Constants.TransTypeEnum.Encaissement,
+                x=>x.Type == (int)Constants.TransactType.Enc,
             };
             tiers.TotalEnc = Get(transacExpressions, transacSelectors).ToList().Sum(a => a.Montant);
 
             transacExpressions = new List<Expression<Func<Transact, bool>>>
             {
                 x=>x.Tiers.Id == tiersId,
-                x=>x.Type == (int)Constants.TransTypeEnum.Decaissement,
+                x=>x.Type == (int)Constants.TransactType.Dec,
             };
 
             tiers.TotalDec = Get(transacExpressions, transacSelectors).ToList().Sum(a => a.Montant);
@@ -365,7 +365,7 @@ namespace Qualatra.Infrastructure.Services
                 // disbursements, with payments made on receptions added back and payments on
                 // returns taken off. Example: SoldeInit 0, one reception of 1000 paid 400 gives
                 // -1000 + 400 = -600, so a supplier's debt shows as a negative balance.
-                case Constants.TiersTypeEnum.Frn:
+                case Constants.TiersTypeEnum.Frns:
                     tiers.Solde = tiers.SoldeInit - tiers.TotalReception + tiers.TotalRetFournisseur +
                      tiers.TotalDec + tiers.TotalVersReception - tiers.TotalVersRetFrns;
                     break;
@@ -373,13 +373,13 @@ namespace Qualatra.Infrastructure.Services
                 // raise it, customer returns, collections and payments made on deliveries lower
                 // it. Example: SoldeInit 0, delivery 1000 paid 400 gives 1000 - 400 = 600 still
                 // owed.
-                case Constants.TiersTypeEnum.Client:
+                case Constants.TiersTypeEnum.Clis:
                     tiers.Solde = tiers.SoldeInit + tiers.TotalLivraison - tiers.TotalRetCli - tiers.TotalEnc 
                         - tiers.TotalVersLiv + tiers.TotalVersRetcli;
                     break;
                 // Support accounts add the supplier and customer formulas together, so both
                 // document flows count toward one balance.
-                case Constants.TiersTypeEnum.Support:
+                case Constants.TiersTypeEnum.ClisFrns:
                     tiers.Solde = tiers.SoldeInit - tiers.TotalReception + tiers.TotalRetFournisseur +
                         tiers.TotalDec + tiers.TotalVersReception - tiers.TotalVersRetFrns + tiers.TotalLivraison - 
                         tiers.TotalRetCli - tiers.TotalEnc - tiers.TotalVersLiv + tiers.TotalVersRetcli;

@@ -48,7 +48,7 @@ namespace Qualatra.Infrastructure.Services
                 {
                     // A fresh ImportInfos is built here, so a confirmed full import is always a
                     // farm-data import with default data.
-                    await ReceiveAndImportData(new ImportInfos { SynchType = Constants.SynchType.FarmData, DataToGet = Constants.DataToGet.Default });
+                    await ReceiveAndImportData(new ImportInfos { SynchType = Constants.SynchType.Clean, DataToGet = Constants.DataToGet.All });
                 }
                 else
                 {
@@ -66,7 +66,7 @@ namespace Qualatra.Infrastructure.Services
             bool rslt = await ConfirmData(Constants.GetProdsListMessage);
             if (rslt)
             {
-                await ReceiveUpdates(new ImportInfos { DataToGet = Constants.DataToGet.Products });
+                await ReceiveUpdates(new ImportInfos { DataToGet = Constants.DataToGet.Nomonclature });
             }
             else
             {
@@ -98,7 +98,7 @@ namespace Qualatra.Infrastructure.Services
             {
                 // Updates always use QualatraData, which skips the backup and clean steps in
                 // ImportData.
-                importInfos.SynchType = Constants.SynchType.QualatraData;
+                importInfos.SynchType = Constants.SynchType.Update;
                 await ReceiveAndImportData(importInfos);
             }
             else
@@ -112,7 +112,7 @@ namespace Qualatra.Infrastructure.Services
             bool rslt = await _notifUserService.DisplayConfirmDialogAsync(Constants.ClearDataTitle, Constants.ImportChgsListMessage);
             if(rslt)
             {
-                await ReceiveAndImportData(new ImportInfos { SynchType = Constants.SynchType.QualatraData, DataToGet = Constants.DataToGet.ChargementsOnly });
+                await ReceiveAndImportData(new ImportInfos { SynchType = Constants.SynchType.Update, DataToGet = Constants.DataToGet.Chargements });
             }
             else
             {
@@ -125,7 +125,7 @@ namespace Qualatra.Infrastructure.Services
             bool rslt = await _notifUserService.DisplayConfirmDialogAsync(Constants.ClearDataTitle, Constants.ImportCmdListMessage);
             if(rslt)
             {
-                await ReceiveAndImportData(new ImportInfos { SynchType = Constants.SynchType.QualatraData, DataToGet = Constants.DataToGet.CmdClientsOnly });
+                await ReceiveAndImportData(new ImportInfos { SynchType = Constants.SynchType.Update, DataToGet = Constants.DataToGet.Commandes });
             }
             else
             {
@@ -158,7 +158,7 @@ namespace Qualatra.Infrastructure.Services
                     {
                         // Existing remote photos with the same name are overwritten. Any upload
                         // exception is turned into a failed result instead of being thrown.
-                        await _ftpService.UploadFiles(photoPaths, Constants.ActionToDoOnExistingFiles.Overwrite);
+                        await _ftpService.UploadFiles(photoPaths, Constants.ActionToDoOnExistingFiles.OverwriteAll);
                     }
                     catch (Exception ex)
                     {
@@ -190,15 +190,15 @@ namespace Qualatra.Infrastructure.Services
                 // Files are fetched only for the FTP and Dropbox settings. Any other value leaves
                 // a default OperationResults, and the import then runs on whatever files are
                 // already local.
-                switch (_appSettings.DataStorage)
+                switch (_appSettings.DataStorage?.ToLower())
                 {
-                    case Constants.FTP_TEXT:
+                    case Constants.DataStorageFtp:
                         using (_notifUserService.DisplayLoading(Constants.Receiving))
                         {
                             rslts = await _ftpService.ReceiveFiles();
                         }
                         break;
-                    case Constants.DROPBOX_TEXT:
+                    case Constants.DataStorageDbx:
                         using (_notifUserService.DisplayLoading(Constants.Receiving))
                         {
                             rslts = await _dropBoxService.ReceiveFiles();
@@ -244,7 +244,7 @@ namespace Qualatra.Infrastructure.Services
                     OperationResults rslts;
                     // Only a full farm import backs up and cleans the database. Product, customer,
                     // loading and order updates import on top of the existing data.
-                    if (importInfos.SynchType == Constants.SynchType.FarmData)
+                    if (importInfos.SynchType == Constants.SynchType.Clean)
                     {
                         // The backup is taken before cleaning, so a full import never wipes data
                         // that the settings asked to keep. Each backup gets a unique file name, so
@@ -302,9 +302,9 @@ namespace Qualatra.Infrastructure.Services
                     // Remote clean-up runs after the local steps. Its failures are added as
                     // messages to the import result and do not stop the import.
                     _notifUserService.ShowLoading(Constants.MoveDeleteFiles);
-                    switch (_appSettings.DataStorage)
+                    switch (_appSettings.DataStorage?.ToLower())
                     {
-                        case Constants.FTP_TEXT:
+                        case Constants.DataStorageFtp:
                             // On FTP, raw files are moved and the remote raw folder is cleared
                             // only when MoveImportedData is set. On Dropbox, the remote raw folder
                             // is always cleared.
@@ -322,7 +322,7 @@ namespace Qualatra.Infrastructure.Services
                                 }
                             }
                             break;
-                        case Constants.DROPBOX_TEXT:
+                        case Constants.DataStorageDbx:
                             OperationResults resRsDropBFile = await _dropBoxService.DeleteFilesRemoteBruteFolder();
                             if (!resRsDropBFile.Success)
                             {
@@ -373,7 +373,7 @@ namespace Qualatra.Infrastructure.Services
         /// <summary>
         /// Every declined confirmation ends in the same error toast at the bottom of the screen.
         /// </summary>
-        private void WarnUser() => _notifUserService.DisplayToast(Constants.TitleImport, Constants.ImportCancelled, Constants.NotifType.ERROR, Constants.ToastPos.Bot);
+        private void WarnUser() => _notifUserService.DisplayToast(Constants.TitleImport, Constants.ImportCancelled, Constants.NotifType.NtProblem, Constants.ToastPos.Bottom);
 
         /// <summary>
         /// This returns a default OperationResults when the import folder has no files.

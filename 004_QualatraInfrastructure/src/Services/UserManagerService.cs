@@ -35,13 +35,13 @@ namespace Qualatra.Infrastructure.Services
             set => _isAdminConnected = value;
         }
 
-        public Helpers.OperationResults Login(string pwd)
+        public Core.Helpers.OperationResults Login(string pwd)
         {
-            Helpers.OperationResults result = new Helpers.OperationResults();
+            Core.Helpers.OperationResults result = new Core.Helpers.OperationResults();
             if (pwd.HasValue())
             {
                 string superAdminCryptedPwd = _prefsService.GetString(PrefsCryptedPwd, DefaultCryptedPwd);
-                if (!Helpers.SecurityUtils.CheckHashEquality(pwd, superAdminCryptedPwd))
+                if (!Core.Helpers.SecurityUtils.CheckHashEquality(pwd, superAdminCryptedPwd))
                 {
                     result.Success = false;
                     result.AddMessage(WrongPwd);
@@ -63,18 +63,18 @@ namespace Qualatra.Infrastructure.Services
             return result;
         }
 
-        public Helpers.OperationResults Logout()
+        public Core.Helpers.OperationResults Logout()
         {
-            Helpers.OperationResults result = new Helpers.OperationResults();
+            Core.Helpers.OperationResults result = new Core.Helpers.OperationResults();
             IsAdminConnected = false;
             result.AddMessage(AdminAccountDisconnected);
             _eventAggregator.GetEvent<AdminConnectionChangedEvent>().Publish();
             return result;
         }
 
-        public Helpers.OperationResults ChangePwd(string oldPwd, string newPwd)
+        public Core.Helpers.OperationResults ChangePwd(string oldPwd, string newPwd)
         {
-            Helpers.OperationResults result = new Helpers.OperationResults();
+            Core.Helpers.OperationResults result = new Core.Helpers.OperationResults();
             if (!IsAdminConnected)
             {
                 result.Success = false;
@@ -90,14 +90,14 @@ namespace Qualatra.Infrastructure.Services
             }
 
             string superAdminCryptedPwd = _prefsService.GetString(PrefsCryptedPwd, "");
-            if (!Helpers.SecurityUtils.CheckHashEquality(oldPwd, superAdminCryptedPwd))
+            if (!Core.Helpers.SecurityUtils.CheckHashEquality(oldPwd, superAdminCryptedPwd))
             {
                 result.Success = false;
                 result.AddMessage(InvalidOldPwd);
                 return result;
             }
 
-            _prefsService.SetString(PrefsCryptedPwd, Helpers.SecurityUtils.GetHash(newPwd));
+            _prefsService.SetString(PrefsCryptedPwd, Core.Helpers.SecurityUtils.GetHash(newPwd));
             result.AddMessage(PwdSuccefullyChanged);
             return result;
         }
@@ -106,14 +106,14 @@ namespace Qualatra.Infrastructure.Services
         {
             if (string.IsNullOrEmpty(acessRight))
             {
-                _notifUserService.DisplayToast(TitleAuthoz, AccessDenied, Helpers.Constants.NotifType.Warning, Helpers.Constants.ToastPos.Bottom);
+                _notifUserService.DisplayToast(TitleAuthoz, AccessDenied, Core.Helpers.Constants.NotifType.Warning, Core.Helpers.Constants.ToastPos.Bottom);
                 return false;
             }
 
             var grant = IsAdminConnected || _prefsService.GetBool(acessRight, false);
             if (!grant && displayNotif)
             {
-                _notifUserService.DisplayToast(TitleAuthoz, AccessDenied, Helpers.Constants.NotifType.Warning, Helpers.Constants.ToastPos.Bottom);
+                _notifUserService.DisplayToast(TitleAuthoz, AccessDenied, Core.Helpers.Constants.NotifType.Warning, Core.Helpers.Constants.ToastPos.Bottom);
             }
             return grant;
         }

@@ -11,9 +11,8 @@ using Qualatra.Core.Entities.Extra;
 using Qualatra.Core.Entities.Interfaces;
 using Qualatra.Core.Events;
 using Qualatra.Core.Helpers;
-using Qualatra.Core.Helpers.Constants;
+using static Qualatra.Core.Helpers.Constants;
 using Qualatra.Core.Interfaces;
-using Qualatra.Core.Managers;
 using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
 using Qualatra.Infrastructure.Interfaces;
@@ -516,9 +515,9 @@ namespace Qualatra.Infrastructure.ViewModels
 
         protected async void DoMarkAsNotSent(IList<int> ids)
         {
-            // Without the MarkAllAsNotSentEntityP permission nothing happens and no message is
+            // Without the PermIsMarkItemsAsNotSent permission nothing happens and no message is
             // shown.
-            if (UserManager.CanAccess(AccessP.MarkAllAsNotSentEntityP))
+            if (UserManager.CanAccess(Constants.PermIsMarkItemsAsNotSent))
             {
                 var result = await NotifUserService.DisplayConfirmDialogAsync(Constants.TitleSynchronization,
                     Constants.MarkAllAsNotSetMsg);
@@ -526,7 +525,7 @@ namespace Qualatra.Infrastructure.ViewModels
                 if (!result)
                 {
                     NotifUserService.DisplayToast(Constants.TitleSynchronization,Constants.OperationCancelled,
-                        Constants.NotifType.INFO, Constants.ToastPos.BOTTOM);
+                        Constants.NotifType.NtNormal, Constants.ToastPos.Bottom);
                     return;
                 }
 
@@ -544,9 +543,9 @@ namespace Qualatra.Infrastructure.ViewModels
 
         protected async Task DoMarkSelAsNotSent(int entityId)
         {
-            // This uses a separate permission from the mark-all action. Without it, nothing
+            // This uses the same permission as the mark-all action. Without it, nothing
             // happens silently.
-            if (UserManager.CanAccess(AccessP.MarkEntityAsNotSentP))
+            if (UserManager.CanAccess(Constants.PermIsMarkItemsAsNotSent))
             {
                 var result = await NotifUserService.DisplayConfirmDialogAsync(Constants.TitleSynchronization,
                     Constants.MarkSelAsNotSetMsg);
@@ -554,7 +553,7 @@ namespace Qualatra.Infrastructure.ViewModels
                 if (!result)
                 {
                     NotifUserService.DisplayToast(Constants.TitleSynchronization,Constants.OperationCancelled,
-                        Constants.NotifType.INFO, Constants.ToastPos.BOTTOM);
+                        Constants.NotifType.NtNormal, Constants.ToastPos.Bottom);
                     return;
                 }
 
@@ -621,7 +620,7 @@ namespace Qualatra.Infrastructure.ViewModels
             var parameters = new NavigationParameters();
             parameters.Add(Constants.SortParams,sortObject);
 
-            await NavigationService.NavigateAsync(nameof(Pages.SortPage), parameters, useModalNavigation: false,AppSettings.UseAnimation);
+            await NavigationService.NavigateAsync(nameof(Views.SortPage), parameters, useModalNavigation: false,AppSettings.UseAnimation);
         }
         
     }

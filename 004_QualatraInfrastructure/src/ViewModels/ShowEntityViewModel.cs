@@ -6,7 +6,6 @@ using Qualatra.Core.Services.Data;
 using System.Linq;
 using System.Linq.Expressions;
 using System;
-using Qualatra.Core.Extensions.Xamarin;
 using Qualatra.Core;
 using Qualatra.Infrastructure.Interfaces;
 

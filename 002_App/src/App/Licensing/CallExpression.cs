@@ -39,7 +39,7 @@ namespace App.Licensing
 		/// The list holds two elements, or three when a third part was given. The order is always
 		/// first, second, third.
 		/// </summary>
-		public override IExpressionNode ToExpression()
+		public override IExpressionNode ToAsn1Object()
 		{
 			ExpressionList list = new ExpressionList(new Expression2[]
 			{

@@ -3,7 +3,7 @@ using Torsavex.Licensing;
 namespace App.Licensing
 {
 	/// <summary>
-	/// Fixed 112-bit descriptor: the public key, curve and key parameters are all built from
+	/// Fixed 112-bit descriptor: the seed, curve and key parameters are all built from
 	/// embedded constants at construction.
 	/// </summary>
 	internal sealed class Ecdsa112Provider : KeyDescriptorBase
@@ -16,7 +16,7 @@ namespace App.Licensing
 
 		private string label;
 
-		public ECDsaKeySize KeySize
+		public override ECDsaKeySize KeySize
 		{
 			get
 			{
@@ -24,7 +24,7 @@ namespace App.Licensing
 			}
 		}
 
-		public byte[] PublicKey
+		public override byte[] Seed
 		{
 			get
 			{
@@ -32,7 +32,7 @@ namespace App.Licensing
 			}
 		}
 
-		public KeyHandle Curve
+		public override KeyHandle Curve
 		{
 			get
 			{
@@ -40,7 +40,7 @@ namespace App.Licensing
 			}
 		}
 
-		public EcdsaKeyParameters KeyParameters
+		public override EcdsaKeyParameters DomainParameters
 		{
 			get
 			{
@@ -48,7 +48,7 @@ namespace App.Licensing
 			}
 		}
 
-		public string Label
+		public override string SignatureR
 		{
 			get
 			{
@@ -58,14 +58,14 @@ namespace App.Licensing
 
 		public Ecdsa112Provider()
 		{
-			publicKey = KeyBytesReader.ToBytes(new BigNumber(StringDecryptor.Decrypt(ResourceStrings.GetString(19027), 59971)));
+			publicKey = new BigNumber(StringDecryptor.Decrypt(ResourceStrings.GetString(19027), 59971)).ToByteArrayUnsigned();
 			BigNumber curveParameter1 = new BigNumber(StringDecryptor.Decrypt(ResourceStrings.GetString(18709), 61928), 16);
 			BigNumber curveParameter2 = new BigNumber(StringDecryptor.Decrypt(ResourceStrings.GetString(18463), 60788), 16);
 			BigNumber curveParameter3 = new BigNumber(StringDecryptor.Decrypt(ResourceStrings.GetString(18760), 60455), 16);
 			// The curve must exist before DecodePoint below, which decodes the point on it.
 			curve = new MethodSignature(curveParameter1, curveParameter2, curveParameter3);
 			BigNumber keyParameter = new BigNumber(StringDecryptor.Decrypt(ResourceStrings.GetString(18344), 61486), 16);
-			EcPoint point = curve.DecodePoint(HexDecoder.Decode(StringDecryptor.Decrypt(ResourceStrings.GetString(18622), 61831)));
+			EcPoint point = curve.DecodePoint(UtilityHelpers.FromHexString(StringDecryptor.Decrypt(ResourceStrings.GetString(18622), 61831)));
 			// Key parameters combine the curve, the decoded point and the scalar parsed above.
 			keyParameters = new EcdsaKeyParameters(curve, point, keyParameter);
 			label = StringDecryptor.Decrypt(ResourceStrings.GetString(18501), 61439);

@@ -14,7 +14,7 @@ namespace App.Licensing
 		/// The tag is wrapped as a fresh IntLiteral and always placed first, ahead of the three
 		/// stored literals.
 		/// </summary>
-		public override IExpressionNode ToExpression()
+		public override IExpressionNode ToAsn1Object()
 		{
 			return new ExpressionNode(new Expression2[]
 			{

@@ -40,29 +40,29 @@ namespace App.Licensing
 			MethodSignature signature = new MethodSignature(source, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(113445), 61775)), new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(113241), 61892)));
 			// The same inputs are rebuilt below rather than reused, so LookupKey15 and LookupKey18
 			// get separate but equal parameter objects.
-			EcdsaKeyParameters value = new EcdsaKeyParameters(signature, signature.Derive(KeyTextSource.Secondary, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(112494), 59475)), false), extra);
+			EcdsaKeyParameters value = new EcdsaKeyParameters(signature, signature.CreatePoint(KeyTextSource.One, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(112494), 59475)), false), extra);
 			KeyRegistry.MembersByKey[LookupKeys.LookupKey15] = value;
 			source = new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(113949), 60576));
 			extra = new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(113713), 62426));
 			signature = new MethodSignature(source, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(113445), 61775)), new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(113241), 61892)));
-			value = new EcdsaKeyParameters(signature, signature.Derive(KeyTextSource.Secondary, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(112494), 59475)), false), extra);
+			value = new EcdsaKeyParameters(signature, signature.CreatePoint(KeyTextSource.One, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(112494), 59475)), false), extra);
 			KeyRegistry.MembersByKey[LookupKeys.LookupKey18] = value;
 			source = new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(113199), 63166));
 			extra = new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(112964), 57547));
 			signature = new MethodSignature(source, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(112263), 59793)), new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(112060), 57848)));
-			value = new EcdsaKeyParameters(signature, signature.Derive(KeyTextSource.Secondary, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(111829), 61457)), false), extra);
+			value = new EcdsaKeyParameters(signature, signature.CreatePoint(KeyTextSource.One, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(111829), 61457)), false), extra);
 			KeyRegistry.MembersByKey[LookupKeys.LookupKey16] = value;
 			source = new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(114383), 62320));
 			extra = new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(106849), 57696));
 			signature = new MethodSignature(source, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(106646), 60103)), new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(114575), 61685)));
 			// Primary here, where the blocks for LookupKey15, 18 and 16 use Secondary. LookupKey19
 			// and LookupKey17 share identical inputs.
-			value = new EcdsaKeyParameters(signature, signature.Derive(KeyTextSource.Primary, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(114148), 61556)), false), extra);
+			value = new EcdsaKeyParameters(signature, signature.CreatePoint(KeyTextSource.Zero, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(114148), 61556)), false), extra);
 			KeyRegistry.MembersByKey[LookupKeys.LookupKey19] = value;
 			source = new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(114383), 62320));
 			extra = new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(106849), 57696));
 			signature = new MethodSignature(source, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(106646), 60103)), new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(114575), 61685)));
-			value = new EcdsaKeyParameters(signature, signature.Derive(KeyTextSource.Primary, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(114148), 61556)), false), extra);
+			value = new EcdsaKeyParameters(signature, signature.CreatePoint(KeyTextSource.Zero, new KeyTextSource(StringDecryptor.Decrypt(ResourceStrings.GetString(114148), 61556)), false), extra);
 			KeyRegistry.MembersByKey[LookupKeys.LookupKey17] = value;
 			// Name-to-key entries. Every string here must match the one stored for the same key in
 			// NamesByKey below.

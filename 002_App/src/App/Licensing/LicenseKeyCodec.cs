@@ -65,7 +65,7 @@ namespace App.Licensing
                 result.Append(text);
             }
 
-            Digester digester = new Digester(531495873);
+            GuidGenerator digester = new GuidGenerator(531495873);
             byte[] hash = digester.ComputeHash(buffer, 0, buffer.Length);
 
             result.Append(Alphabet[hash[0] % alphabetLength]);
@@ -159,7 +159,7 @@ namespace App.Licensing
                 buffer[prefix.Length + 4 + offset] = data[offset];
             }
 
-            Digester digester = new Digester(531495873);
+            GuidGenerator digester = new GuidGenerator(531495873);
             byte[] hash = digester.ComputeHash(buffer, 0, buffer.Length);
 
             int length = serial.Length;
@@ -278,7 +278,7 @@ namespace App.Licensing
             byte[] result = new byte[16];
             salt = salt ?? new byte[0];
 
-            Digester digester = new Digester(531495873);
+            GuidGenerator digester = new GuidGenerator(531495873);
 
             for (int index = 0; index < components.Length; index++)
             {

@@ -130,7 +130,7 @@ namespace App.Licensing
                 // reading is turned into a license error before it leaves this method.
                 if (e is TorsavexLicenseException)
                     throw;
-                throw PredefinedOutcomes.LicenseErrorMapper.Create(e);
+                throw PredefinedOutcomes.LicenseErrorMapper.Map(e);
             }
         }
 

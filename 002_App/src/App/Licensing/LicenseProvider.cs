@@ -395,6 +395,17 @@ namespace App.Licensing
 		public static ValidationOutcome TimeRollback;
 
 		/// <summary>
+		/// A licence that cannot be read (bad XML or Base64, missing names) is a bad licence format.
+		/// </summary>
+		internal static class LicenseErrorMapper
+		{
+			public static Exception Map(Exception error)
+			{
+				return BadLicenseFormat.ToException(error);
+			}
+		}
+
+		/// <summary>
 		/// Asserts that the result is successful and throws an exception if not.
 		/// </summary>
 		public static void ThrowIfInvalid(ValidationOutcome result)
@@ -453,7 +464,7 @@ namespace App.Licensing
 		{
 			// The module string returned here ties together every later listener call for this
 			// key.
-			string module = diagnostics.BeginValidation(key);
+			string module = diagnostics.ComputeDigest(key);
 
 			// The factory is wrapped so that license creation is also reported under the same
 			// module.
@@ -463,14 +474,14 @@ namespace App.Licensing
 				var license = licenseManager.Validate(key, type, instance);
 				// A null license is returned to the caller without notifying the listener.
 				if (license != null)
-					diagnostics.LicenseValidated(module, license);
+					diagnostics.RegisterLicense(module, license);
 				return license;
 			}
 			catch (Exception ex)
 			{
 				// The listener is told of the failure, and then the original exception is rethrown
 				// unchanged.
-				diagnostics.ValidationFailed(module, ex);
+				diagnostics.RegisterError(module, ex);
 				throw;
 			}
 		}

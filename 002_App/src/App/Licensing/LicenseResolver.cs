@@ -39,21 +39,21 @@ namespace App.Licensing {
       LicenseListenerBase factory, string xml, Type type, object instance) {
       // The token is created before validation so the same value can key both the stored license
       // and any stored exception.
-      string ticket = factory.CreateToken(xml);
+      string ticket = factory.ComputeDigest(xml);
       // The token-bearing factory wraps this resolver's factory, so licenses built during this
       // validation carry the token.
-      manager.LicenseFactory = new TemporaryLicenseFactory(this.LicenseFactory, ticket);
+      manager.LicenseFactory = new ListenerLicenseFactory(this.LicenseFactory, ticket);
       try {
         ILicense license = manager.Validate(xml, type, instance);
         // A null result is returned but not stored, so the listener hears nothing for it.
         if (license != null) {
-          factory.Store(ticket, license);
+          factory.RegisterLicense(ticket, license);
         }
         return license;
       } catch (Exception e) {
         // The exception is stored under the token and then rethrown with its stack intact; callers
         // still see the failure.
-        factory.Store(ticket, e);
+        factory.RegisterError(ticket, e);
         throw;
       }
     }

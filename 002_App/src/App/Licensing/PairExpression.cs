@@ -9,7 +9,7 @@ namespace App.Licensing
 		/// <summary>
 		/// The operand always comes before the name in the node.
 		/// </summary>
-		public override IExpressionNode ToExpression()
+		public override IExpressionNode ToAsn1Object()
 		{
 			return new ExpressionNode(new Expression2[]
 			{

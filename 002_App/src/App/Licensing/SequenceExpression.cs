@@ -20,7 +20,7 @@ namespace App.Licensing
 		/// The element order is fixed and differs from the field order: Receiver and Index come
 		/// first, then Target, Argument, Value and Trailer.
 		/// </summary>
-		public override IExpressionNode ToExpression()
+		public override IExpressionNode ToAsn1Object()
 		{
 			return new ExpressionNode(new Expression2[]
 			{

@@ -361,8 +361,8 @@ namespace App.Licensing
                 // The keySource field is set in the constructor and never cleared, so the
                 // two-argument engine is the path taken here.
                 this.cryptoEngine = (this.keySource == null) ? new CryptoEngine(this.provider) : new CryptoEngine(this.provider, this.keySource);
-                this.cryptoEngine.cgd(encrypt, cipherParameters = new ByteSource(key));
-                numArray = this.cryptoEngine.cgj(data);
+                this.cryptoEngine.Init(encrypt, cipherParameters = new ByteSource(key));
+                numArray = this.cryptoEngine.DoFinal(data);
             }
             catch (CryptoException ex)
             {
@@ -386,8 +386,8 @@ namespace App.Licensing
                 // The IV travels with the key in CipherParams, so encryption and decryption must
                 // be given the same IV.
                 CipherParams cipherParameters = new CipherParams(new ByteSource(key), iv);
-                this.cryptoEngine.cgd(encrypt, cipherParameters);
-                numArray = this.cryptoEngine.cgj(data);
+                this.cryptoEngine.Init(encrypt, cipherParameters);
+                numArray = this.cryptoEngine.DoFinal(data);
             }
             catch (CryptoException ex)
             {

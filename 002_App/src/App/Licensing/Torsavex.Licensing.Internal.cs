@@ -287,10 +287,10 @@ namespace App.Licensing
 		{
 			// The digester is seeded from string.GetHashCode, which .NET may randomize per
 			// process. The same text may then give a different Guid in another run.
-			Digester digester = new Digester(text.GetHashCode());
+			GuidGenerator digester = new GuidGenerator(text.GetHashCode());
 			byte[] bytes = Encoding.UTF8.GetBytes(text);
-			digester.nb(bytes, 0, bytes.Length);
-			return digester.nc();
+			digester.ComputeHash(bytes, 0, bytes.Length);
+			return digester.ToGuid();
 		}
 
 		/// <summary>
@@ -726,10 +726,10 @@ namespace App.Licensing
 			IncrementalHasher hasher = new IncrementalHasher();
 			// The output buffer is sized by the hasher itself, so this code makes no assumption
 			// about digest length.
-			byte[] array = new byte[hasher.chb()];
+			byte[] array = new byte[hasher.GetDigestSize()];
 			byte[] bytes = Encoding.UTF8.GetBytes(data);
-			hasher.che(bytes, 0, bytes.Length);
-			hasher.chf(array, 0);
+			hasher.BlockUpdate(bytes, 0, bytes.Length);
+			hasher.DoFinal(array, 0);
 			return array;
 		}
 

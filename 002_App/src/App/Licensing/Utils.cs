@@ -32,7 +32,7 @@ namespace App.Licensing
             _dictionary = new Dictionary<string, UsageBucket>();
         }
 
-        public void RegisterLicense(string key, ILicense license)
+        public override void RegisterLicense(string key, ILicense license)
         {
             if (license == null)
                 return;
@@ -54,7 +54,7 @@ namespace App.Licensing
         /// Records a failed license lookup under a key so it still gets a bucket; a null exception
         /// registers nothing.
         /// </summary>
-        public void RegisterError(string key, Exception exception)
+        public override void RegisterError(string key, Exception exception)
         {
             if (exception == null)
                 return;
@@ -176,16 +176,16 @@ namespace App.Licensing
             return _dictionary.TryGetValue(key, out var audit) ? audit : null;
         }
 
-        public string ComputeDigest(string data)
+        public override string ComputeDigest(string data)
         {
             // Null and empty input both give an empty string rather than a digest.
             if (string.IsNullOrEmpty(data))
                 return string.Empty;
 
-            var digester = new Digester(0);
+            var digester = new GuidGenerator(0);
             var bytes = Encoding.UTF8.GetBytes(data);
-            digester.nb(bytes, 0, bytes.Length);
-            return Convert.ToBase64String(digester.nf);
+            digester.ComputeHash(bytes, 0, bytes.Length);
+            return Convert.ToBase64String(digester.Bytes);
         }
     }
 

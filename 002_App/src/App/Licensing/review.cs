@@ -33,6 +33,7 @@ namespace Qualatra.Droid
     using Qualatra.Droid.Printers;
     using Qualatra.Droid.Security;
     using Qualatra.Droid.Services;
+    using Qualatra.Infrastructure.Printers;
     using Xamarin.Essentials;
     using Xamarin.Forms;
     using Xamarin.Forms.Platform.Android;
@@ -54,6 +55,7 @@ namespace Qualatra.Droid
             containerRegistry.RegisterSingleton<ILicenseManager, LicenseManager>();
             containerRegistry.RegisterSingleton<IBluetoothPrinter, BluetoothPrinter>();
             containerRegistry.RegisterSingleton<INetworkPrinter, NetworkPrinter>();
+            containerRegistry.RegisterSingleton<IFilePrinter, FilePrinter>();
             containerRegistry.Register<IHttpClientHandlerService, HttpClientHandlerService>();
             containerRegistry.Register<ICleanMgr, CleanMgr>();
         }

@@ -175,7 +175,7 @@ namespace Torsavex.Licensing
 
         public string ExportKeys(bool publicKeyOnly)
         {
-            KeyPairData keyPair = default(KeyPairData);
+            LicenseKeyPair keyPair = default(LicenseKeyPair);
             EnsurePublicKey();
             keyPair.PublicKey = PublicKey;
             if (!publicKeyOnly)
@@ -195,7 +195,7 @@ namespace Torsavex.Licensing
             try
             {
                 byte[] array = Convert.FromBase64String(key);
-                KeyPairData keyPair = signer.DeserializeLicense(array);
+                LicenseKeyPair keyPair = signer.DeserializeLicense(array);
                 PrivateKey = keyPair.PrivateKey;
                 PublicKey = keyPair.PublicKey;
                 return;
@@ -216,7 +216,7 @@ namespace Torsavex.Licensing
 
         public void CreateKeyPair()
         {
-            KeyPairData keyPair = signer.CreateLicense();
+            LicenseKeyPair keyPair = signer.CreateLicense();
             PublicKey = keyPair.PublicKey;
             PrivateKey = keyPair.PrivateKey;
         }
@@ -355,7 +355,7 @@ namespace Torsavex.Licensing
                 EnsurePublicKey();
                 KeyDescriptorBase descriptor = Engine.Settings;
                 Base32Encoding base32Encoding = new Base32Encoding();
-                EcPublicKeyParameters publicParameters = new EcPublicKeyParameters(descriptor.Curve.DecodePoint(base32Encoding.Decode(PublicKey)), descriptor.Parameters);
+                EcPublicKeyParameters publicParameters = new EcPublicKeyParameters(descriptor.Curve.DecodePoint(base32Encoding.Decode(PublicKey)), descriptor.DomainParameters);
                 pemWriter.WriteObject(new PemKeyObject(publicParameters));
             }
             else
@@ -363,7 +363,7 @@ namespace Torsavex.Licensing
                 EnsurePrivateKey();
                 Base32Encoding base32Encoding = new Base32Encoding();
                 KeyDescriptorBase descriptor = Engine.Settings;
-                EcPrivateKeyParameters privateParameters = new EcPrivateKeyParameters(new BigNumber(base32Encoding.Decode(PrivateKey)), descriptor.Parameters);
+                EcPrivateKeyParameters privateParameters = new EcPrivateKeyParameters(new BigNumber(base32Encoding.Decode(PrivateKey)), descriptor.DomainParameters);
                 pemWriter.WriteObject(new PemKeyObject(privateParameters));
             }
         }
@@ -402,14 +402,14 @@ namespace App.Licensing
             Torsavex.Licensing.Base32Encoding base32Encoding = new Torsavex.Licensing.Base32Encoding();
             byte[] keyBytes = base32Encoding.Decode(publicKey);
             KeyDescriptorBase descriptor = EcdsaProviderFactory.CreateFromKeyBytes(keyBytes);
-            EcPublicKeyParameters publicParameters = new EcPublicKeyParameters(descriptor.Curve.DecodePoint(keyBytes), descriptor.Parameters);
+            EcPublicKeyParameters publicParameters = new EcPublicKeyParameters(descriptor.Curve.DecodePoint(keyBytes), descriptor.DomainParameters);
             SignatureVerifier verifier = new SignatureVerifier();
             verifier.Init(false, publicParameters);
             Sha256Digest digest = new Sha256Digest();
             digest.BlockUpdate(message, 0, message.Length);
             byte[] hash = new byte[20];
             digest.DoFinal(hash, 0);
-            return verifier.VerifySignature(hash, new BigNumber(base32Encoding.Decode(descriptor.KeyReference)), new BigNumber(signature));
+            return verifier.VerifySignature(hash, new BigNumber(base32Encoding.Decode(descriptor.SignatureR)), new BigNumber(signature));
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Torsavex.Licensing {
     private int length;
     private IdFormat format;
     private string prefix;
-    private eu randomSource;
+    private RandomSource randomSource;
 
     /// <summary>
     ///   prefix with which to start all generated ids
@@ -75,7 +75,7 @@ namespace Torsavex.Licensing {
       this.Prefix = prefix;
       this.Length = length;
       this.format = IdFormat.Hex;
-      this.randomSource = new eu();
+      this.randomSource = new RandomSource();
     }
 
     /// <summary>

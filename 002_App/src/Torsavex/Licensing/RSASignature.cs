@@ -169,7 +169,7 @@ namespace Torsavex.Licensing
             RsaKeyGenerator param = null;
             var gen = new RsaKeyPairGenerator();
 
-            param = new RsaKeyGenerator(BigNumber.ValueOf(3L), new SecureRandomSource(), this.keySize, 25);
+            param = new RsaKeyGenerator(BigNumber.ValueOf(3L), new RandomSource(), this.keySize, 25);
             gen.Init(param);
             this.key = new KeyMaterial(gen.GenerateKeyPair());
         }
@@ -378,11 +378,11 @@ namespace Torsavex.Licensing
 
             try
             {
-                this.key = new KeyMaterial(RsaConverter.GetKeyPair(rsa));
+                this.key = new KeyMaterial(RsaConverter.GetRsaKeyPair(rsa));
             }
             catch (CryptographicException)
             {
-                this.key = new KeyMaterial(RsaConverter.GetPublicKey(rsa));
+                this.key = new KeyMaterial(RsaConverter.GetRsaPublicKey(rsa));
             }
 
             this.keySize = rsa.KeySize;
@@ -393,8 +393,8 @@ namespace Torsavex.Licensing
             this.AssertAsymmetricKeys();
 
             return this.key.PrivateKey != null
-                ? RsaConverter.ToRsaPrivate(this.key.PrivateKey)
-                : RsaConverter.ToRsaPublic(this.key.PublicKey);
+                ? RsaConverter.ToRSA(this.key.PrivateKey)
+                : RsaConverter.ToRSA(this.key.PublicKey);
         }
         #endregion
 
@@ -439,7 +439,7 @@ namespace Torsavex.Licensing
 
         private void SetKeyPairFromPublicKey(byte[] kd)
         {
-            var pub = (RsaPublicKey)AsnObject.FromByteArray(kd);
+            var pub = (RsaPublicKey)AsnObject.CreateKey(kd);
             this.key = new KeyMaterial(pub);
             this.keySize = this.key.GetKeySize();
         }
@@ -481,7 +481,7 @@ namespace Torsavex.Licensing
             this.AssertAsymmetricKeys();
             if (publicKeyOnly)
             {
-                return PublicKeyInfoEncoder.CreatePublicKeyInfo(this.key.PublicKey).GetDerEncoded();
+                return PublicKeyInfoEncoder.CreateSubjectPublicKeyInfo(this.key.PublicKey).GetDerEncoded();
             }
 
             if (this.key.PrivateKey == null)
@@ -496,7 +496,7 @@ namespace Torsavex.Licensing
             this.AssertAsymmetricKeys();
             if (this.key.PrivateKey == null)
             {
-                return PublicKeyInfoEncoder.CreatePublicKeyInfo(this.key.PublicKey).GetDerEncoded();
+                return PublicKeyInfoEncoder.CreateSubjectPublicKeyInfo(this.key.PublicKey).GetDerEncoded();
             }
 
             return PrivateKeyInfoDecoder.CreatePrivateKeyInfo(this.key.PrivateKey).PrivateKeyData.GetEncoded();

@@ -438,7 +438,7 @@ namespace Torsavex.Licensing
 
 		#region Other classes
 
-		sealed class RestrictionEventFactory : BaseFactory, ILicenseObjectFactory, ILicenseFactory, ISignatureProviderFactory, IRestrictionFactory {
+		sealed class RestrictionEventFactory : LicenseFactory, ILicenseObjectFactory, ILicenseFactory, ISignatureProviderFactory, IRestrictionFactory {
 			private StringLicenseBuilder builder;
 			public RestrictionEventFactory (StringLicenseBuilder builder) {
 				// Every factory callback is routed through this builder's events; a handler that
@@ -452,12 +452,12 @@ namespace Torsavex.Licensing
 			public Restriction CreateRestriction(string restrictionId, string licenseId) {
 				return CreateRestriction(restrictionId);
 			}
-			public override Restriction CreateRestrictionCore(string id) {
+			public override Restriction CreateRestriction(string id) {
 				CreateCustomRestrictionEventArgs args = new CreateCustomRestrictionEventArgs(id);
 				builder.RaiseCreateCustomRestriction(args);
 				return args.Restriction;
 			}
-			public override ISignatureProvider CreateSignatureProviderCore(string id) {
+			public override ISignatureProvider CreateSignatureProvider(string id) {
 				CreateCustomSignatureProviderEventArgs args = new CreateCustomSignatureProviderEventArgs(id);
 				builder.RaiseCreateCustomSignatureProvider(args);
 				return args.SignatureProvider;

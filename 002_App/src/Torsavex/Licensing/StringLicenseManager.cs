@@ -17,7 +17,7 @@ namespace Torsavex.Licensing
         /// <summary>
         /// Internal class providing the StringLicense specific ILicenseFactory instance.
         /// </summary>
-        private sealed class ManagerLicenseFactory : LicenseFactoryBase
+        private sealed class ManagerLicenseFactory : LicenseFactory
         {
             private StringLicenseManager _owner;
             private Type _type;

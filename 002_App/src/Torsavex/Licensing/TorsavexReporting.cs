@@ -170,9 +170,9 @@ namespace Torsavex.Licensing
 
                 // The tracker and ProcessExit hook are installed only when no UsageTrackerService
                 // is registered, so repeat calls only replace the options.
-                if (LicenseServices.Current.GetService(typeof(UsageTrackerService)) is null)
+                if (LicenseServices.Current.GetService(typeof(LicenseListenerBase)) is null)
                 {
-                    LicenseServices.Current.AddService(typeof(UsageTrackerService), new UsageTracker());
+                    LicenseServices.Current.AddService(typeof(LicenseListenerBase), new UsageTracker());
                     _ReportLicenseUsage();
                 }
             }

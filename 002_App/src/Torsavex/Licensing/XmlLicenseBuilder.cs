@@ -623,7 +623,7 @@ namespace Torsavex.Licensing
             var serializable = restriction as ILicenseSerializable;
 
             if (serializable == null)
-                serializable = RestrictionFactory.Create(restriction);
+                serializable = SerializerFactory.Create(restriction);
 
             if (serializable != null)
                 serializable.Write(writer);
@@ -733,7 +733,7 @@ namespace Torsavex.Licensing
         /// Lets the file reader ask the builder for restriction and signature-provider types it
         /// does not know, by raising the builder's events.
         /// </summary>
-        private sealed class BuilderFactory : LicenseObjectFactory, ILicenseReaderFactory,
+        private sealed class BuilderFactory : LicenseFactory, ILicenseReaderFactory,
             ILicenseFactory, ISignatureProviderFactory, IRestrictionFactory
         {
             private XmlLicenseBuilder builder;
@@ -755,7 +755,7 @@ namespace Torsavex.Licensing
                 return CreateRestriction(a);
             }
 
-            public override Restriction CreateRestrictionByName(string a)
+            public override Restriction CreateRestriction(string a)
             {
                 CreateCustomRestrictionEventArgs e = new CreateCustomRestrictionEventArgs(a);
                 this.builder.RaiseCreateCustomRestriction(e);
@@ -764,7 +764,7 @@ namespace Torsavex.Licensing
                 return e.Restriction;
             }
 
-            public override ISignatureProvider CreateSignatureProviderByName(string a)
+            public override ISignatureProvider CreateSignatureProvider(string a)
             {
                 CreateCustomSignatureProviderEventArgs e = new CreateCustomSignatureProviderEventArgs(a);
                 this.builder.RaiseCreateCustomSignatureProvider(e);

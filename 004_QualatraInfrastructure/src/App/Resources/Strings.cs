@@ -31,7 +31,7 @@ namespace App.Resources
             Dictionary<int, string> _strings;
             ResourceStringTable()
             {
-                var ms = ResourceReader.Read(typeof(ResourceStringTable).GetTypeInfo().Assembly.GetManifestResourceStream(_decoder(0)));
+                var ms = StreamDecryptor.DecryptStream(typeof(ResourceStringTable).GetTypeInfo().Assembly.GetManifestResourceStream(_decoder(0)));
                 _strings = new Dictionary<int, string>();
                 long length = ms.Length;
                 var reader = new BinaryReader(ms);

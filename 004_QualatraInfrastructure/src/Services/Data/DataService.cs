@@ -62,7 +62,7 @@ namespace Qualatra.Infrastructure.Services.Data
         public IEnumerable<T> Get<T>(Expression<Func<T, bool>> predicate, int skip, int limit,
             Expression<Func<T, string>> orderBy, Constants.Sorted sort)
         {
-            if (sort == Constants.Sorted.Ascending)
+            if (sort == Constants.Sorted.ASC)
                 return Context.GetCollection<T>().Query().Where(predicate).OrderBy(orderBy).Skip(skip).Limit(limit)
                     .ToList();
             return Context.GetCollection<T>().Query().Where(predicate).OrderByDescending(orderBy).Skip(skip)
@@ -76,7 +76,7 @@ namespace Qualatra.Infrastructure.Services.Data
             if (includes?.Any() == true)
                 includes.ForEach(a => query.Include(a));
 
-            if (sort == Constants.Sorted.Ascending)
+            if (sort == Constants.Sorted.ASC)
             {
                 // Each predicate is added as its own Where, and the where clauses are combined
                 // with AND. The predicates are applied before ordering, then Skip and Limit page
@@ -199,7 +199,7 @@ namespace Qualatra.Infrastructure.Services.Data
             if (!list.Any())
                 return true;
             List<int> _ = list;
-            var col = Context.GetCollection<InventaireDetail>();
+            var col = Context.GetCollection<T>();
             _.ForEach(a => col.Delete(a));
             return true;
         }

@@ -192,15 +192,15 @@ namespace Qualatra.Infrastructure.Services.Data
                     QteInit = d.Qte
                 };
 
-                // AsIs and One mark the line as counted; Reset and any unlisted option start at
+                // Copy and One mark the line as counted; Unedit and any unlisted option start at
                 // zero and uncounted.
                 switch (qteOpt)
                 {
-                    case InvImportQteOption.AsIs:
+                    case InvImportQteOption.Copy:
                         detInv.Qte = d.Qte;
                         detInv.Edited = true;
                         break;
-                    case InvImportQteOption.Reset:
+                    case InvImportQteOption.Unedit:
                         detInv.Qte = 0;
                         detInv.Edited = false;
                         break;
@@ -345,7 +345,7 @@ namespace Qualatra.Infrastructure.Services.Data
 
 				var itemsToDelete = Get(criteria, a => a.Inventaire).Select(a => a.Id);
 
-				return DeleteBulk(itemsToDelete);
+				return DeleteBulk<InventaireDetail>(itemsToDelete);
 			}
 
 			return false;

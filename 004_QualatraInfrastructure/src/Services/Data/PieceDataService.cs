@@ -7,7 +7,6 @@ using Qualatra.Core.Entities;
 using Qualatra.Core.Entities.Extra;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;
-using Qualatra.Core.Inventory;
 using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
 using Qualatra.Core.Extensions;
@@ -111,7 +110,7 @@ namespace Qualatra.Infrastructure.Services.Data
             {
                 // A piece already sent can only be deleted by a user with this access; without it
                 // the message is added but Success is left as it was.
-                if (!userManagerService.CanAccess(Constants.Wntities.Piece, true))
+                if (!userManagerService.CanAccess(Constants.PermAllowRemoveSynchEnttzFromQualatra, true))
                 {
                     result.AddMessage(Constants.CannotRemoveSychedEnttz);
                     return result;
@@ -270,7 +269,7 @@ namespace Qualatra.Infrastructure.Services.Data
 
             result.Success = true;
             string pType = piece.Type.IsEntree ? Constants.ChargementLabel : Constants.DechargementLabel;
-            result.AddMessage(pType + Constants.WhitespaceWord + Constants.Approved);
+            result.AddMessage(pType + " " + Constants.Approved);
 
             return result;
         }

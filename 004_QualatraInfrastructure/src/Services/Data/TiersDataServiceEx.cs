@@ -180,7 +180,7 @@ namespace Qualatra.Infrastructure.Services.Data
 
             // Distance is only computed for customers with both coordinates, and the result is
             // compared to desiredDistance in the units Utils.Distance returns.
-            return GetAll<Tiers>().Where(a => a.Latitude.HasValue() && a.Longitude.HasValue() && Utils.Distance(a.Latitude, a.Longitude, latitude, longitude).Data <= desiredDistance);
+            return GetAll<Tiers>().Where(a => a.Latitude.HasValue() && a.Longitude.HasValue() && Convert.ToDouble(Utils.Distance(a.Latitude, a.Longitude, latitude, longitude).Data) <= desiredDistance);
         }
 
         public void  UpdateRevisitInfos (int tiersId, bool revisit, string motif)

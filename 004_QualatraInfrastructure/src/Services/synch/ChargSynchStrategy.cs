@@ -75,9 +75,9 @@ namespace Qualatra.Infrastructure.Services.synch
             try
             {
                 var filename = GetFilename("Charg", Constants.extChrg);
-                switch (Settings.DataStorage)
+                switch (Settings.DataStorage?.ToLower())
                 {
-                    case SynchDataStorage.Ftp:
+                    case Constants.DataStorageFtp:
                         using (Ftp objFtp = new Ftp())
                         {
                             try
@@ -121,7 +121,7 @@ namespace Qualatra.Infrastructure.Services.synch
                         }
 
                         break;
-                    case SynchDataStorage.DropBox:
+                    case Constants.DataStorageDbx:
                         //envoi fichier charg Dechg
                         var uploadResult =await DropBoxService.UploadBinaryFileAsync(stream, filename);
                         if (!uploadResult.Success)
@@ -144,7 +144,7 @@ namespace Qualatra.Infrastructure.Services.synch
                     // anything.
                     default:
                         synchResults.Success = false;
-                        synchResults.AddMessage(Constants.DataStorageNotExists);
+                        synchResults.AddMessage(AppText.NoDataStorageInViewDetail);
                         return synchResults;
                 }
                 // Reached only after both uploads succeed, because every failure path returns

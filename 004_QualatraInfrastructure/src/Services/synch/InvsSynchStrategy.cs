@@ -75,9 +75,9 @@ namespace Qualatra.Infrastructure.Services.synch
                 var fileName = GetFilename(Constants.InvFilename, Constants.extInv);
 
                 //after that we upload data to the configured storage
-                switch (Settings.DataStorage)
+                switch (Settings.DataStorage?.ToLower())
                 {
-                    case Constants.ftpKey:
+                    case Constants.DataStorageFtp:
 
                         //Upload file to Ftp server
                         var ftp = new Ftp();
@@ -127,7 +127,7 @@ namespace Qualatra.Infrastructure.Services.synch
                             ftp?.Dispose();
                         }
                         break;
-                    case Constants.dropboxKey:
+                    case Constants.DataStorageDbx:
                         //Upload to Dropbox
 
                         var opr = await DropBoxService.UploadBinaryFileAsync(memoryStream, fileName);
@@ -274,9 +274,9 @@ namespace Qualatra.Infrastructure.Services.synch
 
                 var serializeSettings = new JsonSerializerSettings();
 
-                // Dates use the fixed InvFormatJSONDateTime format instead of the serializer
+                // Dates use the fixed FrmtDateVal format instead of the serializer
                 // default, so the receiving side reads one format.
-                serializeSettings.Converters.Add(new IsoDateTimeConverter { DateTimeFormat = Constants.InvFormatJSONDateTime });
+                serializeSettings.Converters.Add(new IsoDateTimeConverter { DateTimeFormat = Constants.FrmtDateVal });
 
                 var data = new SnchData()
                 {

@@ -79,9 +79,9 @@ namespace Qualatra.Infrastructure.Services.synch
             try
             {
                 var filename = GetFilename(Constants.bddName, Constants.extPce);
-                switch (Settings.DataStorage)
+                switch (Settings.DataStorage?.ToLower())
                 {
-                    case Constants.DB_STORAGE_FTP:
+                    case Constants.DataStorageFtp:
                         {
                             try
                             {
@@ -123,7 +123,7 @@ namespace Qualatra.Infrastructure.Services.synch
                             }
                             catch (Exception ex)
                             {
-                                occurence.AddMessage($"FTP {Constants.WrongFormat} : {ex.Message}");
+                                occurence.AddMessage($"FTP {Constants.InvalidFormat} : {ex.Message}");
                                 occurence.Success = false;
                                 return occurence;
                             }
@@ -134,7 +134,7 @@ namespace Qualatra.Infrastructure.Services.synch
                         }
                     // The stored file and the database file are uploaded in sequence. A failure on
                     // either one stops the export before pieces are flagged.
-                    case Constants.DB_STORAGE_DROPBOX_LOCAL:
+                    case Constants.DataStorageDbx:
                         {
 
                             var b = await DropBoxService.UploadBinaryFileAsync(ms, filename);

@@ -89,11 +89,11 @@ namespace Qualatra.Infrastructure.Services.synch
             {
                 var prodFilename = GetFilename("Produits", Constants.extProd);
 
-            // DataStorage must be exactly "FTP" or "DropBox". Any other value, including a
-            // difference in letter case, fails without flagging anything.
-            switch (Settings.DataStorage)
+            // DataStorage is compared lower-cased, as SaveAllSettings stores it. Any other value
+            // fails without flagging anything.
+            switch (Settings.DataStorage?.ToLower())
             {
-                case "FTP":
+                case Constants.DataStorageFtp:
                 {
                     using var ftp = new Rebex.Net.Ftp();
                     try
@@ -137,7 +137,7 @@ namespace Qualatra.Infrastructure.Services.synch
                 }
 
                     break;
-                case "DropBox":
+                case Constants.DataStorageDbx:
 
                     // The same order as for FTP: products file first, then the database, and both
                     // must succeed before flagging.

@@ -86,7 +86,7 @@ namespace Qualatra.Infrastructure.Services.synch
                     sb.Append(operationResults.GetAllMessagesFormatted());
                 }
                 
-                if (srcSynch.HasFlag(SrcSynch.Inv))
+                if (srcSynch.HasFlag(SrcSynch.Invs))
                 {
                     OperationResults operationResults = await _invsSynchStrategy.Synch(ids);
                     sb.Append(operationResults.GetAllMessagesFormatted());
@@ -104,13 +104,13 @@ namespace Qualatra.Infrastructure.Services.synch
                     sb.Append(operationResults.GetAllMessagesFormatted());
                 }
 
-                if (srcSynch.HasFlag(SrcSynch.Products))
+                if (srcSynch.HasFlag(SrcSynch.Produits))
                 {
                     var operationResults = await _productSynchStrategy.Synch(ids);
                     sb.Append(operationResults.GetAllMessagesFormatted());
                 }
 
-                if (srcSynch.HasFlag(SrcSynch.Chargement))
+                if (srcSynch.HasFlag(SrcSynch.Charg))
                 {
                     var operationResults = await _chargSynchStrategy.Synch(ids);
                     sb.Append(operationResults.GetAllMessagesFormatted());

@@ -76,9 +76,9 @@ namespace Qualatra.Infrastructure.Services.synch
                 // identically named files.
                 var pathWithExt = GetFilename($"{Constants.TiersJsonFilename}", Constants.oExtTiers);
 
-                switch (Settings.DataStorage)
+                switch (Settings.DataStorage?.ToLower())
                 {
-                    case "FTP":
+                    case Constants.DataStorageFtp:
 
                         using (var session = new Rebex.Net.Ftp())
                         {
@@ -121,7 +121,7 @@ namespace Qualatra.Infrastructure.Services.synch
                         }
                         break;
 
-                    case "DropBox":
+                    case Constants.DataStorageDbx:
 
                         //synch Tiers
                         var uploadResults = await DropBoxService.UploadBinaryFileAsync(jsonStream, pathWithExt);
@@ -261,7 +261,7 @@ namespace Qualatra.Infrastructure.Services.synch
                 // Dates in the export use the short date format rather than full ISO timestamps.
                 settings.Converters.Add(new IsoDateTimeConverter()
                 {
-                    DateTimeFormat = Constants.ShortDateFormat
+                    DateTimeFormat = Constants.FrmtDateVal
                 });
 
                 string Json = JsonConvert.SerializeObject(jsons, settings);

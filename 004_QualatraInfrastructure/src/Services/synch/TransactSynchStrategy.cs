@@ -72,9 +72,9 @@ namespace Qualatra.Infrastructure.Services.synch
                 // The same filename is used for the FTP and the cloud upload.
                 var filename = GetFilename("Tran", Constants.extTrans);
 
-                switch (Settings.DataStorage)
+                switch (Settings.DataStorage?.ToLower())
                 {
-                    case "FTP":
+                    case Constants.DataStorageFtp:
 
                         using (var ftp = new Rebex.Net.Ftp())
                         {
@@ -122,7 +122,7 @@ namespace Qualatra.Infrastructure.Services.synch
 
                         break;
 
-                    case "DropBox":
+                    case Constants.DataStorageDbx:
 
                         // Both cloud uploads must succeed before the transactions are marked, and
                         // a failure on the second leaves the first file already uploaded.
@@ -150,7 +150,7 @@ namespace Qualatra.Infrastructure.Services.synch
                     // configuration, and nothing is sent.
                     default:
                         result.Success = false;
-                        result.AddMessage(Constants.MissingConfiguration);
+                        result.AddMessage(AppText.NoDataStorageInViewDetail);
                         return result;
                 }
 

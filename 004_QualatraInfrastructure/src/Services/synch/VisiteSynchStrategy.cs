@@ -69,11 +69,11 @@ namespace Qualatra.Infrastructure.Services.synch
             {
                 // The timestamp in the name gives each run a separate file, down to the second.
                 var filename = GetFilename("yyyy-MM-dd_HH-mm-ss", Constants.oExtVis);
-                switch (Settings.DataStorage)
+                switch (Settings.DataStorage?.ToLower())
                 {
-                    // DataStorage picks the target: "rmt" is FTP and "dbx" is Dropbox. Any other
+                    // DataStorage picks the target: DataStorageFtp or DataStorageDbx. Any other
                     // value fails without sending anything or marking any visit as sent.
-                    case "rmt":
+                    case Constants.DataStorageFtp:
                         using (var client = new Ftp())
                         {
                             try
@@ -114,7 +114,7 @@ namespace Qualatra.Infrastructure.Services.synch
                             }
                         }
                         break;
-                    case "dbx":
+                    case Constants.DataStorageDbx:
                         var uploadVisiteResult =
                             await DropBoxService.UploadBinaryFileAsync(stream, filename);
                         if (!uploadVisiteResult.Success)

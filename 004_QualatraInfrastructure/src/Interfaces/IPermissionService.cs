@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using Plugin.Permissions.Abstractions;
+using Qualatra.Core.Helpers;
+
+namespace Qualatra.Infrastructure.Interfaces
+{
+    public interface IPermissionService
+    {
+        Task<PermissionStatus> CheckStatus(Constants.PermissionEnum permission);
+    }
+}
