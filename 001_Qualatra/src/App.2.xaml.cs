@@ -23,21 +23,15 @@ namespace Qualatra
         #region Initialization
 
         /// <summary>
-        /// Overrided Initializer method
+        /// Start-up work run by OnInitialized (App.xaml.cs) before the first navigation
         /// </summary>
-        protected async override void OnInitialized()
+        private async Task InitializeAsync()
         {
-            InitializeComponent();
-
             Rebex.Licensing.Key = "YOUR_REBEX_LICENSE_KEY";
 
             // Navigation to the dashboard runs after this returns, even when database setup failed
             // or threw, because errors here are only shown to the user.
             await InitDatabaseAsync();
-
-            // The path "NavigationPage/DashboardPage" makes the dashboard the root inside a
-            // navigation page.
-            await NavigationService.NavigateAsync (Pages.NavigationPage + "/" + Pages.DashboardPage, null, useModalNavigation: false, animated: true);
         }
 
         private async Task InitDatabaseAsync()
@@ -61,6 +55,13 @@ namespace Qualatra
                     // leaves the identifier unset until a later successful start.
                     return;
                 }
+
+                // Settings, sort choices and the cached lookup/promotion lists are read once the
+                // database is open.
+                Container.Resolve<Core.IAppSettings>().LoadAllSettings();
+                SortHelper.Init(Container.Resolve<Core.Services.IPrefsService>());
+                AuxHelpers.InitAux(Container.Resolve<Core.Services.Data.IDataService>());
+                PromoHlpr.Init(Container.Resolve<Core.Services.Data.IDataService>());
 
                 //Uuid management
                 if (!((await SecureStorage.GetAsync(Constants.uuid)).HasValue()))

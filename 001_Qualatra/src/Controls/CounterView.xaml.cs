@@ -7,7 +7,7 @@ namespace Qualatra.Controls
     public partial class CounterView : ContentView
     {
         /// <summary>
-        /// The label binds to Count on the inherited BindingContext, not on this view.
+        /// The label binds to ItemsCount on the inherited BindingContext, not on this view.
         /// </summary>
         public CounterView()
         {

@@ -5,8 +5,6 @@ using Xamarin.Forms.Xaml;
 using System.Windows.Input;
 using FFImageLoading.Transformations;
 using Rg.Plugins.Popup.Services;
-using Qualatra.Popups;
-using Qualatra.Services;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
@@ -49,11 +47,11 @@ namespace Qualatra.Controls
                 BindingMode.OneWay);
 
         /// <summary>
-        /// The default comes from the Strings resource, so the placeholder is localised even when
+        /// The default comes from the Constants search title, so the placeholder is set even when
         /// no value is bound.
         /// </summary>
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder),
-            typeof(string), typeof(FinderSearchBarView), Strings.General_Search,
+            typeof(string), typeof(FinderSearchBarView), Core.Helpers.Constants.TitleSearchVerb,
             BindingMode.OneWay); 
         
         /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Qualatra.Core;
 using Qualatra.Core.Helpers;
-using Qualatra.Core.Helpers.Constants;
+using static Qualatra.Core.Helpers.Constants;
 using Qualatra.Core.Services;
 using Xamarin.Forms;
 using static Qualatra.Core.Extensions.ListExtensions;
@@ -111,19 +111,19 @@ namespace Qualatra.Controls
             switch (btn)
             {
                 case StyleListing.T1T2:
-                    glyph = Icon.NEWSPAPER_O;
+                    glyph = Qualatra.Icon.NEWSPAPER_O;
                     break;
 
                 case StyleListing.P1T2:
-                    glyph = Icon.IMAGE;
+                    glyph = Qualatra.Icon.IMAGE;
                     break;
 
                 case StyleListing.I2P1T1:
-                    glyph = Icon.TH_LIST;
+                    glyph = Qualatra.Icon.TH_LIST;
                     break;
 
                 default:
-                    glyph = Icon.COLUMNS;
+                    glyph = Qualatra.Icon.COLUMNS;
                     break;
             }
 
@@ -226,11 +226,11 @@ namespace Qualatra.Controls
             string glyph;
             if (CurrentStyle)
             {
-                glyph = Icon.IMAGE;
+                glyph = Qualatra.Icon.IMAGE;
             }
             else
             {
-                glyph = Icon.COLUMNS;
+                glyph = Qualatra.Icon.COLUMNS;
             }
 
 

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Qualatra.Core.Converters;
-using Qualatra.Core.Xamarin;
 
 namespace Qualatra.Controls
 {

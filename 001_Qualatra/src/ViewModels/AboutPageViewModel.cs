@@ -152,8 +152,9 @@ namespace Qualatra.ViewModels
         #endregion
         #region Secure Storage
 
-        private string FName = ViewModelLocatorPg.FPageVmKey;
-        private string ActivationKey = ViewModelLocatorPg.ActvVmKey;
+        // Secure-storage keys of the request and activation stamps; each holds its own name.
+        private string FName = "FPageVmKey";
+        private string ActivationKey = "ActvVmKey";
 
         private async Task<string> GetDeviceId()
         {
@@ -223,7 +224,7 @@ namespace Qualatra.ViewModels
         {
             string privTitle = Constants.InfosTitle;
             string reqst = await GetDeviceId();
-            NotifUserService.DisplayToast(privTitle, reqst, Constants.NotifType.Info, displayDuration: 4000);
+            NotifUserService.DisplayToast(privTitle, reqst, Constants.NotifType.NtNormal, durationMillis: 4000);
         }
 
         /// <summary>

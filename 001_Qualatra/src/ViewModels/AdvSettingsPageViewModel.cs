@@ -198,8 +198,8 @@ namespace Qualatra.ViewModels
         {
             if (string.IsNullOrEmpty(_appSettings.DbxAppKey))
             {
-                _notifUserService.DisplayToast(Constants.Dropbox, Constants.DbxApiKeyCannotBeNull,
-                    Constants.NotifType.Error);
+                _notifUserService.DisplayToast(Constants.DbxTitle, Constants.DbxApiKeyCannotBeNull,
+                    Constants.NotifType.NtProblem);
                 return;
             }
 
@@ -218,8 +218,8 @@ namespace Qualatra.ViewModels
                     return;
                 }
 
-                _notifUserService.DisplayToast(Constants.Dropbox, res.GetAllMessagesFormatted(),
-                    Constants.NotifType.Error);
+                _notifUserService.DisplayToast(Constants.DbxTitle, res.GetAllMessagesFormatted(),
+                    Constants.NotifType.NtProblem);
 
             }
             finally
@@ -248,8 +248,8 @@ namespace Qualatra.ViewModels
                 _notifUserService.ShowLoading(Constants.TestConnection);
                 var res = await _dropBoxService.TestConnectionAsync();
                 _notifUserService.DisplayToast(
-                    Constants.Dropbox, res.GetAllMessagesFormatted(),
-                    res.Success ? Constants.NotifType.Info : Constants.NotifType.Error);
+                    Constants.DbxTitle, res.GetAllMessagesFormatted(),
+                    res.Success ? Constants.NotifType.NtNormal : Constants.NotifType.NtProblem);
             }
             finally
             {
@@ -304,7 +304,7 @@ namespace Qualatra.ViewModels
                 ConfirmPwd = string.Empty;
             }
             _notifUserService.DisplayToast(Constants.Pwd, res.GetAllMessagesFormatted(),
-                res.Success ? Constants.NotifType.Info : Constants.NotifType.Error);
+                res.Success ? Constants.NotifType.NtNormal : Constants.NotifType.NtProblem);
         }
 
         #endregion
@@ -344,15 +344,15 @@ namespace Qualatra.ViewModels
             _backupDatabaseCommand ?? (_backupDatabaseCommand = new DelegateCommand(BackupDatabase));
 
         /// <summary>
-        /// Opens InputPage as a plain text entry with the password mask turned off. The entered
+        /// Opens the user input page as a plain text entry with the password mask turned off. The entered
         /// name comes back through CollectData under UserInput, and that triggers Backup.
         /// </summary>
         private async void BackupDatabase()
         {
             await NavigationService.NavigateAsync(
-                Pages.InputPage,
+                Pages.AskAdminPwdPage,
                 new NavigationParameters {
-                    {Constants.TitleParam, Constants.BakName},
+                    {Constants.TitleParam, Constants.Backup},
                     {Constants.IsEntryPwdParam, false},
                     {Constants.IsTypeTextParam, true}
                 },
@@ -363,8 +363,8 @@ namespace Qualatra.ViewModels
         {
             var res = _databaseManager.Backup(_bakFullPath);
             _notifUserService.DisplayToast(Constants.Backup, res.GetAllMessagesFormatted(), res.Success
-                ? Constants.NotifType.Info
-                : Constants.NotifType.Error);
+                ? Constants.NotifType.NtNormal
+                : Constants.NotifType.NtProblem);
         }
 
         public DelegateCommand RestoreDatabaseCommand =>
@@ -391,7 +391,7 @@ namespace Qualatra.ViewModels
             if (!IsBakUri(fileName))
             {
                 _notifUserService.DisplayToast(Constants.BddRestoreTitle,
-                    Constants.BddRestoreInvalidFormat, Constants.NotifType.Error);
+                    Constants.BddRestoreInvalidFormat, Constants.NotifType.NtProblem);
                return;
             }
             //Ask confirm for clear all data exist
@@ -406,7 +406,7 @@ namespace Qualatra.ViewModels
                 return;
             }
             _notifUserService.DisplayToast(Constants.BddRestoreTitle,
-                Constants.RestoreDoneSuccessfully, Constants.NotifType.Info);
+                Constants.RestoreDoneSuccessfully, Constants.NotifType.NtNormal);
             // After a successful restore the cached auxiliary lists are rebuilt from the restored
             // data, so modes and piece types match the new database.
             AuxHelpers.InitAux(_dataService);
@@ -417,7 +417,7 @@ namespace Qualatra.ViewModels
         /// is ordinal and case-sensitive, so "x.BAK" fails when the constant is lower case.
         /// </summary>
         private bool IsBakUri(string str)
-            => str.HasValue() && str.EndsWith(Constants.BakExtension);
+            => str.HasValue() && str.EndsWith(Constants.ExtBackupDatabaseFilename);
 
         #endregion
 
@@ -434,7 +434,7 @@ namespace Qualatra.ViewModels
             {
                 var res = _databaseManager.CleanDatabase(false);
                 _notifUserService.DisplayToast(Constants.ClearDataTitle, res.GetAllMessagesFormatted(),
-                    res.Success ? Constants.NotifType.Info : Constants.NotifType.Error);
+                    res.Success ? Constants.NotifType.NtNormal : Constants.NotifType.NtProblem);
                 break;
             }
         }
@@ -451,7 +451,7 @@ namespace Qualatra.ViewModels
             {
                 var res = _databaseManager.ShrinkDb();
                 _notifUserService.DisplayToast(Constants.CompactTitle, res.GetAllMessagesFormatted(),
-                    res.Success ? Constants.NotifType.Success : Constants.NotifType.Error);
+                    res.Success ? Constants.NotifType.NtSuccess : Constants.NotifType.NtProblem);
                 break;
             }
         }
@@ -472,7 +472,7 @@ namespace Qualatra.ViewModels
                     Constants.ImportConfigsTitle, Constants.ImportConfigsMessage);
                 var res = _databaseManager.ReCreateDatabase(isDeleteConfigs);
                 _notifUserService.DisplayToast(Constants.DeleteDatabaseTitle, res.GetAllMessagesFormatted(),
-                    res.Success ? Constants.NotifType.Success : Constants.NotifType.Error);
+                    res.Success ? Constants.NotifType.NtSuccess : Constants.NotifType.NtProblem);
                 break;
             }
         }
@@ -845,7 +845,7 @@ namespace Qualatra.ViewModels
                 res = await _ftpService.TestConnection();
             }
             _notifUserService.DisplayToast(Constants.Backup, res.GetAllMessagesFormatted(),
-                res.Success ? Constants.NotifType.Info : Constants.NotifType.Error);
+                res.Success ? Constants.NotifType.NtNormal : Constants.NotifType.NtProblem);
         }
 
         public string RemoteDirectorySynthesesPath 
@@ -2395,7 +2395,7 @@ namespace Qualatra.ViewModels
                 {
                     RaisePropertyChanged(nameof(LogoFullPath));
                     _notifUserService.DisplayToast(Constants.TitleImport, Constants.LogoImported,
-                        Constants.NotifType.Info, Constants.ToastPos.Bottom);
+                        Constants.NotifType.NtNormal, Constants.ToastPos.Bottom);
                 }
             }
             catch (Exception exc)
@@ -2417,7 +2417,7 @@ namespace Qualatra.ViewModels
         /// </summary>
         private async void DeleteLogoCommandEvent()
         {
-            if (!await _notifUserService.DisplayConfirmDialogAsync(Constants.DeletePopupTitle, Constants.DeletePopupMessage)) return;
+            if (!await _notifUserService.DisplayConfirmDialogAsync(Constants.TitleDelete, Constants.DeleteSelectedItem)) return;
             var logoFullPath = _fileHelper.GetLocLogoFullPathname();
             if (!await _fileHelper.IsFileExist(logoFullPath)) return;
             var resDel = _fileHelper.DeleteFile(logoFullPath);
@@ -2872,7 +2872,7 @@ namespace Qualatra.ViewModels
                     return;
                 }
                 InitReportsConfigurations();
-                _notifUserService.DisplayToast(Constants.TitleImport, Constants.ReprostPersoImported, Constants.NotifType.Info, Constants.ToastPos.Bottom);
+                _notifUserService.DisplayToast(Constants.TitleImport, Constants.ReprostPersoImported, Constants.NotifType.NtNormal, Constants.ToastPos.Bottom);
             }
             catch (Exception exc)
             {

@@ -16,8 +16,8 @@ using Qualatra.Core.Interfaces;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Entities.Filters;
 using static Qualatra.Core.Helpers.Constants;
-using static Qualatra.Core.Helpers.Extensions;
 using Qualatra.Core.Entities.Extra;
+using Qualatra.Infrastructure.Interfaces;
 
 namespace Qualatra.ViewModels
 {
@@ -30,6 +30,17 @@ namespace Qualatra.ViewModels
         private readonly IUserManagerService            userManagerService;
         private          DelegateCommand                importChargementsCommand;
         private          ChargFilters                   filters;
+
+        public ChargementJournalPageViewModel(IDependencyAg dependencyAg, IPieceDataService pieceDataService, IStockService stockService) : base(dependencyAg)
+        {
+            this.pieceDataService = pieceDataService;
+            this.stockService = stockService;
+            licenseManager = dependencyAg.LicenseManager;
+            printingService = dependencyAg.PrintingService;
+            userManagerService = dependencyAg.UserManager;
+            Title = JrlChargementTitle;
+            Filters = new ChargFilters();
+        }
 
         protected override string AddPageName
         {
@@ -45,7 +56,7 @@ namespace Qualatra.ViewModels
         }
         protected override SrcSynch DataToSynch
         {
-            get { return SrcSynch.Chargements; }
+            get { return SrcSynch.Charg; }
         }
 
         protected override Expression<Func<Piece, object>>[] GetIncludes()
@@ -71,15 +82,16 @@ namespace Qualatra.ViewModels
             {
                 if (parameters.ContainsKey(Constants.TypeChargement))
                 {
-                    // The load type arrives boxed, so a value that is not an int throws here.
+                    // The load type arrives boxed, so a value that is not an int throws here. The
+                    // edit page then builds a document of that type.
                     int type = (int)parameters[Constants.TypeChargement];
-                    Load(type);
+                    NavigationService.NavigateAsync(AddPageName, new NavigationParameters { { Constants.TypeChrgParam, type } }, false, UseAnimation);
                     return;
                 }
 
-                // The filter key is built from the journal's filter context, so it must match the
-                // key the filter page sends back.
-                var searchParam = string.Format(Constants.FilterSearchNamesKeys, FilterContext.Chargements);
+                // The filter key is the journal's filter context name, the key the filter page
+                // sends back.
+                var searchParam = $"{FilterContext.Chargs}";
                 if (parameters.ContainsKey(searchParam))
                 {
                     // The returned filters replace the current ones before reloading, so the
@@ -113,14 +125,15 @@ namespace Qualatra.ViewModels
                 return;
             }
 
-            NavigateToAddPage();
+            // The type popup returns TypeChargement, handled in CollectData.
+            await NavigationService.NavigateAsync(Pages.PopTypeChargement, null, false, UseAnimation);
         }
 
         protected override async void DeleteItem(object obj)
         {
             // Only a synchronized, approved loading or unloading document needs the extra
             // permission; anything else falls through to the base delete without prompting.
-            if (obj is Piece entity && entity.IsChrgDechrg && entity.IsSynchronized && entity.IsApproved && !userManagerService.CanAccess(QualatraMethode.DELETE_CHRG_DCHRG_APPRVD, forceHide: true))
+            if (obj is Piece entity && entity.IsChrgDechrg && entity.IsSynchronized && entity.IsApproved && !userManagerService.CanAccess(PermRemoveApprovedChargDech, false))
             {
                 bool result = await NotifUserService.DisplayConfirmDialogAsync(EnttApprov, ApprouvReadOnly);
 
@@ -133,11 +146,11 @@ namespace Qualatra.ViewModels
                     // The user confirmed, so the state is written back as Approved before the
                     // delete; if that update fails the delete is abandoned and the failure message
                     // is shown.
-                    OperationResults approvedResult = await pieceDataService.UpdateState(entity, State.Approved);
+                    OperationResults approvedResult = pieceDataService.Approve(entity.Id, false);
 
                     if (!approvedResult.Success)
                     {
-                        NotifUserService.DisplayToast(EnttApprovFail, approvedResult.GetFailMessage());
+                        NotifUserService.DisplayToast(EnttApprov, approvedResult.GetAllMessagesFormatted());
                         return;
                     }
 
@@ -161,7 +174,7 @@ namespace Qualatra.ViewModels
 
             // An approved document is read-only unless the user holds the approved-edit
             // permission; on confirmation it opens in show mode, otherwise nothing opens.
-            if (entity.IsChrgDechrg && entity.IsApproved && !userManagerService.CanAccess(QualatraMethode.EDIT_CHRG_DCHRG_APPRVD, forceHide: true))
+            if (entity.IsChrgDechrg && entity.IsApproved && !userManagerService.CanAccess(PermCanEditAprovedEntities, false))
             {
                 bool result = await NotifUserService.DisplayConfirmDialogAsync(Constants.EnttApprov, Constants.ApprouvReadOnly);
 
@@ -186,7 +199,7 @@ namespace Qualatra.ViewModels
             {
                 // Type must be loaded, which GetIncludes ensures for list items.
                 string entityType = entity.Type.IsEntree ? ChargementLabel : DechargementLabel;
-                NotifUserService.DisplayToast(TitleSynchronization, entityType + AlreadySynchronizedSuffix, NotifType.Warning);
+                NotifUserService.DisplayToast(TitleSynchronization, entityType + IsSentMsg, NotifType.Warning);
                 return;
             }
             base.SynchronizeSelection(entity);
@@ -218,27 +231,18 @@ namespace Qualatra.ViewModels
         public override async void DisplayFilers()
         {
             var nagParams = new NavigationParameters();
-            nagParams.Add(FilterSearch, Filters);
-            // The filter page name is formatted with the numeric context, the same value
-            // CollectData uses to recognise the returned filters.
-            await NavigationService.NavigateAsync(string.Format(FilterSearchNamesKeys, (int)FilterContext.Chargements), nagParams);
+            // The context name is the key CollectData uses to recognise the returned filters.
+            nagParams.Add($"{FilterContext.Chargs}", Filters);
+            await NavigationService.NavigateAsync(Pages.FiltersPage, nagParams);
         }
 
         protected override async void PrintItem(object obj)
         {
-            // Without print permission on an approved document, printing goes through the label
-            // page limited to the no-commercial client access; otherwise the selected entity is
-            // printed directly.
-            if (obj is Piece entity && SelectedEntity != null && SelectedEntity.IsChrgDechrg && SelectedEntity.IsApproved && !userManagerService.CanAccess(QualatraMethode.PRINT_CHRG_DCHRG, forceHide: true))
-            {
-                await NavigationService.NavigateAsync(string.Format(Pages.EtiquettePrincipalPage, PrintAccess.ClientNoComm), new PrintParams
-                {
-                    EntityId = entity.Id
-                });
-            } else
-            {
-                PrintItem(SelectedEntity);
-            }
+            // The print options page returns PrintParams; CollectData then prints the document.
+            var entity = obj as Piece ?? SelectedEntity;
+            if (entity == null)
+                return;
+            await NavigationService.NavigateAsync(Pages.PopPrintParamsPage, new NavigationParameters { { PrintContextParam, EnumPrintContext.Chrg }, { IdParam, entity.Id } });
         }
 
         private void PrintItem(int Chargement_Id, PrintParams printParams)

@@ -11,9 +11,7 @@ using Qualatra.Core.Services.Data;
 using Qualatra.Core.Events;
 using Qualatra.Infrastructure.Interfaces;
 using Qualatra.Core.Entities;
-using Qualatra.Infrastructure.Models;
 using Qualatra.Infrastructure.ViewModels;
-using Qualatra.Core.Entities.Printing;
 using Qualatra.Core.Entities.Extra;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;
@@ -41,7 +39,7 @@ namespace Qualatra.ViewModels
         protected override string AddPageName => Pages.PieceEditPage;
         protected override string EditPageName => Pages.PieceEditPage;
         protected override string ShowPageName => Pages.PieceShowPage;
-        protected override Constants.SrcSynch DataToSynch => Constants.SrcSynch.COMMANDES;
+        protected override Constants.SrcSynch DataToSynch => Constants.SrcSynch.Piece;
         protected override IList<Expression<Func<Piece, bool>>> GetWhereArray()
         {
             return Filters.GetWhereFiltersArray();
@@ -86,13 +84,13 @@ namespace Qualatra.ViewModels
         public DelegateCommand<object> CreateBlCommand =>
             _CreateBlCommand ?? (_CreateBlCommand = new DelegateCommand<object>(CreateBl));
         /// <summary>
-        /// Navigates to the edit page with the parameters for the target type derived from the
-        /// order's type name. The actual creation is reported back through BlCreatedEvent.
+        /// Navigates to the edit page, which builds a delivery note from the order. The actual
+        /// creation is reported back through BlCreatedEvent.
         /// </summary>
         private async void CreateBl(object obj)
         {
             var piece = (Piece)obj;
-            var param = PieceHelpers.GetParams(piece.Id, PieceHelpers.GetTypeTo(piece.Type.Name));
+            var param = new NavigationParameters { { Constants.CreateFromPieceIdParam, piece.Id } };
             var result = await NavigationService.NavigateAsync(Pages.PieceEditPage, param);
         }
 
@@ -178,7 +176,7 @@ namespace Qualatra.ViewModels
 
         async Task<bool> AreYouSureToImport()
         {
-            return await NotifUserService.DisplayConfirmDialogAsync(Constants.TitleImport, Constants.SynchImportCmdsMessage);
+            return await NotifUserService.DisplayConfirmDialogAsync(Constants.TitleImport, Constants.ImportCmdListMessage);
         }
 
         public override void Destroy()
@@ -187,30 +185,16 @@ namespace Qualatra.ViewModels
         }
 
         /// <summary>
-        /// Uses the same parameter fallback as SetLivStatus, adding the PDF path before opening the
-        /// print page. Printing itself runs when PrintParams come back through CollectData.
+        /// Uses the same parameter fallback as SetLivStatus before opening the print options
+        /// page. Printing itself runs when PrintParams come back through CollectData.
         /// </summary>
         protected override async void PrintItem(object obj)
         {
-            switch (obj)
+            var cmd = obj as Piece ?? SelectedEntity;
+            if (cmd != null)
             {
-                case Piece cmd when cmd != null:
-                    {
-                        var param = PieceHelpers.GetParams(cmd.Id, PieceHelpers.GetTypeTo(cmd.Type.Name));
-                        param.Add(Constants.PATH_TO_PDF, PieceHelpers.GetPdfPath(cmd));
-                        var result = await NavigationService.NavigateAsync(Pages.PiecePrintPage, param);
-                        break;
-                    }
-                default:
-                    {
-                        if (SelectedEntity != null)
-                        {
-                            var param = PieceHelpers.GetParams(SelectedEntity.Id, PieceHelpers.GetTypeTo(SelectedEntity.Type.Name));
-                            param.Add(Constants.PATH_TO_PDF, PieceHelpers.GetPdfPath(SelectedEntity));
-                            var result = await NavigationService.NavigateAsync(Pages.PiecePrintPage, param);
-                        }
-                        break;
-                    }
+                var param = new NavigationParameters { { Constants.PrintContextParam, Constants.EnumPrintContext.Doc }, { Constants.IdParam, cmd.Id } };
+                var result = await NavigationService.NavigateAsync(Pages.PopPrintParamsPage, param);
             }
         }
 
@@ -226,15 +210,14 @@ namespace Qualatra.ViewModels
 
         /// <summary>
         /// Parameters are handled only after the base class has processed them. The filter key is
-        /// built from the filter context name and the CmdsFilters type name, and it must match what
-        /// the filter page sends back. A returned filter takes precedence over print parameters
+        /// the filter context name, which the filter page sends back. A returned filter takes precedence over print parameters
         /// when both are present.
         /// </summary>
         protected override void CollectData(INavigationParameters parameters)
         {
             base.CollectData(parameters);
             if (!parameters.Any()) return;
-            string key = $"{Constants.FilterContext.BlsNonFact}->{typeof(CmdsFilters).Name}";
+            string key = $"{Constants.FilterContext.Cmds}";
 
             if (parameters.ContainsKey(key))
             {
@@ -261,12 +244,8 @@ namespace Qualatra.ViewModels
         /// </summary>
         public async override void DisplayFilers()
         {
-            var param = new NavigationParameters {
-                { Constants.FilterContext.FilterModel.ToString(),
-                    Filters
-                }, { Constants.FilterContext.Context.ToString(),
-                    Constants.FilterContext.BlsNonFact.ToString()}};
-            var res = await NavigationService.NavigateAsync(Pages.FilterPage, param);
+            var param = new NavigationParameters { { $"{Constants.FilterContext.Cmds}", Filters } };
+            var res = await NavigationService.NavigateAsync(Pages.FiltersPage, param);
         }
         readonly IPieceDataService _pieceDataService;
         readonly ILicenseManager _licenceManager;

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows.Input;
 using Prism.Commands;
 using Prism.Navigation;
@@ -53,22 +55,17 @@ namespace Qualatra.ViewModels
         {
             try
             {
-                // Clears the stored connection before loading, so it stays "NULL" even when the
-                // load fails and no entry is picked.
-                AppSettings.DefaultConnexion = "NULL";
-                // GET ALL CONFIGS
-                var opGetAllConfigs = await _drop.ReadFtpConfigs();
-                // Warns and stops on a failed result, non-array data or an empty list, so the
-                // local data is refreshed only when there are entries to show.
-                if (!opGetAllConfigs.Success || !(opGetAllConfigs?.Data is ConfigItem[] allConfigs) || allConfigs.Length <= 0)
+                // GET ALL CONFIGS, from the storage in use
+                var opGetAllConfigs = AppSettings.DataStorage == Constants.DataStorageDbx
+                    ? await _drop.ReceiveConfigsFiles()
+                    : await _ftpService.GetConfigsListEx();
+                // Warns and stops on a failed result, no list or an empty list.
+                if (!opGetAllConfigs.Success || !(opGetAllConfigs?.Data is IEnumerable<ConfigItem> allConfigs) || !allConfigs.Any())
                 {
-                    _notifUserService.NotifyWithTitle(AppResources.Global_OperationTitleFail, opGetAllConfigs?.Message ?? AppResources.GetAllConfig_Fail);
+                    _notifUserService.DisplayToast(Constants.ImportConfigsTitle, opGetAllConfigs.GetAllMessagesFormatted(), Constants.NotifType.NtProblem);
                     return;
                 }
 
-                // Waits for the refresh to finish before filling Configs, so the list is shown
-                // only after the local data is rebuilt.
-                await _drop.UpdateDb(clean: true);
                 foreach (var item in allConfigs)
                     Configs.Add(item);
             }

@@ -161,6 +161,20 @@ namespace Qualatra.ViewModels
             }
         }
 
+        /// <summary>
+        /// Builds the tiles and reads the seller's name, the storage kind, the admin state and
+        /// the licence state; the events keep them current afterwards.
+        /// </summary>
+        protected override async void Initialize(INavigationParameters parameters)
+        {
+            base.Initialize(parameters);
+            InitHomePageChoices();
+            OnConfigChanged();
+            OnStorageChanged();
+            OnAdminConnectionChanged();
+            OnLicenseValidated(await _licenseManager.IsLicValid());
+        }
+
         void InitHomePageChoices()
         {
             // Cleared first so that calling this again rebuilds the tiles instead of appending
@@ -232,7 +246,7 @@ namespace Qualatra.ViewModels
         {
             get
             {
-                return quickAddPieceFromCodeTiersCommand ??= new DelegateCommand(ShowTiersSearchPopup);
+                return quickAddPieceFromCodeTiersCommand ??= new DelegateCommand(SearchTiers);
             }
         }
 
@@ -305,12 +319,12 @@ namespace Qualatra.ViewModels
             var type = AuxHelpers.PieceTypes.FirstOrDefault(p => p.Id == id);
             if(type == null) return false;
             if(_userManagerService.IsAdminConnected) return true;
-            bool canAccessPfisc = _userManagerService.CanAccess(CanAccessPfisc, false);
-            bool canAccessVrs = _userManagerService.CanAccess(CanAccessVrs, false);
-            bool canAccessStock = _userManagerService.CanAccess(CanAccessStock, false);
+            bool canAccessPfisc = _userManagerService.CanAccess(Constants.PermCanCreateFiscPieces, false);
+            bool canAccessVrs = _userManagerService.CanAccess(Constants.PermCanCreateSpecialPieces, false);
+            bool canAccessStock = _userManagerService.CanAccess(Constants.PermCanCreateStockPieces, false);
             if((type.IsPieceFisc && !canAccessPfisc) || (type.IsSpecial && !canAccessVrs) || (type.IsStock && !canAccessStock))
             {
-                m_mainService.DisplayToast(Constants.AccessDeniedTitle, Constants.AccessDenied, NotifType.Fail, ToastPos.Bottom);
+                m_mainService.DisplayToast(Constants.AccessDeniedTitle, Constants.AccessDenied, NotifType.NtProblem, ToastPos.Bottom);
                 return false;
             }
             return true;
@@ -332,6 +346,81 @@ namespace Qualatra.ViewModels
             ActionSettings();
         }
         #endregion
+
+        private void AddPiece() => AddPiecePreProcessCommand(SrcPieceTypeCall.Piece);
+
+        private void QuickAddPiece() => AddPiecePreProcessCommand(SrcPieceTypeCall.QuickAdd);
+
+        /// <summary>
+        /// Opens the action chooser when the settings ask for it; otherwise runs the default
+        /// action.
+        /// </summary>
+        private async void ActionSettings()
+        {
+            if (AppSettings.DisplayActionsPage)
+                await NavigationService.NavigateAsync(Pages.DefaultCreationPage, null, false, UseAnimation);
+            else
+                OnDefaultActionSelected((Constants.DefaultAction)AppSettings.DefaultAction);
+        }
+
+        /// <summary>
+        /// Downloads the chosen configuration file from the storage in use and applies it.
+        /// </summary>
+        private async void SetStorageFolder(string configFile)
+        {
+            OperationResults result;
+            using (m_mainService.DisplayLoading(Constants.LoadingMessage))
+            {
+                result = AppSettings.DataStorage == Constants.DataStorageDbx
+                    ? await _dropBoxService.ImportParamsFile(configFile)
+                    : await _remoteFileManagerService.ImportParamsFile(configFile);
+                if (result.Success)
+                    result = await dataImporter.LocallyImportConfig(Path.Combine(_fileHelper.GetExternalPrivateAppDir(), Path.GetFileName(configFile)));
+            }
+            m_mainService.DisplayToast(Constants.ImportConfigsTitle, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
+        }
+
+        /// <summary>
+        /// Tests the link to the storage in use (FTP server or Dropbox).
+        /// </summary>
+        private async void TestConnectionToServer()
+        {
+            OperationResults result;
+            using (m_mainService.DisplayLoading(Constants.LoadingMessage))
+            {
+                result = AppSettings.DataStorage == Constants.DataStorageDbx
+                    ? await _dropBoxService.TestConnectionAsync()
+                    : await _remoteFileManagerService.TestConnection();
+            }
+            m_mainService.DisplayToast(Constants.TitleConnection, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
+        }
+
+        /// <summary>
+        /// Fetches the photo packages from the storage in use, unpacks them into the photo folder,
+        /// rebuilds the products' photo paths and marks the folder as not for the media scan.
+        /// </summary>
+        private async void OnSynchPhotos()
+        {
+            OperationResults result;
+            using (m_mainService.DisplayLoading(Constants.LoadingMessage))
+            {
+                result = AppSettings.DataStorage == Constants.DataStorageDbx
+                    ? await _dropBoxService.GetZipPhotos()
+                    : await _remoteFileManagerService.GetZipPhotos();
+                if (result.Success)
+                {
+                    var releases = Directory.GetFiles(_fileHelper.GetFromAppDir(Constants.PhotoLocalPath), Constants.FilePattern + Constants.ZipFileExt);
+                    result = await Task.Run(() => PerformChunkedExtract(releases));
+                }
+                if (result.Success)
+                {
+                    await Task.Run(CleanImgFilenames);
+                    CreateNomedia();
+                    result.AddMessage(Constants.SynchPhotoCompleted);
+                }
+            }
+            m_mainService.DisplayToast(Constants.TitleSynchronization, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
+        }
 
         #region AddPiecePreProcessCommand
         private async void AddPiecePreProcessCommand(SrcPieceTypeCall src)
@@ -361,10 +450,10 @@ namespace Qualatra.ViewModels
                 // popup returns PieceTypeId.
                 switch (typeCall)
                 {
-                    case SrcPieceTypeCall.PieceJournal:
+                    case SrcPieceTypeCall.Piece:
                         GoToJournalCharg();
                         break;
-                    case SrcPieceTypeCall.TiersJournal:
+                    case SrcPieceTypeCall.QuickAdd:
                         await QuickAddPieceFromList();
                         break;
                     default: break;
@@ -408,7 +497,7 @@ namespace Qualatra.ViewModels
         {
             // A scan that returns no text does nothing.
             if(!KeywordTiers.HasValue(1)) return;
-            ShowTiersSearchPopup();
+            SearchTiers();
         }
 
         private bool SynchronizeDataCanExecute() => !IsBusy;
@@ -420,7 +509,7 @@ namespace Qualatra.ViewModels
                 // IsBusy also drives SynchronizeDataCanExecute. The finally block resets it even
                 // when Synch throws, so the command cannot stay disabled.
                 IsBusy = true;
-                await _syncherService.Synch(SrcSynch.DashboardHamburger, null);
+                await _syncherService.Synch(SrcSynch.All, null);
             }
             finally
             {
@@ -441,7 +530,7 @@ namespace Qualatra.ViewModels
             // Prevents a second login prompt while an admin session is open.
             if(_userManagerService.IsAdminConnected)
             {
-                m_mainService.DisplayToast(Constants.TitleAdmin, Constants.AdminAlreadyConnected, NotifType.Start, ToastPos.Bottom);
+                m_mainService.DisplayToast(Constants.TitleAdmin, Constants.AdminAlreadyConnected, NotifType.NtNormal, ToastPos.Bottom);
                 return;
             }
             NavigationParameters parameters = new NavigationParameters();
@@ -450,7 +539,7 @@ namespace Qualatra.ViewModels
             parameters.Add(Constants.IsTypeTextParam, true);
             // The password page is opened as a text entry. Its input comes back through
             // CollectData as UserInput and is handled by PwdAdmin.
-            await NavigationService.NavigateAsync("AdminLoginPage", parameters, false, UseAnimation);
+            await NavigationService.NavigateAsync(Pages.AskAdminPwdPage, parameters, false, UseAnimation);
         }
 
         public DelegateCommand TapLoginCommand
@@ -486,12 +575,12 @@ namespace Qualatra.ViewModels
             OperationResults result = _userManagerService.Login(userInput);
             if(result.Success)
             {
-                m_mainService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.Success, ToastPos.Bottom);
+                m_mainService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.NtSuccess, ToastPos.Bottom);
                 return;
             }
             else
             {
-                m_mainService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.Fail, ToastPos.Bottom);
+                m_mainService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.NtProblem, ToastPos.Bottom);
             }
             LoginAdmin();
         }
@@ -509,7 +598,7 @@ namespace Qualatra.ViewModels
         {
             if(!_userManagerService.IsAdminConnected)
             {
-                m_mainService.DisplayToast(Constants.TitleAdmin, Constants.AdminAlreadyDeconnected, NotifType.Start, ToastPos.Bottom, 1000);
+                m_mainService.DisplayToast(Constants.TitleAdmin, Constants.AdminAlreadyDeconnected, NotifType.NtNormal, ToastPos.Bottom, 1000);
                 return;
             }
             // Logout needs confirmation. Declining leaves the session untouched and shows no
@@ -520,7 +609,7 @@ namespace Qualatra.ViewModels
                 return;
             }
             var result = _userManagerService.Logout();
-            m_mainService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.Start, ToastPos.Bottom, 1000);
+            m_mainService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.NtNormal, ToastPos.Bottom, 1000);
         }
 
         #region GoToSettingsCommand
@@ -601,16 +690,16 @@ namespace Qualatra.ViewModels
         {
             switch (id)
             {
-                case Constants.DefaultAction.SearchForTiers:
+                case Constants.DefaultAction.Piece:
                     AddPiece();
                     break;
-                case Constants.DefaultAction.SearchAndCreateTiers:
+                case Constants.DefaultAction.Transact:
                     GoToTransactions();
                     break;
-                case Constants.DefaultAction.CreateAndChooseTiers:
+                case Constants.DefaultAction.Visite:
                     GoToVisites();
                     break;
-                case Constants.DefaultAction.Scan:
+                case Constants.DefaultAction.QuickAdd:
                     QuickAddPiece();
                     break;
                 default:
@@ -626,7 +715,7 @@ namespace Qualatra.ViewModels
             var tiers = tiersDataService.GetById<Tiers>(tiersId);
             if(tiers != null && tiers.IsSpecial)
             {
-                m_mainService.DisplayToast(Constants.TitleTransact, Constants.OpNotAllowed, NotifType.Start, ToastPos.Bottom, 1000);
+                m_mainService.DisplayToast(Constants.TitleTransact, Constants.OpNotAllowed, NotifType.NtNormal, ToastPos.Bottom, 1000);
                 return;
             }
             // The ActionParam key is always sent. The target page is told of an action by the
@@ -695,11 +784,11 @@ namespace Qualatra.ViewModels
             var op = await _licenseManager.Validate();
             if(!op.Success)
             {
-                m_mainService.DisplayToast(Constants.LicenseTitle, Constants.InvalidLicense, NotifType.Fail, ToastPos.Bottom);
+                m_mainService.DisplayToast(Constants.LicenseTitle, Constants.InvalidLicense, NotifType.NtProblem, ToastPos.Bottom);
                 return;
             }
             // Requests all data types but only the records changed since the last exchange.
-            await _synchService.ReceiveData(new ImportInfos { SynchType = SynchType.AllData, DataToGet = DataToGet.OnlyChanges });
+            await _synchService.ReceiveData(new ImportInfos { SynchType = SynchType.Clean, DataToGet = DataToGet.All });
         }
 
 
@@ -722,7 +811,7 @@ namespace Qualatra.ViewModels
                 // Products are loaded with latest set to false, and only those with a Photo name
                 // are included. FullPathPhoto is rebuilt under the current photo directory so
                 // stored paths follow the storage location.
-                tiersDataService.Get<Produit>(p => p.Photo != null, latest: false).ForEach(p =>
+                tiersDataService.Get<Produit>(p => p.Photo != null, includeAll: false).ForEach(p =>
                 {
                     i++;
                     p.FullPathPhoto = Path.Combine(_fileHelper.GetPhotoDir(), p.Photo);
@@ -734,7 +823,6 @@ namespace Qualatra.ViewModels
                         CleanImgFilenameChunk(products);
                         return;
                     }
-                    products.Add(p);
                 });
                 // Flushes whatever remains after the last full chunk. If no product has a photo,
                 // nothing is written.
@@ -824,7 +912,7 @@ namespace Qualatra.ViewModels
                     // is never asked to confirm a clean-up that cannot run.
                     if(!_connectivityService.IsConnected)
                     {
-                        m_mainService.DisplayToast(Constants.TitleConnection, Constants.TitleDisconnectedState, NotifType.Fail, ToastPos.Bottom);
+                        m_mainService.DisplayToast(Constants.TitleConnection, Constants.TitleDisconnectedState, NotifType.NtProblem, ToastPos.Bottom);
                         return;
                     }
                     bool resultDialog = await m_mainService.DisplayConfirmDialogAsync(Constants.ClearDataTitle, Constants.ClearFolderMessage);
@@ -839,7 +927,7 @@ namespace Qualatra.ViewModels
                         }
                         // The toast style follows the operation's success flag, and its text lists
                         // every message in the result.
-                        m_mainService.DisplayToast(Constants.TitleFTP, resultOp.GetAllMessagesFormatted(), resultOp.Success ? NotifType.Success : NotifType.Fail, ToastPos.Bottom);
+                        m_mainService.DisplayToast(Constants.TitleFTP, resultOp.GetAllMessagesFormatted(), resultOp.Success ? NotifType.NtSuccess : NotifType.NtProblem, ToastPos.Bottom);
                     }
                 });
             }

@@ -36,7 +36,7 @@ namespace Qualatra.ViewModels
         /// The command is built lazily and cached, so bindings always get the same instance.
         /// </summary>
         public ICommand SelectEntityCommand => selectEntityCommand
-            ?? (selectEntityCommand = new DelegateCommand<object>(async id => await GoBack(id, P_CLOSE).ConfigureAwait(false)));
+            ?? (selectEntityCommand = new DelegateCommand<object>(async id => await GoBack(id).ConfigureAwait(false)));
 
         protected EntityFinderBase(IDependencyAg dependencyAg) : base(dependencyAg)
         {
@@ -67,6 +67,21 @@ namespace Qualatra.ViewModels
                 InitializePage();
                 return;
             }
+        }
+
+        /// <summary>
+        /// Goes back with the picked entity's id; the command parameter is the entity or its id.
+        /// </summary>
+        private Task<INavigationResult> GoBack(object item)
+            => NavigationService.GoBackAsync(new NavigationParameters { { Constants.SelectedEntityIdParam, item is TEntity entity ? entity.Id : item } });
+
+        /// <summary>
+        /// Opens the scanner when the camera is allowed; the code comes back as BarcodeParam.
+        /// </summary>
+        private async Task BarCodeScan()
+        {
+            if (await permissionService.CheckStatus(Constants.PermissionEnum.Camera) == Plugin.Permissions.Abstractions.PermissionStatus.Granted)
+                await NavigationService.NavigateAsync(Pages.PopScanPage);
         }
 
         void InitializePage()

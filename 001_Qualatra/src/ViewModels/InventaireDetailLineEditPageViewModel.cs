@@ -76,8 +76,8 @@ namespace Qualatra.ViewModels
                 // Lookup selections are resolved after the entity is set, because DefaultizeItems
                 // returns early while CurrentEntity is null.
                 DefaultizeItems();
-                // Average cost is shown only to users who pass the super-user access check.
-                IsDisplayPmp = userManager.CanAccess(Constants.SUPER_UTILISATEUR);
+                // Average cost is shown only to users with the show-PMP right.
+                IsDisplayPmp = userManager.CanAccess(Constants.PermShowPmp);
             }
         }
 
@@ -105,10 +105,10 @@ namespace Qualatra.ViewModels
 
         private void P_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only quantity and average cost feed the computed value; other property changes do
+            // Only quantity and price feed the computed value; other property changes do
             // not trigger a recompute.
             if (e.PropertyName == nameof(CurrentEntity.Qte) ||
-                e.PropertyName == nameof(CurrentEntity.PMP))
+                e.PropertyName == nameof(CurrentEntity.Prix))
             {
                 CurrentEntity.CalcValeur();
                 // Command availability is refreshed because the recomputed value may change what

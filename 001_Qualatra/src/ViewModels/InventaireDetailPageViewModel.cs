@@ -2,7 +2,6 @@ using DryIoc;
 using AutoMapper;
 using Qualatra.Core.Security;
 using Qualatra.Infrastructure.Interfaces;
-using Qualatra.Infrastructure.Interfaces.Scans;
 using Qualatra.Infrastructure.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -54,7 +53,9 @@ namespace Qualatra.ViewModels
 
         protected override string EditPageName => Pages.InventaireDetailLineEdit;
 
-        protected override SrcSynch DataToSynch => SrcSynch.Stk;
+        protected override string ShowPageName => Pages.InventaireDetailLineEdit;
+
+        protected override SrcSynch DataToSynch => SrcSynch.Invs;
 
         public string SearchProduitPlaceHolder { get => _searchProduitPlaceHolder; set => SetProperty(ref _searchProduitPlaceHolder, value); }
         public string Keyword
@@ -109,8 +110,8 @@ namespace Qualatra.ViewModels
 
         public override async void DisplayFilers()
         {
-            await NavigationService.NavigateAsync(Pages.DetInvFiltersPage,
-                             new NavigationParameters { { Filters.UiName, Filters } });
+            await NavigationService.NavigateAsync(Pages.FiltersPage,
+                             new NavigationParameters { { $"{FilterContext.DetInv}", Filters } });
         }
 
         protected void Items_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -157,7 +158,7 @@ namespace Qualatra.ViewModels
                 _notifUserService.DisplayToast(DataTitle, DataCannotBeNull);
                 return;
             }
-            IsDisplayPmp = _userManager.CanAccess(MQtyPmp, false);
+            IsDisplayPmp = _userManager.CanAccess(PermShowPmp, false);
 
             base.Initialize(parameters);
         }
@@ -251,9 +252,9 @@ namespace Qualatra.ViewModels
                     Load();
             }
 
-            // The filter page returns its filters under a key built from the inventory-detail
-            // filter context, so it has to match the key that the filter page uses.
-            var key = string.Format(FilterContext3, FilterContext.CFF_InventaireDetail);
+            // The filter page returns its filters under the inventory-detail filter context's
+            // name, the key that the filter page uses.
+            var key = $"{FilterContext.DetInv}";
             if (parameters.ContainsKey(key))
             {
                 Filters = (DetInvFilters)parameters[key];
@@ -283,7 +284,7 @@ namespace Qualatra.ViewModels
 
         #region QUICK ADD
         /// <summary>
-        /// opt is cast to QteOption. Any value other than AddByOne or Replace leaves res false, so
+        /// opt is cast to QteOption. Any value other than QoAdd or QoOverwrite leaves res false, so
         /// nothing is saved or reloaded.
         /// </summary>
         private void HandleAddProdAction(int id, int opt)
@@ -299,13 +300,13 @@ namespace Qualatra.ViewModels
             bool res = false;
             switch ((Core.Helpers.Constants.QteOption)opt)
             {
-                case Core.Helpers.Constants.QteOption.AddByOne:
+                case Core.Helpers.Constants.QteOption.QoAdd:
                     {
                         item.Qte += 1;
                         res = true;
                         break;
                     }
-                case Core.Helpers.Constants.QteOption.Replace:
+                case Core.Helpers.Constants.QteOption.QoOverwrite:
                     {
                         // Replace sets the counted quantity back to exactly one scan, not to a
                         // typed value.
@@ -397,12 +398,21 @@ namespace Qualatra.ViewModels
 
         public async void QuickAdd()
         {
-            await QuickAdd(m_SelectedProduitId);
+            // The keyword is looked up by code; several matches open the product finder, whose
+            // choice comes back as SelectedEntityIdParam.
+            var result = _produitDataService.FindOneByCodes(Keyword, out var produit, out _);
+            if (result.Success && produit != null)
+                await QuickAdd(produit.Id);
+            else if (result.MessagesContains(IdSearchMultipleItemsFound))
+                await NavigationService.NavigateAsync(Pages.ProduitFinderPage, new NavigationParameters { { FinderKeywordParam, Keyword } });
+            else
+                _notifUserService.DisplayToast(DataTitle, result.GetAllMessagesFormatted());
         }
 
         private async void AskAddProdOption()
         {
-            await PopupNavigation.Instance.PushAsync(new SelectProdAddOption(AppSettings.QteOptOnAddExistItem));
+            // The chosen option comes back as OptQteParam, handled in CollectData.
+            await NavigationService.NavigateAsync(Pages.PopQteOptionPage, new NavigationParameters { { DataParam, AppSettings.InvQteOption } });
         }
 
         private async void EditItem(InventaireDetail item)
@@ -416,7 +426,7 @@ namespace Qualatra.ViewModels
 
         private async void SelectProduit()
         {
-            await NavigationService.NavigateAsync(Pages.InventaireProduitsSelectPage);
+            await NavigationService.NavigateAsync(Pages.ProduitFinderPage);
         }
         DelegateCommand<object> _ChangeStateCommand;
         public DelegateCommand<object> ChangeStateCommand => _ChangeStateCommand ??= new(ChangeQteState);
@@ -455,15 +465,8 @@ namespace Qualatra.ViewModels
         {
             bool res = await ReadyToOpenScann();
             if (!res) { return; }
-            // Continuous mode opens its own camera page, and its results come back as navigation
-            // parameters. The single-scan handler calls QuickAdd(string) directly.
-            if (AppSettings.UseAutomaticScann)
-                await NavigationService.NavigateAsync(Pages.ScanContinuModeCameraPage);
-            else
-            {
-                var scannHandler = new MyScannHandler(QuickAdd);
-                await NavigationService.OpenScan(scannHandler);
-            }
+            // The scanned code comes back as BarcodeParam; CollectData passes it to QuickAdd.
+            await NavigationService.NavigateAsync(Pages.PopScanPage);
         }
         /// <summary>
         /// When no line is passed from the list row, the selected entity is used. If neither
@@ -495,7 +498,7 @@ namespace Qualatra.ViewModels
 
         private async void AskForImportParam()
         {
-            await NavigationService.NavigateAsync(Pages.ExcelSynchDataOptionsImportPage);
+            await NavigationService.NavigateAsync(Pages.PopInventaireImportParamsPage);
         }
         DelegateCommand<object> _ShowQtePadCommand;
         public DelegateCommand<object> ShowQtePadCommand => _ShowQtePadCommand ??= new(ShowQtePad);
@@ -503,7 +506,9 @@ namespace Qualatra.ViewModels
         {
             if (p is not InventaireDetail data)
                 return;
-            await PopupNavigation.Instance.PushAsync(new QtePad(data,m_acceptDecimalQte));
+            // The pad returns QteParam; CollectData applies it to this line.
+            m_selectedItemNeedUpdQteInDetail = data.Id;
+            await NavigationService.NavigateAsync(Pages.PopQtePad, new NavigationParameters { { QteParam, data.Qte } });
         }
         #endregion
         /// <summary>
@@ -533,12 +538,12 @@ namespace Qualatra.ViewModels
         }
 
         /// <summary>
-        /// Every new line added from this page goes through the licence check for the PDAI context.
+        /// Every new line added from this page goes through the licence check for the Inv context.
         /// A refusal shows a toast and adds nothing.
         /// </summary>
         private async Task<bool> HandleImportItemAsync(InventaireDetail item)
         {
-            var res = await _licenseManager.CanAccess(Constants.Context.PDAI);
+            var res = await _licenseManager.CanAccess(Constants.Context.Inv);
             if (!res.Success)
             {
                 NotifUserService.DisplayToast(LicenseTitle, res.GetAllMessagesFormatted());

@@ -20,7 +20,7 @@ namespace Qualatra.ViewModels
         protected override string AddPageName => Pages.InventaireEdit;
         protected override string EditPageName => Pages.InventaireEdit;
         protected override string ShowPageName => Pages.InventaireShowPage;
-        protected override Constants.SrcSynch DataToSynch => Constants.SrcSynch.Inventaires;
+        protected override Constants.SrcSynch DataToSynch => Constants.SrcSynch.Invs;
 
         public DelegateCommand<object> DisplayDetailInventaireCommand => _displayDetailInventaireCommand ?? (_displayDetailInventaireCommand = new DelegateCommand<object>(new Action<object>(async a
             =>
@@ -39,15 +39,15 @@ namespace Qualatra.ViewModels
             NavigationParameters parameters = new NavigationParameters
             {
                 {
-                  Constants.EntityId,
+                  Constants.IdParam,
                     id
                 }
             };
             INavigationParameters navigationParameters = parameters;
-            // Opens the edit page with the id; failures are handed to ManageNavigationResult.
-            INavigationResult navigationResult = await NavigationService.NavigateAsync(EditPageName, navigationParameters, new bool?(), new bool?(true));
+            // Opens the inventory's detail list with the id; a failure is shown as a toast.
+            INavigationResult navigationResult = await NavigationService.NavigateAsync(Pages.InventaireDetail, navigationParameters, new bool?(), new bool?(true));
             if (!navigationResult.Success)
-                await ManageNavigationResult(navigationResult);
+                NotifUserService.DisplayToast(Constants.ErrorDtTitle, navigationResult.Exception?.Message, Constants.NotifType.NtProblem);
             navigationResult = null;
             parameters = null;
         })));
@@ -70,7 +70,7 @@ namespace Qualatra.ViewModels
             NavigationParameters parameters = new NavigationParameters
             {
                 {
-                 Constants.EntityId,
+                 Constants.IdParam,
                     id
                 }
             };

@@ -17,7 +17,6 @@ namespace Qualatra.ViewModels
 	using Qualatra.Core.Helpers;
 	using Qualatra.Core.Services;
 	using Qualatra.Core.Services.Data;
-	using Qualatra.Core.Transitions;
 	using Qualatra.Infrastructure.Interfaces;
 	using Qualatra.Infrastructure.Validations;
 	using Qualatra.Infrastructure.ViewModels;

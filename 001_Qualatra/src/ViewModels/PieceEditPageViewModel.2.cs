@@ -13,7 +13,6 @@ using Qualatra.Core.Events;
 using Qualatra.Core.Extensions;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Services.Data;
-using Qualatra.Core.Services.Location;
 using Qualatra.Infrastructure.Interfaces;
 using Qualatra.Infrastructure.ViewModels;
 using Xamarin.Forms;
@@ -35,7 +34,7 @@ namespace Qualatra.ViewModels {
             // throws instead of showing a toast.
             if (parameters.ContainsKey(Constants.CloneIdParam)) {
                 if (parameters.ContainsKey(Constants.TiersIdParam))
-                    vv = nv.GetById<Tiers>((int)parameters[Constants.TiersIdParam]);
+                    _selectedTiers = _pieceDataService.GetById<Tiers>((int)parameters[Constants.TiersIdParam]);
                 else
                     throw new ArgumentNullException(Constants.DataMustBeGtZero);
 
@@ -65,7 +64,7 @@ namespace Qualatra.ViewModels {
                 if (!parameters.ContainsKey(Constants.TypeChrgParam)) {
 
                     if (parameters.ContainsKey(Constants.TiersIdParam))
-                        vv = nv.GetById<Tiers>((int)parameters[Constants.TiersIdParam]);
+                        _selectedTiers = _pieceDataService.GetById<Tiers>((int)parameters[Constants.TiersIdParam]);
                     else
                         throw new ArgumentNullException(Constants.DataMustBeGtZero);
 
@@ -94,47 +93,47 @@ namespace Qualatra.ViewModels {
             // For a plain create, a missing or non-positive type shows a toast and leaves
             // CurrentEntity unset rather than throwing.
             if (!parameters.ContainsKey(Constants.TypePieceParam)) {
-                cr.
-                    DisplayToast(Constants.DataTitle, Constants.DataCannotBeNull, Constants.NotifType.Error);
+                _notifUserService.
+                    DisplayToast(Constants.DataTitle, Constants.DataCannotBeNull, Constants.NotifType.NtProblem);
                 return;
             }
 
             vu = (int)parameters[Constants.TypePieceParam];
 
             if (vu <= 0) {
-                cr.DisplayToast(
+                _notifUserService.DisplayToast(
                     Constants.DataTitle,
                     Constants.DataMustBeGtZero,
-                    Constants.NotifType.Error);
+                    Constants.NotifType.NtProblem);
                 return;
             }
 
-            // The customer is optional here; SetTiers then receives whatever vv already holds.
+            // The customer is optional here; SetTiers then receives whatever _selectedTiers already holds.
             if (parameters.ContainsKey(Constants.TiersIdParam))
-                vv = nv.GetById<Tiers>((int)parameters[Constants.TiersIdParam]);
+                _selectedTiers = _pieceDataService.GetById<Tiers>((int)parameters[Constants.TiersIdParam]);
 
-            // The document must exist before selected products are added, since
-            // AddSelectedProduits works on the current document.
+            // The document must exist before selected products are added, since they are added to
+            // the current document.
             CreatePiece();
 
-            if (HasSelectedProduits())
-                AddSelectedProduits();
+            foreach (var produit in _pieceDataService.Get((Produit p) => p.IsSelected))
+                AddNewLineAndScan(CreatePieceDetailForProdId(produit.Id, produit.QaQte));
             #endregion
         }
 
         /// <summary>
-        /// A non-positive wi falls back to the first mode, so Modes must be filled first or First()
+        /// A non-positive _defaultModeId falls back to the first mode, so Modes must be filled first or First()
         /// throws. A mode id that is not in Modes gives SelectedIndex -1.
         /// </summary>
         private void CreatePiece() {
-            Mode mode = wi <= 0 ? Modes.First() : nv.GetById<Mode>(wi);
+            Mode mode = _defaultModeId <= 0 ? Modes.First() : _pieceDataService.GetById<Mode>(_defaultModeId);
             if (mode != null && mode.Id > 0)
                 SelectedIndex = Modes.IndexOf(Modes.FirstOrDefault(e => e.Id == mode.Id));
 
             var p = new Piece {
                 Date = DateTime.Today,
-                VendeurId = wk,
-                Type = nv.GetById<PieceType>(vu),
+                VendeurId = AppSettings.VendeurId,
+                Type = _pieceDataService.GetById<PieceType>(vu),
                 Details = new List<PieceDetail>(),
                 ModePaiement = mode,
             };
@@ -144,7 +143,7 @@ namespace Qualatra.ViewModels {
             CurrentEntity = p.AsTrackable();
             CurrentEntity.SetTauxTimbre(AppSettings.TauxTimbre);
             CurrentEntity.SetMaxTauxTimbre(AppSettings.MaxValueTimbre);
-            CurrentEntity.SetTiers(vv);
+            CurrentEntity.SetTiers(_selectedTiers);
             RaisePropertyChangedEvents();
         }
 
@@ -155,8 +154,8 @@ namespace Qualatra.ViewModels {
         private void CreateByBatch() {
             var p = new Piece {
                 Date = DateTime.Today,
-                VendeurId = wk,
-                Type = nv.GetById<PieceType>(vu),
+                VendeurId = AppSettings.VendeurId,
+                Type = _pieceDataService.GetById<PieceType>(vu),
                 IsChrgDechrg = true,
                 PieceOrigKey = 0,
                 IsSynchronized = default,
@@ -168,20 +167,20 @@ namespace Qualatra.ViewModels {
             CurrentEntity.SetMaxTauxTimbre(AppSettings.MaxValueTimbre);
             RaisePropertyChangedEvents();
 
-            // The loop stops at the first product when IsBarcodeRedirection is false, so no detail
-            // is added; the event below is still published.
-            foreach (var produit in nv.Get((Produit P) => P.IsSelected)) {
-                if (!IsBarcodeRedirection())
+            // The loop stops once the line cap is reached (LineCountNotExceed); the event below is
+            // still published.
+            foreach (var produit in _pieceDataService.Get((Produit P) => P.IsSelected)) {
+                if (!LineCountNotExceed())
                     break;
 
-                PieceDetail det = PieceDetailFromCmdDet(produit.Id, produit.QaQte);
+                PieceDetail det = CreatePieceDetailForProdId(produit.Id, produit.QaQte);
 
-                InternalDetailSave(det);
+                AddNewLineAndScan(det);
 
             }
             // Published even when no detail was added, so listeners must not assume the document
             // has lines.
-            hh.GetEvent<AfterPieceFastCreatedEvent>().Publish();
+            _eventAggregator.GetEvent<AfterPieceFastCreatedEvent>().Publish();
         }
 
         /// <summary>
@@ -190,8 +189,8 @@ namespace Qualatra.ViewModels {
         private void CreateChargeProd() {
             var p = new Piece {
                 Date = DateTime.Today,
-                VendeurId = wk,
-                Type = nv.GetById<PieceType>(vu),
+                VendeurId = AppSettings.VendeurId,
+                Type = _pieceDataService.GetById<PieceType>(vu),
                 IsChrgDechrg = true,
                 PieceOrigKey = 0,
                 IsSynchronized = default,
@@ -205,8 +204,8 @@ namespace Qualatra.ViewModels {
         }
 
         public ObservableCollection<Mode> Modes {
-            get => ib;
-            set => SetProperty(ref ib, value);
+            get => _modes;
+            set => SetProperty(ref _modes, value);
         }
 
         /// <summary>
@@ -221,29 +220,29 @@ namespace Qualatra.ViewModels {
 
         private void ClonerPiece(int id) {
             if (id <= 0) {
-                cr.DisplayToast(
+                _notifUserService.DisplayToast(
                     Constants.DataTitle,
                     Constants.DataMustBeGtZero,
-                    Constants.NotifType.Error);
+                    Constants.NotifType.NtProblem);
                 return;
             }
 
-            var p = nv.GetPieceWithRelatedEntities(id);
+            var p = _pieceDataService.GetPieceWithRelatedEntities(id);
             if (p == null) {
-                cr.DisplayToast(
+                _notifUserService.DisplayToast(
                     Constants.DataTitle,
                     Constants.DataCannotBeNull,
-                    Constants.NotifType.Error);
+                    Constants.NotifType.NtProblem);
                 return;
             }
 
             // Assumes the source has a payment mode; a null ModePaiement or an unknown id throws
             // here.
-            var mode = nv.GetById<Mode>(p.ModePaiement.Id);
+            var mode = _pieceDataService.GetById<Mode>(p.ModePaiement.Id);
             SelectedIndex = Modes.IndexOf(Modes.FirstOrDefault(e => e.Id == mode.Id));
             var piece = new Piece() {
                 Date = p.Date,
-                VendeurId = wk,
+                VendeurId = AppSettings.VendeurId,
                 Type = p.Type,
                 ModePaiement = mode,
                 Details = new List<PieceDetail>(),
@@ -251,7 +250,7 @@ namespace Qualatra.ViewModels {
             CurrentEntity = piece.AsTrackable();
             CurrentEntity.SetTauxTimbre(AppSettings.TauxTimbre);
             CurrentEntity.SetMaxTauxTimbre(AppSettings.MaxValueTimbre);
-            CurrentEntity.SetTiers(vv);
+            CurrentEntity.SetTiers(_selectedTiers);
             // Detail objects are added from the source document as they are, not built anew;
             // totals are computed only after all of them are in.
             p.Details.ForEach(e => CurrentEntity.Details.Add(e));
@@ -270,17 +269,17 @@ namespace Qualatra.ViewModels {
         private void CreateFromOrdinaryCmd(int id) {
             if (id <= 0)
                 return;
-            var p = nv.GetPieceWithRelatedEntities(id);
+            var p = _pieceDataService.GetPieceWithRelatedEntities(id);
             if (p == null)
                 return;
-            var mode = nv.GetById<Mode>(p.ModePaiement.Id);
+            var mode = _pieceDataService.GetById<Mode>(p.ModePaiement.Id);
             SelectedIndex = Modes.IndexOf(Modes.FirstOrDefault(e => e.Id == mode.Id));
             // The new document always gets type id 6 whatever the source type was; the customer
-            // comes from the source, not from vv.
+            // comes from the source, not from _selectedTiers.
             var piece = new Piece() {
                 Date = p.Date,
-                VendeurId = wk,
-                Type = nv.GetById<PieceType>(6),
+                VendeurId = AppSettings.VendeurId,
+                Type = _pieceDataService.GetById<PieceType>(6),
                 ModePaiement = mode,
                 Details = new List<PieceDetail>(),
             };
@@ -303,62 +302,62 @@ namespace Qualatra.ViewModels {
         private void FillPieceForCreateNew() {
             // Unlike CreatePiece, the mode is looked up in the cached AuxHelpers.Modes list
             // instead of the data service.
-            Mode mode = wi <= 0 ? Modes.First() : AuxHelpers.Modes.FirstOrDefault(a => a.Id == wi);
+            Mode mode = _defaultModeId <= 0 ? Modes.First() : AuxHelpers.Modes.FirstOrDefault(a => a.Id == _defaultModeId);
             if (mode != null && mode.Id > 0)
                 SelectedIndex = Modes.IndexOf(Modes.FirstOrDefault(e => e.Id == mode.Id));
 
             CurrentEntity = new Piece() {
                 Date = DateTime.Today,
-                VendeurId = wk,
-                Type = nv.GetById<PieceType>(vu),
+                VendeurId = AppSettings.VendeurId,
+                Type = _pieceDataService.GetById<PieceType>(vu),
                 ModePaiement = mode,
                 Details = new List<PieceDetail>(),
             }.AsTrackable();
             CurrentEntity.SetTauxTimbre(AppSettings.TauxTimbre);
             CurrentEntity.SetMaxTauxTimbre(AppSettings.MaxValueTimbre);
-            CurrentEntity.SetTiers(vv);
+            CurrentEntity.SetTiers(_selectedTiers);
             RaisePropertyChangedEvents();
 
-            // Same stop rule as in CreateByBatch: selected products are added only while
-            // IsBarcodeRedirection is true.
-            foreach (var produit in nv.Get((Produit P) => P.IsSelected)) {
-                if (!IsBarcodeRedirection())
+            // Same stop rule as in CreateByBatch: selected products are added only while the
+            // line cap is not reached.
+            foreach (var produit in _pieceDataService.Get((Produit P) => P.IsSelected)) {
+                if (!LineCountNotExceed())
                     break;
 
-                PieceDetail det = PieceDetailFromCmdDet(produit.Id, produit.QaQte);
+                PieceDetail det = CreatePieceDetailForProdId(produit.Id, produit.QaQte);
 
-                InternalDetailSave(det);
+                AddNewLineAndScan(det);
 
             }
-            hh.GetEvent<AfterPieceFastCreatedEvent>().Publish();
+            _eventAggregator.GetEvent<AfterPieceFastCreatedEvent>().Publish();
         }
 
         //Create from pieceId
         private void CreateFromPiece(int pieceId) {
             if (pieceId <= 0) {
-                cr.DisplayToast(
+                _notifUserService.DisplayToast(
                     Constants.DataTitle,
                     Constants.DataMustBeGtZero,
-                    Constants.NotifType.Error);
+                    Constants.NotifType.NtProblem);
                 return;
             }
 
-            var p = nv.GetPieceWithRelatedEntities(pieceId);
+            var p = _pieceDataService.GetPieceWithRelatedEntities(pieceId);
             if (p == null) {
-                cr.DisplayToast(
+                _notifUserService.DisplayToast(
                     Constants.DataTitle,
                     Constants.DataCannotBeNull,
-                    Constants.NotifType.Error);
+                    Constants.NotifType.NtProblem);
                 return;
             }
 
-            var mode = nv.GetById<Mode>(p.ModePaiement.Id);
+            var mode = _pieceDataService.GetById<Mode>(p.ModePaiement.Id);
             SelectedIndex = Modes.IndexOf(Modes.FirstOrDefault(e => e.Id == mode.Id));
             // CmdId keeps the source document id; this is the only create path that records it.
             var piece = new Piece() {
                 Date = p.Date,
-                VendeurId = wk,
-                Type = nv.GetById<PieceType>(6),
+                VendeurId = AppSettings.VendeurId,
+                Type = _pieceDataService.GetById<PieceType>(6),
                 ModePaiement = mode,
                 Details = new List<PieceDetail>(),
                 CmdId = pieceId
@@ -377,16 +376,16 @@ namespace Qualatra.ViewModels {
         /// Editing keeps the loaded document but takes over the current seller id.
         /// </summary>
         private void LoadPiece(int id) {
-            var piece = nv.GetPieceWithRelatedEntities(id);
+            var piece = _pieceDataService.GetPieceWithRelatedEntities(id);
             if (piece == null) {
-                cr.DisplayToast(
+                _notifUserService.DisplayToast(
                     Constants.DataTitle,
                     Constants.DataCannotBeNull,
-                    Constants.NotifType.Error);
+                    Constants.NotifType.NtProblem);
                 return;
             }
 
-            piece.VendeurId = wk;
+            piece.VendeurId = AppSettings.VendeurId;
 
             // Load documents carry no payment mode: the picker is reset to the first entry and any
             // stored mode is dropped. Any other document must have a mode, or this throws.
@@ -398,7 +397,7 @@ namespace Qualatra.ViewModels {
                 if (piece.ModePaiement == null || piece.ModePaiement.Id <= 0)
                     throw new Exception(Constants.DataCannotBeNull);
 
-                var mode = nv.GetById<Mode>(piece.ModePaiement.Id);
+                var mode = _pieceDataService.GetById<Mode>(piece.ModePaiement.Id);
                 SelectedIndex = Modes.IndexOf(Modes.FirstOrDefault(e => e.Id == piece.ModePaiement.Id));
                 piece.ModePaiement = mode;
             }
@@ -414,10 +413,10 @@ namespace Qualatra.ViewModels {
         /// so one handler is attached per document.
         /// </summary>
         private void RaisePropertyChangedEvents() {
-            CurrentEntity.PropertyChanged += PieceEditPageViewModel_PropertyChanged;
+            CurrentEntity.PropertyChanged += OnEntityPropertyChanged;
         }
 
-        private void PieceEditPageViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e) {
+        private void OnEntityPropertyChanged(object sender, PropertyChangedEventArgs e) {
             // A change of payment mode can change the totals, so they are recomputed before the
             // commands are refreshed.
             if (e.PropertyName == nameof(CurrentEntity.ModePaiement))

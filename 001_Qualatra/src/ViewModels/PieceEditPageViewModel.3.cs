@@ -87,17 +87,17 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         {
             // With a pack definition present and the pack flag set, the incoming value is a pack
             // count and SetQteColis derives units; otherwise it is taken as units directly.
-            if (wy!.Colisage != null! && we)
+            if (_editedDetail!.Colisage != null! && _useQteColisIfProduitGereParColis)
             {
-                wy.QteColis = (double)parameters[Cte.QteParam];
+                _editedDetail.QteColis = (double)parameters[Cte.QteParam];
 
-                wy.SetQteColis(usePrc);
+                _editedDetail.SetQteColis(usePrc);
             }
             else
             {
-                wy!.Qte = (double)parameters[Cte.QteParam];
+                _editedDetail!.Qte = (double)parameters[Cte.QteParam];
 
-                wy.SetQte(usePrc);
+                _editedDetail.SetQte(usePrc);
             }
 
             // Totals are recalculated after every line change because line setters only recompute
@@ -112,10 +112,10 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
             if (entityData == null!)
             {
-                cr.DisplayToast(
+                _notifUserService.DisplayToast(
                     Cte.DataTitle,
                     Cte.DataCannotBeNull,
-                    NotifType.Error,
+                    NotifType.NtProblem,
                     ToastPos.Top);
                 return;
             }
@@ -128,9 +128,9 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
             {
                 // Mapping onto the existing instance keeps the same object in the Details list, so
                 // bindings to that line stay valid.
-                wd.Map(entityData, line);
+                _mapper.Map(entityData, line);
 
-                line.Calc();
+                line.Calc(CurrentEntity.Type.UsePvs);
                 CurrentEntity.CalcTotals();
             }
             else
@@ -204,14 +204,14 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
     private void DisplayQtePadFor(PieceDetail line)
     {
-        SetSelectedLineForQtePad(line);
+        ExecEditQte(line);
     }
 
     private void SetSpecialPrice(PriceInfos priceInfo)
     {
-        wz!.TarifIdx = priceInfo.TarifIdx;
-        wz.PuHtInit = priceInfo.Price;
-        wz.SetPuHtInit();
+        _selectedDetail!.TarifIdx = priceInfo.TarifIdx;
+        _selectedDetail.PuHtInit = priceInfo.Price;
+        _selectedDetail.SetPuHtInit();
 
         CurrentEntity.CalcTotals();
     }
@@ -245,12 +245,12 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // Ids of zero or less are ignored, so a cancelled selection changes nothing.
         if (id <= 0) return;
 
-        switch (vt)
+        switch (_from)
         {
             case FindeFrom.FoTiers:
             {
-                var tiers = nv.GetById<Tiers>(id);
-                SetSelectedTiers(tiers);
+                var tiers = _pieceDataService.GetById<Tiers>(id);
+                GetTiersFromBdd(tiers);
                 break;
             }
             case FindeFrom.FoProduits:
@@ -265,7 +265,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // options were shown.
         if (tn <= 0)
         {
-            cr.DisplayToast(Cte.DataTitle, Cte.DataMustBeGtZero);
+            _notifUserService.DisplayToast(Cte.DataTitle, Cte.DataMustBeGtZero);
             return;
         }
 
@@ -280,9 +280,9 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // has its quantity raised by one.
         if (line != null!)
         {
-            if (!CurrentEntity.IsChrgDechrg && wf)
+            if (!CurrentEntity.IsChrgDechrg && _alwaysShowPieceDetailEditPage)
             {
-                EditDetailLine(line);
+                NavigateToLineEdit(line);
                 return;
             }
 
@@ -291,7 +291,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
                 // The product id is remembered so the option chosen on the next screen can be
                 // applied to this line.
                 tn = productId;
-                DisplayAddOptions();
+                _ = NavigationService.NavigateAsync(Pages.PopQteOptionPage, null, false, UseAnimation);
                 return;
             }
 
@@ -303,16 +303,16 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // id.
         var prod = line ?? CreatePieceDetailForProdId(productId);
 
-        if (prod == null!) throw new ArgumentNullException(Cte.ErrDetailProd);
+        if (prod == null!) throw new ArgumentNullException(Cte.DataCannotBeNull);
 
-        if (!CurrentEntity.IsChrgDechrg && wf)
+        if (!CurrentEntity.IsChrgDechrg && _alwaysShowPieceDetailEditPage)
         {
             // Both quantities are zeroed before opening the editor, so the user enters the
             // quantity instead of accepting the default of 1.
             prod.QteColis = 0;
             prod.Qte = 0;
 
-            EditDetailLine(prod);
+            NavigateToLineEdit(prod);
             return;
         }
 
@@ -333,7 +333,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // is accepted and the eleventh refused.
         if (CurrentEntity.Details.Count >= wm)
         {
-            cr.DisplayToast(Cte.AppNameTitle, Cte.MaxReached);
+            _notifUserService.DisplayToast(Cte.AppNameTitle, Cte.MaxReached);
             return false;
         }
 
@@ -344,17 +344,17 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
     {
         var usePrc = CurrentEntity != null! && CurrentEntity.Type.UsePvs && AppSettings.PromotionEnabled;
 
-        var prod = nv.GetById<Produit>(productId);
+        var prod = _pieceDataService.GetById<Produit>(productId);
 
         if (prod == null!)
         {
-            cr.DisplayToast(Cte.DataTitle, Cte.DataCannotBeNull);
+            _notifUserService.DisplayToast(Cte.DataTitle, Cte.DataCannotBeNull);
             return null;
         }
 
         // The price and its tariff index depend on both the customer and the document type, so the
         // same product can start at different prices.
-        var priceResult = nv.GetPrice(CurrentEntity!.Tiers, CurrentEntity.Type.Id, prod.Id);
+        var priceResult = _pieceDataService.GetPrice(CurrentEntity!.Tiers, CurrentEntity.Type.Id, prod.Id);
 
         var detail = new PieceDetail
         {
@@ -380,17 +380,17 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
             TarifIdx = priceResult.TarifIdx,
             PuHtInit = priceResult.Price,
-            Taxe = nv.GetById<Taxe>(prod.TaxeId),
+            Taxe = _pieceDataService.GetById<Taxe>(prod.TaxeId),
             PromoId = prod.PromoId
         };
 
         ProcessHistoPriceOnDetail(detail);
 
         // Only the first pack definition for the product's origin id is used when several exist.
-        var colis = nv.Get<Colisage>(w => w.ProduitOriginId == prod.OriginId).ToList()
+        var colis = _pieceDataService.Get<Colisage>(w => w.ProduitOriginId == prod.OriginId).ToList()
             .FirstOrDefault(w => w.ProduitOriginId == prod.OriginId);
 
-        if (colis != null! && we)
+        if (colis != null! && _useQteColisIfProduitGereParColis)
         {
             detail.Colisage = colis;
             // With a pack, qte counts packs; the default of 1 then means one pack, not one unit.
@@ -413,7 +413,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // setting is on.
         if (CurrentEntity.Type.Id is not (6 or 8 or 10 or 12) || !AppSettings.ShowHistoPrice) return;
 
-        var lk = nv.GetLastInfos(CurrentEntity.Tiers.OriginId, detail.ProduitOrigId);
+        var lk = _pieceDataService.GetLastInfos(CurrentEntity.Tiers.OriginId, detail.ProduitOrigId);
 
         // No earlier sale to this customer means the history fields keep their defaults.
         if (lk == null!) return;
@@ -427,13 +427,13 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
     {
         // The clone takes its price from the current customer and type, not the source line's
         // price, and is recalculated without promotion pricing.
-        var detail = wd.Map<PieceDetail, PieceDetail>(data);
+        var detail = _mapper.Map<PieceDetail, PieceDetail>(data);
 
-        var priceSettings = nv.GetPrice(CurrentEntity.Tiers, CurrentEntity.Type.Id, data.ProduitId);
+        var priceSettings = _pieceDataService.GetPrice(CurrentEntity.Tiers, CurrentEntity.Type.Id, data.ProduitId);
 
         detail.TarifIdx = priceSettings.TarifIdx;
         detail.PuHtInit = priceSettings.Price;
-        detail.SetQte();
+        detail.SetQte(false);
 
         return detail;
     }
@@ -448,7 +448,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
         // Increments by one pack when packs are enabled and defined for the line, otherwise by one
         // unit.
-        if (we && line.Colisage != null!)
+        if (_useQteColisIfProduitGereParColis && line.Colisage != null!)
         {
             line.QteColis += 1;
             line.SetQteColis(usePrc);
@@ -472,7 +472,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
         if (line == null!)
         {
-            cr.DisplayToast(Cte.DataTitle, Cte.DataCannotBeNull);
+            _notifUserService.DisplayToast(Cte.DataTitle, Cte.DataCannotBeNull);
             return;
         }
 
@@ -480,8 +480,8 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // recalculated.
         switch ((QteOption)option)
         {
-            case QteOption.Add:
-                if (we && line.Colisage != null!)
+            case QteOption.QoAdd:
+                if (_useQteColisIfProduitGereParColis && line.Colisage != null!)
                 {
                     line.QteColis += 1;
                     line.SetQteColis(usePrc);
@@ -494,9 +494,9 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
                 break;
 
-            case QteOption.Initialize:
+            case QteOption.QoOverwrite:
                 // Initialize resets to one pack when packs apply, otherwise to one unit.
-                if (we)
+                if (_useQteColisIfProduitGereParColis)
                 {
                     if (line.Colisage != null!)
                     {
@@ -529,15 +529,15 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // Empty or missing barcodes are ignored.
         if (!barcode.HasValue()) return;
 
-        switch (vz)
+        switch (_searchContext)
         {
             // A customer scan searches customers and returns without running the product search.
-            case SearchContext.Tiers:
+            case SearchContext.ScTiers:
                 KeywordTiers = barcode;
                 SearchTiersByKeyWordCommand();
                 return;
 
-            case SearchContext.Produit:
+            case SearchContext.ScProduit:
                 // Marks the keyword as coming from a barcode so ClearKeyword can empty it after
                 // the line is added.
                 wn = true;
@@ -545,7 +545,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
                 break;
 
             default:
-                cr.DisplayToast(Cte.DataTitle, Cte.InvalidSearhcContext);
+                _notifUserService.DisplayToast(Cte.DataTitle, Cte.InvalidSearhcContext);
                 return;
         }
 
@@ -559,10 +559,9 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
     private async void SearchTiersByKeyWordCommand()
     {
-        await Navigate(NavItem.Selection, new NavParams
+        await NavigationService.NavigateAsync(Pages.TiersFinderPage, new NavigationParameters
         {
-            {Cte.EntityPageNameParam, nameof(TiersFinderPage)},
-            {Cte.KeywordParam, KeywordTiers}
+            {Cte.FinderKeywordParam, KeywordTiers}
         });
     }
 
@@ -573,10 +572,9 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
     private async void SearchProductByKeyWordCommand()
     {
-        await Navigate(NavItem.Selection, new NavParams
+        await NavigationService.NavigateAsync(Pages.ProduitFinderPage, new NavigationParameters
         {
-            {Cte.EntityPageNameParam, nameof(ProductFinderPage)},
-            {Cte.KeywordParam, Keyword}
+            {Cte.FinderKeywordParam, Keyword}
         });
     }
 
@@ -588,7 +586,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
         if (CurrentEntity.Tiers == null!)
         {
-            cr.DisplayToast(Cte.DataTitle, Cte.ChooseTiers);
+            _notifUserService.DisplayToast(Cte.DataTitle, Cte.ChooseTiers);
             return false;
         }
 
@@ -597,22 +595,22 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
     public Mode SelectedMode
     {
-        get => ih;
-        set => SetProperty(ref ih, value);
+        get => _selectedMode;
+        set => SetProperty(ref _selectedMode, value);
     }
 
     public int SelectedIndex
     {
-        get => ie;
-        set => SetProperty(ref ie, value);
+        get => _selectedIndex;
+        set => SetProperty(ref _selectedIndex, value);
     }
 
     public DelegateCommand OpenTiersFinderCommand =>
-        wo ??= new DelegateCommand(OpenTiersFinder);
+        _searchTiersCommand ??= new DelegateCommand(GetFindTiers);
 
     public DelegateCommand OpenProduitFinderCommand =>
-        wp ??= new DelegateCommand(OpenProduitFinder);
+        _searchProduitCommand ??= new DelegateCommand(ClickFindProduit);
 
     public DelegateCommand BarcodeSearchCommand =>
-        sk ??= new DelegateCommand(ScanBarcodeCommand);
+        _scanCommand ??= new DelegateCommand(() => Scan(null));
 }

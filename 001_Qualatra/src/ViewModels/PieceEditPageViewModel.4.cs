@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Qualatra.Contracts.Validation;
 using Qualatra.Core.Entities;
 using Qualatra.Core.Entities.Extra;
 using Qualatra.Core.Extensions;
@@ -25,19 +24,19 @@ namespace Qualatra.ViewModels
 {
     public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
     {
-        public DelegateCommand BarcodeTiersSearchCommand => pp ??= new DelegateCommand(TiersBarSearch);
+        public DelegateCommand BarcodeTiersSearchCommand => pp ??= new DelegateCommand(() => Scan1(null));
 
-        public DelegateCommand<object> TakeOffDetailCommand => wq ??= new DelegateCommand<object>(TakeOffDetail);
+        public DelegateCommand<object> TakeOffDetailCommand => _takeOffDetailCommand ??= new DelegateCommand<object>(TakeOffDetail);
 
-        public DelegateCommand ClearDetailsCommand => wr ??= new DelegateCommand(ClearDetails);
+        public DelegateCommand ClearDetailsCommand => wr ??= new DelegateCommand(() => DeleteAll(null));
 
-        public DelegateCommand<object> EditLineCommand => ws ??= new DelegateCommand<object>(EditLine);
+        public DelegateCommand<object> EditLineCommand => _detailEditCommand ??= new DelegateCommand<object>(DetailEdit);
 
-        public DelegateCommand ValidateCommand => wt ??= new DelegateCommand(Validate);
+        public DelegateCommand ValidateCommand => _validateCommand ??= new DelegateCommand(Validate);
 
-        public DelegateCommand QuickAddProduitCommand => wu ??= new DelegateCommand(QuickAddProduit);
+        public DelegateCommand QuickAddProduitCommand => wu ??= new DelegateCommand(ExecFindProduit);
 
-        public DelegateCommand QuickSelectTiersCommand => wv ??= new DelegateCommand(QuickSelectTiers);
+        public DelegateCommand QuickSelectTiersCommand => wv ??= new DelegateCommand(ExecFindTiers);
 
         public DelegateCommand AutoFillCommand => ww ??= new DelegateCommand(() =>
         {
@@ -68,11 +67,11 @@ namespace Qualatra.ViewModels
         {
             bool pvsEnabled = CurrentEntity?.Type.UsePvs == true && AppSettings.PromotionEnabled;
 
-            var availableProducts = nv.Get<Produit>(x => x.Ordre > 0).OrderByDescending(x => x.Ordre).ToList();
+            var availableProducts = _pieceDataService.Get<Produit>(x => x.Ordre > 0).OrderByDescending(x => x.Ordre).ToList();
 
             if (!availableProducts.Any())
             {
-                cr.DisplayToast(Constants.DataTitle, Constants.NoProdToAdd);
+                _notifUserService.DisplayToast(Constants.DataTitle, Constants.NoProdToAdd);
                 return;
             }
 
@@ -80,17 +79,17 @@ namespace Qualatra.ViewModels
             {
                 var packId = 1;
 
-                PieceDetail newDet = EditDetail(prod.Id, packId);
+                PieceDetail newDet = CreatePieceDetailForProdId(prod.Id, packId);
 
                 var detail = CurrentEntity.Details.FirstOrDefault(x => x.ProduitId == prod.Id);
                 if (detail is null)
                 {
                     // This return only skips the current product inside ForEach. The loop carries
                     // on with the rest.
-                    if (!CanAddDetail())
+                    if (!LineCountNotExceed())
                         return;
 
-                    AddDetail(newDet);
+                    AddNewLineAndScan(newDet);
                 }
                 else
                 {
@@ -117,7 +116,7 @@ namespace Qualatra.ViewModels
             {
                 if (CurrentEntity.Type.IsSortie)
                 {
-                    var origin = nv.GetById<Produit>(detail.ProduitId);
+                    var origin = _pieceDataService.GetById<Produit>(detail.ProduitId);
 
                     if (origin.Qte < detail.Qte)
                     {
@@ -137,7 +136,7 @@ namespace Qualatra.ViewModels
             {
                 if (CurrentEntity.Type.IsEntree)
                 {
-                    var origin = nv.GetById<Produit>(detail.ProduitId);
+                    var origin = _pieceDataService.GetById<Produit>(detail.ProduitId);
 
                     if (origin.Qte < detail.Qte)
                     {
@@ -154,14 +153,14 @@ namespace Qualatra.ViewModels
 
             details.ChangedItems.ForEach(detail =>
             {
-                var origin = nv.GetById<Produit>(detail.ProduitId);
+                var origin = _pieceDataService.GetById<Produit>(detail.ProduitId);
                 var originalDetail = original.Details.FirstOrDefault(x => x.ProduitId == detail.ProduitId);
 
                 // A changed line with no saved counterpart or no product is reported and skipped.
                 // It adds nothing to the shortage list, so it does not block the result.
                 if (originalDetail is null || origin is null)
                 {
-                    cr.DisplayToast(Constants.DataTitle, Constants.DataCannotBeNull, Constants.NotifType.Error);
+                    _notifUserService.DisplayToast(Constants.DataTitle, Constants.DataCannotBeNull, Constants.NotifType.NtProblem);
                     return;
                 }
 
@@ -212,7 +211,7 @@ namespace Qualatra.ViewModels
                 }
                 else
                 {
-                    _ = cr.DisplayDialogAsync(Constants.DataTitle, $"{Constants.InsufficientStock}: {dispoList.Count}  {Constants.ProdsNotAvailable}");
+                    _ = _notifUserService.DisplayDialogAsync(Constants.DataTitle, $"{Constants.InsufficientStock}: {dispoList.Count}  {Constants.ProdsNotAvailable}");
                 }
 
                 return false;
@@ -228,45 +227,11 @@ namespace Qualatra.ViewModels
                 { Constants.EntityDataParam, detail },
                 { Constants.UsePvsParam, CurrentEntity.Type.UsePvs}
             };
-            NavigateToLineEditPage(navParams);
-        }
-
-        private async Task PromptForRemise()
-        {
-            // promp that the tiers is already been set, ask if still want add it
-            string result = await cr.DisplayPromptAsync(Constants.TiersTitle2, Constants.TiersDetectedRemise, Constants.Yes, Constants.No, "", 3, Keyboard.Chat);
-            if (result != Constants.Yes) return;
-
-            var remise = new Prism.Navigation.NavigationParameters { { Constants.EntityDataParam, CurrentEntity.Tiers.Remise } };
-            await NavigationService.NavigateAsync(Pages.RemisePage, remise);
-        }
-
-        private async Task PromptConfirmationForTiers()
-        {
-            // promp that the tiers is already been set, ask if still want add it
-            string result = await cr.DisplayPromptAsync(Constants.TiersTitle, Constants.TiersAlreadySet, Constants.Yes, Constants.No, Constants.TiersCode, 7, Keyboard.Chat);
-            // Any answer other than the Yes text stops here, so the blank check below only sees
-            // that text.
-            if (result != Constants.Yes) return;
-
-            // return if empty
-            if (string.IsNullOrWhiteSpace(result))
-                return;
-
-            // search tierce
-            var data = nv.Get<Tiers>(t => t.Code.Contains(result)).Select(t => new LookupItem { Id = t.Id, Label = t.Nom, SubLabel = t.Code ?? "" });
-            if (!data.Any())
-            {
-                cr.DisplayToast(Constants.TiersTitle, Constants.NoTiersFound);
-                return;
-            }
-
-            var navParams = new NavigationParameters { { Constants.EntityDataParams, data } };
-            await NavigationService.NavigateAsync(Pages.LookupPage, navParams);
+            ExecEditDetail(navParams);
         }
 
         /// <summary>
-        /// The command parameter carries the pack id as text, and anything that does not parse is
+        /// The command parameter carries the quantity as text, and anything that does not parse is
         /// ignored.
         /// </summary>
         private void SetQte(object param)
@@ -275,36 +240,14 @@ namespace Qualatra.ViewModels
 
             if (SelectedDetail is null) return;
 
-            SelectedDetail.SetQte(packId);
+            SelectedDetail.Qte = packId;
+            SelectedDetail.SetQte(CurrentEntity.Type.UsePvs && AppSettings.PromotionEnabled);
+            CurrentEntity.CalcTotals();
         }
 
-        public DelegateCommand<PieceDetail> ShowPriceListCommand => xa ??= new DelegateCommand<PieceDetail>(ShowPriceList);
+        public DelegateCommand<PieceDetail> ShowPriceListCommand => xa ??= new DelegateCommand<PieceDetail>(ShowProductPvs);
 
-        /// <summary>
-        /// async void, because it is the command handler itself. Navigation errors are not returned
-        /// to the caller.
-        /// </summary>
-        private async void ShowPriceList(PieceDetail arg)
-        {
-            var navParams = new NavigationParameters
-            {
-                { Constants.EntityDataParam, arg },
-                { Constants.TiersIdParam, CurrentEntity.TiersId }
-            };
-            await NavigationService.NavigateAsync(Pages.PiecePriceListPage, navParams, animated: UseAnimation);
-        }
-
-        public DelegateCommand ShowVersementCommand => xb ??= new DelegateCommand(ShowVersement);
-
-        private async void ShowVersement()
-        {
-            var navParams = new NavigationParameters
-            {
-                { Constants.EntityDataParam, CurrentEntity.Versements },
-                { Constants.TiersIdParam, CurrentEntity.TiersId }
-            };
-            await NavigationService.NavigateAsync(Pages.VersementPage, navParams, animated: UseAnimation);
-        }
+        public DelegateCommand ShowVersementCommand => xb ??= new DelegateCommand(ShowExtraInfos);
 
         /// <summary>
         /// Unhooks the entity handler so the page's view model is not kept alive by the entity

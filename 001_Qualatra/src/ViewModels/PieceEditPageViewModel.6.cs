@@ -14,14 +14,14 @@ namespace Qualatra.ViewModels
     {
         /// <summary>
         /// Opens the product finder, passing the typed keyword only when there is one, so the
-        /// finder starts empty otherwise. findFrom is set first so the result coming back from the
+        /// finder starts empty otherwise. _from is set first so the result coming back from the
         /// finder is applied as a product.
         /// </summary>
         private async void ClickFindProduit()
         {
-            if (CanEditPiece())
+            if (IsEditable())
             {
-                findFrom = FindeFrom.FoProduits;
+                _from = FindeFrom.FoProduits;
 
                 var navParams = new NavigationParameters();
                 if (Keyword.HasValue()) navParams.Add(Constants.FinderKeywordParam, Keyword);
@@ -32,28 +32,28 @@ namespace Qualatra.ViewModels
 
         private async void ExecFindProduit()
         {
-            // Lookup order is code first, then keyword if searchProduitByKeyword allows it. An
+            // Lookup order is code first, then keyword if _searckByKw allows it. An
             // empty keyword or a locked piece does nothing.
-            if (CanEditPiece() && Keyword.HasValue())
+            if (IsEditable() && Keyword.HasValue())
             {
-                var opRes = produitService.FindOneByCodes(Keyword, out var produit, out var produits);
+                var opRes = _produitDataService.FindOneByCodes(Keyword, out var produit, out var produits);
 
                 if (opRes.Success)
                 {
                     // A successful lookup must return the product. A null here is treated as a
                     // broken service result rather than "not found".
                     if (produit is null) throw new ArgumentNullException();
-                    SelectProduit(produit.Id);
+                    AddOrcreateDetailWithProductId(produit.Id);
                     return;
                 }
                 
-                // Several products share the code, so the user picks one. findFrom must be set
+                // Several products share the code, so the user picks one. _from must be set
                 // before navigating so the picker's result is routed to products.
                 if(opRes.MessagesContains(Constants.IdSearchMultipleItemsFound))
                 {
-                    findFrom = FindeFrom.FoProduits;
+                    _from = FindeFrom.FoProduits;
 
-                    var items = produits.Select(a => a.LookupItem()).ToList();
+                    var items = produits.Select(a => new LookupItem { Id = a.Id, Label = a.Designation, SubLabel = a.Code }).ToList();
 
                     var navParams = new NavigationParameters();
                     navParams.Add(Constants.ItemsParam, items);
@@ -63,33 +63,33 @@ namespace Qualatra.ViewModels
                 {
                     // Only a "no item found" result falls back to the keyword search. Any other
                     // failure shows the service messages as they are.
-                    if (searchProduitByKeyword)
+                    if (_searckByKw)
                     {
-                        opRes = produitService.FindOneByKeyword(Keyword, out produit, out produits);
+                        opRes = _produitDataService.FindOneByKeyword(Keyword, out produit, out produits);
 
                         if (opRes.Success)
                         {
                             if (produit is null) throw new ArgumentNullException();
-                            SelectProduit(produit.Id);
+                            AddOrcreateDetailWithProductId(produit.Id);
                             return;
                         }
 
                         if (opRes.MessagesContains(Constants.IdSearchMultipleItemsFound))
                         {
                             // Several keyword matches open the full finder or just warn, depending
-                            // on openFinderOnMultipleProduits. It returns early so the "not found"
+                            // on _dispAdvSrch. It returns early so the "not found"
                             // toast below is not also shown.
-                            if (openFinderOnMultipleProduits) ShowProduitFinder();
-                            else dialogService.DisplayToast(Constants.TitleSearchNoun, Constants.MultipleProduitsFound);
+                            if (_dispAdvSrch) ClickFindProduit();
+                            else _notifUserService.DisplayToast(Constants.TitleSearchNoun, Constants.MultipleProduitsFound);
                             return;
                         }
                     }
 
-                    dialogService.DisplayToast(Constants.TitleSearchNoun, Constants.ProduitNotFound);
+                    _notifUserService.DisplayToast(Constants.TitleSearchNoun, Constants.ProduitNotFound);
                 }
                 else
                 {
-                    dialogService.DisplayToast(Constants.TitleSearchNoun, opRes.GetAllMessagesFormatted());
+                    _notifUserService.DisplayToast(Constants.TitleSearchNoun, opRes.GetAllMessagesFormatted());
                 }
             }
         }
@@ -101,10 +101,10 @@ namespace Qualatra.ViewModels
             // pick one.
             if (CurrentEntity.IsChrgDechrg)
             {
-                var isAdmin = accessService.CanAccess("v.comptes.tiers.modifier");
+                var isAdmin = _userManagerService.CanAccess("v.comptes.tiers.modifier");
                 if (CurrentEntity.Tiers != null && CurrentEntity.Details.Any() && !isAdmin)
                 {
-                    await dialogService.DisplayDialogAsync(Constants.AccessDeniedTitle, Constants.ChangeTiersAccessDenied);
+                    await _notifUserService.DisplayDialogAsync(Constants.AccessDeniedTitle, Constants.ChangeTiersAccessDenied);
                     return;
                 }
             }
@@ -114,9 +114,9 @@ namespace Qualatra.ViewModels
 
         private async Task NavigateToTiersFinder()
         {
-            if (CanEditPiece())
+            if (IsEditable())
             {
-                findFrom = FindeFrom.FoTiers;
+                _from = FindeFrom.FoTiers;
 
                 var navParams = new NavigationParameters();
                 // The finder is limited to the tiers type that matches the piece type, and to the
@@ -130,7 +130,7 @@ namespace Qualatra.ViewModels
         }
 
         /// <summary>
-        /// This runs without a CanEditPiece check, unlike the product search. It also skips the
+        /// This runs without a IsEditable check, unlike the product search. It also skips the
         /// loaded-lines permission check done in GetFindTiers.
         /// </summary>
         private async void ExecFindTiers()
@@ -142,22 +142,22 @@ namespace Qualatra.ViewModels
                 // The same type and special-flag predicates apply to both the code search and the
                 // keyword search, because tiersSearchParams is reused.
                 tiersSearchParams.Predicates.Add(item => item.IsSpecial == CurrentEntity.Type.IsSpecial);
-                tiersSearchParams.Predicates.Add(item => item.Type == enumId);
+                tiersSearchParams.Predicates.Add(item => item.Type == (int)enumId);
 
-                var opRes = tiersService.FindOneByCodes(tiersSearchParams, out var tiers, out var tierss);
+                var opRes = _tiersDataService.FindOneByCodes(tiersSearchParams, out var tiers, out var tierss);
 
                 if (opRes.Success)
                 {
                     if (tiers is null) throw new ArgumentNullException();
-                    SelectTiers(tiers.Id);
+                    GetTiersFromBdd(tiers);
                     return;
                 }
 
                 if (opRes.MessagesContains(Constants.IdSearchMultipleItemsFound))
                 {
-                    findFrom = FindeFrom.FoTiers;
+                    _from = FindeFrom.FoTiers;
 
-                    var items = tierss.Select(a => a.LookupItem()).ToList();
+                    var items = tierss.Select(a => new LookupItem { Id = a.Id, Label = a.Nom, SubLabel = a.Code }).ToList();
 
                     var navParams = new NavigationParameters();
                     navParams.Add(Constants.ItemsParam, items);
@@ -165,35 +165,35 @@ namespace Qualatra.ViewModels
                 }
                 else if (opRes.MessagesContains(Constants.IdSearchNoItemFound))
                 {
-                    if (searchTiersByKeyword)
+                    if (_tiersSearckByKw)
                     {
-                        findFrom = FindeFrom.FoTiers;
+                        _from = FindeFrom.FoTiers;
 
-                        opRes = tiersService.FindOneByKeyword(tiersSearchParams, out tiers, out tierss);
+                        opRes = _tiersDataService.FindOneByKeyword(tiersSearchParams, out tiers, out tierss);
 
                         if (opRes.Success)
                         {
                             if (tiers is null) throw new ArgumentNullException();
-                            SelectTiers(tiers.Id);
+                            GetTiersFromBdd(tiers);
                             return;
                         }
 
                         if (opRes.MessagesContains(Constants.IdSearchMultipleItemsFound))
                         {
                             // Several keyword matches open the full finder or just warn, depending
-                            // on openFinderOnMultipleTiers. It returns early so only one toast is
+                            // on _tiersDispAdvSrch. It returns early so only one toast is
                             // shown.
-                            if (openFinderOnMultipleTiers) ShowTiersFinder();
-                            else dialogService.DisplayToast(Constants.TitleSearchNoun, Constants.MultipleTiersFound);
+                            if (_tiersDispAdvSrch) GetFindTiers();
+                            else _notifUserService.DisplayToast(Constants.TitleSearchNoun, Constants.MultipleTiersFound);
                             return;
                         }
                     }
 
-                    dialogService.DisplayToast(Constants.TitleSearchNoun, Constants.TiersNotFound);
+                    _notifUserService.DisplayToast(Constants.TitleSearchNoun, Constants.TiersNotFound);
                 }
                 else
                 {
-                    dialogService.DisplayToast(Constants.TitleSearchNoun, opRes.GetAllMessagesFormatted());
+                    _notifUserService.DisplayToast(Constants.TitleSearchNoun, opRes.GetAllMessagesFormatted());
                 }
             }
         }
@@ -204,13 +204,13 @@ namespace Qualatra.ViewModels
 
             // An explicit line argument wins over the selected line. If neither is given, the
             // previously edited line is reused.
-            if (param is PieceDetail detail) editedDetail = detail;
-            else if (SelectedDetail != null) editedDetail = SelectedDetail;
+            if (param is PieceDetail detail) _editedDetail = detail;
+            else if (SelectedDetail != null) _editedDetail = SelectedDetail;
 
             // Quantity is edited in packages only when the line has a packaging and package mode
             // is on. Otherwise the plain unit quantity is sent.
-            var isColis = editedDetail.Colisage != null && isColisMode; 
-            navParams.Add(Constants.QteParam, isColis ? editedDetail.QteColis : editedDetail.Qte);
+            var isColis = _editedDetail.Colisage != null && _useQteColisIfProduitGereParColis; 
+            navParams.Add(Constants.QteParam, isColis ? _editedDetail.QteColis : _editedDetail.Qte);
             if (isColis) navParams.Add(Constants.IsModeColisParam, true);
 
             await NavigationService.NavigateAsync(Pages.PopQtePad, navParams, false, UseAnimation);

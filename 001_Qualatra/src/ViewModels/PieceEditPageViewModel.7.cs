@@ -9,22 +9,17 @@ using Prism.Navigation.Xaml;
 using System;
 using System.Linq;
 using Qualatra.Core.Entities;
-using Qualatra.Core.Entities.Commerciale;
-using Qualatra.Core.Entities.Comptabilite;
-using Qualatra.Core.Entities.Enums;
 using Qualatra.Core.Entities.Extra;
-using Qualatra.Core.Entities.Produits;
 using Qualatra.Core.Events;
 using Qualatra.Core.Helpers;
 using Qualatra.Infrastructure.ViewModels;
-using Qualatra.ViewModels.Commons;
 
 namespace Qualatra.ViewModels
 {
     public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
     {
-        private const string PvsAccessRight = "";
-        private const string SavedEntityName = "";
+        private static readonly string PvsAccessRight = Constants.PermAllowModifyPrice;
+        private const string SavedEntityName = nameof(Piece);
 
         /// <summary>
         /// Opens the price options popup only when the document type uses them and the user has the
@@ -32,7 +27,7 @@ namespace Qualatra.ViewModels
         /// </summary>
         private async void ShowProductPvs(PieceDetail detail)
         {
-            if (detail == null || !CurrentEntity.Type.UsePvs || !_permissionService.CanAccess(PvsAccessRight, false))
+            if (detail == null || !CurrentEntity.Type.UsePvs || !_userManagerService.CanAccess(PvsAccessRight, false))
                 return;
 
             _selectedDetail = detail;
@@ -48,7 +43,7 @@ namespace Qualatra.ViewModels
             // Totals are shown with the customer's balance, so a customer must be chosen first.
             if (CurrentEntity?.Tiers == null)
             {
-                _dialogService.DisplayToast(Constants.PieceVersement, Constants.ChooseTiers, Constants.NotifType.Warning, Constants.ToastPos.Bottom, null);
+                _notifUserService.DisplayToast(Constants.PieceVersement, Constants.ChooseTiers, Constants.NotifType.Warning, Constants.ToastPos.Bottom, null);
                 return;
             }
 
@@ -78,32 +73,32 @@ namespace Qualatra.ViewModels
             if (!CurrentEntity.CastToIChangeTrackable().IsChanged)
             {
                 if (CurrentEntity.Id > 0)
-                    await CloseAsync();
+                    await NavigationService.GoBackAsync();
                 return;
             }
 
             // The customer balance check runs before confirmation, so the user is never asked to
             // confirm a save that would be refused.
-            var soldeResult = CheckTiersSolde();
+            var soldeResult = CheckSoldeMax();
             if (!soldeResult.Success)
             {
-                await _dialogService.DisplayDialogAsync(Constants.SoldeTiers, soldeResult.GetAllMessagesFormatted(), null);
+                await _notifUserService.DisplayDialogAsync(Constants.SoldeTiers, soldeResult.GetAllMessagesFormatted(), null);
                 return;
             }
 
-            if (!await ConfirmSaveAsync())
+            if (!await _notifUserService.DisplayConfirmDialogAsync(Constants.SaveData, Constants.miSave))
                 return;
 
             // Stock changes are prepared before saving but applied only after the piece saves, so
             // a failed save leaves stock untouched.
-            var updateStock = ShouldUpdateStock();
+            var updateStock = InvalidStockAvailability();
             if (updateStock)
                 PrepareStockChanges();
 
             var saveResult = SavePiece();
             if (!saveResult.Success)
             {
-                await _dialogService.DisplayDialogAsync(Constants.SaveData, saveResult.GetAllMessagesFormatted(), null);
+                await _notifUserService.DisplayDialogAsync(Constants.SaveData, saveResult.GetAllMessagesFormatted(), null);
                 return;
             }
 
@@ -118,17 +113,17 @@ namespace Qualatra.ViewModels
 
             // Accepting changes after a successful save resets IsChanged, so a second save request
             // just closes the page.
-            AcceptChanges();
+            CurrentEntity.CastToIChangeTrackable().AcceptChanges();
 
             // A piece with no customer skips the revisit update.
             if (CurrentEntity.Tiers != null)
-                _tiersService.UpdateRevisitInfos(CurrentEntity.Tiers.Id, CurrentEntity.ReVisit, CurrentEntity.Motif);
+                _tiersDataService.UpdateRevisitInfos(CurrentEntity.Tiers.Id, CurrentEntity.ReVisit, CurrentEntity.Motif);
 
             // The page closes before the toast and the saved event, so listeners refresh after
             // this page is gone.
-            await CloseAsync();
+            await NavigationService.GoBackAsync();
 
-            _dialogService.DisplayToast(Constants.Validation, saveResult.GetAllMessagesFormatted(), Constants.NotifType.Success, Constants.ToastPos.Bottom, null);
+            _notifUserService.DisplayToast(Constants.Validation, saveResult.GetAllMessagesFormatted(), Constants.NotifType.NtSuccess, Constants.ToastPos.Bottom, null);
             _eventAggregator.GetEvent<EntitySavedEvent>().Publish(SavedEntityName);
         }
 

@@ -16,22 +16,17 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Qualatra.Core.Entities;
 using Qualatra.Core.Entities.Extra;
-using Qualatra.Core.Enums;
 using Qualatra.Core.Events;
 using Qualatra.Core.Extensions;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;
-using Qualatra.Core.Messaging;
 using Qualatra.Core.Security;
 using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
-using Qualatra.Extensions;
 using Qualatra.Helpers;
 using Qualatra.Infrastructure.Extensions;
 using Qualatra.Infrastructure.Interfaces;
-using Qualatra.Infrastructure.Messaging;
 using Qualatra.Infrastructure.ViewModels;
-using Qualatra.Validation;
 
 namespace Qualatra.ViewModels
 {
@@ -63,7 +58,6 @@ namespace Qualatra.ViewModels
         Constants.SearchContext _searchContext;
         private string _keyword;
         private string _keywordTiers;
-        private readonly Dictionary<int, double> _backupProductWeights = new Dictionary<int, double>();
 
         private readonly bool _useQteColisIfProduitGereParColis;
         private readonly bool _alwaysShowPieceDetailEditPage;
@@ -78,7 +72,6 @@ namespace Qualatra.ViewModels
         private int _nbDetailsProcessed;
         private bool _pageInit;
         private ObservableCollection<Mode> _modes;
-        private readonly List<string> _onlineCheckForPaths;
         private bool _manualyEditMode;
         private Mode _selectedMode;
         private int _selectedIndex;
@@ -99,6 +92,17 @@ namespace Qualatra.ViewModels
         private PieceDetail _editedDetail;
         private DelegateCommand<PieceDetail> _removeDetailCommand;
         private DelegateCommand _refreshCommand;
+        // Fields named as the pieces (.2 to .5) use them.
+        private int vu;
+        private readonly List<string> wl = new List<string> { nameof(Piece.TotalHt), nameof(Piece.TotalTtc), nameof(Piece.Net) };
+        private bool wn;
+        private int tn;
+        private bool ph;
+        private readonly int wm = Constants.MaxDetInv;
+        private DelegateCommand pp, wr, wu, wv, ww, xb;
+        private DelegateCommand<object> wx;
+        private DelegateCommand<PieceDetail> xa;
+        private readonly Dictionary<int, double> _stockChanges = new Dictionary<int, double>();
         #endregion
 
         #region Ctor
@@ -128,15 +132,6 @@ namespace Qualatra.ViewModels
             _permissionService = dependencyAg.PermissionService;
             _validator = validator;
 
-            _onlineCheckForPaths = new List<string>()
-            {
-                PagePaths.PieceSearchPage,
-                PagePaths.PieceListPage,
-                PagePaths.CaisseListPage,
-                PagePaths.PieceSolListPage,
-                PagePaths.BonLivraisonPage,
-                PagePaths.EtatPesee,
-            };
             Modes = new ObservableCollection<Mode>();
 
             PropertyChanged += PieceEditPageViewModel_PropertyChanged;
@@ -178,132 +173,22 @@ namespace Qualatra.ViewModels
 
 
 
-        /// <summary>
-        /// Prepares CurrentEntity for editing and returns true once done. New pieces (id &lt;= 0)
-        /// first get an Id from CreatePieceTemplate. Existing charge/discharge pieces linked to an
-        /// order get their replaced details swapped in. _pageInit stays false until the very end,
-        /// so handlers that test it ignore the changes made during setup.
-        /// </summary>
-        private async Task<bool> InitPieceAsync()
-        {
-            // Weights are rebuilt from the current details below, so stale entries from an earlier
-            // load must go first; Dictionary.Add would throw on a repeated detail Id.
-            this._backupProductWeights.Clear();
-            _pageInit = false;
-            if (id <= 0)
-            {
-                CurrentEntity.Id = await _pieceDataService.CreatePieceTemplate(CurrentEntity);
-
-                // Init for a new Piece, so start recording whan a DetailsCollection changed.
-                IChangeTrackableCollection<PieceDetail> detailChangeTracking =
-                        CurrentEntity.Details.CastToIChangeTrackableCollection();
-                // Replays changes already recorded on the tracked collection through the same
-                // handlers used at run time, so a template built with details is counted like a
-                // hand-entered one.
-                detailChangeTracking.DeletedItems?.ForEach(OnDetailItemDeleted);
-                detailChangeTracking.AddedItems?.ForEach(OnDetailItemAdded);
-                Piece original = CurrentEntity.CastToIChangeTrackable().GetOriginal();
-                detailChangeTracking.ChangedItems?.ForEach(p => CurrentEntity.OnDetailItemChanged(p, original));
-
-            }
-            else if (CurrentEntity.CmdId > 0)
-            {
-                // Details whose DeletedId is set are replaced by the details of the pieces with
-                // those ids. The list is then re-sorted by Id and re-wrapped as a trackable
-                // collection, so tracking starts from the merged list.
-                if (CurrentEntity.IsChrgDechrg && CurrentEntity.CmdId > 0 &&
-                    CurrentEntity.Details != null && CurrentEntity.Details.Any(p => p.DeletedId > 0))
-                {
-                    List<int> deletedIds = CurrentEntity.Details.Where(p => p.DeletedId > 0).Select(p => p.DeletedId.Value).ToList();
-                    var result = await _pieceDataService.GetByIdsAsync(deletedIds, PieceExtraInfos.ForPieceList);
-
-                    // A detail with a null DeletedId is always kept; only the ones whose DeletedId
-                    // appears in deletedIds are dropped.
-                    CurrentEntity.Details = CurrentEntity.Details
-                        .Where(p => p.DeletedId == null || !deletedIds.Contains(p.DeletedId.Value))
-                        .Concat(result.Details)
-                        .OrderBy(p => p.Id)
-                        .ToChangeTrackableCollection();
-                }
-            }
-            if (CurrentEntity.Id > 0)
-            {
-                foreach (var detail in CurrentEntity.Details)
-                {
-                    detail.TiersId = CurrentEntity.TiersId;
-                    // Keeps each detail's ToOrderFin keyed by detail Id. Two details sharing an Id
-                    // would make Add throw.
-                    this._backupProductWeights.Add(detail.Id, detail.ToOrderFin);
-                    // ToOrderFinOld, ProduitSaved and UnitSaved record the loaded state, so later
-                    // edits can be compared with what was stored.
-                    detail.ToOrderFinOld = detail.ToOrderFin;
-                    detail.ProduitSaved = detail.Produit != null;
-                    detail.UnitSaved = detail.UnitMesure != null;
-                }
-                if (CurrentEntity is IChangeTrackable<Piece>)
-                {// Sinon pas besoin avec 'CurrentEntity.Details = cache Details + current'.
-                    Piece original = CurrentEntity.CastToIChangeTrackable().GetOriginal();
-                    // Only done when the entity is change-tracked. Clearing the original's details
-                    // makes every current detail count as a difference against it.
-                    original.ClearDetails();
-                    foreach (var detail in original.Details)
-                    {
-                        detail.TiersId = CurrentEntity.TiersId;
-                    }
-                }
-            }
-            else
-            {
-                IChangeTrackableCollection<PieceDetail> detailChangeTracking =
-                        CurrentEntity.Details.CastToIChangeTrackableCollection();
-                detailChangeTracking.DeletedItems?.ForEach(OnDetailItemDeleted);
-                detailChangeTracking.AddedItems?.ForEach(OnDetailItemAdded);
-                Piece original = CurrentEntity.CastToIChangeTrackable().GetOriginal();
-                detailChangeTracking.ChangedItems?.ForEach(p => CurrentEntity.OnDetailItemChanged(p, original));
-            }
-            // mustSetPiece is false here, so the static data is loaded without being assigned back
-            // onto the piece.
-            CurrentEntity.InitStaticDataIfNeeded(mustSetPiece: false);
-
-            Modes.Replace(CurrentEntity.Modes);
-            // With no mode matching _defaultModeId, SelectedMode becomes null and the payment mode
-            // handler leaves the piece unchanged.
-            SelectedMode = Modes.FirstOrDefault(m => m.Id == _defaultModeId);
-
-            Region = CurrentEntity.Region;
-
-            _pageInit = true;
-            return true;
-        }
-
         private void OnTiersChanged(Tiers tier)
         {
-            InitTiersarde(tier);
+            GetTiersFromBdd(tier);
         }
 
         /// <summary>
         /// Doit être dans cette page, car static pour l'instant.
         /// </summary>
-        private async void EnsureStaticsAreInitialized()
+        private void EnsureStaticsAreInitialized()
         {
-            OperationResult operationResult = await _pieceDataService.EnsureStaticsAreInitialized(isForEdit: true);
-            // On failure the piece is limited to the user's default type, that type's model, and
-            // the user's region.
-            if (!operationResult.Success) // HorsLigne => restreindre création au modèle et type manuel
-            {
-                CurrentEntity.Type = _userManagerService.User.GetDefaultType();
-                CurrentEntity.Modele = CurrentEntity.Type.Modele;
-                CurrentEntity.Region = _userManagerService.User.Region;
-                SelectedModele = CurrentEntity.Modele;
-                SelectedType = CurrentEntity.Type;
-                SelectedRegionId = CurrentEntity.Region.Id;
-                Region = CurrentEntity.Region;
-            }
+            AuxHelpers.InitAux(_pieceDataService);
         }
 
         protected async void TakeOffDetail(object arg)
         {
-            await NavigationService.NavigateAsync(PagePaths.PieceDetailEditPage, new NavigationParameters { { Constants.UsePvsParam, CurrentEntity.Type.UsePvs } });
+            await NavigationService.NavigateAsync(Pages.PieceDetailEditPage, new NavigationParameters { { Constants.UsePvsParam, CurrentEntity.Type.UsePvs } });
         }
 
         private void DetailEdit(object arg)
@@ -322,7 +207,7 @@ namespace Qualatra.ViewModels
 
         private async void GoAsyncTo(NavigationParameters navigationParameters)
         {
-            await this.NavigationService.NavigateAsync(PagePaths.PieceDetailEditPage, navigationParameters);
+            await this.NavigationService.NavigateAsync(Pages.PieceDetailEditPage, navigationParameters);
         }
 
         /// <summary>
@@ -337,28 +222,19 @@ namespace Qualatra.ViewModels
 
             // The order matters: rule validation first, then the balance limit, then the model
             // warning, and the save only if something changed.
-            ValidationResult valResult = await _validator.ValidateAndFakeRaiseEventsAsync(CurrentEntity);
+            ValidationResult valResult = await _validator.ValidateAsync(CurrentEntity);
             if (valResult.IsValid)
             {
                 OperationResults opRes = CheckSoldeMax();
                 if (opRes.Success)
                 {
-                    Modele piecesAttachableForModele= _userManagerService.User.OperateurInfo.ModelesPiecesAttachable.ToList().FirstOrDefault(m => m.Id == CurrentEntity.Modele.Id);
-                    // The warning only informs the user and never stops the save.
-                    if (piecesAttachableForModele != null && AppSettings.ShowWarningMessageModelAttachable && !IsSameSituationModule(CurrentEntity.Modele.Situation))
-                    {
-                        await _notifUserService.ShowWarningMessageDialogAsync(Constants.PieceNotAttachedWarning);
-                    }
-
                     // With nothing modified the piece is left as is and only the busy flag is
                     // cleared.
-                    if (CheckIsModified())
+                    if (CurrentEntity.CastToIChangeTrackable().IsChanged)
                     {// Sinon 'ReadOnly'
-                        SetSyncPath();
-
-                        Piece toSave = CurrentEntity.CastToIChangeTrackable().GetCurrent();
-
-                        await SaveReducedCommandsAsync(toSave);
+                        bool updateStock = InvalidStockAvailability();
+                        if (updateStock)
+                            PrepareStockChanges();
 
                         // SavePiece runs off the UI thread. IsBusy is cleared before the result
                         // messages are awaited, so the dialogs do not hold the lock.
@@ -366,15 +242,17 @@ namespace Qualatra.ViewModels
                         IsBusy = false;
                         if (operationResults.Success)
                         {
-                            await ShowMessageAsync("succès", string.Join(Environment.NewLine, operationResults.Messages));
-                            // The daily figures are recomputed only after a successful save, for
-                            // the piece's date.
-                            await _situationService.DailyCalc(_userManagerService.User.OperateurInfo.Id, CurrentEntity.PDate);
-                            await _notifUserService.ShowSnackBarMessageAsync("Opération validée avec succès.");
+                            if (updateStock && _stockChanges.Any())
+                                _stockService.UpdateStock(_stockChanges);
+                            await _notifUserService.DisplayDialogAsync("succès", operationResults.GetAllMessagesFormatted());
+                            // The customer's balance is recomputed only after a successful save.
+                            CalcSituation();
+                            _eventAggregator.GetEvent<EntitySavedEvent>().Publish(SavedEntityName);
+                            _notifUserService.DisplayToast(Constants.Validation, "Opération validée avec succès.", Constants.NotifType.NtSuccess);
                         }
                         else
                         {
-                            await _notifUserService.ShowErrorMessageDialogAsync("Validation d'une pièce", string.Join(Environment.NewLine, operationResults.Messages));
+                            await _notifUserService.DisplayDialogAsync("Validation d'une pièce", operationResults.GetAllMessagesFormatted());
                         }
                     }
                     else
@@ -384,7 +262,7 @@ namespace Qualatra.ViewModels
                 }
                 else
                 {
-                    RaiseFailEvent(opRes.JoinMessages());
+                    await _notifUserService.DisplayDialogAsync(Constants.Validation, opRes.GetAllMessagesFormatted());
                     IsBusy = false;
                 }
             }
@@ -393,7 +271,7 @@ namespace Qualatra.ViewModels
                 var opRes = new OperationResults();
                 opRes.Success = false;
                 opRes.AddMessage(valResult.ToString());
-                RaiseFailEvent(opRes.GetMessagesAsString());
+                await _notifUserService.DisplayDialogAsync(Constants.Validation, opRes.GetAllMessagesFormatted());
                 IsBusy = false;
             }
         }
@@ -489,24 +367,10 @@ namespace Qualatra.ViewModels
             return false;
         }
 
-        private async Task ShowStockWarning()
-        {
-            _notifUserService.NotifyUserAsync(Constants.StockManagementNotActivated, Constants.RequestStockManagementActivationForStockRelatedOperations, Constants.TitreStockManagementDisabled);
-        }
-
         /// <summary>
-        /// Rebuilds the weight map from pending additions only. DeletedItems removes from a map
-        /// that was just cleared, so only AddedItems ends up filling it.
+        /// A sent piece is read-only.
         /// </summary>
-        private void SetModifiedDetails()
-        {
-            _backupProductWeights.Clear();
-            IChangeTrackableCollection<PieceDetail> detailTracking = CurrentEntity.Details.CastToIChangeTrackableCollection();
-            detailTracking.DeletedItems.ForEach(p => _backupProductWeights.Remove(p.Id));
-            detailTracking.AddedItems.ForEach(p => _backupProductWeights.Add(p.Id, p.ToOrderFin));
-            Piece original = CurrentEntity.CastToIChangeTrackable().GetOriginal();
-            detailTracking.ChangedItems.ForEach(p => CurrentEntity.OnDetailItemChanged(p, original));
-        }
+        private bool IsEditable() => CurrentEntity != null && !CurrentEntity.IsSent;
 
         /// <summary>
         /// Runs on a worker thread. A failed Update or an Add that returns Id &lt;= 0 sets Success
@@ -610,61 +474,60 @@ namespace Qualatra.ViewModels
             base.Initialize(parameters);
 
             bool newPiece;
-            // The out variable id shadows the field id. The field is not assigned here; the local
-            // value goes into the new Piece.
-            newPiece = parameters.TryGetValue(nameof(Piece), out int id) ||
-                        parameters.TryGetValue(Constants.ParamsPieceId, out id);
+            // An IdParam opens the stored piece; without one LoadParam builds a new piece from the
+            // other parameters.
+            newPiece = !parameters.TryGetValue(Constants.IdParam, out int id);
+            ph = await _licenseManager.IsLicValid();
 
-            _manualyEditMode = parameters.TryGetValue(Constants.ManualyEditModeParam, out bool manualyEditMode) && manualyEditMode;
-
-            {
-                // This block reads CurrentEntity before it is created further down, so its
-                // Details[0] needs an existing entity that has at least one detail.
-                if (parameters.TryGetValue(Constants.ParamsPieceValues, out Dictionary<string, string> prParams))
-                {
-                    CurrentEntity.Produit = prParams.ContainsKey(nameof(CurrentEntity.Produit)) ?
-                        prParams[nameof(CurrentEntity.Produit)].DecodeFromUrl().Deserialize<Produit>() : CurrentEntity.Produit;
-
-                    CurrentEntity.UnitMesure = prParams.ContainsKey(nameof(CurrentEntity.UnitMesure)) ?
-                        prParams[nameof(CurrentEntity.UnitMesure)].DecodeFromUrl().Deserialize<UnitMesure>() : CurrentEntity.UnitMesure;
-                }
-
-                if (parameters.TryGetValue(Constants.ParamsPieceDetailValues, out prParams))
-                {
-                    CurrentEntity.Details[0].UnitMesure = prParams.ContainsKey(nameof(CurrentEntity.Details[0].UnitMesure)) ?
-                        prParams[nameof(CurrentEntity.Details[0].UnitMesure)].DecodeFromUrl().Deserialize<UnitMesure>() : CurrentEntity.Details[0].UnitMesure;
-                }
-            }
-
-            // Creates a new entity on every Initialize. Anything set on the previous CurrentEntity
-            // above is replaced.
-            CurrentEntity = new Piece
-            {
-                Id = id,
-                Type = _userManagerService.User.GetDefaultType(),
-                Region = _userManagerService.User.Region,
-                PDate = DateTime.Now,
-                CreatedAt = DateTime.Now,
-                ModifiedAt = DateTime.Now,
-                CreatedBy = _userManagerService.User.Name,
-                ModifiedBy = _userManagerService.User.Name,
-                Details = new List<PieceDetail>().ToChangeTrackableCollection()
-            };
+            // Statics and modes are loaded first: the builders take the payment mode from Modes.
+            EnsureStaticsAreInitialized();
+            LoadModes();
+            if (newPiece)
+                LoadParam(parameters);
+            else
+                LoadPiece(id);
+            if (CurrentEntity == null)
+                return;
+            SetTitle();
 
             InitGpsLocation(CurrentEntity);
 
-            if (newPiece)
+            if (newPiece && _alwaysShowPieceDetailEditPage)
             {
-                ((INotifyPropertyChanged)CurrentEntity.Details).PropertyChanged += Details_CollectionChanged;
-                if (_alwaysShowPieceDetailEditPage)
-                {
-                    TakeOffDetail(default);
-                }
+                TakeOffDetail(default);
             }
-            // Both calls are fire-and-forget, so Initialize returns before the statics and modes
-            // are loaded.
-            EnsureStaticsAreInitialized();
-            InitModeAsync();
+        }
+
+        /// <summary>
+        /// Stamps the piece with the device position when the settings ask for it for this kind
+        /// of piece; no position leaves it unstamped.
+        /// </summary>
+        private async void InitGpsLocation(Piece piece)
+        {
+            if (!(piece.Type.IsStock ? AppSettings.PieceStockSaveCurrentLocation : AppSettings.PieceNonStockSaveCurrentLocation))
+                return;
+            var position = await _locationService.GetCurrentLocation();
+            if (position.Data is Plugin.Geolocator.Abstractions.Position location)
+            {
+                piece.Latitude = location.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                piece.Longitude = location.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            }
+        }
+
+        /// <summary>
+        /// Fills _stockChanges from the tracked lines: new lines, removed lines (their whole
+        /// quantity reversed) and the quantity change of edited lines.
+        /// </summary>
+        private void PrepareStockChanges()
+        {
+            _stockChanges.Clear();
+            var details = CurrentEntity.Details.CastToIChangeTrackableCollection();
+            details.AddedItems.ForEach(addsubt);
+            foreach (var detail in details.DeletedItems)
+                _stockChanges[detail.ProduitId] = _stockChanges.GetValueOrDefault(detail.ProduitId)
+                    + (CurrentEntity.Type.IsSortie ? detail.Qte : 0) - (CurrentEntity.Type.IsEntree ? detail.Qte : 0);
+            var original = CurrentEntity.CastToIChangeTrackable().GetOriginal();
+            details.ChangedItems.ForEach(detail => substadd(detail, original));
         }
     }
 }

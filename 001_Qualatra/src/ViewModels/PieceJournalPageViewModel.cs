@@ -34,6 +34,7 @@ namespace Qualatra.ViewModels
         private DelegateCommand<object> clonePieceCommand;
         private Piece currentPiece;
         private DelegateCommand<object> transformToBlCommand;
+        private int ItemSelected;
         protected override string AddPageName => Pages.PieceEditPage;
 
         protected override string EditPageName => Pages.PieceEditPage;
@@ -46,7 +47,7 @@ namespace Qualatra.ViewModels
             set => SetProperty(ref filters, value);
         }
 
-        protected override Constants.SrcSynch DataToSynch => Constants.SrcSynch.Pieces;
+        protected override Constants.SrcSynch DataToSynch => Constants.SrcSynch.Piece;
 
         public PieceJournalPageViewModel(
                                          IDependencyAg dependencyAg,
@@ -83,31 +84,8 @@ namespace Qualatra.ViewModels
         public DelegateCommand AskForPieceTypeCommand
             => askForPieceTypeCommand ?? (askForPieceTypeCommand = new DelegateCommand(async () =>
             {
-                var p = new NavParams()
-                {
-                    { Constants.SrcParam, Constants.HomeParameter}
-                };
-
-                var dialogParams = new NavParams
-                {
-                    { Constants.NavParams, p},
-                    { Constants.DialogTypeParams, Constants.PieceListViewPage},
-                    { Constants.TitleParams, Constants.NewPieceTitle},
-                    { Constants.CustomPopupPage, Constants.PopupFullListPage }
-                };
-
-                var result = await NavService.Navigate(Pages.PleaseWaitDialog, dialogParams, useModalNavigation: true);
-
-                if (result.Success)
-                {
-                    // A zero, negative or null operation code keeps the previously chosen piece
-                    // type, but the list is still refreshed.
-                    if (result.OperationCode > 0)
-                    {
-                        pieceTypeId = result.OperationCode.Value;
-                    }
-                    this.Refresh();
-                }
+                // The chosen type comes back as PieceTypeId, handled in CollectData.
+                await NavigationService.NavigateAsync(Pages.PopTypePieceOptions, null, false, UseAnimation);
             }));
 
         private void ReloadList()
@@ -128,7 +106,7 @@ namespace Qualatra.ViewModels
         {
             // The license is checked before the target piece is resolved, so a denied license
             // shows a toast and nothing opens.
-            var r = await licenseManager.CanAccess(Constants.Context.New_Piece);
+            var r = await licenseManager.CanAccess(Constants.Context.Piece);
             if (!r.Success)
             {
                 NotifUserService.DisplayToast(Constants.LicenseTitle, r.GetAllMessagesFormatted());
@@ -154,12 +132,12 @@ namespace Qualatra.ViewModels
 
         private async void OpenCloneEditor()
         {
-            var parameters = new NavParams()
+            var parameters = new NavigationParameters()
             {
-                { Constants.DataParams, currentPiece},
-                { Constants.ToCloneParam , true}
+                { Constants.CloneIdParam, currentPiece.Id },
+                { Constants.TiersIdParam, currentPiece.Tiers?.Id ?? 0 }
             };
-            await NavService.NavigateAsync(Pages.PieceEditPage, parameters);
+            await NavigationService.NavigateAsync(Pages.PieceEditPage, parameters);
         }
 
         private void OnPieceTypeSelected(int typeId)
@@ -194,7 +172,7 @@ namespace Qualatra.ViewModels
                         return;
                     }
 
-                    var paramsFilterName = string.Format(Constants.FilterKey, Constants.FilterContext.Pieces);
+                    var paramsFilterName = $"{Constants.FilterContext.Pieces}";
                     if (parameters.ContainsKey(paramsFilterName))
                     {
                         // The whole filter object is replaced rather than merged, and the list is
@@ -220,19 +198,11 @@ namespace Qualatra.ViewModels
 
         public async override void DisplayFilers()
         {
-            var result = await NavService.Navigate(Pages.PopupFilter, new NavParams()
+            // The chosen filters come back under the same key, handled in CollectData.
+            await NavigationService.NavigateAsync(Pages.FiltersPage, new NavigationParameters()
                     {
-                        { Constants.FilterPiece, Filters }
+                        { $"{Constants.FilterContext.Pieces}", Filters }
                     });
-
-            if (result.Success)
-            {
-                // Taking Filters from the popup result with "as" means a missing or mistyped value
-                // sets Filters to null.
-                var obj = result.Parameters[Constants.NavParams] as PiecesFilters;
-
-                Filters = obj;
-            }
         }
 
         private async void SelectItem(int id)
@@ -240,9 +210,9 @@ namespace Qualatra.ViewModels
             // ItemSelected holds the id only while the edit page is open, and it is set back to 0
             // once navigation completes.
             ItemSelected = id;
-            await NavService.NavigateAsync(AddPageName, new NavParams()
+            await NavigationService.NavigateAsync(EditPageName, new NavigationParameters()
                     {
-                        { Constants.EntityIdParam, id }
+                        { Constants.IdParam, id }
                     });
 
             ItemSelected = 0;
@@ -250,20 +220,19 @@ namespace Qualatra.ViewModels
 
         protected override async void AddItem()
         {
-            var res = await licenseManager.CanAccess(Constants.Context.New_Piece);
+            var res = await licenseManager.CanAccess(Constants.Context.Piece);
             if (!res.Success)
             {
                 NotifUserService.DisplayToast(Constants.LicenseTitle, res.GetAllMessagesFormatted());
                 return;
             }
 
-            var parameters = new NavParams()
+            var parameters = new NavigationParameters()
             {
-                { Constants.PieceTypeId, pieceTypeId },
-                { Constants.SrcParam, Constants.HomeParameter }
+                { Constants.TypePieceParam, pieceTypeId }
             };
 
-            await NavService.NavigateAsync(AddPageName, parameters);
+            await NavigationService.NavigateAsync(AddPageName, parameters);
         }
 
         private async void AddPieceOfType()
@@ -271,28 +240,17 @@ namespace Qualatra.ViewModels
             if (!CanAccessPieceType())
             {
                 // Access denied
-                await NavService.GoBackAsync();
+                await NavigationService.GoBackAsync();
                 return;
             }
 
-            var parameters = new NavParams
+            var parameters = new NavigationParameters
             {
-                { Constants.TitleParams, Constants.LivreTitleNew},
-                { Constants.PieceTypeId, pieceTypeId },
-                { Constants.SrcParam, Constants.HomeParameter }
+                { Constants.TypePieceParam, pieceTypeId }
             };
 
-            var result = await NavService.NavigateAsync(Pages.PieceEditPage, parameters);
-            if (result.Success)
-            {
-                // Reading ResultsParams with "as" gives null when the key holds some other type.
-                var results = result.Parameters[Constants.ResultsParams] as OperationResults<Piece>;
-
-                if (results.Success)
-                {
-                    Refresh();
-                }
-            }
+            // The list reloads when the edit page saves the piece (EntitySavedEvent).
+            await NavigationService.NavigateAsync(Pages.PieceEditPage, parameters);
         }
 
         private bool CanAccessPieceType()
@@ -312,9 +270,9 @@ namespace Qualatra.ViewModels
                 return false;
             }
 
-            var canAccessFiscal = userManager.CanAccess(nameof(Constants.Context.Piece_Fiscale), false);
-            var canAccessSpecial = userManager.CanAccess(nameof(Constants.Context.Piece_Speciale), false);
-            var canAccessStock = userManager.CanAccess(nameof(Constants.Context.Piece_de_Stock), false);
+            var canAccessFiscal = userManager.CanAccess(Constants.PermCanCreateFiscPieces, false);
+            var canAccessSpecial = userManager.CanAccess(Constants.PermCanCreateSpecialPieces, false);
+            var canAccessStock = userManager.CanAccess(Constants.PermCanCreateStockPieces, false);
 
             // A type can carry several flags at once, and each flag it carries needs its own
             // right. For example, a fiscal stock type needs both the fiscal and the stock right,
@@ -341,19 +299,17 @@ namespace Qualatra.ViewModels
                 return;
             }
 
-            // The prompt shows the piece id so the user can confirm which document is being
-            // deleted.
-            var confirm = await NotifUserService.DisplayPrompt(Constants.DeleteTitle, $"{Constants.PromptDelete1}{Constants.SpaceChar}{SelectedEntity.Id}{Constants.DotChar}");
+            var confirm = await AskForDelete();
             if (!confirm)
             {
                 return;
             }
 
-            // The list is refreshed only after the delete has been awaited, so the removed row
-            // does not come back.
-            await DataService.DeleteAsync(SelectedEntity);
-            Refresh();
-            NotifUserService.DisplayToast(Constants.DeleteTitle, Constants.OperationOk);
+            // The piece is deleted with its stock and balance effects reversed; the list is
+            // refreshed afterwards, so the removed row does not come back.
+            var result = pieceDataService.DeletePiece(SelectedEntity.Id);
+            Load();
+            NotifUserService.DisplayToast(Constants.TitleDelete, result.Success ? Constants.PieceDeleted : result.GetAllMessagesFormatted());
         }
 
         protected override void RaiseCanExecuteChanges()
@@ -380,16 +336,15 @@ namespace Qualatra.ViewModels
 
             if (currentPiece != null)
             {
-                var parameters = new NavParams
+                var parameters = new NavigationParameters
                 {
-                    { Constants.DataParams, currentPiece},
-                    { Constants.PieceTypeId, pieceTypeId}
+                    { Constants.CreateFromPieceIdParam, currentPiece.Id }
                 };
-                var result = await NavService.NavigateAsync(Pages.PieceEditPage, parameters, useModalNavigation: true);
+                var result = await NavigationService.NavigateAsync(Pages.PieceEditPage, parameters, useModalNavigation: true);
 
                 if (!result.Success)
                 {
-                    NotifUserService.DisplayToast(Constants.TitleError, Constants.PieceEditError);
+                    NotifUserService.DisplayToast(Constants.ErrorDtTitle, result.Exception?.Message);
                 }
             }
         }
@@ -405,17 +360,10 @@ namespace Qualatra.ViewModels
 
             // Printing itself starts only when the popup returns PrintParams through back
             // navigation; CollectData then calls PrintPiece.
-            var condions = NavService.Navigate(Pages.PrintingPopupPage, new NavParams
+            var condions = NavigationService.NavigateAsync(Pages.PopPrintParamsPage, new NavigationParameters
             {
-                { Constants.PrintParams, new PrintParams()
-                    {
-                        EntityId = SelectedEntity.Id,
-                        PreviewOption = PreviewMode.Custom,
-                        TemplateToAskType = Constants.DocumentType.Standard,
-                        ToClose = false,
-                        EntityType = EntityType.Piece
-                    }
-                }
+                { Constants.PrintContextParam, Constants.EnumPrintContext.Doc },
+                { Constants.IdParam, SelectedEntity.Id }
             });
 
             await condions;

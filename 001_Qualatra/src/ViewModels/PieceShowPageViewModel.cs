@@ -14,7 +14,6 @@ using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;
 using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
-using Qualatra.Core.Settings;
 using Qualatra.Infrastructure.Helpers;
 using Qualatra.Infrastructure.Interfaces;
 using Qualatra.Infrastructure.ViewModels;
@@ -167,7 +166,7 @@ namespace Qualatra.ViewModels
                     return false;
                 }
             }
-            else if (CurrentEntity.IsApproved && !userManager.CanAccess(PermessionKeys.GroupeAccessChrg))
+            else if (CurrentEntity.IsApproved && !userManager.CanAccess(Constants.PermCanEditAprovedEntities))
             {
                 return false;
             }
@@ -184,7 +183,7 @@ namespace Qualatra.ViewModels
                 if (methodRes.Success)
                 {
                     await syncherService.Synch(
-                            Constants.SrcSynch.Approve,
+                            Constants.SrcSynch.Charg,
                             new List<int> { CurrentEntity.Id });
 
                     Refresh();
@@ -251,7 +250,7 @@ namespace Qualatra.ViewModels
             }
             if (CurrentEntity.IsSynchronized)
             {
-                if (userManager.CanAccess(PermessionKeys.GroupeAccessValid))
+                if (userManager.CanAccess(Constants.PermAllowModifySynchCmds))
                 {
                     return true;
                 }
@@ -266,18 +265,16 @@ namespace Qualatra.ViewModels
         public DelegateCommand PrintPieceCommand =>
             printPieceCommand ?? (printPieceCommand = new DelegateCommand(async () =>
             {
-                var colis = 0;
-                colis = CurrentEntity.Details.Select(c => c.ColisageId).Distinct().Count();
-                // Counts distinct ColisageId values, not detail lines: five lines over two
-                // colisages give 2. Above MaxPrintLines the user picks a layout on another page;
+                // With the print-options setting on, the user picks a layout on another page;
                 // otherwise printing starts at once.
-                if (colis > Constants.MaxPrintLines)
+                if (AppSettings.DisplayPrintParams)
                 {
                     var navigationParameters = new NavigationParameters()
                     {
+                        { Constants.PrintContextParam, CurrentEntity.IsChrgDechrg ? Constants.EnumPrintContext.Chrg : Constants.EnumPrintContext.Doc },
                         { Constants.IdParam, CurrentEntity.Id }
                     };
-                    await NavigationService.NavigateAsync(Pages.PiecePrintLayoutsPage, navigationParameters);
+                    await NavigationService.NavigateAsync(Pages.PopPrintParamsPage, navigationParameters);
                 }
                 else
                 {
@@ -295,7 +292,7 @@ namespace Qualatra.ViewModels
             if (!methodRes.Success)
             {
                 notifUserService.DisplayToast(Constants.TitlePrint, methodRes.GetAllMessagesFormatted(),
-                    Constants.NotifType.Error, Constants.ToastPos.Bottom);
+                    Constants.NotifType.NtProblem, Constants.ToastPos.Bottom);
             }
         }
         DelegateCommand synchronizeCommand;
@@ -312,9 +309,8 @@ namespace Qualatra.ViewModels
 
         /// <summary>
         /// async void, so the command finishes before synchronisation ends and errors are not
-        /// observed by the caller. Incoming loadings are sent as Pieces; outgoing ones are resent
-        /// as Update only when already sent; other pieces are sent as Create only when not yet
-        /// sent.
+        /// observed by the caller. Incoming loadings are sent; outgoing ones are resent only when
+        /// already sent; other pieces are sent only when not yet sent.
         /// </summary>
         protected async void Synchronize()
         {
@@ -324,7 +320,7 @@ namespace Qualatra.ViewModels
                 {
 
                     await syncherService.Synch(
-                        Constants.SrcSynch.Pieces,
+                        Constants.SrcSynch.Charg,
                         new List<int> { CurrentEntity.Id });
                     Refresh();
                     CheckCanExecute();
@@ -332,7 +328,7 @@ namespace Qualatra.ViewModels
                 else if (CurrentEntity.Type.IsSortie && CurrentEntity.IsSent)
                 {
                     await syncherService.Synch(
-                        Constants.SrcSynch.Update,
+                        Constants.SrcSynch.Charg,
                         new List<int> { CurrentEntity.Id });
                     CheckCanExecute();
                     Refresh();
@@ -343,7 +339,7 @@ namespace Qualatra.ViewModels
                 if (!CurrentEntity.IsSent)
                 {
                     await syncherService.Synch(
-                                Constants.SrcSynch.Create,
+                                Constants.SrcSynch.Piece,
                                 new List<int> { CurrentEntity.Id });
                     CheckCanExecute();
                     Refresh();
@@ -362,7 +358,7 @@ namespace Qualatra.ViewModels
 
                 // Without the GroupeAccessUpdate permission the command does nothing and shows no
                 // message.
-                if (!userManager.CanAccess(PermessionKeys.GroupeAccessUpdate)) return;
+                if (!userManager.CanAccess(Constants.PermIsMarkItemsAsNotSent)) return;
 
                 // The page reloads only when the store reports the status changed.
                 if (dataService.UpdateSentStatus<Piece>(CurrentEntity.Id, false))
@@ -372,7 +368,7 @@ namespace Qualatra.ViewModels
                     notifUserService.DisplayToast(
                         Constants.PieceState,
                         Constants.ItemMarkedAsNotSent,
-                        Constants.NotifType.Succes, Constants.ToastPos.Bottom);
+                        Constants.NotifType.NtSuccess, Constants.ToastPos.Bottom);
                 }
             }, () =>
             {

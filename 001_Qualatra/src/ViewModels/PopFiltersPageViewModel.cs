@@ -321,14 +321,14 @@ namespace Qualatra.ViewModels
 
         private DateTime _startDateTime = DateTime.Today;
         private DateTime _endDateTime = DateTime.Today;
-        private readonly string _fusFilters = $"{Constants.FilterContext.Produit}";
-        private readonly string _fcfFilters = $"{Constants.FilterContext.Piece}";
-        private readonly string _ftaFilters = $"{Constants.FilterContext.Transact}";
+        private readonly string _fusFilters = $"{Constants.FilterContext.Produits}";
+        private readonly string _fcfFilters = $"{Constants.FilterContext.Pieces}";
+        private readonly string _ftaFilters = $"{Constants.FilterContext.Trans}";
         private readonly string _fqaFilters = $"{Constants.FilterContext.QuickAdd}";
-        private readonly string _fccFilters = $"{Constants.FilterContext.Cmd}";
-        private readonly string _fvdFilters = $"{Constants.FilterContext.Visite}";
+        private readonly string _fccFilters = $"{Constants.FilterContext.Cmds}";
+        private readonly string _fvdFilters = $"{Constants.FilterContext.Visites}";
         private readonly string _fteFilters = $"{Constants.FilterContext.Tiers}";
-        private readonly string _fblFilters = $"{Constants.FilterContext.BonCharg}";
+        private readonly string _fblFilters = $"{Constants.FilterContext.Chargs}";
         private readonly string _fdiFilters = $"{Constants.FilterContext.DetInv}";
         private string _selectedFilter;
 

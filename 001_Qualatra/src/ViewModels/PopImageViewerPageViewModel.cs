@@ -14,7 +14,7 @@ namespace Qualatra.ViewModels
     {
         public PopImageViewerPageViewModel(IDependencyAg dependencyAg) : base(dependencyAg.NavigationService, dependencyAg.AppSettings)
         {
-            Title = Constants.PopImageViewerPageTitle;
+            Title = Constants.TitleInfosProduit;
         }
 
         Produit currentEntity;

@@ -176,13 +176,13 @@ namespace Qualatra.ViewModels
         public PopInventaireImportParamsPageViewModel(IDependencyAg dependencyAg) : base(dependencyAg.NavigationService, dependencyAg.AppSettings)
         {
             dataService = dependencyAg.DataService;
-            Title = Constants.PopInventaireImportParamsPageTitle;
+            Title = Constants.TitleImport;
 
             // Starts with quantities left as they are, so OK works even if the quantity picker is
             // never touched.
             DataImportParam = new InvImportParam
             {
-                OptQte = Constants.InvImportQteOption.DoNothing
+                OptQte = Constants.InvImportQteOption.Unedit
             };
 
             // OK's availability depends on the selections, so any selection change re-evaluates
@@ -216,23 +216,23 @@ namespace Qualatra.ViewModels
             // Id 0 is the "no preference" entry inserted at the top of each list and chosen by
             // default; its key goes into DataImportParam, so 0 must mean no filter on the
             // receiving side.
-            Empls.Insert(0, new Emplacement() { Id = 0, Label = Constants.NoPreference });
+            Empls.Insert(0, new Emplacement() { Id = 0, Label = Constants.All });
             // SingleOrDefault throws if the loaded locations already contain an Id 0.
             SelectedEmplacement = Empls.SingleOrDefault(e => e.Id == 0);
 
             Familles.AddRange(AuxHelpers.Familles, System.Collections.Specialized.NotifyCollectionChangedAction.Add);
-            Familles.Insert(0, new Famille() { Id = 0, Label = Constants.NoPreference });
+            Familles.Insert(0, new Famille() { Id = 0, Label = Constants.All });
             SelectedFamille = Familles.SingleOrDefault(e => e.Id == 0);
             // Setting SelectedFamille already calls this, so the sub-families are loaded twice
             // here.
             PopulateSousFamilles();
 
             Marques.AddRange(AuxHelpers.Marques, System.Collections.Specialized.NotifyCollectionChangedAction.Add);
-            Marques.Insert(0, new Marque() { Id = 0, Label = Constants.NoPreference });
+            Marques.Insert(0, new Marque() { Id = 0, Label = Constants.All });
             SelectedMarque = Marques.SingleOrDefault(e => e.Id == 0);
 
             Statuts.AddRange(AuxHelpers.Statuts, System.Collections.Specialized.NotifyCollectionChangedAction.Add);
-            Statuts.Insert(0, new Statut() { Id = 0, Label = Constants.NoPreference });
+            Statuts.Insert(0, new Statut() { Id = 0, Label = Constants.All });
             SelectedStatut = Statuts.SingleOrDefault(e => e.Id == 0);
         }
 
@@ -261,7 +261,7 @@ namespace Qualatra.ViewModels
             dataService.Get<SousFamille>(e => e.ParentId == SelectedFamille.Id, false).OrderBy(e => e.Label).ForEach(Add);
             // No sub-family is selected after the reload, so SousFamilleKey keeps its earlier
             // value until staff pick again.
-            SousFamilles.Insert(0, new SousFamille { Id = 0, Code = string.Empty, Label = Constants.NoPreference });
+            SousFamilles.Insert(0, new SousFamille { Id = 0, Code = string.Empty, Label = Constants.All });
         }
 
         void OnSousFamilleChanged()

@@ -9,7 +9,6 @@ using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;
 using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
-using Qualatra.Core.Validators;
 using Qualatra.Infrastructure.Interfaces;
 using Qualatra.Infrastructure.ViewModels;
 
@@ -94,7 +93,7 @@ namespace Qualatra.ViewModels
             {
                 return;
             }
-            Utils.ThrowIfNullOrEmpty(p);
+            Utils.ThrowIfNullOrEmpty(p, nameof(p));
             var navigationParameters = new NavigationParameters
             {
                 {Constants.DataParam,p},
@@ -121,6 +120,6 @@ namespace Qualatra.ViewModels
         ///     Text to display in Select DropDown
         /// </summary>
         /// <returns></returns>
-        public override string ToString() => $@"{Label} : {string.Format(Resources.Localization.AppResources.Price_Format, Price)}";
+        public override string ToString() => $@"{Label} : {Price:N2}";
     }
 }

@@ -208,7 +208,7 @@ namespace Qualatra.ViewModels
 
             switch (printContext)
             {
-                case Constants.EnumPrintContext.Piece:
+                case Constants.EnumPrintContext.Doc:
 
                     // Templates with no Target match every context. The Target comparison is
                     // case-insensitive on the template side only. Ids are ordered so picker
@@ -242,7 +242,7 @@ namespace Qualatra.ViewModels
 
                     return;
 
-                case Constants.EnumPrintContext.ChargementBordereau:
+                case Constants.EnumPrintContext.Chrg:
                     // charge les types de liste de chargement
                     ListExtensions.ForEach(_printReports.GetModels(
                         a => string.IsNullOrEmpty(a.Target) || a.Target.ToLower() == Constants.PrintTypeRptChrg).OrderBy(a => a.Id), Models.Add);
@@ -269,21 +269,21 @@ namespace Qualatra.ViewModels
 
                     return;
 
-                case Constants.EnumPrintContext.EtalageCaisses:
+                case Constants.EnumPrintContext.Etalage:
                     ListExtensions.ForEach(_printReports.GetModels(
                         a => string.IsNullOrEmpty(a.Target) || a.Target.ToLower() == Constants.PrintTypeRptEtalage).OrderBy(a => a.Id), Models.Add);
                     SelectedModel = (Models.FirstOrDefault(a => a.Id == AppSettings.DefaultEtalageModelId));
 
                     break;
 
-                case Constants.EnumPrintContext.CodeBarreCaisses:
+                case Constants.EnumPrintContext.BarCode:
                     ListExtensions.ForEach(_printReports.GetModels(
                         a => string.IsNullOrEmpty(a.Target) || a.Target.ToLower() == Constants.PrintTypeRptCodeBarre).OrderBy(a => a.Id), Models.Add);
                     SelectedModel = (Models.FirstOrDefault(a => a.Id == AppSettings.DefaultCodeBarreModelId));
 
                     break;
 
-                case Constants.EnumPrintContext.Transactions:
+                case Constants.EnumPrintContext.Transact:
                     ListExtensions.ForEach(_printReports.GetModels(
                         a => string.IsNullOrEmpty(a.Target) || a.Target.ToLower() == Constants.PrintTypeRptTransact).OrderBy(a => a.Id), Models.Add);
                     SelectedModel = (Models.FirstOrDefault(a => a.Id == AppSettings.DefaultTransactModelId));

@@ -8,8 +8,6 @@ using System.Timers;
 using Qualatra.Core.Entities;
 using Qualatra.Core.Extensions;
 using Qualatra.Core.Helpers;
-using Qualatra.Core.Services.Repository;
-using Qualatra.Core.ViewModels;
 using Qualatra.Infrastructure.Interfaces;
 using Qualatra.Infrastructure.Validations;
 using Qualatra.Infrastructure.ViewModels;

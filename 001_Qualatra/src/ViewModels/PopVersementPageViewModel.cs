@@ -10,11 +10,7 @@ using Qualatra.Core.Entities;
 using Qualatra.Core.Extensions;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Services.Data;
-using Qualatra.Core.Services.Data.Conditions;
-using Qualatra.Core.Services.Repository;
-using Qualatra.Core.ViewModels;
 using Qualatra.Infrastructure.Interfaces;
-using Qualatra.Infrastructure.Utils;
 using Qualatra.Infrastructure.ViewModels;
 namespace Qualatra.ViewModels
 {

@@ -90,8 +90,8 @@ namespace Qualatra.ViewModels
 
             // Rights are read after base.Initialize, because CanChangePrice also depends on
             // CurrentEntity being loaded.
-            _canChangePrice = _userManagerService.CanAccess(Constants.CanChangePrice);
-            IsDisplayPmp = _userManagerService.CanAccess(Constants.PMPActivate);
+            _canChangePrice = _userManagerService.CanAccess(Constants.PermAllowModifyPrice);
+            IsDisplayPmp = _userManagerService.CanAccess(Constants.PermShowPmp);
             // Raised again after setting, so the binding refreshes the field even if the value did
             // not change.
             RaisePropertyChanged(nameof(IsDisplayPmp));//Raise property to bind the field 
@@ -421,13 +421,13 @@ namespace Qualatra.ViewModels
             // Clearing FullPathPhoto and raising the change before setting the new path makes the
             // bound image reload even when the file name is the same as before.
             CurrentEntity.FullPathPhoto = null;
-            RaisePropertyChanged(nameof(ProduitStock.Photo));
+            RaisePropertyChanged(nameof(Produit.Photo));
 
             CurrentEntity.Photo = photoName;
 
             CurrentEntity.FullPathPhoto = System.IO.Path.Combine(_fileHelper.GetPhotoDir(), photoName);
 
-            RaisePropertyChanged(nameof(ProduitStock.Photo));
+            RaisePropertyChanged(nameof(Produit.Photo));
 
             //CheckSum
             if (CurrentEntity.Photo != photoName || CalculateMD5(CurrentEntity.FullPathPhoto) != _tempImagePath)
@@ -436,7 +436,7 @@ namespace Qualatra.ViewModels
                 // still has to be uploaded.
                 CurrentEntity.IsDirty = true;
                 CurrentEntity.IsSent = false;
-                RaisePropertyChanged(nameof(ProduitStock.Photo));
+                RaisePropertyChanged(nameof(Produit.Photo));
             }
         }
 

@@ -50,10 +50,8 @@ namespace Qualatra.ViewModels
         {
             base.CollectData(parameters);
 
-            // string.Format leaves "Filters" unchanged because it has no placeholder, so this key
-            // matches the one DisplayFilers sends with the same name; the context value is not
-            // part of the key.
-            var filtersContext = string.Format(nameof(Filters), Constants.FilterContext.Search);
+            // The key is the products filter context's name, the one DisplayFilers sends.
+            var filtersContext = $"{Constants.FilterContext.Produits}";
             if (parameters.ContainsKey(filtersContext))
             {
                 // A value of another type becomes null here, and the next load then throws in
@@ -92,11 +90,13 @@ namespace Qualatra.ViewModels
         /// async void lets the command fire and return, so navigation failures are logged here,
         /// never thrown to the caller.
         /// </summary>
+        private static readonly ILoggerFacade LogService = new DebugLogger();
+
         public override async void DisplayFilers()
         {
             var navParam = new NavigationParameters();
-            navParam.Add(nameof(Filters), Filters);
-            var result = await NavigationService.NavigateAsync(nameof(ProduitFilterPage), navParam);
+            navParam.Add($"{Constants.FilterContext.Produits}", Filters);
+            var result = await NavigationService.NavigateAsync(Pages.FiltersPage, navParam);
 
             if (result.Exception != null)
             {
@@ -133,7 +133,7 @@ namespace Qualatra.ViewModels
 
         protected virtual async void AddProduit()
         {
-            var result = await NavigationService.NavigateAsync(nameof(ProduitTemplatePage));
+            var result = await NavigationService.NavigateAsync(Pages.ProduitEditPage);
         }
 
         #endregion

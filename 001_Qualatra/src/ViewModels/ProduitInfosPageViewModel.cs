@@ -17,7 +17,6 @@ using Qualatra.Core.Helpers;
 using Plugin.Permissions.Abstractions;
 using Qualatra.Core.Entities.Extra;
 using Xamarin.Forms;
-using Qualatra.Core.Services.Data.Extra;
 using Qualatra.Core.Extensions;
 using Qualatra.Core.Interfaces;
 
@@ -260,7 +259,7 @@ namespace Qualatra.ViewModels
 
             // Whether PMP is displayed depends on the user's DisplayPmp right. It is evaluated on
             // every Initialize.
-            IsDisplayPmp = userManagerService.CanAccess(RightCode.DisplayPmp, false);
+            IsDisplayPmp = userManagerService.CanAccess(Constants.PermShowPmp, false);
         }
 
         #endregion
@@ -311,7 +310,7 @@ namespace Qualatra.ViewModels
             if (CurrentEntity.SousFamKey != null)
             {
                 SousFamille sousFamille = produitDataService.GetById<SousFamille>((int)CurrentEntity.SousFamKey);
-                CurrentSousFamille = sousFamille != null ? sousFamille.Label : Constants.NoSujStat;
+                CurrentSousFamille = sousFamille != null ? sousFamille.Label : Constants.NaTitle;
             }
 
             Marque marque = produitDataService.GetById<Marque>(CurrentEntity.MarqueKey);
@@ -340,8 +339,8 @@ namespace Qualatra.ViewModels
             // Must be set before navigating, because CollectData reads it when the popup returns
             // with PrintParams.
             printMode = 0;
-            NavigationParameters parameters = new NavigationParameters { { Constants.DataParam, CurrentEntity } };
-            await NavigationService.NavigateAsync(Pages.PopPrintingPage, parameters, useModalNavigation: true, UseAnimation);
+            NavigationParameters parameters = new NavigationParameters { { Constants.PrintContextParam, Constants.EnumPrintContext.Etalage }, { Constants.IdParam, CurrentEntity.Id } };
+            await NavigationService.NavigateAsync(Pages.PopPrintParamsPage, parameters, useModalNavigation: true, UseAnimation);
         }
 
         public DelegateCommand PrintCodeBarreCommand => printCodeBarreCommand ?? (printCodeBarreCommand = new DelegateCommand(async () => await ExecutePrintCodeBarreCommand(), CanPrintCodeBarre));
@@ -351,12 +350,12 @@ namespace Qualatra.ViewModels
             // Must be set before navigating, because CollectData reads it when the popup returns
             // with PrintParams.
             printMode = 1;
-            NavigationParameters parameters = new NavigationParameters { { Constants.DataParam, CurrentEntity } };
-            await NavigationService.NavigateAsync(Pages.PopPrintingPage, parameters, useModalNavigation: true, UseAnimation);
+            NavigationParameters parameters = new NavigationParameters { { Constants.PrintContextParam, Constants.EnumPrintContext.BarCode }, { Constants.IdParam, CurrentEntity.Id } };
+            await NavigationService.NavigateAsync(Pages.PopPrintParamsPage, parameters, useModalNavigation: true, UseAnimation);
         }
 
         /// <summary>
-        /// Printing needs a loaded product, because its entity is passed to the printing popup.
+        /// Printing needs a loaded product, because its id is passed to the printing popup.
         /// </summary>
         bool CanPrintLabel() => CurrentEntity is not null;
         bool CanPrintCodeBarre() => CurrentEntity is not null;

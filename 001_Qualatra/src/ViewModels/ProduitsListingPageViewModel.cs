@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Qualatra.Core.Entities;
 using Qualatra.Core.Entities.Extra;
 using Qualatra.Core.Entities.Filters;
-using Qualatra.Core.Entities.Lookups;
 using Qualatra.Core.Extensions;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;
@@ -87,7 +86,7 @@ namespace Qualatra.ViewModels
         {
             // Whether the Pmp value is shown depends on the user's access right, checked with
             // false as the second argument.
-            IsDisplayPmp = UserManagerService.CanAccess(Constants.ProdAccessPmpRef, false);
+            IsDisplayPmp = UserManagerService.CanAccess(Constants.PermShowPmp, false);
             DisplayPvs = AppSettings.DisplayPvs;
             Filters = new ProduitFilters();
             searchParams = new ProduitSearchParams();
@@ -124,7 +123,7 @@ namespace Qualatra.ViewModels
             // Navigating back with no parameters keeps the current filters and keyword.
             if (parameters == null || !parameters.Any()) return;
 
-            var filterParams = string.Format(Constants.FilterParam, Constants.FilterContext.FilterData);
+            var filterParams = $"{Constants.FilterContext.Produits}";
             if (parameters.ContainsKey(filterParams))
             {
                 // The filter page returns the edited ProduitFilters under the same formatted key
@@ -173,7 +172,9 @@ namespace Qualatra.ViewModels
         #region Commands
 
         private DelegateCommand barcodeSearchCommand;
-        public DelegateCommand BarcodeSearchCommand => barcodeSearchCommand ??= new DelegateCommand(SearchByBarcode);
+        // The scanned code comes back as BarcodeParam, handled in CollectData.
+        public DelegateCommand BarcodeSearchCommand => barcodeSearchCommand ??= new DelegateCommand(async () =>
+            await NavigationService.NavigateAsync(Pages.PopScanPage, null, false, UseAnimation));
 
         async void CalcStock()
         {
@@ -189,7 +190,7 @@ namespace Qualatra.ViewModels
             if (resultLoad.Success)
             {
                 Load();
-                NotifUserService.DisplayToast(Constants.TitleCalc, resultLoad.GetAllMessagesFormatted(), Constants.NotifType.Success);
+                NotifUserService.DisplayToast(Constants.TitleCalc, resultLoad.GetAllMessagesFormatted(), Constants.NotifType.NtSuccess);
             }
             else
             {
@@ -207,7 +208,7 @@ namespace Qualatra.ViewModels
         /// </summary>
         public DelegateCommand<object> ShowInfosProduitsCommand => showInfosProduitsCommand ??= new DelegateCommand<object>(async (imgObject) =>
         {
-            await NavigateAsync(Pages.ProduitInfosPage, new NavigationParameters
+            await NavigationService.NavigateAsync(Pages.ProduitInfosPage, new NavigationParameters
             {
                 { Constants.IdParam, ((Produit)imgObject).Id }
             });
@@ -222,19 +223,19 @@ namespace Qualatra.ViewModels
                 NotifUserService.DisplayLoading(Constants.Processing);
                 // Both the licence context and the user right must pass. A refused check or a
                 // failed result ends silently, with no message.
-                var isAuth = (await LicenseManager.CanAccess(Constants.Context.DechargementInventaire)).Success;
-                if (isAuth && UserManagerService.CanAccess(Constants.ProdCreateDechargementRef))
+                var isAuth = (await LicenseManager.CanAccess(Constants.Context.Chargement)).Success;
+                if (isAuth && UserManagerService.CanAccess(Constants.PermCanCreateStockPieces))
                 {
                     var resultLoad = produitService.CreateDechargement();
                     if (resultLoad.Success)
                     {
-                        NotifUserService.DisplayToast(Constants.TitleInventory, Constants.DataProducts, Constants.NotifType.Success);
+                        NotifUserService.DisplayToast(Constants.TitleInventaires, Constants.DechgSuccessfullyCreated, Constants.NotifType.NtSuccess);
                     }
                 }
             }
             finally
             {
-                CloseLoading();
+                NotifUserService.HideLoading();
             }
         }
 
@@ -280,9 +281,9 @@ namespace Qualatra.ViewModels
             // Clear any pending print choice so returning from the filter page cannot start a
             // print.
             CommandTypeId = -1;
-            await NavigateAsync(Pages.ProduitFilterPage, new NavigationParameters
+            await NavigationService.NavigateAsync(Pages.FiltersPage, new NavigationParameters
             {
-                { string.Format(Constants.FilterParam,Constants.FilterContext.FilterData),Filters }
+                { $"{Constants.FilterContext.Produits}", Filters }
             });
         }
 
@@ -316,7 +317,7 @@ namespace Qualatra.ViewModels
             // A product already sent to the server can only be deleted by a user with the
             // remove-synched right. The true argument differs from the check below, which passes
             // false.
-            if (isSynched && !UserManagerService.CanAccess(Constants.ProdRemoveSychedRef, true))
+            if (isSynched && !UserManagerService.CanAccess(Constants.PermAllowRemoveSynchEnttzFromQualatra, true))
             {
                 NotifUserService.DisplayToast(Constants.TitleDelete, Constants.CannotRemoveSychedEnttz, Constants.NotifType.Warning);
                 return;
@@ -324,7 +325,7 @@ namespace Qualatra.ViewModels
 
             // Deletion only goes ahead for products with an OriginId above zero. Every other case,
             // including a null obj with no selection, falls through to the unauthorized dialog.
-            if (originId > 0 && UserManagerService.CanAccess(Constants.ProdRemoveSychedRef, false))
+            if (originId > 0 && UserManagerService.CanAccess(Constants.PermAllowRemoveSynchEnttzFromQualatra, false))
             {
                 base.DeleteItem(obj);
                 return;
@@ -339,8 +340,8 @@ namespace Qualatra.ViewModels
         protected override async void AddItem()
         {
             // Check authorization first
-            if (!UserManagerService.CanAccess(Constants.ProdCreateUpdateRef, true)) return;
-            var isAuth = (await LicenseManager.CanAccess(Constants.Context.AddProduct)).Success;
+            if (!UserManagerService.CanAccess(Constants.PermAllowAddNewProduit, true)) return;
+            var isAuth = (await LicenseManager.CanAccess(Constants.Context.Prods)).Success;
             if (isAuth)
             {
                 base.AddItem();
@@ -360,11 +361,11 @@ namespace Qualatra.ViewModels
             try
             {
                 CommandTypeId = 0;
-                await NavigateAsync(Pages.ModalLabelParamsPopupPage);
+                await NavigationService.NavigateAsync(Pages.PopPrintParamsPage, new NavigationParameters { { Constants.PrintContextParam, Constants.EnumPrintContext.Etalage }, { Constants.IdParam, SelectedEntity.Id } });
             }
             finally
             {
-                CloseLoading();
+                NotifUserService.HideLoading();
             }
         }, () => SelectedEntity != null) ;
 
@@ -387,11 +388,11 @@ namespace Qualatra.ViewModels
             try
             {
                 CommandTypeId = 1;
-                await NavigateAsync(Pages.ModalLabelParamsPopupPage);
+                await NavigationService.NavigateAsync(Pages.PopPrintParamsPage, new NavigationParameters { { Constants.PrintContextParam, Constants.EnumPrintContext.BarCode }, { Constants.IdParam, SelectedEntity.Id } });
             }
             finally
             {
-                CloseLoading();
+                NotifUserService.HideLoading();
             }
         }, () => SelectedEntity != null);
 

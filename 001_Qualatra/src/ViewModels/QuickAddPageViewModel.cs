@@ -14,7 +14,6 @@ using Qualatra.Core.Extensions;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Security;
 using Qualatra.Core.Services.Data;
-using Qualatra.Extensions;
 using Qualatra.Infrastructure.Interfaces;
 using Qualatra.Infrastructure.ViewModels;
 using Qualatra.Views;
@@ -121,10 +120,9 @@ namespace Qualatra.ViewModels
         }
 
         /// <summary>
-        /// No sort direction is set here. The designation ordering above is the only ordering
-        /// given.
+        /// Ascending: the designation ordering above is the only ordering given.
         /// </summary>
-        protected override Sorted GetSortOrder() => Sorted.None;
+        protected override Sorted GetSortOrder() => Sorted.ASC;
 
         protected override IList<Expression<Func<Produit, bool>>> GetWhereArray()
             => Filters.GetWhereFiltersArray();
@@ -271,7 +269,7 @@ namespace Qualatra.ViewModels
         protected override void ExtraInit()
         {
             base.ExtraInit();
-            TotalItems = _produitDataService.Count<Produit>();
+            TotalItems = _produitDataService.ItemsCount<Produit>();
             UpdateSelectedItems();
         }
 
@@ -293,19 +291,19 @@ namespace Qualatra.ViewModels
 
         private async void BarcodeTiersSearch()
         {
-            var per = await _permissionService.RequestPermissionAsync<CameraPermission>();
+            var per = await _permissionService.CheckStatus(Constants.PermissionEnum.Camera);
 
             if (per != PermissionStatus.Granted)
                 return;
 
-            var result = await NavigationService.NavigateAsync(nameof(BarcodePage));
+            var result = await NavigationService.NavigateAsync(Pages.PopScanPage);
 
             if (result.Exception != null)
             {
                 NotifUserService
-                    .DisplayToast(Constants.ErrorTitle,
+                    .DisplayToast(Constants.ErrorDtTitle,
                         result.Exception.Message,
-                        NotifType.Error,
+                        NotifType.NtProblem,
                         ToastPos.Top);
 
                 return;
@@ -325,17 +323,17 @@ namespace Qualatra.ViewModels
         private async void OpenTiersFinder()
         {
             var parameters = new NavigationParameters();
-            parameters[Constants.KeywordParam] = KeywordTiers;
+            parameters[Constants.FinderKeywordParam] = KeywordTiers;
 
             var result = await NavigationService
-                .NavigateAsync(nameof(SearchTiersView), parameters);
+                .NavigateAsync(Pages.TiersFinderPage, parameters);
 
             if (result.Exception != null)
             {
                 NotifUserService
-                    .DisplayToast(Constants.ErrorTitle,
+                    .DisplayToast(Constants.ErrorDtTitle,
                         result.Exception.Message,
-                        NotifType.Error,
+                        NotifType.NtProblem,
                         ToastPos.Top);
 
                 return;
@@ -385,11 +383,10 @@ namespace Qualatra.ViewModels
                 return;
             }
 
-            // The filter page returns its filters under a key made from a prefix plus the context.
-            // For example, the key is "FilterContext" followed by the SaleQaDetails value. This
-            // branch is checked last, so a quantity, barcode or selected-id parameter in the same
-            // set wins and the filters are ignored.
-            var key = string.Format("FilterContext{0}", FilterContext.SaleQaDetails);
+            // The filter page returns its filters under the context's name. This branch is checked
+            // last, so a quantity, barcode or selected-id parameter in the same set wins and the
+            // filters are ignored.
+            var key = $"{FilterContext.QuickAdd}";
 
             if (!parameters.ContainsKey(key))
                 return;
@@ -435,7 +432,7 @@ namespace Qualatra.ViewModels
                     NotifUserService
                         .DisplayToast(Constants.NoData,
                             Constants.OnlyCodeSearchSet,
-                            NotifType.Info,
+                            NotifType.NtNormal,
                             ToastPos.Top);
                     return;
                 }
@@ -445,7 +442,7 @@ namespace Qualatra.ViewModels
                     NotifUserService
                         .DisplayToast(Constants.NoData,
                             Constants.AdvSrchNotEnabled,
-                            NotifType.Info,
+                            NotifType.NtNormal,
                             ToastPos.Top);
                     return;
                 }
@@ -481,7 +478,7 @@ namespace Qualatra.ViewModels
             if (_noBonTypePiece == null)
                 return;
 
-            var licenseInfo = await _licenseManager.CanAccess(Context.FastPieceCreate);
+            var licenseInfo = await _licenseManager.CanAccess(Context.Piece);
 
             if (!licenseInfo.Success)
             {
@@ -501,7 +498,7 @@ namespace Qualatra.ViewModels
                 NotifUserService
                     .DisplayToast(Constants.TitleQuickAdd,
                         Constants.NoData,
-                        NotifType.Info,
+                        NotifType.NtNormal,
                         ToastPos.Top);
                 return;
             }
@@ -519,6 +516,39 @@ namespace Qualatra.ViewModels
             }
 
             SetPieceQuantityFast();
+        }
+
+        /// <summary>
+        /// Opens the document editor in fast-create mode, which builds the document from the
+        /// selected products. A loading or unloading (types 23 and 24) goes to its own editor
+        /// with its load type shifted down by ten (as the dashboard does) and needs no customer.
+        /// </summary>
+        private async void SetPieceQuantityFast()
+        {
+            var parameters = new NavigationParameters { { Constants.FastCreateDataParam, true } };
+            if (_noBonTypePiece.Id == 23 || _noBonTypePiece.Id == 24)
+            {
+                parameters.Add(Constants.TypePieceParam, _noBonTypePiece.Id - 10);
+                parameters.Add(Constants.TypeChrgParam, _noBonTypePiece.Id - 10);
+                await NavigationService.NavigateAsync(Pages.ChargementEditPage, parameters, false, UseAnimation);
+                return;
+            }
+            parameters.Add(Constants.TypePieceParam, _noBonTypePiece.Id);
+            parameters.Add(Constants.TiersIdParam, SelectedTiers.Id);
+            await NavigationService.NavigateAsync(Pages.PieceEditPage, parameters, false, UseAnimation);
+        }
+
+        /// <summary>
+        /// Opens the quantity pad for one product; the quantity comes back as QteParam and is
+        /// applied to that product.
+        /// </summary>
+        private async void SetQuantity(object obj)
+        {
+            if (!(obj is Produit prod))
+                return;
+            _selectedProduitId = prod.Id;
+            _changeQteAfter = SrcChgQte.None;
+            await NavigationService.NavigateAsync(Pages.PopQtePad, new NavigationParameters { { Constants.QteParam, prod.QaQte } }, false, UseAnimation);
         }
 
         private void ResetSelection()
@@ -601,7 +631,9 @@ namespace Qualatra.ViewModels
 
         private async void SetQteDisplayed()
         {
-            var name = Constants.ProductQuantityPage;
+            var name = Pages.PopQtePad;
+            // The quantity returned by the pad goes to every displayed product.
+            _changeQteAfter = SrcChgQte.All;
             var param = new NavigationParameters();
             // The quantity page opens with 1 as its default value.
             param[Constants.QteParam] = 1d;
@@ -641,7 +673,7 @@ namespace Qualatra.ViewModels
             if (typeAr == null || _noBonTypePiece.Id == 23 ||
                                    _noBonTypePiece.Id == 24)
             {
-                NotifUserService.DisplayToast(Constants.NaTitle, Constants.NaMsg, NotifType.Info, ToastPos.Top);
+                NotifUserService.DisplayToast(Constants.NaTitle, Constants.NaMsg, NotifType.NtNormal, ToastPos.Top);
                 return false;
             }
 
@@ -655,5 +687,7 @@ namespace Qualatra.ViewModels
 
             TiersSearch();
         }
+
+        private enum SrcChgQte { None, All }
     }
 }

@@ -128,7 +128,7 @@ namespace Qualatra.ViewModels
                 {
                     string SynthessDir = FileHelper.GetSynthesesDir();
                     OperationResults result = FileHelper.DeleteAllFiles(SynthessDir);
-                    DService.DisplayToast(Constants.TitleDelete, result.GetAllMessagesFormatted(),result.Success? Constants.NotifType.Success: Constants.NotifType.Error);
+                    DService.DisplayToast(Constants.TitleDelete, result.GetAllMessagesFormatted(),result.Success? Constants.NotifType.NtSuccess: Constants.NotifType.NtProblem);
                     // Rebuilds the list from the .meta files in the template folder, which is not
                     // the folder just emptied, and refreshes the last update time.
                     Load();
@@ -157,7 +157,7 @@ namespace Qualatra.ViewModels
             {
                 DService.DisplayToast(Constants.TitleImport, Constants.SynthesesImported);
             }
-            RaisePropertyChanged(nameof(DataLastUpdateText));
+            RaisePropertyChanged(nameof(SynthLastUpdateData));
         }
 
         public string SynthLastUpdateData => AppSettings.SynthLastUpdateData;

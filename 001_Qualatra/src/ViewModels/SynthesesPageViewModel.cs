@@ -69,9 +69,9 @@ namespace Qualatra.ViewModels
                 String appdir = fileHelper.GetSynthesesDir();
                 // Guarantees a trailing separator, so template text such as "[%appdir%]img.png"
                 // forms a valid path.
-                if (!appdir.EndsWith(Constants.BackSlash))
+                if (!appdir.EndsWith(System.IO.Path.DirectorySeparatorChar))
                 {
-                    appdir += Constants.BackSlash;
+                    appdir += System.IO.Path.DirectorySeparatorChar;
                 }
 
                 html = html.Replace(appDirHolder, appdir);

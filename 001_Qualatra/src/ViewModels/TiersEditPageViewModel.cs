@@ -165,6 +165,26 @@ namespace Qualatra.ViewModels
 		private void SetCameraLocaction(double latitude, double longitude) =>
 			SetCameraLocaction(new Position(latitude, longitude));
 
+		/// <summary>
+		/// Builds the map once the location permission is granted: a positioned partner is shown
+		/// at its pin, a new one at the device position.
+		/// </summary>
+		private async void GetLocationPermissions()
+		{
+			if (await _permissionService.CheckStatus(PermissionEnum.LocationWhenInUse) != PermissionStatus.Granted)
+				return;
+			LoadMapTypes();
+			ConfigMap();
+			if (double.TryParse(CurrentEntity.Latitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
+				&& double.TryParse(CurrentEntity.Longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
+			{
+				SetCameraLocaction(latitude, longitude);
+				SetNewPinMarker(latitude, longitude);
+			}
+			else
+				GetUserLocation();
+		}
+
 		private void ConfigMap()
 		{
 			bool isTrafficEnabled = AppSettings.IsTrafficEnabled;

@@ -76,7 +76,7 @@ namespace Qualatra.ViewModels
                 _searchParams.Predicates.Add(tiers => tiers.IsSpecial == _isSpecial);
             if (_fiscalType.HasValue)
                 _searchParams.Predicates.Add(tiers => tiers.Type == _fiscalType || tiers.Type == 3);
-            return _tiersDataService.GetTiers(_searchParams, tiers => tiers.Nom, Constants.Sorted.Both);
+            return _tiersDataService.GetTiers(_searchParams, tiers => tiers.Nom, Constants.Sorted.ASC);
         }
 
         public string TypeTiersText
@@ -92,10 +92,10 @@ namespace Qualatra.ViewModels
 
             switch ((Constants.TiersTypeEnum)_fiscalType.Value)
             {
-                case Constants.TiersTypeEnum.Fournisseur:
+                case Constants.TiersTypeEnum.Frns:
                     TypeTiersText = Constants.TitleFournisseur;
                     break;
-                case Constants.TiersTypeEnum.Client:
+                case Constants.TiersTypeEnum.Clis:
                     TypeTiersText = Constants.TitleClient;
                     break;
                 // Any value other than supplier or customer gets the generic partner title.

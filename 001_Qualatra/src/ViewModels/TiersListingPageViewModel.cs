@@ -84,7 +84,7 @@ namespace Qualatra.ViewModels
         {
             // The user right is checked before the licence, so the licence check is only awaited
             // for users allowed to create entries.
-            if (!_userManagerService.CanAccess(Constants.AccessCreateTiers, true))
+            if (!_userManagerService.CanAccess(Constants.PermAllowAddNewTiers, true))
                 return;
 
             // A failed licence check returns silently here; any user message is left to the
@@ -98,24 +98,24 @@ namespace Qualatra.ViewModels
 
         private async void ShowAddPage()
         {
-            await GotoAsync(new NavigationParameters(), AddPageName);
+            // The type popup returns TiersTypeId, which CollectData passes to the add page.
+            await NavigationService.NavigateAsync(Pages.PopTypeTiersOptions, null, false, UseAnimation);
         }
 
         public DelegateCommand CreatePieceCommand => _createPieceCommand ??= new DelegateCommand(() =>
         {
-            QuickAddPiece(SrcPieceTypeCall.Create);
+            QuickAddPiece(SrcPieceTypeCall.Piece);
         });
 
         public DelegateCommand BarcodeSearchCommand => _barcodeCommand ??= new DelegateCommand(async () =>
         {
             // Scanning needs the camera, so anything other than Granted stops before the scan page
             // opens.
-            if (await _permissionService.RequestPermissions(Plugin.Permissions.Abstractions.Permission.Camera) != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
+            if (await _permissionService.CheckStatus(Constants.PermissionEnum.Camera) != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
                 return;
 
-            // The flag marks the scan as a code search. The scanned value comes back through
-            // BarcodeParam into CollectData.
-            await NavigationService.NavigateAsync(Pages.BarcodeScanPage, new NavigationParameters() { { Constants.KeywordSearchCode , true} });
+            // The scanned value comes back through BarcodeParam into CollectData.
+            await NavigationService.NavigateAsync(Pages.PopScanPage);
         });
 
         public DelegateCommand MakePhoneCallCommand => _phoneCallCommand ??= new DelegateCommand(() =>
@@ -159,7 +159,7 @@ namespace Qualatra.ViewModels
 
             // An entry that was already sent needs the delete right. Without it the user gets an
             // explicit toast instead of a silent return.
-            if (isSent && !_userManagerService.CanAccess(Constants.AccessDeleteTiers, true))
+            if (isSent && !_userManagerService.CanAccess(Constants.PermAllowRemoveSynchTiers, true))
             {
                 NotifUserService.DisplayToast(Constants.TitleDelete, Constants.CannotRemoveSychedEnttz);
                 return;
@@ -167,7 +167,7 @@ namespace Qualatra.ViewModels
 
             // Entries with an origin (OriginId above zero) also need the delete right. Unsent
             // local entries without an origin can be deleted freely.
-            if (hasOrigin && !_userManagerService.CanAccess(Constants.AccessDeleteTiers, true))
+            if (hasOrigin && !_userManagerService.CanAccess(Constants.PermAllowRemoveSynchTiers, true))
                 return;
 
             base.DeleteItem(obj);
@@ -181,15 +181,15 @@ namespace Qualatra.ViewModels
                 return;
             }
 
-            // Type 2 creates a Take transaction, type 1 a Put, and type 3 lets the user pick the
+            // Type 2 creates a receipt (Enc), type 1 a payment (Dec), and type 3 lets the user pick the
             // type in a popup. Any other type value does nothing, and no message is shown.
             switch (SelectedEntity.Type)
             {
                 case 2:
-                    GotoTransact(TransactType.Take);
+                    GotoTransact(TransactType.Enc);
                     break;
                 case 1:
-                    GotoTransact(TransactType.Put);
+                    GotoTransact(TransactType.Dec);
                     break;
                 case 3:
                     // The popup is expected to come back with TransactTypeId, which CollectData
@@ -248,26 +248,26 @@ namespace Qualatra.ViewModels
 
         public DelegateCommand ShowQuickAddPageCommand => _quickAddCommand ??= new DelegateCommand(async () =>
         {
-            await NavigationService.NavigateAsync(Pages.TiersQuickAddPage);
+            await NavigationService.NavigateAsync(Pages.QuickAddPage, new NavigationParameters { { Constants.TypePieceParam, AppSettings.QuickAddCreatePieceDefType } });
         });
 
         public override async void DisplayFilers()
         {
-            _ = await NavigationService.NavigateAsync(Pages.TiersFilterPage, null, false, UseAnimation);
+            _ = await NavigationService.NavigateAsync(Pages.FiltersPage, new NavigationParameters { { $"{FilterContext.Tiers}", Filters } }, false, UseAnimation);
         }
 
         #endregion
 
         private async Task GotoTiersAction(int id)
         {
-            NavigationParameters navigationParameters = new() { { Constants.TiersId, id } };
-            await NavigationService.NavigateAsync(Pages.TiersActionPage, navigationParameters);
+            NavigationParameters navigationParameters = new() { { Constants.TiersIdParam, id } };
+            await NavigationService.NavigateAsync(Pages.DefaultCreationPage, navigationParameters);
 
         }
 
         private async Task GotoCreatePiece(int pieceTypeId)
         {
-            NavigationParameters navigationParameters = new() { { Constants.PieceTypeId, pieceTypeId } };
+            NavigationParameters navigationParameters = new() { { Constants.TypePieceParam, pieceTypeId } };
             await NavigationService.NavigateAsync(Pages.PieceEditPage, navigationParameters);
         }
 
@@ -290,11 +290,11 @@ namespace Qualatra.ViewModels
                         // The mode comes from the last QuickAddPiece call. If the piece popup
                         // never succeeded, the mode keeps its default and a returned PieceTypeId
                         // may match neither branch.
-                        if (_pieceTypeParams == SrcPieceTypeCall.Create)
+                        if (_pieceTypeParams == SrcPieceTypeCall.Piece)
                         {
                             await GotoCreatePiece(pieceTypeId);
                         }
-                        else if (_pieceTypeParams == SrcPieceTypeCall.Update)
+                        else if (_pieceTypeParams == SrcPieceTypeCall.QuickAdd)
                         {
                             await GotoTiersAction(pieceTypeId);
                         }
@@ -315,9 +315,9 @@ namespace Qualatra.ViewModels
                             GotoTransact(transType);
                         }
 
-                        // The filter key is built from the Tiers filter context, so it must match
-                        // the key the filter page uses when it returns.
-                        var keyFilter = string.Format(Constants.FilterParameter, FilterContext.Tiers);
+                        // The filter key is the Tiers filter context's name, the key the filter page
+                        // uses when it returns.
+                        var keyFilter = $"{FilterContext.Tiers}";
                         if (parameters.ContainsKey(keyFilter))
                         {
                             // The returned filters replace the old ones, and the list reloads so
@@ -336,7 +336,7 @@ namespace Qualatra.ViewModels
         {
             // The piece mode is only stored once the popup navigation succeeds, so a failed popup
             // leaves the previous mode in effect.
-            INavigationResult result = await NavigationService.NavigateAsync(Pages.PopupNewPiece);
+            INavigationResult result = await NavigationService.NavigateAsync(Pages.PopTypePieceOptions);
             if (result.Success)
             {
                 _pieceTypeParams = src;
@@ -389,7 +389,7 @@ namespace Qualatra.ViewModels
         private async void GotoTransact(TransactType transType)
         {
             NavigationParameters navigationParameters = new() { { Constants.TransactTypeId, transType } };
-            await NavigationService.NavigateAsync(Pages.TransactionCreatePage, navigationParameters);
+            await NavigationService.NavigateAsync(Pages.TransactionEditPage, navigationParameters);
         }
 
         public DelegateCommand<string> CalcSituationCommand => _calcSituationCommand ??= new DelegateCommand<string>(async (source) =>
@@ -433,19 +433,19 @@ namespace Qualatra.ViewModels
         }
         private async void GotoCreateUpdateVisiteAsync()
         {
+            // The visits journal opens the editor for the customer (or asks for the visit type).
             NavigationParameters navigationParameters = new()
             {
-                { Constants.VisiteId, 0 },
-                { nameof(Constants.TiersId), 0 }
+                { Constants.ActionParam, "" }
             };
 
             if (SelectedEntity != null)
             {
-                navigationParameters.Add(Constants.TiersId, SelectedEntity.Id);
+                navigationParameters.Add(Constants.TiersIdParam, SelectedEntity.Id);
             }
 
             // The list reloads only after a successful navigation to the visit editor.
-            var result = await NavigationService.NavigateAsync(Pages.VisiteEditPage, navigationParameters, false, UseAnimation);
+            var result = await NavigationService.NavigateAsync(Pages.VisitesJournalPage, navigationParameters, false, UseAnimation);
             if (result.Success)
             {
                 Load();

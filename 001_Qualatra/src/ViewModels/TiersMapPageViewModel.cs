@@ -101,7 +101,7 @@ namespace Qualatra.ViewModels
         {
             // Everything below runs only when location permission is granted. Otherwise TiersMap
             // stays null, and Destroy skips its cleanup.
-            var permissionStatus = await permissionService.CheckStatus(Constants.PermissionEnum.Location);
+            var permissionStatus = await permissionService.CheckStatus(Constants.PermissionEnum.LocationWhenInUse);
 
             if (permissionStatus == Plugin.Permissions.Abstractions.PermissionStatus.Granted)
             {
@@ -153,6 +153,28 @@ namespace Qualatra.ViewModels
             SelectedMapTypeIndex = AppSettings.DefaultMapType;
         }
 
+        /// <summary>
+        /// Centres the map on the device position; without a position the map keeps its default
+        /// view.
+        /// </summary>
+        private async Task EnableMyLocation()
+        {
+            var position = await locationService.GetCurrentLocation();
+            if (position.Data is Plugin.Geolocator.Abstractions.Position location)
+                TiersMap.InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(location.Latitude, location.Longitude), AppSettings.ZoomLevel);
+        }
+
+        /// <summary>
+        /// Puts a pin on the map for every partner with a stored position.
+        /// </summary>
+        private Task InitTiersOnMap()
+        {
+            DisplayedTiersCount = 0;
+            foreach (var tiers in tiersDataService.Get<Tiers>(e => (e.Latitude != null && e.Latitude != "") && (e.Longitude != null && e.Longitude != "")))
+                AddTiersMarker(tiers);
+            return Task.CompletedTask;
+        }
+
         private int _tiersPositionedCount;
 
         public int TiersPositionedCount { get { return _tiersPositionedCount; } set { SetProperty(ref _tiersPositionedCount, value); } }
@@ -181,7 +203,7 @@ namespace Qualatra.ViewModels
 
         private DelegateCommand showQuickAddPageCommand;
         public DelegateCommand ShowQuickAddPageCommand =>
-            showQuickAddPageCommand ?? (showQuickAddPageCommand = new DelegateCommand(ExecuteshowQuickAddPageCommand));
+            showQuickAddPageCommand ?? (showQuickAddPageCommand = new DelegateCommand(() => ShowPieceTypeOptions(SrcPieceTypeCall.QuickAdd)));
 
         private DelegateCommand makePhoneCallCommand;
         public DelegateCommand MakePhoneCallCommand =>
@@ -211,7 +233,7 @@ namespace Qualatra.ViewModels
 
         private DelegateCommand createPieceCommand;
         public DelegateCommand CreatePieceCommand =>
-            createPieceCommand ?? (createPieceCommand = new DelegateCommand(ExecuteCreatePieceCommand, CanCreatePiece));
+            createPieceCommand ?? (createPieceCommand = new DelegateCommand(() => ShowPieceTypeOptions(SrcPieceTypeCall.Piece), CanCreatePiece));
 
         public bool CanCreatePiece()
         {
@@ -272,7 +294,7 @@ namespace Qualatra.ViewModels
                     {
                         await SelectedPieceType(pieceType);
                     }
-                    else if (_srcTypeCall == SrcPieceTypeCall.PieceEdit)
+                    else if (_srcTypeCall == SrcPieceTypeCall.Piece)
                     {
                         await SelectedPieceTypeForEdition(pieceType);
                     }

@@ -94,8 +94,8 @@ namespace Qualatra.ViewModels
             // and the quick search return.
             return CurrentEntity.Type switch
             {
-                2 => Constants.TiersTypeEnum.Client,
-                1 => Constants.TiersTypeEnum.ExtService,
+                2 => Constants.TiersTypeEnum.Clis,
+                1 => Constants.TiersTypeEnum.Frns,
                 _ => throw new ArgumentOutOfRangeException(paramName: null, Constants.DataCannotBeNull)
             };
         }
@@ -416,8 +416,8 @@ namespace Qualatra.ViewModels
             bool result = await base.OnBeforeValidate();
 
             // A transaction without a tiers is rejected only for users lacking the
-            // TransactChangeTiers permission.
-            if (CurrentEntity.Tiers == null && !_userManager.CanAccess(Constants.Permissions.TransactChangeTiers))
+            // permission to create one without a tiers.
+            if (CurrentEntity.Tiers == null && !_userManager.CanAccess(Constants.PermCreateTransactDecWithoutTiers))
             {
                 return false;
             }
@@ -430,6 +430,30 @@ namespace Qualatra.ViewModels
             return result && await ValidateMontant();
         }
         
+        /// <summary>
+        /// Checks the partner's balance limit for this transaction; a refusal is shown and stops
+        /// the save. A transaction without a partner passes.
+        /// </summary>
+        private async Task<bool> SituationValidated()
+        {
+            if (CurrentEntity.Tiers == null) return true;
+            __beforeSave();
+            var result = _situationService.CheckTiersSoldeMax(_forSoldeTransactInfos);
+            if (!result.Success)
+                await NotifUserService.DisplayDialogAsync(Constants.SoldeTiers, result.GetAllMessagesFormatted());
+            return result.Success;
+        }
+
+        /// <summary>
+        /// Refuses a negative amount; the validator already refuses zero.
+        /// </summary>
+        private async Task<bool> ValidateMontant()
+        {
+            if (CurrentEntity.Montant > 0) return true;
+            await NotifUserService.DisplayDialogAsync(Constants.Validation, Constants.MontantMustNotEqToZero);
+            return false;
+        }
+
         protected override void __beforeSave()
         {
             if (CurrentEntity == null) return;
@@ -440,7 +464,7 @@ namespace Qualatra.ViewModels
             {
                 // A new transaction records its full amount unsigned, unlike the edit branch
                 // below, which records a signed difference.
-                _forSoldeTransactInfos.IsEnc = CurrentEntity.Type == (int) ADL.EnumTextValue.TransactType.Enc;
+                _forSoldeTransactInfos.IsEnc = CurrentEntity.Type == (int) Constants.TransactType.Enc;
                 _forSoldeTransactInfos.Montant = CurrentEntity.Montant;
                 _forSoldeTransactInfos.TiersId = CurrentEntity.Tiers?.Id ?? 0;
             }
@@ -451,7 +475,7 @@ namespace Qualatra.ViewModels
                 // new 150 give a difference of 50.
                 var oldMontant = CurrentEntity.CastToIChangeTrackable().GetOriginalValue(t => t.Montant);
                 var montDiff = CurrentEntity.Montant - oldMontant;
-                _forSoldeTransactInfos.IsEnc = CurrentEntity.Type == (int) ADL.EnumTextValue.TransactType.Enc;
+                _forSoldeTransactInfos.IsEnc = CurrentEntity.Type == (int) Constants.TransactType.Enc;
                 // The sign of the difference is flipped for Enc transactions. In the example an
                 // Enc edit records -50 and any other type records +50.
                 _forSoldeTransactInfos.Montant = _forSoldeTransactInfos.IsEnc ? -1 * montDiff : montDiff;

@@ -45,7 +45,7 @@ namespace Qualatra.ViewModels
 
         protected override string ShowPageName => Pages.TransactionShowPage;
 
-        protected override SrcSynch DataToSynch => SrcSynch.Transaction;
+        protected override SrcSynch DataToSynch => SrcSynch.Transact;
 
         public TransactionsJournalPageViewModel(IDependencyAg dependencyAg, ISituationService situationService) : base(dependencyAg)
         {
@@ -77,17 +77,17 @@ namespace Qualatra.ViewModels
 
         private async void AskForSelectionType()
         {
-            var p = new NavigationParameters { { ActionParam, ActionEdit }, { TiersIdParam, _selectedTiersId } };
-            await NavigationService.NavigateAsync(Pages.TransactionTypePage, p);
+            var p = new NavigationParameters { { ActionParam, "" }, { TiersIdParam, _selectedTiersId } };
+            await NavigationService.NavigateAsync(Pages.PopTypeTransactionPage, p);
         }
 
         public DelegateCommand AddEncCommand => _addEncFactCommand ?? (_addEncFactCommand = new DelegateCommand(() => AddEncFac()));
 
-        private void AddEncFac() => AddEditNewTransact(TransactType.EncPaiement, _selectedTiersId);
+        private void AddEncFac() => AddEditNewTransact(TransactType.Enc, _selectedTiersId);
 
         public DelegateCommand AddDecCommand => _addDecFactCommand ?? (_addDecFactCommand = new DelegateCommand(() => AddDecFac()));
 
-        private void AddDecFac() => AddEditNewTransact(TransactType.DecPaiement, _selectedTiersId);
+        private void AddDecFac() => AddEditNewTransact(TransactType.Dec, _selectedTiersId);
 
         protected override void CollectData(INavigationParameters parameters)
         {
@@ -103,11 +103,11 @@ namespace Qualatra.ViewModels
                 // partner.
                 AddEditNewTransact(type, _selectedTiersId > 0 ? _selectedTiersId : null);
             }
-            else if (parameters.ContainsKey($"{FilterContext.Transact}{FilterKey}"))
+            else if (parameters.ContainsKey($"{FilterContext.Trans}"))
             {
-                // The filter page returns its filters under a key built from the context plus
-                // FilterKey; they replace the current set and the list reloads.
-                Filters = (TransactFilters)parameters[$"{FilterContext.Transact}{FilterKey}"];
+                // The filter page returns its filters under the context's name; they replace the
+                // current set and the list reloads.
+                Filters = (TransactFilters)parameters[$"{FilterContext.Trans}"];
                 PopulateAfterFiltering();
             }
             else if (parameters.ContainsKey(Constants.PrintParams))
@@ -146,9 +146,9 @@ namespace Qualatra.ViewModels
 
             // Clients get a receipt (EncPaiement) and suppliers a payment (DecPaiement); any other
             // partner type falls back to asking the user.
-            if (tiers.Type == (int)TiersType.Client)
+            if (tiers.Type == (int)TiersTypeEnum.Clis)
                 AddEncFac();
-            else if (tiers.Type == (int)TiersType.Fournissuer)
+            else if (tiers.Type == (int)TiersTypeEnum.Frns)
                 AddDecFac();
             else
                 AskForSelectionType();
@@ -162,15 +162,15 @@ namespace Qualatra.ViewModels
 
         public override async void DisplayFilers()
         {
-            var p = new NavigationParameters { { FilterLevel, FilterTransact } };
-            await NavigationService.NavigateAsync(Pages.FilterPage, p);
+            var p = new NavigationParameters { { $"{FilterContext.Trans}", Filters } };
+            await NavigationService.NavigateAsync(Pages.FiltersPage, p);
         }
 
         private void PopulateAfterFiltering() => Load();
 
         private async void AddEditNewTransact(TransactType type, int? tiersId = null)
         {
-            var p = new NavigationParameters { { ActionParam, ActionEdit }, { TypeTransactionId, (int)type } };
+            var p = new NavigationParameters { { ActionParam, "" }, { TransactTypeId, (int)type } };
             
             if (tiersId.HasValue)
                 p.Add(TiersIdParam, tiersId.Value);
@@ -188,7 +188,7 @@ namespace Qualatra.ViewModels
                 _forSolde.TransactId = tr.Id;
                 // A transaction with no partner gets TiersId 0.
                 _forSolde.TiersId = tr.Tiers?.Id ?? 0;
-                _forSolde.IsEnc = tr.Type == (int)TransactType.EncPaiement;
+                _forSolde.IsEnc = tr.Type == (int)TransactType.Enc;
                 // Receipts keep a positive amount and payments are negated, e.g. a payment of 150
                 // is carried as -150 for the balance check.
                 _forSolde.Montant = _forSolde.IsEnc ? tr.Montant : -1 * tr.Montant;
@@ -198,7 +198,7 @@ namespace Qualatra.ViewModels
             {
                 _forSolde.TransactId = SelectedEntity.Id;
                 _forSolde.TiersId = SelectedEntity.Tiers?.Id ?? 0;
-                _forSolde.IsEnc = SelectedEntity.Type == (int)TransactType.EncPaiement;
+                _forSolde.IsEnc = SelectedEntity.Type == (int)TransactType.Enc;
                 _forSolde.Montant = _forSolde.IsEnc ? SelectedEntity.Montant : -1 * SelectedEntity.Montant;
                 _forSolde.IsSent = SelectedEntity.IsSent;
             }
@@ -214,9 +214,9 @@ namespace Qualatra.ViewModels
 
             // Entries already sent need the historic-edit right; the user is asked to confirm
             // first, so this check only runs after a yes.
-            if (_forSolde.IsSent && !_userManager.CanAccess(_userManager.CanEditHistoric, true))
+            if (_forSolde.IsSent && !_userManager.CanAccess(PermAllowRemoveSynchEnttzFromQualatra, true))
             {
-                NotifUserService.DisplayToast(TitleDelete, CannotRemoveSychedEnttz, NotifType.Error);
+                NotifUserService.DisplayToast(TitleDelete, CannotRemoveSychedEnttz, NotifType.NtProblem);
                 return;
             }
 
@@ -251,25 +251,8 @@ namespace Qualatra.ViewModels
         {
             if (obj is Transact tr)
             {
-                // Receipts and payments use separate layout lists, chosen by transaction type.
-                var printState = await NavigationService.NavigateAsync(Pages.PrintTransactPage, new NavigationParameters { { PrintLayoutList, tr.Type == (int)TransactType.EncPaiement ? ComercialReceivPrintLayoutList : ComercialDebLayoutList } });
-
-                if (printState.Success)
-                {
-                    // The print page returns its choices as boxed values; each cast assumes the
-                    // page set that key with exactly that type.
-                    var dto = new PrintParams
-                    {
-                        EntityId = tr.Id,
-                        PrintLayoutListKey = (string)printState.Parameters[PrintLayoutListKey],
-                        Copies = (double)printState.Parameters[PrintCopies],
-                        PrintPrice = (bool)printState.Parameters[PrintPrice],
-                        PrintAll = (bool)printState.Parameters[PrintAll],
-                        PrintArticleCodes = (bool)printState.Parameters[PrintArticleCodes]
-                    };
-                
-                    Print(tr.Id, dto);
-                }
+                // The print options page returns PrintParams, handled in CollectData.
+                await NavigationService.NavigateAsync(Pages.PopPrintParamsPage, new NavigationParameters { { PrintContextParam, EnumPrintContext.Transact }, { IdParam, tr.Id } });
             }
         }
 
@@ -278,7 +261,7 @@ namespace Qualatra.ViewModels
             var po = _printingService.PrintTransact(transacId, dto);
 
             if (!po.Success)
-                NotifUserService.DisplayToast(TitlePrint, po.GetAllMessagesFormatted(), NotifType.Error );
+                NotifUserService.DisplayToast(TitlePrint, po.GetAllMessagesFormatted(), NotifType.NtProblem );
         }
 
         // Sharing

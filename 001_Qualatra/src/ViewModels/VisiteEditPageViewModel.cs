@@ -378,6 +378,35 @@ namespace Qualatra.ViewModels
         /// </summary>
         protected override async Task<bool> OnBeforeValidate() => await base.OnBeforeValidate() && await SelectLocationUser() && await VerifyCurrentPositions();
 
+        /// <summary>
+        /// Stamps the visit with the device position when the settings ask for it; no position
+        /// leaves it unstamped.
+        /// </summary>
+        private async Task<bool> SelectLocationUser()
+        {
+            if (!AppSettings.VisiteSaveCurrentLocation) return true;
+            var position = await _locationService.GetCurrentLocation();
+            if (position.Data is Plugin.Geolocator.Abstractions.Position location)
+            {
+                CurrentEntity.Latitude = location.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                CurrentEntity.Longitude = location.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// With the proximity check on, the device must be within the tolerated distance of the
+        /// partner; a refusal is shown and stops the save.
+        /// </summary>
+        private async Task<bool> VerifyCurrentPositions()
+        {
+            if (!AppSettings.VisiteCheckProximite || CurrentEntity.Tiers == null) return true;
+            var result = await _locationService.WithinArea(CurrentEntity.Tiers.Latitude, CurrentEntity.Tiers.Longitude, AppSettings.ToleratedDistance);
+            if (!result.Success)
+                await NotifUserService.DisplayDialogAsync(Constants.TitleMap, result.GetAllMessagesFormatted());
+            return result.Success;
+        }
+
         #endregion Base page
 
         public void Destroy()

@@ -46,7 +46,7 @@ namespace Qualatra.ViewModels
         protected override string AddPageName => Pages.VisiteEditPage;
         protected override string EditPageName => Pages.VisiteEditPage;
         protected override string ShowPageName => Pages.VisiteShowPage;
-        protected override Constants.SrcSynch DataToSynch => Constants.SrcSynch.VisitesJournal;
+        protected override Constants.SrcSynch DataToSynch => Constants.SrcSynch.Visites;
 
         public VisitesJournalPageViewModel(IDependencyAg dependencyAg) : base(dependencyAg)
         {
@@ -60,13 +60,24 @@ namespace Qualatra.ViewModels
         #region public
 
         /// <summary>
-        /// Opens the contact-type picker in pick mode; the picker is told to continue to the visit
-        /// edit page and gets the last chosen type id, which is zero until one is set.
+        /// Opens the contact-type picker; the picked type comes back as TiersTypeId and
+        /// CollectData then opens the visit edit page.
         /// </summary>
         private async void AskForTiersType()
         {
-            var parameters = new NavigationParameters { { Constants.IsPickMode, true }, { "TiersTypeId", _tiersTypeId }, { Constants.NextPage, Pages.VisiteEditPage } };
-            var navigationResult = await this.NavigationService.NavigateAsync(Pages.TiersTypePickerPage, parameters);
+            var navigationResult = await this.NavigationService.NavigateAsync(Pages.PopTypeTiersOptions);
+        }
+
+        /// <summary>
+        /// Opens the visit edit page for the chosen contact type, with the contact when one is
+        /// known.
+        /// </summary>
+        private async Task NavigateToEditPage()
+        {
+            var parameters = new NavigationParameters { { Constants.TiersTypeId, _tiersTypeId } };
+            if (_tiersId > 0)
+                parameters.Add(Constants.TiersIdParam, _tiersId);
+            await NavigationService.NavigateAsync(AddPageName, parameters, false, UseAnimation);
         }
 
         /// <summary>
@@ -108,7 +119,7 @@ namespace Qualatra.ViewModels
 
         /// <summary>
         /// Two kinds of return values are handled here. A picked contact type opens the edit page
-        /// and skips filter handling; filters sent back under the journal's child navigation key
+        /// and skips filter handling; filters sent back under the visits filter context's name
         /// replace the current ones and reload the list.
         /// </summary>
         protected async override void CollectData(INavigationParameters parameters)
@@ -124,9 +135,8 @@ namespace Qualatra.ViewModels
                     return;
                 }
 
-                // The key is the journal filter context followed by the child navigation suffix,
-                // and it has to match the key used by the filters page when it sends results back.
-                var navigationKey = $"{Constants.FilterContext.VisitesJournal}{Constants.ChildNavigationKey}";
+                // The key is the filter context's name, the key the filters page sends back.
+                var navigationKey = $"{Constants.FilterContext.Visites}";
                 if (parameters.ContainsKey(navigationKey))
                 {
                     Filters = (VisitesFilters)parameters[navigationKey];
@@ -149,21 +159,17 @@ namespace Qualatra.ViewModels
         #endregion Private
 
         #region properties
-        /// <summary>
-        /// The change notification carries the type name instead of the property name, so bindings
-        /// to Filters only update if the base class raises a general refresh.
-        /// </summary>
-        public VisitesFilters Filters { get => filters; set => SetProperty(ref filters, value, nameof(VisitesFilters)); }
+        public VisitesFilters Filters { get => filters; set => SetProperty(ref filters, value); }
 
         #endregion
 
         #region Overriden
         /// <summary>
-        /// The filters page receives the current filter object under "KeyValue"; the edited copy
-        /// comes back through CollectData.
+        /// The filters page receives the current filter object under the context's name; the
+        /// edited copy comes back through CollectData.
         /// </summary>
         public async override void DisplayFilers() { 
-          var result = await NavigationService.NavigateAsync(Pages.VisiteFiltersPage, new NavigationParameters { { "KeyValue", Filters } });
+          var result = await NavigationService.NavigateAsync(Pages.FiltersPage, new NavigationParameters { { $"{Constants.FilterContext.Visites}", Filters } });
         }
 
         protected override IList<Expression<Func<Visite, bool>>> GetWhereArray()

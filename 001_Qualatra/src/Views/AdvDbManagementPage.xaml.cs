@@ -1,4 +1,3 @@
-using Qualatra.Resx;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

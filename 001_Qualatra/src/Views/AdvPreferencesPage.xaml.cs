@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Qualatra.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AdvPreferencesPage : ContentView
     {
     }

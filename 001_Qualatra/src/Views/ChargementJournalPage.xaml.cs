@@ -3,7 +3,6 @@ namespace Qualatra.Views
     using Qualatra.Controls;
     using Qualatra.Core.Helpers;
     using Qualatra.Helpers;
-    using Qualatra.Managers;
     using Qualatra.ViewModels;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

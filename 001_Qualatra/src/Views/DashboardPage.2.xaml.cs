@@ -1,11 +1,9 @@
 using System;
-using Qualatra.Core.Framework.Dialog;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Qualatra.Core.Helpers;
 using Xamarin.Essentials;
-using Qualatra.Core.Controls;
 
 namespace Qualatra.Views
 {
@@ -14,7 +12,7 @@ namespace Qualatra.Views
         async void backButton_Tapped(object sender, EventArgs e)
         {
             // Exits only when the user confirms; cancelling the dialog leaves the page open.
-            if (await dialog.DisplayConfirmDialogAsync(Constants.Exit, Constants.QuitQualatra))
+            if (await _notifUserService.DisplayConfirmDialogAsync(Constants.Exit, Constants.QuitQualatra))
             {
                 // Ends the process immediately, skipping page and app lifecycle callbacks, so
                 // unsaved state is lost.

@@ -21,30 +21,11 @@ namespace Qualatra.Views
             // user answers.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await UserDialogs.Instance.ConfirmAsync("هل تريد اغلاق التطبيق "+ Dependency.Get<IAppInfo>().AppName, null, "نعم", "لا").ContinueWith(async (task) =>
+                await UserDialogs.Instance.ConfirmAsync("هل تريد اغلاق التطبيق "+ Xamarin.Essentials.AppInfo.Name, null, "نعم", "لا").ContinueWith(async (task) =>
                  {
                      // True only when the user picks the affirmative button.
                      if (task.Result)
                      {
-                         // With no service, deletion and logging are skipped but the confirmed
-                         // path still continues.
-                         if (_notifUserService != null)
-                        {
-                            await _notifUserService.DeleteAllNotif().ContinueWith((deleteTask) =>
-                            {
-                                if (deleteTask.Result)
-                                {
-                                    MobileCenterLog.TrackEvent("All offline notif deleted Successful closeApp", _notifUserService);
-                                }
-                                else
-                                {
-                                    MobileCenterLog.TrackEvent("All offline notif deleted NotSuccessful closeApp", _notifUserService);
-                                }
-                            });
-                         }
-
-                         // Reached only after the deletion continuation has finished, since it is
-                         // awaited.
                          Xamarin.Essentials.AppInfo.ShowSettingsUI();
                      }
                  });

@@ -3,9 +3,7 @@ using Qualatra.Controls;
 using Qualatra.Core;
 using Qualatra.Core.Extensions;
 using Qualatra.Core.Helpers;
-using Qualatra.Core.ModelCtor.Dtos;
 using Qualatra.Core.Services;
-using Qualatra.Core.Services.Api;
 
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;

@@ -1,9 +1,6 @@
-using Qualatra.Models;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Qualatra.Infrastructure.Values;
-using Qualatra.Definitions;
 
 namespace Qualatra.Views
 {

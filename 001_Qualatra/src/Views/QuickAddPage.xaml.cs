@@ -1,13 +1,11 @@
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Services;
 using Qualatra.Core;
-using Qualatra.Core.Models;
 using Qualatra.Controls;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms.Internals;
-using Qualatra.Core.Exceptions;
 using Prism.Common;
 using Qualatra.ViewModels;
 
@@ -50,19 +48,19 @@ namespace Qualatra.Views
             switch (style)
 			{
 				case Constants.StyleListing.List12:
-					cp.ItemTemplate = (DataTemplate)Resources[ListingStyles1.ToString()];
+					cp.ItemTemplate = (DataTemplate)Resources["ListingStyles1"];
 					cp.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = ItemSpacing };
 					break;
 				case Constants.StyleListing.Card04:
-					cp.ItemTemplate = (DataTemplate)Resources[ListingStyles7.ToString()];
+					cp.ItemTemplate = (DataTemplate)Resources["ListingStyles7"];
 					cp.ItemsLayout = new GridItemsLayout(2, ItemsLayoutOrientation.Vertical) { VerticalItemSpacing = ItemSpacing, HorizontalItemSpacing = ItemSpacing };
 					break;
 				case Constants.StyleListing.Card08:
-					cp.ItemTemplate = (DataTemplate)Resources[ListingStyles3.ToString()];
+					cp.ItemTemplate = (DataTemplate)Resources["ListingStyles3"];
                     cp.ItemsLayout = new GridItemsLayout(2, ItemsLayoutOrientation.Vertical) { VerticalItemSpacing = ItemSpacing, HorizontalItemSpacing = ItemSpacing };
                     break;
 				default:
-					cp.ItemTemplate = (DataTemplate)Resources[ListingStyles2.ToString()];
+					cp.ItemTemplate = (DataTemplate)Resources["ListingStyles2"];
                     cp.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = ItemSpacing };
                     break;
 			}

@@ -1248,6 +1248,20 @@ namespace Qualatra.Core.Helpers
         public static string PrefsLicFtpHost = nameof(PrefsLicFtpHost);
         public static string PrefsLicFtpUser = nameof(PrefsLicFtpUser);
         public static string PrefsLicFtpPassword = nameof(PrefsLicFtpPassword);
+        // Used by the view models, no hidden twin: each holds its own name (the three SrcPiece*
+        // are command parameters, so const).
+        public const string SrcPieceAll = nameof(SrcPieceAll);
+        public const string SrcPieceSelected = nameof(SrcPieceSelected);
+        public const string SrcPieceAllFilter = nameof(SrcPieceAllFilter);
+        public static string OnlyCodeSearchSet = nameof(OnlyCodeSearchSet);
+        public static string AdvSrchNotEnabled = nameof(AdvSrchNotEnabled);
+        public const string MatComIcons_AddToSite = nameof(MatComIcons_AddToSite);
+        public const string Fluent_Add_12_Regular = nameof(Fluent_Add_12_Regular);
+        public const string MatComIcons_Phone = nameof(MatComIcons_Phone);
+        public const string MatComIcons_Lens = nameof(MatComIcons_Lens);
+        public const string FLUENT_BOX_MULTIPLE_16_REGULAR = nameof(FLUENT_BOX_MULTIPLE_16_REGULAR);
+        public const string FONT_AWSOM_DELIVERY = nameof(FONT_AWSOM_DELIVERY);
+        public const string FONT_AWSOM_HOME = nameof(FONT_AWSOM_HOME);
         #region Enums
 
 

@@ -6,5 +6,6 @@ namespace Qualatra.Core.Interfaces
     public interface IDataImporter
     {
         Task<OperationResults> ImportData(ImportInfos importInfos);
+        Task<OperationResults> LocallyImportConfig(string configFilename);
     }
 }

@@ -12,5 +12,9 @@ namespace Qualatra.Core.Services
         Task<OperationResultsWithData> UploadBinaryFileAsync(MemoryStream stream, string dropboxFilepath);
         Task<OperationResults> GetReportsPerso();
         Task<OperationResults> GetLogoAsync();
+        Task<OperationResultsWithData> ReceiveConfigsFiles();
+        Task<OperationResults> ImportParamsFile(string configFile);
+        Task<OperationResults> GetZipPhotos();
+        OperationResultsWithData DbxLogin(Dropbox.Api.PKCEOAuthFlow oAuthFlow);
     }
 }

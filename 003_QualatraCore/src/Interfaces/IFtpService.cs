@@ -17,5 +17,8 @@ namespace Qualatra.Core.Interfaces
         Task<OperationResults> GetReportsPerso();
         Task<OperationResults> GetSyntheses(bool synchAll = true);
         Task<OperationResults> TestConnection();
+        Task<OperationResultsWithData> GetConfigsListEx();
+        Task<OperationResults> ImportParamsFile(string configFile);
+        Task<OperationResults> GetZipPhotos();
     }
 }

@@ -6,5 +6,6 @@ namespace Qualatra.Core.Services
     public interface ILocationService
     {
         Task<OperationResultsWithData> GetCurrentLocation();
+        Task<OperationResults> WithinArea(string latitude, string longitude, double toleratedDistance = 100);
     }
 }

@@ -1,5 +1,6 @@
 using Qualatra.Core.Entities;
 using Qualatra.Core.Entities.Extra;
+using Qualatra.Core.Helpers;
 
 namespace Qualatra.Core.Services.Data
 {
@@ -8,5 +9,7 @@ namespace Qualatra.Core.Services.Data
         Piece GetPieceWithRelatedEntities(int pieceId);
         PriceResult GetPrice(Tiers tiers, int pieceTypeId, int produitId);
         LastInfos GetLastInfos(int tiersKey, int produitKey);
+        OperationResultsWithData DeletePiece(int id);
+        OperationResults Approve(int pieceId, bool verifStock);
     }
 }

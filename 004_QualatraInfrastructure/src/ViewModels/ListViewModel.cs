@@ -81,7 +81,7 @@ namespace Qualatra.Infrastructure.ViewModels
 
 
         //sort
-        protected string ContextSort = typeof(TEntity).Name;
+        protected string ContextSort = "Maintenance" + typeof(TEntity).Name + "VM";
 
         private string _sortfieldId;
 

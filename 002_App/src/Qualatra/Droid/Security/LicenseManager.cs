@@ -177,7 +177,7 @@ namespace Qualatra.Droid.Security
                         return operResults;
                     }
                     break;
-                case Constants.Context.DetInventaire:
+                case Constants.Context.Inv:
                     bool maxdetinv = dataService.ItemsCount<InventaireDetail>() >= Constants.MaxDetInv;
                     if (maxdetinv)
                     {
@@ -186,7 +186,7 @@ namespace Qualatra.Droid.Security
                         return operResults;
                     }
                     break;
-                case Constants.Context.Produit:
+                case Constants.Context.Prods:
                     bool maxprod = dataService.ItemsCount<Produit>() >= Constants.MaxProds;
                     if (maxprod)
                     {

@@ -279,15 +279,15 @@ namespace Qualatra.Droid.Services
 
                 switch (dir)
                 {
-                    case Constants.AppDirs.Internal:
+                    case Constants.AppDirs.IntAppDir:
                         subPath = GetInternalPrivateAppDir();
                         break;
 
-                    case Constants.AppDirs.ExternalPrivate:
+                    case Constants.AppDirs.ExtPrivDir:
                         subPath = GetExternalPrivateAppDir();
                         break;
 
-                    case Constants.AppDirs.ExternalPublic:
+                    case Constants.AppDirs.ExtPubDir:
                         subPath = GetExternalPublicAppDir();
                         break;
 
