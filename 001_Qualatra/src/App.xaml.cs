@@ -143,7 +143,6 @@ namespace Qualatra
             containerRegistry.RegisterSingleton<ISyncherService, SyncherService>();
             containerRegistry.RegisterSingleton<IPrintReports, PrintReports>();
             containerRegistry.RegisterSingleton<IPrintingService, PrintingService>();
-            containerRegistry.RegisterSingleton<IFilePrinter, FilePrinter>();
             containerRegistry.RegisterSingleton<IShareService, ShareService>();
 
             // Data services

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Qualatra.Tests.Droid
 {
+    [Collection("app")]
     public class LicenseManagerTests
     {
         [Theory]
