@@ -18,6 +18,7 @@ namespace Qualatra.Host
                 Forms.SetFlags("Brush_Experimental", "Expander_Experimental", "IndicatorView_Experimental");
                 app = new App(new AndroidInitializer());
                 Application.Current = app;
+                HeadlessAppearing.Track(app);
                 app.SendStart();
             }, null);
             loop.Pump(TimeSpan.FromSeconds(1), () => Headless.VisiblePage(app) != null);

@@ -171,6 +171,10 @@ namespace Qualatra.ViewModels
 
         #region Commands
 
+        private DelegateCommand searchItemCommand;
+        // The search bar's return key reloads the list with the typed keyword.
+        public DelegateCommand SearchItemCommand => searchItemCommand ??= new DelegateCommand(Load);
+
         private DelegateCommand barcodeSearchCommand;
         // The scanned code comes back as BarcodeParam, handled in CollectData.
         public DelegateCommand BarcodeSearchCommand => barcodeSearchCommand ??= new DelegateCommand(async () =>
