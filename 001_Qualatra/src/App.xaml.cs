@@ -197,6 +197,7 @@ namespace Qualatra
             containerRegistry.RegisterForNavigation<TiersMapPage, TiersMapPageViewModel>();
             containerRegistry.RegisterForNavigation<TiersFinderPage, TiersFinderPageViewModel>();
             containerRegistry.RegisterForNavigation<TiersEditPage, TiersEditPageViewModel>();
+            containerRegistry.RegisterForNavigation<TiersShowPage, ShowEntityViewModel<Tiers>>();
 
             containerRegistry.RegisterForNavigation<PieceJournalPage, PieceJournalPageViewModel>();
             containerRegistry.RegisterForNavigation<PieceEditPage, PieceEditPageViewModel>();

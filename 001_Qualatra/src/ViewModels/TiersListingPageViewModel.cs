@@ -48,6 +48,7 @@ namespace Qualatra.ViewModels
         private DelegateCommand _gotoTiersLocationCmd;
         private DelegateCommand<string> _calcSituationCommand;
         private DelegateCommand _createVisiteCommand;
+        private DelegateCommand _searchCommand;
 
         public TiersListingPageViewModel(IDependencyAg dependencyAg,
             ITiersDataServiceEx tiersDataService,
@@ -78,6 +79,9 @@ namespace Qualatra.ViewModels
 
         public string SearchPlaceHolder { get => _searchPlaceHolder; set => SetProperty(ref _searchPlaceHolder, value); }
         public string Keyword { get => _keywords; set => SetProperty(ref _keywords, value); }
+
+        /// <summary>Runs the search bar's keyword (GetItems reads Keyword).</summary>
+        public DelegateCommand SearchCommand => _searchCommand ??= new DelegateCommand(Load);
 
         #region Commands
         public DelegateCommand AddNewTiersCommand => _addNewTiersCommand ??= new DelegateCommand(async () =>
