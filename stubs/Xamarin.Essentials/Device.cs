@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials (MainThread, AppInfo, DeviceInfo, Launcher, Share, FilePicker, maps, Permissions):
-// headless, the main thread is the caller's, app facts come from the entry assembly, device kind from the CPU flags,
+// headless, the main thread is the caller's, app facts come from the entry assembly, device kind from QUALATRA_DEVICE_TYPE (Physical/Virtual), else the CPU flags,
 // nothing is launched, shared files are copied to the data folder's Share folder, and no file is picked.
 using System;
 using System.IO;
@@ -30,6 +30,7 @@ namespace Xamarin.Essentials
         {
             get
             {
+                if (Enum.TryParse(Environment.GetEnvironmentVariable("QUALATRA_DEVICE_TYPE"), out DeviceType kind)) return kind;
                 const string cpuinfo = "/proc/cpuinfo";
                 if (!File.Exists(cpuinfo)) return DeviceType.Unknown;
                 return File.ReadLines(cpuinfo).Any(l => l.StartsWith("flags") && l.Split(' ').Contains("hypervisor"))
