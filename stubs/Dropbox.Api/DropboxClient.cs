@@ -57,7 +57,9 @@ namespace Dropbox.Api
             if (string.IsNullOrEmpty(clientId)) throw new ArgumentNullException(nameof(clientId));
             _code = Guid.NewGuid().ToString("N");
             _accessType = tokenAccessType;
-            return new Uri($"{redirectUri}?code={_code}&state={Uri.EscapeDataString(state ?? "")}", UriKind.RelativeOrAbsolute);
+            // A relative redirect URI is resolved as a browser resolves it, against the page it is on.
+            var uri = new Uri($"{redirectUri}?code={_code}&state={Uri.EscapeDataString(state ?? "")}", UriKind.RelativeOrAbsolute);
+            return uri.IsAbsoluteUri ? uri : new Uri(new Uri("http://localhost/"), uri);
         }
 
         public Task<OAuth2Response> ProcessCodeFlowAsync(Uri responseUri, string appKey, string redirectUri = null, string state = null)

@@ -1,5 +1,5 @@
 // Stand-in for Rebex.Net.Ftp (Rebex.Ftp): the members the app calls, done for real by FluentFTP's FtpClient.
-// The server name may carry a port ("host:port"); without one the FTP port 21 applies.
+// The server name may carry a port ("host:port"), else the port given to ConnectAsync, else the FTP port 21.
 // FluentFTP connects and logs in in one step, so ConnectAsync keeps the address and LoginAsync opens the session.
 using System;
 using System.Collections.Generic;
@@ -79,6 +79,12 @@ namespace Rebex.Net
         }
 
         public Encoding Encoding { get => _client.Encoding; set => _client.Encoding = value; }
+
+        public Task<string> ConnectAsync(string serverName, int serverPort)
+        {
+            _client.Port = serverPort;
+            return ConnectAsync(serverName);
+        }
 
         public Task<string> ConnectAsync(string serverName)
         {

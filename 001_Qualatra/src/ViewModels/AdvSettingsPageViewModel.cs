@@ -32,7 +32,7 @@ namespace Qualatra.ViewModels
         /// <summary>
         /// Storage value that selects Dropbox. Any other value is treated as FTP.
         /// </summary>
-        private const string DbxStorage = "dbx";
+        private const string DbxStorage = Constants.DataStorageDbx;
         private int _selectedIndex;
         private int _transactSelectedIndex;
         private readonly IPrintReports _printReports;
@@ -704,7 +704,7 @@ namespace Qualatra.ViewModels
         }
 
         /// <summary>
-        /// Derives the two mutually exclusive storage flags. The comparison with "dbx" is
+        /// Derives the two mutually exclusive storage flags. The comparison with DataStorageDbx is
         /// case-insensitive, and any other value selects FTP, so exactly one flag is true. It runs
         /// in the constructor too, which means AppSettings.DataStorage must not be null at
         /// construction. Every call publishes StorageChangedEvent.

@@ -854,10 +854,9 @@ namespace Qualatra.ViewModels
         {
             try
             {
-                // The marker file name is appended directly to the photo directory string, so that
-                // path must already end with a separator. Any failure, such as a missing folder,
-                // is swallowed.
-                File.Create(_fileHelper.GetPhotoDir() + GeneralConstants.ImgFileStorageMarkerFileName);
+                // The marker file goes inside the photo directory. Any failure, such as a missing
+                // folder, is swallowed.
+                File.Create(Path.Combine(_fileHelper.GetPhotoDir(), GeneralConstants.ImgFileStorageMarkerFileName));
             }
             catch(Exception)
             {

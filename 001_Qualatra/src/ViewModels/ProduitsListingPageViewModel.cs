@@ -254,11 +254,11 @@ namespace Qualatra.ViewModels
         async void SynchAllProdsPhoto()
         {
             var predicate = PredicateBuilder.True<Produit>();
-            // Selects unsent products that are either local-only (OriginId 0) or server-originated
-            // and locally modified. For example, OriginId 5 with IsDirty false is skipped.
-            predicate = PredicateBuilder.And(predicate, e => !e.IsSent && (e.OriginId > 0 && e.IsDirty || e.OriginId == 0));
+            // Selects unsent products with a photo that are either local-only (OriginId 0) or
+            // server-originated and locally modified. For example, OriginId 5 with IsDirty false is skipped.
+            predicate = PredicateBuilder.And(predicate, e => e.Photo != null && !e.IsSent && (e.OriginId > 0 && e.IsDirty || e.OriginId == 0));
             var ids = DataService.Get<Produit>(predicate, false).Select(e => e.Id).ToList();
-            await SyncherService.Synch(Constants.SrcSynch.Produits, ids);
+            await SynchService.UploadPhotos(ids);
         }
 
         private DelegateCommand synchAllProdsPhotoCommand;

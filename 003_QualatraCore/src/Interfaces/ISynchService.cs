@@ -10,5 +10,6 @@ namespace Qualatra.Core.Interfaces
         Task UpdateListTiers();
         Task ReceiveChargements();
         Task ReceiveCommandes();
+        Task<OperationResults> UploadPhotos(System.Collections.Generic.List<int> prodIds);
     }
 }

@@ -59,10 +59,10 @@ namespace Qualatra.Infrastructure.Services
                 // A fresh random state is stored in preferences before the authorize URI is built,
                 // so the redirect can be matched against it.
                 var myGuid = Guid.NewGuid();
-                var strState = myGuid.ToString("na2");
+                var strState = myGuid.ToString("N");
                 prefsService.SetString(Constants.OAuth2State, strState);
-                // The flow asks for an authorization code with online token access.
-                var authorizeUri = oAuthFlow.GetAuthorizeUri(OAuthResponseType.Code, this.appSettings.DbxAppKey, Constants.RedirectUri.ToString(), strState, tokenAccessType: TokenAccessType.Online);
+                // The flow asks for an authorization code with offline token access, which brings the refresh token the client needs.
+                var authorizeUri = oAuthFlow.GetAuthorizeUri(OAuthResponseType.Code, this.appSettings.DbxAppKey, Constants.RedirectUri.ToString(), strState, tokenAccessType: TokenAccessType.Offline);
                 opr.Success = true;
                 opr.Data = authorizeUri;
             }

@@ -62,7 +62,7 @@ namespace Qualatra.Infrastructure.Services
                     ftp.Timeout = _appSettings.Timeout;
                     ftp.Encoding = System.Text.Encoding.UTF8;
 
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
 
                     if (!ftp.DirectoryExists(_appSettings.RemoteDirectoryExportPath)) {
@@ -99,7 +99,7 @@ namespace Qualatra.Infrastructure.Services
                 using (var ftp = new Ftp()) {
                     ftp.Timeout = _appSettings.Timeout;
                     ftp.Encoding = System.Text.Encoding.UTF8;
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
 
                     if (!ftp.DirectoryExists(_appSettings.RemoteDirectoryPhotoPath)) {
@@ -191,7 +191,7 @@ namespace Qualatra.Infrastructure.Services
                 using (var ftp = new Ftp()) {
                     ftp.Timeout = _appSettings.Timeout;
                     ftp.Encoding = System.Text.Encoding.UTF8;
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
 
                     await ftp.DownloadAsync(configFile,
@@ -231,7 +231,7 @@ namespace Qualatra.Infrastructure.Services
                     return result;
                 }
                 using (var ftp = new Ftp { Timeout = _appSettings.Timeout, Encoding = System.Text.Encoding.UTF8 }) {
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
                     var items = await ftp.GetItemsAsync($"{_appSettings.RemoteDirectoryConfigsPath}/*{Constants.ConfigFilenameExt}",
                                          Rebex.IO.TraversalMode.MatchFilesShallow);
@@ -263,7 +263,7 @@ namespace Qualatra.Infrastructure.Services
             try {
                 var remoteFolderPath = _appSettings.RemoteDirectoryExportPath;
                 using (var ftp = new Ftp() { Timeout = _appSettings.Timeout, Encoding = System.Text.Encoding.UTF8 }) {
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
                     await ftp.DeleteAsync(remoteFolderPath + $"/{Constants.FilePattern}", Rebex.IO.TraversalMode.MatchFilesShallow);
                 }
@@ -282,7 +282,7 @@ namespace Qualatra.Infrastructure.Services
             try {
                 var remoteFolderPath = _appSettings.RemoteDirectoryImportPath;
                 using (var ftp = new Ftp() { Timeout = _appSettings.Timeout, Encoding = System.Text.Encoding.UTF8 }) {
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
                     await ftp.DeleteAsync($"{remoteFolderPath}/{Constants.FilePattern}", Rebex.IO.TraversalMode.MatchFilesShallow);
                 }
@@ -301,7 +301,7 @@ namespace Qualatra.Infrastructure.Services
             try {
                 var remoteFolderPath = _appSettings.RemoteDirectoryImportPath;
                 using (var ftp = new Ftp() { Timeout = _appSettings.Timeout, Encoding = System.Text.Encoding.UTF8 }) {
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
                     await ftp.DeleteAsync(new Rebex.IO.FileSet(remoteFolderPath ?? "", $"{Constants.FilePattern}{ext}"), Rebex.IO.TraversalMode.MatchFilesShallow);
                 }
@@ -321,7 +321,7 @@ namespace Qualatra.Infrastructure.Services
                 using (var ftp = new Ftp()) {
                     ftp.Timeout = _appSettings.Timeout;
                     ftp.Encoding = System.Text.Encoding.UTF8;
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
                     if (!ftp.DirectoryExists(_appSettings.RemoteDirectoryPhotoPath)) {
                         // check if folder in remote exit
@@ -354,7 +354,7 @@ namespace Qualatra.Infrastructure.Services
                     ftp.Timeout = _appSettings.Timeout;
                     ftp.Encoding = System.Text.Encoding.UTF8;
 
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
 
                     if (!ftp.DirectoryExists(_appSettings.RemoteDirectoryPhotoPath)) {
@@ -414,7 +414,7 @@ namespace Qualatra.Infrastructure.Services
             try {
                 var remoteFolderPath = _appSettings.RemoteDirectoryImportPath;
                 using (var ftp = new Ftp() { Timeout = _appSettings.Timeout, Encoding = System.Text.Encoding.UTF8 }) {
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
 
                     var bkPath = mountBackupRemoteDirPath();
@@ -445,7 +445,7 @@ namespace Qualatra.Infrastructure.Services
             try {
                 var remoteFolderPath = _appSettings.RemoteDirectoryImportPath;
                 using (var ftp = new Ftp() { Timeout = _appSettings.Timeout, Encoding = System.Text.Encoding.UTF8 }) {
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
 
                     var bkPath = mountBackupRemoteDirPath();
@@ -478,7 +478,7 @@ namespace Qualatra.Infrastructure.Services
                 using (var ftp = new Ftp()) {
                     ftp.Timeout = _appSettings.Timeout;
                     ftp.Encoding = System.Text.Encoding.UTF8;
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
 
                     if (pattern.HasValue()) {
@@ -569,7 +569,7 @@ namespace Qualatra.Infrastructure.Services
                     ftp.Timeout = _appSettings.Timeout;
                     ftp.Encoding = System.Text.Encoding.UTF8;
 
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
 
                     await ftp.GetFileAsync(remoteLogoPath, _fileHelper.GetLocLogoFullPathname(), 0, 0);
@@ -586,7 +586,7 @@ namespace Qualatra.Infrastructure.Services
             try {
                 var remoteFolder = $"{_appSettings.RemoteDirectoryReportsPath}/*";
                 using (var ftp = new Ftp { Timeout = _appSettings.Timeout, Encoding = System.Text.Encoding.UTF8 }) {
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
                     if (!ftp.DirectoryExists(_appSettings.RemoteDirectoryReportsPath)) {
                         // check if folder in remote exit
@@ -636,7 +636,7 @@ namespace Qualatra.Infrastructure.Services
             var result = new OperationResultsWithData();
             try {
                 using (var ftp = new Ftp() { Timeout = _appSettings.Timeout, Encoding = System.Text.Encoding.UTF8 }) {
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
                     var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(ResourceStrings.GetString(12558)));
                     var testFileName = ResourceStrings.GetString(13024);
@@ -683,7 +683,7 @@ namespace Qualatra.Infrastructure.Services
                             Timeout = _appSettings.Timeout,
                             Encoding = System.Text.Encoding.UTF8
                         }) {
-                            await ftp.ConnectAsync(_prefs.GetString(Constants.PrefsServer, string.Empty));
+                            await ftp.ConnectAsync(_prefs.GetString(Constants.PrefsServer, string.Empty), _appSettings.DefaultPort);
                             await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
 
                             if (!ftp.DirectoryExists(remoteSynthesesDir)) {
@@ -757,7 +757,7 @@ namespace Qualatra.Infrastructure.Services
             OperationResults result = new OperationResults();
             try {
                 using (var ftp = new Ftp() { Timeout = _appSettings.Timeout, Encoding = System.Text.Encoding.UTF8 }) {
-                    await ftp.ConnectAsync(_appSettings.Server);
+                    await ftp.ConnectAsync(_appSettings.Server, _appSettings.DefaultPort);
                     await ftp.LoginAsync(_appSettings.UserName, _appSettings.Password);
                     var backFileName = "File_test.txt";
                     var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Constants.TestConnection));

@@ -84,7 +84,7 @@ namespace Qualatra.Infrastructure.Services.synch
                             {
                                 objFtp.Timeout = Settings.Timeout;
                                 objFtp.Encoding = Encoding.UTF8;
-                                var result =await objFtp.ConnectAsync(Settings.Server);
+                                var result =await objFtp.ConnectAsync(Settings.Server, Settings.DefaultPort);
                                 result =await objFtp.LoginAsync(Settings.UserName, Settings.Password);
                                 // The remote export folder is created only when it is missing. If
                                 // creating it fails, the method returns before any file is sent.

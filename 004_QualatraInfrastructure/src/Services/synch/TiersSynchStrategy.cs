@@ -88,7 +88,7 @@ namespace Qualatra.Infrastructure.Services.synch
                                 session.Encoding = System.Text.Encoding.UTF8;
 
                                 //Get Data From FTP
-                                await session.ConnectAsync(Settings.Server);
+                                await session.ConnectAsync(Settings.Server, Settings.DefaultPort);
                                 await session.LoginAsync(Settings.UserName, Settings.Password);
 
                                 //check if Directory exists

@@ -82,7 +82,7 @@ namespace Qualatra.Infrastructure.Services.synch
                             {
                                 ftp.Timeout = Settings.Timeout;
                                 ftp.Encoding = Encoding.UTF8;
-                                await ftp.ConnectAsync(Settings.Server);
+                                await ftp.ConnectAsync(Settings.Server, Settings.DefaultPort);
                                 await ftp.LoginAsync(Settings.UserName, Settings.Password);
 
                                 //Upload the file

@@ -80,7 +80,7 @@ namespace Qualatra.Infrastructure.Services.synch
                             {
                                 client.Timeout = Settings.Timeout;
                                 client.Encoding = Encoding.UTF8;
-                                await client.ConnectAsync(Settings.Server);
+                                await client.ConnectAsync(Settings.Server, Settings.DefaultPort);
                                 await client.LoginAsync(Settings.UserName, Settings.Password);
                                 // A missing export directory is created. A failure result from
                                 // that step is returned directly and replaces the results gathered
