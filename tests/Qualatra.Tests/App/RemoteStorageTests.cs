@@ -57,6 +57,9 @@ namespace Qualatra.Tests.App
 
                 vm.Password = LocalFtp.Password;
                 n = log.ToString().Length;
+                run.Tap(dash.SynchPhotosCommand);
+                Assert.Contains(Constants.RemotePhotoDirNotExist, Toast(run, log, n));
+                n = log.ToString().Length;
                 run.Tap(vm.TestFtpConnectionCommand);
                 Assert.Equal("[toast] " + Constants.SuccessfulConnection, Toast(run, log, n).TrimEnd());
                 n = log.ToString().Length;
@@ -108,13 +111,17 @@ namespace Qualatra.Tests.App
                 vm.DataStorage = Constants.DataStorageDbx;
                 Assert.True(vm.DbxDataStorage);
                 Assert.Equal(Constants.DataStorageDbx, dash.Storage);
+                int n = log.ToString().Length;
+                run.Tap(vm.DbxTestConnectionCommand);
+                Toast(run, log, n);
+                Assert.Contains(Constants.DbxClientNull, log.ToString().Substring(n));
                 vm.DbxAppKey = "app-key";
                 run.Run(() => vm._PrepareLogin());
                 run.Run(() => vm.ProcessCodeFlowAsync(((UrlWebViewSource)vm.WvSource).Url));
                 Assert.False(string.IsNullOrEmpty(run.Resolve<IAppSettings>().DbxRefreshToken));
 
-                int n = log.ToString().Length;
-                run.Tap(vm.DbxTestConnectionCommand);
+                n = log.ToString().Length;
+                run.Tap(dash.TestConnectionToServerCommand);
                 Assert.Equal("[toast] " + Constants.SuccessfulConnection, Toast(run, log, n).TrimEnd());
 
                 run.Tap(vm.ClearRefreshTokenCommand);
