@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Essentials (MainThread, AppInfo, DeviceInfo, Launcher, Share, FilePicker, maps, Permissions):
 // headless, the main thread is the caller's, app facts come from the entry assembly, device kind from the CPU flags,
-// nothing is launched, shared files are copied to the data folder's Share folder, and no file is picked.
+// nothing is launched (an address to open is written to the console), shared files are copied to the data folder's Share folder, and no file is picked.
 using System;
 using System.IO;
 using System.Linq;
@@ -40,7 +40,11 @@ namespace Xamarin.Essentials
 
     public static class Launcher
     {
-        public static Task OpenAsync(Uri uri) => Task.CompletedTask;
+        public static Task OpenAsync(Uri uri)
+        {
+            Console.WriteLine($"[launch] {uri}");
+            return Task.CompletedTask;
+        }
     }
 
     public class ShareFile

@@ -246,7 +246,7 @@ namespace Qualatra.ViewModels
         {
             get
             {
-                return quickAddPieceFromCodeTiersCommand ??= new DelegateCommand(SearchTiers);
+                return quickAddPieceFromCodeTiersCommand ??= new DelegateCommand(ShowTiersSearchPopup);
             }
         }
 
@@ -338,6 +338,29 @@ namespace Qualatra.ViewModels
             // otherwise.
             if (KeywordTiers.HasValue(1)) parameters.Add(Constants.FinderKeywordParam, KeywordTiers);
             await NavigationService.NavigateAsync(Pages.TiersFinderPage, parameters, false, UseAnimation);
+        }
+
+        /// <summary>
+        /// Looks the entered or scanned code up: one customer goes on to the action choice, several
+        /// open the finder, none is reported. Without a code the finder opens unfiltered.
+        /// </summary>
+        private void ShowTiersSearchPopup()
+        {
+            if (!KeywordTiers.HasValue(1))
+            {
+                SearchTiers();
+                return;
+            }
+            var result = tiersDataService.FindOneByCodes(new TiersSearchParams { SearchKeywords = KeywordTiers }, out var tiers, out _);
+            if (result.Success)
+            {
+                tiersId = tiers.Id;
+                AddPieceForTiers();
+            }
+            else if (result.MessagesContains(Constants.IdSearchMultipleItemsFound))
+                SearchTiers();
+            else
+                m_mainService.DisplayToast(Constants.TitleSearchNoun, Constants.TiersNotFound);
         }
 
         #region AddPuceForTiers
@@ -497,7 +520,7 @@ namespace Qualatra.ViewModels
         {
             // A scan that returns no text does nothing.
             if(!KeywordTiers.HasValue(1)) return;
-            SearchTiers();
+            ShowTiersSearchPopup();
         }
 
         private bool SynchronizeDataCanExecute() => !IsBusy;

@@ -103,6 +103,8 @@ namespace Qualatra.ViewModels
 
         protected override void Initialize(INavigationParameters parameters)
         {
+            // The base builds CurrentEntity (new or loaded by IdParam), which the checks below read.
+            base.Initialize(parameters);
             if (parameters!=null)
             {
                 if (CurrentEntity.Id <= 0)
@@ -131,7 +133,6 @@ namespace Qualatra.ViewModels
             }
             
             InitModesAndMode();
-            base.Initialize(parameters);
             // The title depends on Id, IsSent and Type, so it is built after base initialization.
             CollectTitle();
         }

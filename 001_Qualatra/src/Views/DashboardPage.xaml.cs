@@ -21,7 +21,7 @@ namespace Qualatra.Views
             // user answers.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await UserDialogs.Instance.ConfirmAsync("هل تريد اغلاق التطبيق "+ Xamarin.Essentials.AppInfo.Name, null, "نعم", "لا").ContinueWith(async (task) =>
+                await _notifUserService.DisplayConfirmDialogAsync(null, "هل تريد اغلاق التطبيق "+ Xamarin.Essentials.AppInfo.Name, "نعم", "لا").ContinueWith(async (task) =>
                  {
                      // True only when the user picks the affirmative button.
                      if (task.Result)

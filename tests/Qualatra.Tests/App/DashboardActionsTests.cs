@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using Qualatra.Core;
+using Qualatra.Core.Helpers;
+using Qualatra.Infrastructure.ViewModels;
+using Qualatra.ViewModels;
+using Qualatra.Views;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
+using Xamarin.Forms;
+using Xunit;
+using ZXing;
+
+namespace Qualatra.Tests.App
+{
+    [Collection("app")]
+    public class DashboardActionsTests
+    {
+        static T CodeBar<T>(AppRun run) =>
+            ((Grid)((Grid)((DashboardPage)run.Page).Content).Children[1]).Children.OfType<T>().Single();
+
+        static void EnterCode(AppRun run, string code)
+        {
+            var entry = CodeBar<Entry>(run);
+            run.Run(() => entry.Text = code);
+            run.Tap(entry.ReturnCommand);
+        }
+
+        static TransactionEditPageViewModel PaymentPage(AppRun run) =>
+            Assert.IsType<TransactionEditPageViewModel>(Assert.IsType<TransactionEditPage>(run.Page).BindingContext);
+
+        [Fact]
+        public void CodeOrScanStartsAPaymentForTheCustomerAndAnUnknownCodeIsReported()
+        {
+            var run = TiersTests.WithTiers(out var a, out var b);
+            Assert.Contains(Constants.TiersNotFound, TiersTests.Said(() => EnterCode(run, "ZZ9")));
+            Assert.IsType<DashboardPage>(run.Page);
+
+            EnterCode(run, "C100");
+            var chooser = Assert.IsType<DefaultCreationPageViewModel>(run.Page.BindingContext);
+            run.Run(() => chooser.SelecteDefaultAction = chooser.DefaultActions.First(x => x.Id == (int)Constants.DefaultAction.Transact));
+            Assert.Equal(a.Id, PaymentPage(run).CurrentEntity.Tiers.Id);
+            while (!(run.Page is DashboardPage)) run.Run(() => run.Page.Navigation.PopAsync());
+
+            var settings = run.Resolve<IAppSettings>();
+            settings.DisplayActionsPage = false;
+            settings.DefaultAction = (int)Constants.DefaultAction.Transact;
+            var image = Path.Combine(run.DataDir, "scan.png");
+            var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.CODE_128, Options = { Width = 300, Height = 80 } }.Write("C200");
+            using (var img = SixLabors.ImageSharp.Image.LoadPixelData<Bgra32>(pixels.Pixels, pixels.Width, pixels.Height)) img.SaveAsPng(image);
+            Environment.SetEnvironmentVariable("QUALATRA_SCAN", image);
+            try { run.Tap(CodeBar<Button>(run).Command); }
+            finally { Environment.SetEnvironmentVariable("QUALATRA_SCAN", null); }
+            Assert.Equal(b.Id, PaymentPage(run).CurrentEntity.Tiers.Id);
+        }
+    }
+}
