@@ -65,6 +65,9 @@ namespace Qualatra.Tests.App
             Assert.Equal(2, vm.Items.Count);
             Search(run, "dupont");
             Assert.Equal("C100", Assert.Single(vm.Items).Code);
+            run.Resolve<Qualatra.Core.IAppSettings>().IsSearchByNomTiersIncluded = false;
+            Search(run, "dupont");
+            Assert.Empty(vm.Items);
             Search(run, "C200");
             Assert.Equal("Martin Frères", Assert.Single(vm.Items).Nom);
             run.Resolve<Qualatra.Core.IAppSettings>().AlwaysAskEntityReadOnly = false;
@@ -103,9 +106,12 @@ namespace Qualatra.Tests.App
             ((IContainerRegistry)run.App.Container).RegisterInstance<ILicenseManager>(new OpenLicence());
             run.Tap(OpenList(run).AddNewTiersCommand);
             var types = Assert.IsType<PopTypeTiersOptionsPageViewModel>(run.Page.BindingContext);
-            run.Run(() => types.SelectedTypeTiers = types.TypeTiers.First(t => t.Id == 2));
+            Environment.SetEnvironmentVariable("QUALATRA_GPS", "36.7,3.1");
+            try { run.Run(() => types.SelectedTypeTiers = types.TypeTiers.First(t => t.Id == 2)); }
+            finally { Environment.SetEnvironmentVariable("QUALATRA_GPS", null); }
             var edit = Assert.IsType<TiersEditPageViewModel>(Assert.IsType<TiersEditPage>(run.Page).BindingContext);
             Assert.Equal(2, edit.CurrentEntity.Type);
+            Assert.Equal(36.7, Assert.Single(edit.TiersMap.Pins).Position.Latitude);
         }
 
         [Fact]
@@ -117,10 +123,16 @@ namespace Qualatra.Tests.App
             db.Add(liv);
             db.Add(new Piece { Type = liv, Tiers = a, Net = 1000, Versement = 400 });
             db.Add(new Transact { Tiers = a, Type = (int)Constants.TransactType.Enc, Montant = 150 });
+            var frns = new Tiers { Code = "F1", Nom = "Grossiste", Type = 1 };
+            var rec = new PieceType { Id = (int)Constants.EnumPieceType.Reception };
+            db.Add(frns); db.Add(rec);
+            db.Add(new Piece { Type = rec, Tiers = frns, Net = 1000, Versement = 400 });
+            db.Add(new Transact { Tiers = frns, Type = (int)Constants.TransactType.Dec, Montant = 100 });
             var list = OpenList(run);
             var all = run.Page.ToolbarItems.First(t => (string)t.CommandParameter == Constants.SrcPieceAll);
             run.Tap(all.Command, all.CommandParameter);
             Assert.Equal(450, db.GetById<Tiers>(a.Id).Solde);
+            Assert.Equal(-500, db.GetById<Tiers>(frns.Id).Solde);
         }
 
         [Fact]
