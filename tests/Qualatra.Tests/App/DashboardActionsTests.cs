@@ -53,6 +53,16 @@ namespace Qualatra.Tests.App
             try { run.Tap(CodeBar<Button>(run).Command); }
             finally { Environment.SetEnvironmentVariable("QUALATRA_SCAN", null); }
             Assert.Equal(b.Id, PaymentPage(run).CurrentEntity.Tiers.Id);
+            while (!(run.Page is DashboardPage)) run.Run(() => run.Page.Navigation.PopAsync());
+
+            var db = run.Resolve<Qualatra.Core.Services.Data.IDataService>();
+            var twin = new Qualatra.Core.Entities.Tiers { Code = "C100", Nom = "Dupont Bis", Type = 2, TarifId = 1 };
+            db.Add(twin);
+            EnterCode(run, "C100");
+            var finder = Assert.IsType<TiersFinderPageViewModel>(Assert.IsType<TiersFinderPage>(run.Page).BindingContext);
+            Assert.Equal(2, finder.Items.Count);
+            run.Tap(finder.SelectEntityCommand, finder.Items.Single(t => t.Id == twin.Id));
+            Assert.Equal(twin.Id, PaymentPage(run).CurrentEntity.Tiers.Id);
         }
     }
 }
