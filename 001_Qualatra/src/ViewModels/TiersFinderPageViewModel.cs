@@ -79,6 +79,10 @@ namespace Qualatra.ViewModels
             return _tiersDataService.GetTiers(_searchParams, tiers => tiers.Nom, Constants.Sorted.ASC);
         }
 
+        private Prism.Commands.DelegateCommand _searchCommand;
+        /// <summary>Runs the search bar's keywords (GetItems reads Keywords).</summary>
+        public Prism.Commands.DelegateCommand SearchCommand => _searchCommand ??= new Prism.Commands.DelegateCommand(Load);
+
         public string TypeTiersText
         {
             get { return _typeTiersText; }

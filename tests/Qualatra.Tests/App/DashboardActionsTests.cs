@@ -61,6 +61,10 @@ namespace Qualatra.Tests.App
             EnterCode(run, "C100");
             var finder = Assert.IsType<TiersFinderPageViewModel>(Assert.IsType<TiersFinderPage>(run.Page).BindingContext);
             Assert.Equal(2, finder.Items.Count);
+            var bar = (Qualatra.Controls.SearchBarView)((Grid)((TiersFinderPage)run.Page).Content).Children[0];
+            run.Run(() => bar.Keywords = "bis");
+            run.Tap(bar.ReturnCommand);
+            Assert.Single(finder.Items);
             run.Tap(finder.SelectEntityCommand, finder.Items.Single(t => t.Id == twin.Id));
             Assert.Equal(twin.Id, PaymentPage(run).CurrentEntity.Tiers.Id);
         }
