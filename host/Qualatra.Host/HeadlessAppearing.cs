@@ -1,5 +1,5 @@
 // What a platform renderer does as pages come into view and leave it: Appearing on the page now shown,
-// Disappearing on the one it hides (navigation and modal stacks; Rg's popup stack sends its own).
+// Disappearing on the one it hides, and it marks the page shown as on screen (navigation and modal stacks; Rg's popup stack sends its own).
 using System.Linq;
 using Xamarin.Forms;
 
@@ -8,6 +8,9 @@ namespace Qualatra.Host
     public static class HeadlessAppearing
     {
         static Page shown;
+        // A renderer marks its page as on screen; until then Forms holds the page's dialogs back.
+        static readonly System.Reflection.PropertyInfo PlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled",
+            System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
 
         public static void Track(Application app)
         {
@@ -34,6 +37,7 @@ namespace Qualatra.Host
             if (page == shown) return;
             shown?.SendDisappearing();
             shown = page;
+            if (page != null) PlatformEnabled.SetValue(page, true);
             page?.SendAppearing();
         }
     }
