@@ -128,6 +128,10 @@ namespace Qualatra.ViewModels
         }
 
 
+        private DelegateCommand _searchItemCommand;
+        // The search bar's return key reloads the list with the typed keywords.
+        public DelegateCommand SearchItemCommand => _searchItemCommand ??= new DelegateCommand(Load);
+
         public DelegateCommand AddProduitCommand =>
             _addProduitCommand ?? (_addProduitCommand = new DelegateCommand(AddProduit));
 

@@ -1,6 +1,12 @@
 using System.Linq;
 using Qualatra.Controls;
+using System.Threading.Tasks;
+using Prism.Ioc;
+using Qualatra.Core;
 using Qualatra.Core.Entities;
+using Qualatra.Core.Helpers;
+using Qualatra.Core.Security;
+using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
 using Qualatra.ViewModels;
 using Qualatra.Views;
@@ -77,6 +83,93 @@ namespace Qualatra.Tests.App
             run.Tap(edit.OnOkCommand);
             Assert.IsType<ProduitEditPage>(run.Page);
             Assert.Equal("Vis", db.GetById<Produit>(p.Id).Designation);
+        }
+    
+        [Fact]
+        public void SheetSearchShowsTheProductAndSeveralHitsArePickedFromAListOrTheFinder()
+        {
+            var run = new AppRun();
+            var db = run.Resolve<IDataService>();
+            db.Add(new Produit { Code = "P1", Designation = "Vis inox", Reference = "R", Qte = 7 });
+            var p2 = db.Add(new Produit { Code = "P2", Designation = "Vis acier", Reference = "R" });
+            run.Tap(((DashboardPageViewModel)run.Page.BindingContext).NavigateCommand, Pages.ProduitInfosPage);
+            var sheet = Assert.IsType<ProduitInfosPageViewModel>(Assert.IsType<ProduitInfosPage>(run.Page).BindingContext);
+            var bar = Find<SearchBarView>(run.Page);
+            void Search(string kw) { run.Run(() => bar.Keywords = kw); run.Tap(bar.ReturnCommand); }
+
+            Search("P1");
+            Assert.Equal("P1", sheet.CurrentEntity.Code);
+            Assert.Contains("Qte : " + 7.0.ToString("N2"), Qualatra.Host.Headless.Texts(run.Page));
+
+            Search("R");
+            var select = (Qualatra.Infrastructure.ViewModels.SelectPageViewModel)Assert.IsType<Qualatra.Infrastructure.Views.SelectPage>(run.Page).BindingContext;
+            Assert.Equal(2, select.Items.Count);
+            run.Run(() => select.Item = select.Items.Single(i => i.Id == p2));
+            Assert.Equal("P2", sheet.CurrentEntity.Code);
+
+            Search("vis");
+            var finder = Assert.IsType<ProduitFinderPageViewModel>(Assert.IsType<ProduitFinderPage>(run.Page).BindingContext);
+            Assert.Equal(2, finder.Items.Count);
+            run.Tap(finder.SelectEntityCommand, finder.Items.Single(i => i.Code == "P1"));
+            Assert.IsType<ProduitInfosPage>(run.Page);
+            Assert.Equal("P1", sheet.CurrentEntity.Code);
+        }
+    
+        static void Licensed(AppRun run, params string[] rights)
+        {
+            ((IContainerRegistry)run.App.Container).RegisterInstance<ILicenseManager>(Qualatra.Tests.Core.Fake.Of<ILicenseManager>((m, a) =>
+                m.Name == nameof(ILicenseManager.CanAccess) ? Task.FromResult(new OperationResults()) : null));
+            foreach (var r in rights) run.Resolve<IPrefsService>().SetBool(r, true);
+        }
+
+        [Fact]
+        public void CreationIsRefusedWithoutLicenceAndBehindItSavesTheChosenTaxAndScannedCode()
+        {
+            var run = new AppRun();
+            run.Resolve<IDataService>().Add(new Taxe { Id = 3, Label = "T19", Taux = 19 });
+            run.Resolve<IPrefsService>().SetBool(Constants.PermAllowAddNewProduit, true);
+            var list = OpenStock(run);
+            run.Tap(list.AddItemCommand);
+            Assert.IsType<ProduitsListingPage>(run.Page);
+            run.Run(() => run.Page.Navigation.PopAsync());
+
+            Licensed(run);
+            list = OpenStock(run);
+            run.Tap(list.AddItemCommand);
+            var edit = Assert.IsType<ProduitEditPageViewModel>(Assert.IsType<ProduitEditPage>(run.Page).BindingContext);
+            run.Tap(edit.SelectTaxeCommand);
+            var taxes = Assert.IsType<PopTaxesPageViewModel>(Assert.IsType<PopTaxesPage>(run.Page).BindingContext);
+            run.Tap(taxes.SelectTaxeCommand, taxes.Taxes.Single());
+            run.Tap(edit.GetBarcodeCommand);
+            Scan(run, "6130000000001");
+            run.Run(() => { var e = edit.CurrentEntity; e.Designation = "Neuf"; e.EmplKey = e.FamKey = e.MarqueKey = e.StatutKey = 1; });
+            run.Tap(edit.OnOkCommand);
+            Assert.IsType<ProduitsListingPage>(run.Page);
+            var p = Assert.Single(list.Items);
+            Assert.Equal(("6130000000001", 3, "Neuf"), (p.Code, p.TaxeId, p.Designation));
+        }
+
+        [Fact]
+        public void CalcStockFollowsTheDocumentsAndTheUnloadingTakesTheStock()
+        {
+            var run = new AppRun();
+            var db = run.Resolve<IDataService>();
+            var list = OpenStock(run, ("P1", "Vis", "1", 1), ("P2", "Clou", "2", 1));
+            var (a, b) = (list.Items.Single(i => i.Code == "P1").Id, list.Items.Single(i => i.Code == "P2").Id);
+            foreach (var (type, prod, qte) in new[] { (Constants.EnumPieceType.Reception, a, 10.0), (Constants.EnumPieceType.Livraison, a, 4.0) })
+                db.Add(new Piece { Type = new PieceType { Id = (int)type }, Details = new System.Collections.Generic.List<PieceDetail> { new PieceDetail { ProduitId = prod, Qte = qte } } });
+            run.Tap(list.CalcStockCommand);
+            Assert.Equal(6, list.Items.Single(i => i.Id == a).Qte);
+            Assert.Equal(0, list.Items.Single(i => i.Id == b).Qte);
+
+            Licensed(run, Constants.PermCanCreateStockPieces);
+            db.Add(new PieceType { Id = 14 });
+            run.Run(() => run.Page.Navigation.PopAsync());
+            list = OpenStock(run);
+            run.Tap(list.CreateDechargementCommand);
+            var unloading = Assert.Single(db.GetAll<Piece>().Where(p => p.IsChrgDechrg));
+            var line = Assert.Single(unloading.Details);
+            Assert.Equal((14, a, 6.0), (unloading.Type.Id, line.ProduitId, line.Qte));
         }
     }
 }
