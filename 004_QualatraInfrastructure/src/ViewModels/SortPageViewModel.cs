@@ -133,7 +133,7 @@ namespace Qualatra.Infrastructure.ViewModels
             // list empty and every flag false, so the page shows no fields.
             switch (_sortParam.Context)
             {
-                case "Prod":
+                case "MaintenanceProduitVM":
                     ClearPreviouslySelectedProdSort();
                     // Only the first entry whose Id equals SortFieldId is marked, so duplicate Ids
                     // would still show a single selection; no match leaves nothing selected.
@@ -141,42 +141,42 @@ namespace Qualatra.Infrastructure.ViewModels
                     if (k != null)
                         k.IsSelected = true;
                     break;
-                case "Tiers":
+                case "MaintenanceTiersVM":
                     ClearPreviouslySelectedTiersSort();
                     var m = TiersSortInfos.FirstOrDefault(x => x.Id == _sortParam.SortFieldId);
                     if (m != null)
                         m.IsSelected = true;
                     break;
 
-                case "Piece":
+                case "MaintenancePieceVM":
                     ClearPreviouslySelectedPieceSort();
                     var s = PieceSortInfos.FirstOrDefault(x => x.Id == _sortParam.SortFieldId);
                     if (s != null)
                         s.IsSelected = true;
                     break;
 
-                case "Visite":
+                case "MaintenanceVisiteVM":
                     ClearPreviouslySelectedVisiteSort();
                     var v = VisiteSortInfos.FirstOrDefault(x => x.Id == _sortParam.SortFieldId);
                     if (v != null)
                         v.IsSelected = true;
                     break;
 
-                case "Transact":
+                case "MaintenanceTransactVM":
                     ClearPreviouslySelectedTransactSort();
                     var t = TransactSortInfos.FirstOrDefault(x => x.Id == _sortParam.SortFieldId);
                     if (t != null)
                         t.IsSelected = true;
                     break;
 
-                case "Inv":
+                case "MaintenanceInventaireVM":
                     ClearPreviouslySelectedInventaireSort();
                     var i = InventaireSortInfos.FirstOrDefault(x => x.Id == _sortParam.SortFieldId);
                     if (i != null)
                         i.IsSelected = true;
                     break;
 
-                case "DetInv":
+                case "MaintenanceInventaireDetailVM":
                     ClearPreviouslySelectedInventaireDetailSort();
                     var d = InventaireDetailSortInfos.FirstOrDefault(x => x.Id == _sortParam.SortFieldId);
                     if (d != null)
@@ -256,7 +256,7 @@ namespace Qualatra.Infrastructure.ViewModels
 
             switch (_sortParam.Context)
             {
-                case "Prod":
+                case "MaintenanceProduitVM":
                     IsProdSortEnabled = true;
                     // FirstOrDefault on a key/value sequence yields a default pair when the
                     // context key is absent; the null-conditional on Value then skips filling
@@ -275,7 +275,7 @@ namespace Qualatra.Infrastructure.ViewModels
                         ProdsSortInfos.Add(x);
                     });
                     break;
-                case "Tiers":
+                case "MaintenanceTiersVM":
                     IsTiersSortEnabled = true;
                     var tiers = SortHelper.TiersCtxtSortInfos.FirstOrDefault(x => x.Key == _sortParam.Context);
                     tiers.Value?.ForEach(x =>
@@ -286,7 +286,7 @@ namespace Qualatra.Infrastructure.ViewModels
                         TiersSortInfos.Add(x);
                     });
                     break;
-                case "Piece":
+                case "MaintenancePieceVM":
                     IsPieceSortEnabled = true;
                     var pieces = SortHelper.PiecesCtxtSortInfos.FirstOrDefault(x => x.Key == _sortParam.Context);
                     pieces.Value?.ForEach(x =>
@@ -297,7 +297,7 @@ namespace Qualatra.Infrastructure.ViewModels
                         PieceSortInfos.Add(x);
                     });
                     break;
-                case "Visite":
+                case "MaintenanceVisiteVM":
                     IsVisiteSortEnabled = true;
                     var visites = SortHelper.VisiteCtxtSortInfos.FirstOrDefault(x => x.Key == _sortParam.Context);
                     visites.Value?.ForEach(x =>
@@ -308,7 +308,7 @@ namespace Qualatra.Infrastructure.ViewModels
                         VisiteSortInfos.Add(x);
                     });
                     break;
-                case "Transact":
+                case "MaintenanceTransactVM":
                     IsTransactSortEnabled = true;
                     var transactinfos = SortHelper.TransactCtxtSortInfos.FirstOrDefault(x => x.Key == _sortParam.Context);
                     transactinfos.Value?.ForEach(x =>
@@ -319,7 +319,7 @@ namespace Qualatra.Infrastructure.ViewModels
                         TransactSortInfos.Add(x);
                     });
                     break;
-                case "Inv":
+                case "MaintenanceInventaireVM":
                     IsInvSortEnabled = true;
                     var invinfos = SortHelper.InventaireCtxtSortInfos.FirstOrDefault(x => x.Key == _sortParam.Context);
                     invinfos.Value?.ForEach(x =>
@@ -330,7 +330,7 @@ namespace Qualatra.Infrastructure.ViewModels
                         InventaireSortInfos.Add(x);
                     });
                     break;
-                case "DetInv":
+                case "MaintenanceInventaireDetailVM":
                     IsDetInvSortEnabled = true;
                     var dtinvinfos = SortHelper.InventaireDetailCtxtSortInfos.FirstOrDefault(x => x.Key == _sortParam.Context);
                     dtinvinfos.Value?.ForEach(x =>
@@ -401,14 +401,13 @@ namespace Qualatra.Infrastructure.ViewModels
         }));
 
         /// <summary>
-        /// Preference keys are built from the context, for example context "Prod" gives
-        /// "SortProdId" for the field and "SortProdType" for the direction, so each list keeps its
-        /// own saved sort.
+        /// Preference keys are the ones SortHelper.GetSortInfos reads back: the context followed by
+        /// a suffix, so each list keeps its own saved sort.
         /// </summary>
         private void SaveSortParamsInPrefs()
         {
-            var sortId = $"Sort{_sortParam.Context}Id";
-            var sortType = $"Sort{_sortParam.Context}Type";
+            var sortId = $"{_sortParam.Context}{ConstantsKey.Suffix_SortField}";
+            var sortType = $"{_sortParam.Context}{ConstantsKey.Suffix_Sort}";
             _prefsService.SetInt(sortType, _sortParam.SorttypeId);
             _prefsService.SetString(sortId, _sortParam.SortFieldId);
         }
@@ -430,7 +429,7 @@ namespace Qualatra.Infrastructure.ViewModels
 
             switch (_sortParam.Context)
             {
-                case "Prod":
+                case "MaintenanceProduitVM":
                     // Clearing first keeps at most one field marked, giving single-choice
                     // behaviour in the list.
                     ClearPreviouslySelectedProdSort();
@@ -440,37 +439,37 @@ namespace Qualatra.Infrastructure.ViewModels
                     // OK is pressed, so leaving by back discards the pick.
                     _sortParam.SortFieldId = produit.Id;
                     break;
-                case "Tiers":
+                case "MaintenanceTiersVM":
                     ClearPreviouslySelectedTiersSort();
                     var tiers = (SortInfo<Tiers>)item;
                     tiers.IsSelected = true;
                     _sortParam.SortFieldId = tiers.Id;
                     break;
-                case "Piece":
+                case "MaintenancePieceVM":
                     ClearPreviouslySelectedPieceSort();
                     var piece = (SortInfo<Piece>)item;
                     piece.IsSelected = true;
                     _sortParam.SortFieldId = piece.Id;
                     break;
-                case "Visite":
+                case "MaintenanceVisiteVM":
                     ClearPreviouslySelectedVisiteSort();
                     var visite = (SortInfo<Visite>)item;
                     visite.IsSelected = true;
                     _sortParam.SortFieldId = visite.Id;
                     break;
-                case "Transact":
+                case "MaintenanceTransactVM":
                     ClearPreviouslySelectedTransactSort();
                     var transact = (SortInfo<Transact>)item;
                     transact.IsSelected = true;
                     _sortParam.SortFieldId = transact.Id;
                     break;
-                case "Inv":
+                case "MaintenanceInventaireVM":
                     ClearPreviouslySelectedInventaireSort();
                     var inv = (SortInfo<Inventaire>)item;
                     inv.IsSelected = true;
                     _sortParam.SortFieldId = inv.Id;
                     break;
-                case "DetInv":
+                case "MaintenanceInventaireDetailVM":
                     ClearPreviouslySelectedInventaireDetailSort();
                     var dtInv = (SortInfo<InventaireDetail>)item;
                     dtInv.IsSelected = true;

@@ -1,0 +1,54 @@
+using System;
+using System.Linq;
+using Qualatra.Core.Entities;
+using Qualatra.Core.Helpers;
+using Qualatra.Core.Services.Data;
+using Qualatra.Infrastructure.ViewModels;
+using Qualatra.Infrastructure.Views;
+using Qualatra.ViewModels;
+using Qualatra.Views;
+using Xunit;
+
+namespace Qualatra.Tests.App
+{
+    [Collection("app")]
+    public class PopupTests
+    {
+        [Fact]
+        public void SortOnTheStockListByDesignationDescendingOrdersIt()
+        {
+            var run = new AppRun();
+            var list = ProductTests.OpenStock(run, ("P1", "Bb", "1", 1), ("P2", "Cc", "2", 1), ("P3", "Aa", "3", 1));
+            run.Tap(list.ShowSortPageCommand);
+            var sort = Assert.IsType<SortPageViewModel>(Assert.IsType<SortPage>(run.Page).BindingContext);
+            Assert.True(sort.IsProdSortEnabled);
+            run.Tap(sort.SelectFieldCommand, sort.ProdsSortInfos.Single(f => f.Id == nameof(Produit.Designation)));
+            run.Tap(sort.SelectSortCommand, sort.SortTypes.Single(t => t.Id == (int)Constants.Sorted.DESC));
+            run.Tap(sort.OkCommand);
+            Assert.IsType<ProduitsListingPage>(run.Page);
+            Assert.Equal(new[] { "Cc", "Bb", "Aa" }, list.Items.Select(p => p.Designation));
+            run.Run(() => run.Page.Navigation.PopAsync());
+            Assert.Equal(new[] { "Cc", "Bb", "Aa" }, ProductTests.OpenStock(run).Items.Select(p => p.Designation));
+        }
+
+        [Fact]
+        public void FilterOnTheDocumentsJournalByTypeNarrowsIt()
+        {
+            var run = new AppRun();
+            var db = run.Resolve<IDataService>();
+            run.Resolve<Qualatra.Core.Interfaces.IDatabaseManager>().InitPieceType();
+            AuxHelpers.InitAux(db);
+            foreach (var t in new[] { Constants.EnumPieceType.Livraison, Constants.EnumPieceType.Reception, Constants.EnumPieceType.Livraison })
+                db.Add(new Piece { Date = DateTime.Today, Type = db.GetById<PieceType>((int)t) });
+            run.Tap(((DashboardPageViewModel)run.Page.BindingContext).NavigateCommand, Pages.PieceJournalPage);
+            var journal = Assert.IsType<PieceJournalPageViewModel>(Assert.IsType<PieceJournalPage>(run.Page).BindingContext);
+            Assert.Equal(3, journal.Items.Count);
+            run.Tap(journal.DisplayFilersCommand);
+            var filters = Assert.IsType<PopFiltersPageViewModel>(Assert.IsType<PopFiltersPage>(run.Page).BindingContext);
+            run.Run(() => filters.SelectedTypePiece = filters.PieceTypes.Single(t => t.Id == (int)Constants.EnumPieceType.Reception));
+            run.Tap(filters.ApplyCommand);
+            Assert.IsType<PieceJournalPage>(run.Page);
+            Assert.Equal((int)Constants.EnumPieceType.Reception, Assert.Single(journal.Items).Type.Id);
+        }
+    }
+}
