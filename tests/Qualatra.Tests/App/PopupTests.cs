@@ -19,7 +19,7 @@ namespace Qualatra.Tests.App
         {
             var run = new AppRun();
             var list = ProductTests.OpenStock(run, ("P1", "Bb", "1", 1), ("P2", "Cc", "2", 1), ("P3", "Aa", "3", 1));
-            run.Tap(list.ShowSortPageCommand);
+            run.Tap(run.Page.ToolbarItems.Single(t => t.Command == list.ShowSortPageCommand).Command);
             var sort = Assert.IsType<SortPageViewModel>(Assert.IsType<SortPage>(run.Page).BindingContext);
             Assert.True(sort.IsProdSortEnabled);
             run.Tap(sort.SelectFieldCommand, sort.ProdsSortInfos.Single(f => f.Id == nameof(Produit.Designation)));

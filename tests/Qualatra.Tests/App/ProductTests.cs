@@ -66,6 +66,7 @@ namespace Qualatra.Tests.App
             var list = OpenStock(run);
             run.Tap(list.EditItemCommand, list.Items[0]);
             var edit = Assert.IsType<ProduitEditPageViewModel>(Assert.IsType<ProduitEditPage>(run.Page).BindingContext);
+            Assert.Contains("Vis", Qualatra.Host.Headless.Texts(run.Page));
             run.Run(() => edit.CurrentEntity.PrixVente1 = 250);
             run.Tap(edit.OnOkCommand);
             Assert.IsType<ProduitsListingPage>(run.Page);
@@ -113,6 +114,8 @@ namespace Qualatra.Tests.App
             run.Tap(finder.SelectEntityCommand, finder.Items.Single(i => i.Code == "P1"));
             Assert.IsType<ProduitInfosPage>(run.Page);
             Assert.Equal("P1", sheet.CurrentEntity.Code);
+            run.Tap(sheet.ViewImageCommand);
+            Assert.Same(sheet.CurrentEntity, Assert.IsType<PopImageViewerPageViewModel>(Assert.IsType<PopImageViewerPage>(run.Page).BindingContext).CurrentEntity);
         }
     
         static void Licensed(AppRun run, params string[] rights)
