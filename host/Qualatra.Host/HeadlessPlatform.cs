@@ -43,6 +43,7 @@ namespace Qualatra.Host
             var end = DateTime.UtcNow + (max ?? TimeSpan.FromSeconds(60));
             while (DateTime.UtcNow < end)
             {
+                Headless.SendPendingDialogs();
                 if (queue.TryTake(out var item, idle))
                     item.Item1(item.Item2);
                 else if (until == null || until())
@@ -96,6 +97,7 @@ namespace Qualatra.Host
     public static class Headless
     {
         public static readonly List<string> Dialogs = new List<string>();
+        static bool started;
 
         public static MainLoop Init()
         {
@@ -103,6 +105,8 @@ namespace Qualatra.Host
             Device.PlatformServices = new HeadlessPlatformServices(loop);
             Device.Info = new HeadlessDeviceInfo();
             DependencyService.Register<ISystemResourcesProvider, HeadlessResources>();
+            if (started) return loop;
+            started = true;
             MessagingCenter.Subscribe<Page, AlertArguments>(Dialogs, "Xamarin.SendAlert", (p, a) =>
             {
                 Print($"[dialog] {a.Title}: {a.Message} [{a.Accept}|{a.Cancel}]");
@@ -119,6 +123,17 @@ namespace Qualatra.Host
                 a.SetResult(null);
             });
             return loop;
+        }
+
+        static readonly System.Reflection.PropertyInfo platformEnabled =
+            typeof(VisualElement).GetProperty("IsPlatformEnabled", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+        /// <summary>A page holds its dialogs until a renderer shows it: this hands on those of the pages in view.</summary>
+        public static void SendPendingDialogs()
+        {
+            var app = Application.Current;
+            foreach (var page in new[] { app?.MainPage, VisiblePage(app) })
+                if (page != null && !(bool)platformEnabled.GetValue(page)) { platformEnabled.SetValue(page, true); platformEnabled.SetValue(page, false); }
         }
 
         static void Print(string line) { Dialogs.Add(line); Console.WriteLine(line); }

@@ -120,9 +120,9 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
                 return;
             }
 
-            // A returned line whose Id matches an existing one is merged into it in place; any
-            // other Id is treated as a new line and is subject to the line cap.
-            var line = CurrentEntity!.Details.FirstOrDefault(w => w.Id == entityData.Id);
+            // A returned line whose Id and product match an existing one is merged into it in place
+            // (unsaved lines all have Id 0); any other is a new line, subject to the line cap.
+            var line = CurrentEntity!.Details.FirstOrDefault(w => w.Id == entityData.Id && w.ProduitId == entityData.ProduitId);
 
             if (line != null!)
             {

@@ -232,6 +232,7 @@ namespace Qualatra.ViewModels
                     // cleared.
                     if (CurrentEntity.CastToIChangeTrackable().IsChanged)
                     {// Sinon 'ReadOnly'
+                        CurrentEntity.ExtraCalc();
                         bool updateStock = InvalidStockAvailability();
                         if (updateStock)
                             PrepareStockChanges();
@@ -249,6 +250,7 @@ namespace Qualatra.ViewModels
                             CalcSituation();
                             _eventAggregator.GetEvent<EntitySavedEvent>().Publish(SavedEntityName);
                             _notifUserService.DisplayToast(Constants.Validation, "Opération validée avec succès.", Constants.NotifType.NtSuccess);
+                            await Print(null);
                         }
                         else
                         {
