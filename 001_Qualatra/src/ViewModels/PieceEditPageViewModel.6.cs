@@ -137,12 +137,13 @@ namespace Qualatra.ViewModels
         {
             if (KeywordTiers.HasValue())
             {
-                var enumId = Utils.GetTypeTiersEnumIdFromPieceTypeId(CurrentEntity.Type.Id);
+                // The type is compared as a number: LiteDB reads a captured enum as its name.
+                var enumId = (int)Utils.GetTypeTiersEnumIdFromPieceTypeId(CurrentEntity.Type.Id);
                 var tiersSearchParams = new TiersSearchParams { SearchKeywords = KeywordTiers };
                 // The same type and special-flag predicates apply to both the code search and the
                 // keyword search, because tiersSearchParams is reused.
                 tiersSearchParams.Predicates.Add(item => item.IsSpecial == CurrentEntity.Type.IsSpecial);
-                tiersSearchParams.Predicates.Add(item => item.Type == (int)enumId);
+                tiersSearchParams.Predicates.Add(item => item.Type == enumId);
 
                 var opRes = _tiersDataService.FindOneByCodes(tiersSearchParams, out var tiers, out var tierss);
 

@@ -182,9 +182,8 @@ namespace Qualatra.ViewModels
 
                 if (methodRes.Success)
                 {
-                    await syncherService.Synch(
-                            Constants.SrcSynch.Charg,
-                            new List<int> { CurrentEntity.Id });
+                    var approved = dataService.Approve(CurrentEntity.Id, true);
+                    notifUserService.DisplayToast(Constants.miApprove, approved.GetAllMessagesFormatted());
 
                     Refresh();
                     CheckCanExecute();
@@ -288,7 +287,7 @@ namespace Qualatra.ViewModels
         /// </summary>
         void PrintPiece(int PrintParams, PrintParams pr = null)
         {
-            var methodRes = printingService.PrintPiece(PrintParams, pr);
+            var methodRes = printingService.PrintPiece(PrintParams, pr ?? new PrintParams());
             if (!methodRes.Success)
             {
                 notifUserService.DisplayToast(Constants.TitlePrint, methodRes.GetAllMessagesFormatted(),

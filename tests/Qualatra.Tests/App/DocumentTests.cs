@@ -60,9 +60,8 @@ namespace Qualatra.Tests.App
             Assert.Contains(Headless.Dialogs, d => d.Contains(Constants.Validation));
             Assert.Equal(0, vm.CurrentEntity.Id);
 
-            run.Tap(vm.OpenTiersFinderCommand);
-            var tiers = (TiersFinderPageViewModel)run.Page.BindingContext;
-            run.Tap(tiers.SelectEntityCommand, tiers.Items.Single().Id);
+            vm.KeywordTiers = "C1";
+            run.Tap(vm.QuickSelectTiersCommand);                // customer by code
             vm.Keyword = "P1";
             run.Tap(vm.QuickAddProduitCommand);                 // by code
             vm.Keyword = null;
@@ -94,6 +93,63 @@ namespace Qualatra.Tests.App
             Assert.Equal(202.30m, saved.TotalTtc);
             Assert.Equal(2m, saved.Timbre);
             Assert.Equal(104.30m, saved.Reste);
+        }
+    
+        static Piece Stored(AppRun run, int type, int daysAgo, double qte)
+        {
+            var ds = run.Resolve<IDataService>();
+            var prod = ds.Get<Produit>(p => p.Code == "P1").Single();
+            var piece = new Piece
+            {
+                Date = System.DateTime.Today.AddDays(-daysAgo), Type = ds.GetById<PieceType>(type), Tiers = ds.GetAll<Tiers>().Single(),
+                ModePaiement = ds.GetById<Mode>(1), Net = 119m * (decimal)qte, TotalTtc = 119m * (decimal)qte,
+                Details = new System.Collections.Generic.List<PieceDetail> { new PieceDetail { ProduitId = prod.Id, ProduitCode = "P1", Qte = qte, PuHt = 100 } }
+            };
+            piece.Id = ds.Add(piece);
+            return piece;
+        }
+
+        static PieceJournalPageViewModel Journal(AppRun run)
+        {
+            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => (string)t.CommandParameter == Pages.PieceJournalPage);
+            run.Tap(tile.Command, tile.CommandParameter);
+            return (PieceJournalPageViewModel)run.Page.BindingContext;
+        }
+
+        [Fact]
+        public void TheJournalFiltersByTypeAndPeriodAndDeletes()
+        {
+            var run = Behind();
+            var recent = Stored(run, 6, 1, 1);
+            Stored(run, 6, 40, 1);
+            Stored(run, 2, 1, 1);
+            var journal = Journal(run);
+            Assert.Equal(3, journal.Items.Count);
+            run.Tap(journal.DisplayFilersCommand);
+            var filters = (PopFiltersPageViewModel)run.Page.BindingContext;
+            filters.SelectedTypePiece = filters.PieceTypes.Single(t => t.Id == 6);
+            filters.IsStartDateUsed = true;
+            filters.StartDateTime = System.DateTime.Today.AddDays(-7);
+            run.Tap(filters.ApplyCommand);
+            Assert.Equal(recent.Id, Assert.Single(journal.Items).Id);
+            run.Tap(journal.DeleteItemCommand, journal.Items[0]);
+            Assert.Empty(journal.Items);
+            Assert.Null(run.Resolve<IDataService>().GetById<Piece>(recent.Id));
+        }
+
+        [Fact]
+        public void TheShowPageDisplaysADocumentAndApprovingMovesTheStock()
+        {
+            var run = Behind();
+            var piece = Stored(run, 6, 0, 3);
+            var journal = Journal(run);
+            run.Tap(journal.ShowItemCommand, journal.Items.Single());
+            var show = Assert.IsType<PieceShowPageViewModel>(Assert.IsType<PieceShowPage>(run.Page).BindingContext);
+            Assert.Equal(357m, show.CurrentEntity.Net);
+            Assert.Equal("P1", show.CurrentEntity.Details.Single().ProduitCode);
+            run.Tap(show.ApproveCommand);
+            Assert.True(show.CurrentEntity.IsApproved);
+            Assert.Equal(97, run.Resolve<IDataService>().Get<Produit>(p => p.Code == "P1").Single().Qte);
         }
     }
 }
