@@ -95,7 +95,7 @@ namespace Qualatra.Tests.App
             Assert.Equal(104.30m, saved.Reste);
         }
     
-        static Piece Stored(AppRun run, int type, int daysAgo, double qte)
+        internal static Piece Stored(AppRun run, int type, int daysAgo, double qte)
         {
             var ds = run.Resolve<IDataService>();
             var prod = ds.Get<Produit>(p => p.Code == "P1").Single();

@@ -1,0 +1,62 @@
+using System.Linq;
+using Qualatra.Core.Entities;
+using Qualatra.Core.Helpers;
+using Qualatra.Core.Services.Data;
+using Qualatra.ViewModels;
+using Qualatra.Views;
+using Xunit;
+
+namespace Qualatra.Tests.App
+{
+    [Collection("app")]
+    public class OrderTests
+    {
+        [Fact]
+        public void TheDeliveryNoteOfAnOrderIsSavedAndTheOrderMarkedDelivered()
+        {
+            var run = DocumentTests.Behind();
+            var ds = run.Resolve<IDataService>();
+            var order = DocumentTests.Stored(run, (int)Constants.EnumPieceType.CommandeClient, 0, 2);
+            order.IsSynchronized = true;            // orders come from head office
+            ds.Update(order);
+            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => (string)t.CommandParameter == Pages.CommandsJournalPage);
+            run.Tap(tile.Command, tile.CommandParameter);
+            var journal = (CommandsJournalPageViewModel)run.Page.BindingContext;
+            run.Tap(journal.CreateBlCommand, Assert.Single(journal.Items));
+            var vm = (PieceEditPageViewModel)run.Page.BindingContext;
+            run.Tap(vm.ValidateCommand);
+            var bl = ds.Get<Piece>(p => p.CmdId == order.Id).Single();
+            Assert.Equal((int)Constants.EnumPieceType.Livraison, bl.Type.Id);
+            Assert.True(ds.GetById<Piece>(order.Id).IsLivree);
+        }
+
+        [Fact]
+        public void QuickAddCreatesOneDocumentWithTheChosenProductsAndNeedsACustomer()
+        {
+            var run = DocumentTests.Behind();
+            var dash = (DashboardPageViewModel)run.Page.BindingContext;
+            run.Tap(dash.QuickaddPieceCommand);
+            var pop = (PopTypePieceOptionsPageViewModel)run.Page.BindingContext;
+            run.Tap(pop.OnPickedTypeCommand, pop.PieceTypes.First(t => t.Id == (int)Constants.EnumPieceType.Livraison));
+            var qa = Assert.IsType<QuickAddPageViewModel>(Assert.IsType<QuickAddPage>(run.Page).BindingContext);
+            foreach (var (code, qte) in new[] { ("P1", 2d), ("P2", 3d), ("P3", 5d) })
+            {
+                run.Tap(qa.SetQteCommand, qa.Items.Single(p => p.Code == code));
+                var pad = (PopQtePadPageViewModel)run.Page.BindingContext;
+                pad.Qte = qte;
+                run.Tap(pad.OnOkCommand);
+            }
+            Assert.Equal(3, qa.SelectedItems);
+            run.Tap(qa.FastCreatePieceCommand);         // no customer: refused
+            Assert.IsType<QuickAddPage>(run.Page);
+            qa.KeywordTiers = "C1";
+            run.Tap(qa.DoSearchTiersCommand);
+            run.Tap(qa.FastCreatePieceCommand);
+            var vm = (PieceEditPageViewModel)run.Page.BindingContext;
+            run.Tap(vm.ValidateCommand);
+            var saved = run.Resolve<IPieceDataService>().GetPieceWithRelatedEntities(vm.CurrentEntity.Id);
+            Assert.Equal(new[] { 2d, 3d, 5d }, saved.Details.OrderBy(d => d.ProduitCode).Select(d => d.Qte));
+            Assert.Equal("Client", saved.Tiers.Nom);
+        }
+    }
+}
