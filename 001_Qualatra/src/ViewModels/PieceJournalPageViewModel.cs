@@ -244,13 +244,8 @@ namespace Qualatra.ViewModels
                 return;
             }
 
-            var parameters = new NavigationParameters
-            {
-                { Constants.TypePieceParam, pieceTypeId }
-            };
-
-            // The list reloads when the edit page saves the piece (EntitySavedEvent).
-            await NavigationService.NavigateAsync(Pages.PieceEditPage, parameters);
+            // A new piece goes through the licence check of AddItem, which opens the edit page.
+            AddItem();
         }
 
         private bool CanAccessPieceType()

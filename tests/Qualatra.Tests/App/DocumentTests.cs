@@ -20,10 +20,10 @@ namespace Qualatra.Tests.App
     public class DocumentTests
     {
         // Behind the licence check: the class under test gets its own licence double.
-        internal static AppRun Behind()
+        internal static AppRun Behind(bool licensed = true)
         {
             var run = new AppRun();
-            ((IContainerRegistry)run.App.Container).RegisterInstance(Fake.Of<ILicenseManager>((m, a) =>
+            if (licensed) ((IContainerRegistry)run.App.Container).RegisterInstance(Fake.Of<ILicenseManager>((m, a) =>
                 m.Name == "IsLicValid" ? Task.FromResult(true) : m.Name == "CanAccess" ? Task.FromResult(new OperationResults()) : null));
             run.Resolve<IDatabaseManager>().InitPieceType();
             var ds = run.Resolve<IDataService>();
@@ -47,7 +47,15 @@ namespace Qualatra.Tests.App
             run.Tap(((PieceJournalPageViewModel)run.Page.BindingContext).AskForPieceTypeCommand);
             var pop = (PopTypePieceOptionsPageViewModel)run.Page.BindingContext;
             run.Tap(pop.OnPickedTypeCommand, pop.PieceTypes.First(t => t.Id == type));
-            return Assert.IsType<PieceEditPageViewModel>(run.Page.BindingContext);
+            return run.Page.BindingContext as PieceEditPageViewModel;
+        }
+
+        [Fact]
+        public void TheLicenceCheckRefusesANewDocument()
+        {
+            var run = Behind(licensed: false);
+            Assert.Null(NewDocument(run, (int)Constants.EnumPieceType.Livraison));
+            Assert.IsType<PieceJournalPage>(run.Page);
         }
 
         [Fact]
