@@ -28,6 +28,8 @@ namespace Qualatra.Tests.App
             var bl = ds.Get<Piece>(p => p.CmdId == order.Id).Single();
             Assert.Equal((int)Constants.EnumPieceType.Livraison, bl.Type.Id);
             Assert.True(ds.GetById<Piece>(order.Id).IsLivree);
+            run.Tap(journal.SetLivStatusCommand, journal.Items.Single());   // confirmed: back to not delivered
+            Assert.False(ds.GetById<Piece>(order.Id).IsLivree);
         }
 
         [Fact]
