@@ -90,12 +90,12 @@ namespace Qualatra.ViewModels
 
         private Constants.TiersTypeEnum GetTiersTypeEnum()
         {
-            // Type 2 maps to Client and 1 to ExtService. This drives which counterparts the finder
-            // and the quick search return.
+            // A receipt (type 1, Enc) is from a client and a payment (type 2, Dec) to a supplier.
+            // This drives which counterparts the finder and the quick search return.
             return CurrentEntity.Type switch
             {
-                2 => Constants.TiersTypeEnum.Clis,
-                1 => Constants.TiersTypeEnum.Frns,
+                1 => Constants.TiersTypeEnum.Clis,
+                2 => Constants.TiersTypeEnum.Frns,
                 _ => throw new ArgumentOutOfRangeException(paramName: null, Constants.DataCannotBeNull)
             };
         }
@@ -103,6 +103,8 @@ namespace Qualatra.ViewModels
 
         protected override void Initialize(INavigationParameters parameters)
         {
+            // The base builds CurrentEntity (new or loaded by IdParam), which the checks below read.
+            base.Initialize(parameters);
             if (parameters!=null)
             {
                 if (CurrentEntity.Id <= 0)
@@ -131,7 +133,6 @@ namespace Qualatra.ViewModels
             }
             
             InitModesAndMode();
-            base.Initialize(parameters);
             // The title depends on Id, IsSent and Type, so it is built after base initialization.
             CollectTitle();
         }

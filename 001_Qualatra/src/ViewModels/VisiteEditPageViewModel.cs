@@ -292,13 +292,14 @@ namespace Qualatra.ViewModels
             if (KeywordTiers.HasValue(1))
             {
                 //Search tiers by code
-                var tType = (Constants.TiersTypeEnum)CurrentEntity.Type;
+                // Kept as an int: the query would compare Type with the enum's name.
+                var tType = CurrentEntity.Type;
                 var tiersFilter = new TiersSearchParams()
                 {
                     SearchKeywords = KeywordTiers,
                 };
                 // Restricts matches to the visit's partner type and excludes special partners.
-                tiersFilter.Predicates.Add(a => a.Type == (Int32)tType);
+                tiersFilter.Predicates.Add(a => a.Type == tType);
                 tiersFilter.Predicates.Add(a => a.IsSpecial == false);
                 OperationResults opSearchByCode = _tiersService.FindOneByCodes(tiersFilter, out Tiers tiersResult, out IList<Tiers> tiersFound);
                 if (opSearchByCode.Success)

@@ -27,6 +27,7 @@ namespace Qualatra.Infrastructure.Printers
                 // The old file is removed first so a shorter new file leaves no leftover bytes.
                 if (File.Exists(filePath))
                     File.Delete(filePath);
+                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 
                 File.WriteAllBytes(filePath, data);
             }
