@@ -174,17 +174,15 @@ namespace Qualatra.ViewModels
         }
         DelegateCommand<object> approveCommand;
         public DelegateCommand<object> ApproveCommand =>
-            approveCommand ?? (approveCommand = new DelegateCommand<object>(async a =>
+            approveCommand ?? (approveCommand = new DelegateCommand<object>(a =>
             {
-                // Approval is synchronised only when the stock check passes; on failure nothing is
-                // shown here and the piece stays as it was.
+                // Approval runs only when the stock check passes; it moves the van's stock (in for a
+                // loading, out for an unloading). On failure nothing is shown and the piece stays as it was.
                 var methodRes = ValidatePieceStock();
 
                 if (methodRes.Success)
                 {
-                    await syncherService.Synch(
-                            Constants.SrcSynch.Charg,
-                            new List<int> { CurrentEntity.Id });
+                    dataService.Approve(CurrentEntity.Id, true);
 
                     Refresh();
                     CheckCanExecute();

@@ -28,7 +28,7 @@ namespace Qualatra.Tests.App
         static T Vm<T>(AppRun run) => Assert.IsType<T>(run.Page.BindingContext);
 
         [Fact]
-        public void LoadingSavedListsItsProductsInTheJournal()
+        public void LoadingAndUnloadingApprovedMoveTheStockAndAreListed()
         {
             var run = new AppRun();
             ((IContainerRegistry)run.App.Container).RegisterInstance<ILicenseManager>(new OpenLicence());
@@ -39,25 +39,33 @@ namespace Qualatra.Tests.App
 
             run.Tap(Vm<DashboardPageViewModel>(run).HomePageItems.First(t => (string)t.CommandParameter == Pages.ChargementJournalPage).Command, Pages.ChargementJournalPage);
             var journal = Vm<ChargementJournalPageViewModel>(run);
-            run.Tap(journal.AddItemCommand);
-            var types = Vm<PopTypeChargementPageViewModel>(run);
-            run.Run(() => types.SelectedTypeChargement = types.ChargementTypes.First(t => t.Id == 13));
-            var edit = Vm<PieceEditPageViewModel>(run);
-            foreach (var (c, q) in new[] { ("p1", 2.0), ("p2", 3.0), ("p3", 4.0) })
+            double[] Stock() => new[] { "p1", "p2", "p3" }.Select(c => db.Get<Produit>(p => p.Code == c).Single().Qte).ToArray();
+
+            foreach (var type in new[] { 13, 14 })
             {
-                edit.Keyword = c;
-                run.Tap(edit.QuickAddProduitCommand);
-                var pad = Vm<PopQtePadPageViewModel>(run);
-                pad.Qte = q;
-                run.Tap(pad.OnOkCommand);
+                run.Tap(journal.AddItemCommand);
+                var types = Vm<PopTypeChargementPageViewModel>(run);
+                run.Run(() => types.SelectedTypeChargement = types.ChargementTypes.First(t => t.Id == type));
+                var edit = Vm<PieceEditPageViewModel>(run);
+                foreach (var (c, q) in new[] { ("p1", 2.0), ("p2", 3.0), ("p3", 4.0) })
+                {
+                    edit.Keyword = c;
+                    run.Tap(edit.QuickAddProduitCommand);
+                    var pad = Vm<PopQtePadPageViewModel>(run);
+                    pad.Qte = q;
+                    run.Tap(pad.OnOkCommand);
+                }
+                run.Tap(edit.ValidateCommand);
+                run.Run(() => run.Page.Navigation.PopAsync());
+                var piece = journal.Items.Single(p => p.Type.Id == type);
+                run.Tap(journal.ShowItemCommand, piece);
+                var show = Vm<PieceShowPageViewModel>(run);
+                Assert.Equal(new[] { 2.0, 3.0, 4.0 }, show.CurrentEntity.Details.Select(d => d.Qte).OrderBy(q => q));
+                run.Tap(show.ApproveCommand);
+                Assert.Equal(type == 13 ? new[] { 12.0, 13.0, 14.0 } : new[] { 10.0, 10.0, 10.0 }, Stock());
+                run.Run(() => run.Page.Navigation.PopAsync());
             }
-            Assert.Equal(3, edit.CurrentEntity.Details.Count);
-            run.Tap(edit.ValidateCommand);
-            var piece = Assert.Single(journal.Items);
-            Assert.Equal(13, piece.Type.Id);
-            run.Tap(journal.ShowItemCommand, piece);
-            var show = Vm<PieceShowPageViewModel>(run);
-            Assert.Equal(new[] { 2.0, 3.0, 4.0 }, show.CurrentEntity.Details.Select(d => d.Qte).OrderBy(q => q));
+            Assert.Equal(new[] { 13, 14 }, journal.Items.Select(p => p.Type.Id).OrderBy(t => t));
         }
 
         [Fact]
