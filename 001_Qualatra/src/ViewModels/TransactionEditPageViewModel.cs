@@ -90,12 +90,12 @@ namespace Qualatra.ViewModels
 
         private Constants.TiersTypeEnum GetTiersTypeEnum()
         {
-            // Type 2 maps to Client and 1 to ExtService. This drives which counterparts the finder
-            // and the quick search return.
+            // A receipt (type 1, Enc) is from a client and a payment (type 2, Dec) to a supplier.
+            // This drives which counterparts the finder and the quick search return.
             return CurrentEntity.Type switch
             {
-                2 => Constants.TiersTypeEnum.Clis,
-                1 => Constants.TiersTypeEnum.Frns,
+                1 => Constants.TiersTypeEnum.Clis,
+                2 => Constants.TiersTypeEnum.Frns,
                 _ => throw new ArgumentOutOfRangeException(paramName: null, Constants.DataCannotBeNull)
             };
         }
