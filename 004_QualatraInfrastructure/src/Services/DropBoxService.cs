@@ -554,7 +554,7 @@ namespace Qualatra.Infrastructure.Services
                 // Only an exception whose message contains this exact text counts as "absent".
                 // Every other failure is rethrown with the original inner exception attached, so
                 // callers see an exception rather than false.
-                if (exc.Message.Contains("Specified a delete path that does not exist"))
+                if (exc.Message.Contains("Specified a delete path that does not exist") || exc.Message.Contains("not_found"))
                 {
                     return false;
                 }

@@ -46,9 +46,7 @@ namespace Qualatra.Infrastructure.Services
                 bool rslt = await ConfirmCleanDB();
                 if (rslt)
                 {
-                    // A fresh ImportInfos is built here, so a confirmed full import is always a
-                    // farm-data import with default data.
-                    await ReceiveAndImportData(new ImportInfos { SynchType = Constants.SynchType.Clean, DataToGet = Constants.DataToGet.All });
+                    await ReceiveAndImportData(importInfos);
                 }
                 else
                 {

@@ -211,7 +211,7 @@ namespace Qualatra.Infrastructure.Services.synch
                     {
                         var chargement = new ChargDechgJson()
                         {
-                            IsChargement = piece.IsChrgDechrg,
+                            IsChargement = piece.Type?.Id == (int)Constants.EnumPieceType.BonEntree,
                             PieceScomPeKey = piece.Id,
                             PieceRef = "",
                             PieceDate = piece.Date,

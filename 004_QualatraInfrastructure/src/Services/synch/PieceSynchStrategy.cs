@@ -272,7 +272,7 @@ namespace Qualatra.Infrastructure.Services.synch
                                 PieceDetColisage = colis?.Label ?? string.Empty,
                                 PieceDetColisTailleColis = colis?.Facteur ?? 0,
                                 PieceDetColisQteColis = d.QteColis,
-                                PieceDetTvaKey = d.Taxe.Id,
+                                PieceDetTvaKey = d.Taxe?.Id ?? d.ProduitTaxeId,
                                 ProdTarif1Ht = d.ProduitPrixVente1,
                                 ProdTarif2Ht = d.ProduitPrixVente2,
                                 ProdTarif3Ht = d.ProduitPrixVente3,

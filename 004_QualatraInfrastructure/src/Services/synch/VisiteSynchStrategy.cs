@@ -215,7 +215,7 @@ namespace Qualatra.Infrastructure.Services.synch
                         VisiteLongitude = visite.Longitude,
                         VisiteDate = visite.Date.ToString(ResourceStrings.GetString(2547)),
                         VisiteRmqs = visite.Rmq,
-                        VisiteResult = visite.StatutVisite.Id,
+                        VisiteResult = visite.StatutVisite?.Id ?? 0,
                         VisiteVendeurKey = visite.VendeurId
                     };
                     if (visite.Tiers != null)
