@@ -2290,7 +2290,9 @@ namespace Qualatra.ViewModels
 
         private void PrintTestText()
         {
-            _printingService.SendFileToPrinter();
+            var result = _printingService.SendFileToPrinter();
+            if (!result.Success)
+                _notifUserService.DisplayToast(Constants.TitlePrint, result.GetAllMessagesFormatted(), Constants.NotifType.NtProblem, Constants.ToastPos.Bottom);
         }
 
         public DelegateCommand RefreshBluetoothDevicesCommand =>

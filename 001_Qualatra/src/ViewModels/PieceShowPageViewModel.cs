@@ -288,7 +288,7 @@ namespace Qualatra.ViewModels
         /// </summary>
         void PrintPiece(int PrintParams, PrintParams pr = null)
         {
-            var methodRes = printingService.PrintPiece(PrintParams, pr);
+            var methodRes = printingService.PrintPiece(PrintParams, pr ?? new PrintParams());
             if (!methodRes.Success)
             {
                 notifUserService.DisplayToast(Constants.TitlePrint, methodRes.GetAllMessagesFormatted(),

@@ -8,7 +8,7 @@ namespace Qualatra.Core.Interfaces
         OperationResults PrintTransact(int id, PrintParams printParams);
         OperationResults PrintLabel(int id, PrintParams printParams);
         OperationResults PrintPiece(int id, PrintParams printParams);
-        void SendFileToPrinter();
+        OperationResults SendFileToPrinter();
         OperationResults PrintCodeBarre(int id, PrintParams printParams);
     }
 }

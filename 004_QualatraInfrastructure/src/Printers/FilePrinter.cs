@@ -23,6 +23,7 @@ namespace Qualatra.Infrastructure.Printers
             {
                 // Every print goes to the same order.pdf, so each call replaces the last output.
                 var filePath = Path.Combine(_fileHelper.GetExternalPublicAppDir(null), "order.pdf");
+                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 
                 // The old file is removed first so a shorter new file leaves no leftover bytes.
                 if (File.Exists(filePath))

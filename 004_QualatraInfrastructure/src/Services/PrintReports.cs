@@ -28,6 +28,8 @@ namespace Qualatra.Infrastructure.Services
             _appSettings = appSettings;
             _dropBoxService = dropBoxService;
             _models = new PrintModels();
+            // The models load once here, so the pickers and the prints find them from the start.
+            Task.Run(ImportReportsPersoInternal).GetAwaiter().GetResult();
         }
 
         #endregion

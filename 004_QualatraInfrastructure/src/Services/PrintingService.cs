@@ -220,14 +220,9 @@ namespace Qualatra.Infrastructure.Services
         }
 
         /// <summary>
-        /// Copies a file from the app directory straight to the LPT1 device path and overwrites it.
-        /// No result is returned, and any IO failure surfaces as an exception.
+        /// Prints the test page on the chosen printer.
         /// </summary>
-        public void SendFileToPrinter()
-        {
-            var s = this.fileHelper.GetFromAppDir(ResourceStrings.GetString(3198));
-            File.Copy(s, @"file://LPT1/", true);
-        }
+        public OperationResults SendFileToPrinter() => TestPrinter(new PrintParams());
 
         /// <summary>
         /// Builds the byte stream for a shelf label: tokens are replaced first, then barcode,
@@ -950,9 +945,14 @@ namespace Qualatra.Infrastructure.Services
             return sContent.ToString();
         }
 
+        /// <summary>
+        /// The test page: the company name and the footers, as the printing settings set them.
+        /// </summary>
         Qualatra.Core.Helpers.OperationResultsWithData GetContentForTestPrinter()
         {
-            return null;
+            var bytes = new List<byte>();
+            Utils.Parse(Prepare($"{this.raisonSocialeEntreprise}\n{this.appSettings.Footer1}\n{this.appSettings.Footer2}\n{this.appSettings.Footer3}\n"), bytes);
+            return new Qualatra.Core.Helpers.OperationResultsWithData { Success = true, Data = bytes.ToArray() };
         }
 
         /// <summary>

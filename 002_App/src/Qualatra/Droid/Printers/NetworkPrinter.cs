@@ -9,15 +9,15 @@ using Qualatra.Core.Services;
 namespace Qualatra.Droid.Printers
 {
     /// <summary>
-    /// Sends raw bytes over TCP to the printer address and port stored in preferences.
+    /// Sends raw bytes over TCP to the printer address and port of the settings.
     /// </summary>
     public class NetworkPrinter : INetworkPrinter, ISdvPrinter
     {
-        private readonly IPrefsService prefsService;
+        private readonly Qualatra.Core.IAppSettings appSettings;
 
-        public NetworkPrinter(IPrefsService prefsService)
+        public NetworkPrinter(Qualatra.Core.IAppSettings appSettings)
         {
-            this.prefsService = prefsService;
+            this.appSettings = appSettings;
         }
 
         public OperationResults PrintData(byte[] data, PrintParams printParams)
@@ -32,9 +32,8 @@ namespace Qualatra.Droid.Printers
                 return operResults;
             }
 
-            // A missing or malformed stored address makes Parse throw; this sits outside the try,
-            // so it reaches the caller.
-            var endpoint = new IPEndPoint(IPAddress.Parse(prefsService.GetString(Constants.PrefsPrinterIpAddress, "")), prefsService.GetInt(Constants.PrefsPrinterPort, 0));
+            // A malformed address makes Parse throw; this sits outside the try, so it reaches the caller.
+            var endpoint = new IPEndPoint(IPAddress.Parse(appSettings.PrinterIpAddress), appSettings.PrinterPort);
 
             var sock = new Socket(endpoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp)
             {

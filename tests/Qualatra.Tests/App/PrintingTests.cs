@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Qualatra.Core.Entities;
+using Qualatra.Core.Entities.Extra;
+using Qualatra.Core.Helpers;
+using Qualatra.Core.Interfaces;
+using Qualatra.Core.Services.Data;
+using Xunit;
+
+namespace Qualatra.Tests.App
+{
+    [Collection("app")]
+    public class PrintingTests
+    {
+        /// <summary>A network printer on 127.0.0.1: what one connection sends.</summary>
+        static (int port, Task<string> received) Listener()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var received = Task.Run(() => {
+                using var client = listener.AcceptTcpClient();
+                var ms = new MemoryStream();
+                client.GetStream().CopyTo(ms);
+                listener.Stop();
+                return Encoding.Latin1.GetString(ms.ToArray());
+            });
+            return (((IPEndPoint)listener.LocalEndpoint).Port, received);
+        }
+
+        [Fact]
+        public void ADocumentPrintsOnTheNetworkFileAndBluetoothPrinters()
+        {
+            Environment.SetEnvironmentVariable("QUALATRA_BT_DEVICE", "BT-PRN-7");
+            var run = new AppRun();
+            var s = run.Resolve<Qualatra.Core.IAppSettings>();
+            var printing = run.Resolve<IPrintingService>();
+            var tiers = new Tiers { Code = "C-9", Nom = "Epicerie Nord" };
+            var db = run.Resolve<IDataService>();
+            db.Add(tiers);
+            var piece = new Piece { Tiers = tiers, Type = new PieceType { Id = 2 }, Date = DateTime.Today, Net = 500m,
+                Details = new List<PieceDetail> { new PieceDetail { ProduitDesign = "Huile", Qte = 2, PuHt = 250m, SousTotalHt = 500m } } };
+            db.Add(piece);
+            s.DefaultPieceModelId = "ticket";
+            void Print() { var r = printing.PrintPiece(piece.Id, new PrintParams()); Assert.True(r.Success, r.GetAllMessagesFormatted()); }
+            s.Footer1 = "Merci";
+
+            s.PrinterType = (int)Constants.PrinterType.NetworkPrinter;
+            s.PrinterIpAddress = "";
+            var refused = printing.PrintPiece(piece.Id, new PrintParams());
+            Assert.False(refused.Success);
+            Assert.Contains(Constants.IpAdrMustSpecified, refused.GetAllMessagesFormatted());
+
+            var (port, received) = Listener();
+            s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
+            Print();
+            var sent = received.Result;
+            Assert.StartsWith("\x1B@", sent);
+            foreach (var value in new[] { "Epicerie Nord", "Huile", "Merci", "NET", "500" })
+                Assert.Contains(value, sent);
+
+            s.PrinterType = (int)Constants.PrinterType.FilePrinter;
+            Print();
+            var file = Directory.GetFiles(run.DataDir, "order.pdf", SearchOption.AllDirectories).Single();
+            Assert.Equal(sent, Encoding.Latin1.GetString(File.ReadAllBytes(file)));
+
+            s.PrinterType = (int)Constants.PrinterType.BluetoothPrinter;
+            s.BluetoothDeviceAddress = "BT-PRN-7";
+            Print();
+            Assert.Equal(sent, Encoding.Latin1.GetString(File.ReadAllBytes(Path.Combine(run.DataDir, "bluetooth", "BT-PRN-7.bin"))));
+        }
+
+        [Fact]
+        public void TheTestPrintReachesTheChosenPrinter()
+        {
+            var run = new AppRun();
+            var s = run.Resolve<Qualatra.Core.IAppSettings>();
+            var (port, received) = Listener();
+            s.PrinterType = (int)Constants.PrinterType.NetworkPrinter;
+            s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
+            s.RaisonSociale = "ACME"; s.Footer2 = "A bientot";
+            var vm = run.Resolve<Qualatra.ViewModels.AdvSettingsPageViewModel>();
+            run.Tap(vm.PrintTestTextCommand);
+            Assert.Contains("ACME", received.Result);
+            Assert.Contains("A bientot", received.Result);
+        }
+    }
+}
