@@ -39,22 +39,30 @@ namespace Qualatra.Tests.App
             Environment.SetEnvironmentVariable("QUALATRA_BT_DEVICE", "BT-PRN-7");
             var run = new AppRun();
             var s = run.Resolve<Qualatra.Core.IAppSettings>();
-            var printing = run.Resolve<IPrintingService>();
             var tiers = new Tiers { Code = "C-9", Nom = "Epicerie Nord" };
             var db = run.Resolve<IDataService>();
             db.Add(tiers);
             var piece = new Piece { Tiers = tiers, Type = new PieceType { Id = 2 }, Date = DateTime.Today, Net = 500m,
                 Details = new List<PieceDetail> { new PieceDetail { ProduitDesign = "Huile", Qte = 2, PuHt = 250m, SousTotalHt = 500m } } };
             db.Add(piece);
-            s.DefaultPieceModelId = "ticket";
-            void Print() { var r = printing.PrintPiece(piece.Id, new PrintParams()); Assert.True(r.Success, r.GetAllMessagesFormatted()); }
             s.Footer1 = "Merci";
+            var journal = (Qualatra.ViewModels.PieceJournalPageViewModel)SynchTests.Open(run, "PieceJournalPage");
+            run.Tap(journal.ShowItemCommand, db.GetById<Piece>(piece.Id));
+            var show = (Qualatra.ViewModels.PieceShowPageViewModel)run.Page.BindingContext;
+            void Print()
+            {
+                run.Tap(show.PrintPieceCommand);
+                var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
+                options.SelectedModel = options.Models.Single(m => m.Id == "ticket");
+                run.Tap(options.ReturnPrintParamsCommand);
+            }
 
+            var log = new StringWriter();
+            Console.SetOut(log);
             s.PrinterType = (int)Constants.PrinterType.NetworkPrinter;
             s.PrinterIpAddress = "";
-            var refused = printing.PrintPiece(piece.Id, new PrintParams());
-            Assert.False(refused.Success);
-            Assert.Contains(Constants.IpAdrMustSpecified, refused.GetAllMessagesFormatted());
+            Print();
+            Assert.Contains(Constants.IpAdrMustSpecified, log.ToString());
 
             var (port, received) = Listener();
             s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
