@@ -97,5 +97,26 @@ namespace Qualatra.Tests.App
             Assert.Contains("ACME", received.Result);
             Assert.Contains("A bientot", received.Result);
         }
+
+        [Fact]
+        public void AProductLabelPrintsFromTheProductSheet()
+        {
+            var run = new AppRun();
+            var s = run.Resolve<Qualatra.Core.IAppSettings>();
+            var prod = new Produit { Code = "PRD-4", Designation = "Sucre", CodeBarre = "6130000000047", PrixVente1 = 95m };
+            run.Resolve<IDataService>().Add(prod);
+            var (port, received) = Listener();
+            s.PrinterType = (int)Constants.PrinterType.NetworkPrinter;
+            s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
+            var list = (Qualatra.ViewModels.ProduitsListingPageViewModel)SynchTests.Open(run, "ProduitsListingPage");
+            run.Tap(list.ShowItemCommand, prod);
+            var sheet = (Qualatra.ViewModels.ProduitInfosPageViewModel)run.Page.BindingContext;
+            run.Tap(sheet.PrintLabelCommand);
+            var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
+            options.SelectedModel = options.Models.Single(m => m.Id == "etiquette");
+            run.Tap(options.ReturnPrintParamsCommand);
+            foreach (var value in new[] { "Sucre", "PRD-4", "6130000000047", "95" })
+                Assert.Contains(value, received.Result);
+        }
     }
 }
