@@ -29,7 +29,7 @@ namespace Qualatra.ViewModels
 
         protected override Constants.SrcSynch DataToSynch 
         {
-            get => default(Constants.SrcSynch);
+            get => Constants.SrcSynch.Tiers;
         }
 
 
