@@ -56,7 +56,7 @@ namespace Qualatra.Tests.App
                     run.Tap(pad.OnOkCommand);
                 }
                 run.Tap(edit.ValidateCommand);
-                run.Run(() => run.Page.Navigation.PopAsync());
+                while (run.Page.BindingContext != journal) run.Run(() => run.Page.Navigation.PopAsync());
                 var piece = journal.Items.Single(p => p.Type.Id == type);
                 run.Tap(journal.ShowItemCommand, piece);
                 var show = Vm<PieceShowPageViewModel>(run);
