@@ -54,7 +54,7 @@ namespace Qualatra.ViewModels
         /// <value>
         /// The index of the qte option selected.
         /// </value>
-        public int OptQteSelectedIndex { get => optQteSelectedIndex; set => SetProperty(ref optQteSelectedIndex, value, String.Empty.GetType().Name); }
+        public int OptQteSelectedIndex { get => optQteSelectedIndex; set => SetProperty(ref optQteSelectedIndex, value); }
 
         #endregion
 

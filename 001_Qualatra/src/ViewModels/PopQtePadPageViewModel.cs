@@ -38,7 +38,7 @@ namespace Qualatra.ViewModels
         /// <value>
         ///   <c>true</c> if this instance is colis mode; otherwise, <c>false</c>.
         /// </value>
-        public bool IsColisMode { get => isColisMode; set => SetProperty(ref isColisMode, value, String.Empty.GetType().Name); }
+        public bool IsColisMode { get => isColisMode; set => SetProperty(ref isColisMode, value); }
 
         /// <summary>
         /// Gets or sets the final qte.
@@ -46,7 +46,7 @@ namespace Qualatra.ViewModels
         /// <value>
         /// The final qte.
         /// </value>
-        public double FinalQte { get => finalQte; set => SetProperty(ref finalQte, value, String.Empty.GetType().Name); }
+        public double FinalQte { get => finalQte; set => SetProperty(ref finalQte, value); }
 
         #endregion
 
@@ -99,7 +99,7 @@ namespace Qualatra.ViewModels
         /// <value>
         /// The qte.
         /// </value>
-        public double Qte { get => qte; set { SetProperty(ref qte, value, String.Empty.GetType().Name); OnOkCommand.RaiseCanExecuteChanged(); } }
+        public double Qte { get => qte; set { SetProperty(ref qte, value); OnOkCommand.RaiseCanExecuteChanged(); } }
 
         /// <summary>
         /// Determines whether this instance can on ok.
