@@ -159,5 +159,20 @@ namespace Qualatra.Tests.App
             Assert.True(show.CurrentEntity.IsApproved);
             Assert.Equal(97, run.Resolve<IDataService>().Get<Produit>(p => p.Code == "P1").Single().Qte);
         }
+    
+        [Fact]
+        public void CloneAndTransformOpenTheEditorOnACopy()
+        {
+            var run = Behind();
+            var order = Stored(run, (int)Constants.EnumPieceType.CommandeClient, 0, 2);
+            var journal = Journal(run);
+            run.Tap(journal.ClonePieceCommand, journal.Items.Single());
+            var clone = Assert.IsType<PieceEditPageViewModel>(run.Page.BindingContext);
+            Assert.Equal((order.Type.Id, 2d, 0), (clone.CurrentEntity.Type.Id, clone.CurrentEntity.Details.Single().Qte, clone.CurrentEntity.Id));
+            run.Run(() => run.Page.Navigation.PopAsync());
+            run.Tap(journal.TransformToBlCommand, journal.Items.Single());
+            var bl = Assert.IsType<PieceEditPageViewModel>(run.Page.BindingContext);
+            Assert.Equal(((int)Constants.EnumPieceType.Livraison, order.Id), (bl.CurrentEntity.Type.Id, bl.CurrentEntity.CmdId));
+        }
     }
 }
