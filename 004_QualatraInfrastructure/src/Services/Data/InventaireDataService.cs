@@ -289,8 +289,8 @@ namespace Qualatra.Infrastructure.Services.Data
 		}
 
 		/// <summary>
-		/// Clears the counted flag and value on every line of the current count but leaves Qte as
-		/// it is. Returns false when no count is selected.
+		/// Sets Qte to zero and clears the counted flag and value on every line of the current count.
+		/// Returns false when no count is selected.
 		/// </summary>
 		public bool CancelAllQtes()
 		{
@@ -306,6 +306,7 @@ namespace Qualatra.Infrastructure.Services.Data
 
 			details.ForEach(a =>
 			{
+				a.Qte = 0;
 				a.Edited = false;
 				a.Valeur = 0;
 			});
