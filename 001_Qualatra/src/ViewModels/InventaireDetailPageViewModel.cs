@@ -415,6 +415,13 @@ namespace Qualatra.ViewModels
             await NavigationService.NavigateAsync(Pages.PopQteOptionPage, new NavigationParameters { { DataParam, AppSettings.InvQteOption } });
         }
 
+        // The line edit page reads the line itself (EntityDataParam), not its id.
+        protected override void EditItem(object obj)
+        {
+            if ((obj as InventaireDetail ?? SelectedEntity) is InventaireDetail item)
+                EditItem(item);
+        }
+
         private async void EditItem(InventaireDetail item)
         {
             await NavigationService.NavigateAsync(EditPageName,

@@ -61,6 +61,15 @@ namespace Qualatra.Tests.App
             Assert.Equal(2, Qte("p1"));
             Assert.Equal(4, Qte("p3"));
 
+            run.Tap(lines.EditItemCommand, lines.Items.Single(d => d.Produit.Code == "p3"));
+            var line = Vm<InventaireDetailLineEditPageViewModel>(run);
+            line.CurrentEntity.Qte = 6;
+            run.Tap(line.OnOkCommand);
+            Assert.Equal(6, Qte("p3"));
+            var p1 = lines.Items.Single(d => d.Produit.Code == "p1");
+            run.Tap(lines.ChangeStateCommand, p1);
+            Assert.NotEqual(p1.Edited, db.GetById<InventaireDetail>(p1.Id).Edited);
+
             run.Tap(lines.AskForImportParamCommand);
             var import = Vm<PopInventaireImportParamsPageViewModel>(run);
             import.SelectedFamille = import.Familles.Single(f => f.Id == 1);
@@ -68,12 +77,40 @@ namespace Qualatra.Tests.App
             Assert.Equal(new[] { "p1", "p2", "p3" }, lines.Items.Select(d => d.Produit.Code).OrderBy(c => c));
 
             Back(run);
-            Assert.Equal(5m * (2 + 4 + (decimal)Qte("p2")), db.GetById<Inventaire>(inv.Id).Valeur);
+            Assert.Equal(5m * (6 + (decimal)Qte("p2")) /* p1 toggled off */, db.GetById<Inventaire>(inv.Id).Valeur);
 
+            run.Tap(journal.ShowDetailInventaireCommand, inv);
+            Assert.Equal(inv.Id, Vm<InventaireShowPageViewModel>(run).CurrentEntity.Id);
+            Back(run);
             run.Tap(journal.DisplayDetailInventaireCommand, inv);
             lines = Vm<InventaireDetailPageViewModel>(run);
             run.Tap(lines.CancelAllQtesCommand);
             Assert.All(db.Get<InventaireDetail>(d => true), d => Assert.Equal(0, d.Qte));
+        }
+
+        [Fact]
+        public void WithoutALicenceNoLineIsAddedAndAnImportKeepsTheCap()
+        {
+            var run = new AppRun();
+            var db = run.Resolve<IDataService>();
+            db.Add(new Famille { Id = 1, Label = "F1" });
+            for (int i = 0; i < MaxDetInv + 2; i++) db.Add(new Produit { Code = "p" + i, Designation = "p" + i, FamKey = 1 });
+            Qualatra.Core.Helpers.AuxHelpers.InitAux(db);
+            run.Resolve<IAppSettings>().VendeurId = 1;
+            db.Add(new Inventaire { Label = "count" });
+            run.Tap(Vm<DashboardPageViewModel>(run).HomePageItems.First(t => (string)t.CommandParameter == Pages.InventairesJournalPage).Command, Pages.InventairesJournalPage);
+            var journal = Vm<InventairesJournalPageViewModel>(run);
+            run.Tap(journal.DisplayDetailInventaireCommand, journal.Items.Single());
+            var lines = Vm<InventaireDetailPageViewModel>(run);
+            lines.Keyword = "p0";
+            run.Tap(lines.QuickAddCommand);
+            Assert.Empty(db.Get<InventaireDetail>(d => true));
+
+            run.Tap(lines.AskForImportParamCommand);
+            var import = Vm<PopInventaireImportParamsPageViewModel>(run);
+            import.SelectedFamille = import.Familles.Single(f => f.Id == 1);
+            run.Tap(import.OnOkCommand);
+            Assert.Equal(MaxDetInv, db.Get<InventaireDetail>(d => true).Count());
         }
     }
 }
