@@ -1,11 +1,7 @@
 using System.Linq;
-using System.Threading.Tasks;
 using Prism.Ioc;
 using Qualatra.Core.Entities;
-using Qualatra.Core.Entities.Extra;
-using Qualatra.Core.Interfaces;
 using Qualatra.Core.Security;
-using Qualatra.Core.Helpers;
 using Qualatra.Core.Services.Data;
 using Qualatra.ViewModels;
 using Xunit;
@@ -13,20 +9,9 @@ using static Qualatra.Core.Helpers.Constants;
 
 namespace Qualatra.Tests.App
 {
-    /// <summary>Stands behind the licence check in tests only: every context is open.</summary>
-    public class OpenLicence : ILicenseManager
-    {
-        public Task<bool> IsLicValid() => Task.FromResult(true);
-        public Task<OperationResultsWithData> Validate() => Task.FromResult(new OperationResultsWithData());
-        public LicInfos LicenseSummary() => new LicInfos();
-        public Task<OperationResults> CanAccess(Context ctxt) => Task.FromResult(new OperationResults());
-    }
-
     [Collection("app")]
     public class LoadingTests
     {
-        static T Vm<T>(AppRun run) => Assert.IsType<T>(run.Page.BindingContext);
-
         [Fact]
         public void LoadingAndUnloadingApprovedMoveTheStockAndAreListed()
         {
@@ -35,35 +20,33 @@ namespace Qualatra.Tests.App
             var db = run.Resolve<IDataService>();
             db.Add(new PieceType { Id = 13, IsEntree = true });
             db.Add(new PieceType { Id = 14, IsSortie = true });
-            foreach (var c in new[] { "p1", "p2", "p3" }) db.Add(new Produit { Code = c, Designation = c, Qte = 10 });
-
-            run.Tap(Vm<DashboardPageViewModel>(run).HomePageItems.First(t => (string)t.CommandParameter == Pages.ChargementJournalPage).Command, Pages.ChargementJournalPage);
-            var journal = Vm<ChargementJournalPageViewModel>(run);
-            double[] Stock() => new[] { "p1", "p2", "p3" }.Select(c => db.Get<Produit>(p => p.Code == c).Single().Qte).ToArray();
+            var codes = new[] { "p1", "p2", "p3" };
+            foreach (var c in codes) db.Add(new Produit { Code = c, Designation = c, Qte = 10 });
+            double[] Stock() => codes.Select(c => db.Get<Produit>(p => p.Code == c).Single().Qte).ToArray();
+            var journal = run.Open<ChargementJournalPageViewModel>(Pages.ChargementJournalPage);
 
             foreach (var type in new[] { 13, 14 })
             {
                 run.Tap(journal.AddItemCommand);
-                var types = Vm<PopTypeChargementPageViewModel>(run);
+                var types = run.Vm<PopTypeChargementPageViewModel>();
                 run.Run(() => types.SelectedTypeChargement = types.ChargementTypes.First(t => t.Id == type));
-                var edit = Vm<PieceEditPageViewModel>(run);
-                foreach (var (c, q) in new[] { ("p1", 2.0), ("p2", 3.0), ("p3", 4.0) })
+                var edit = run.Vm<PieceEditPageViewModel>();
+                for (int i = 0; i < 3; i++)
                 {
-                    edit.Keyword = c;
+                    edit.Keyword = codes[i];
                     run.Tap(edit.QuickAddProduitCommand);
-                    var pad = Vm<PopQtePadPageViewModel>(run);
-                    pad.Qte = q;
+                    var pad = run.Vm<PopQtePadPageViewModel>();
+                    pad.Qte = i + 2;
                     run.Tap(pad.OnOkCommand);
                 }
                 run.Tap(edit.ValidateCommand);
-                run.Run(() => run.Page.Navigation.PopAsync());
-                var piece = journal.Items.Single(p => p.Type.Id == type);
-                run.Tap(journal.ShowItemCommand, piece);
-                var show = Vm<PieceShowPageViewModel>(run);
+                run.Back();
+                run.Tap(journal.ShowItemCommand, journal.Items.Single(p => p.Type.Id == type));
+                var show = run.Vm<PieceShowPageViewModel>();
                 Assert.Equal(new[] { 2.0, 3.0, 4.0 }, show.CurrentEntity.Details.Select(d => d.Qte).OrderBy(q => q));
                 run.Tap(show.ApproveCommand);
                 Assert.Equal(type == 13 ? new[] { 12.0, 13.0, 14.0 } : new[] { 10.0, 10.0, 10.0 }, Stock());
-                run.Run(() => run.Page.Navigation.PopAsync());
+                run.Back();
             }
             Assert.Equal(new[] { 13, 14 }, journal.Items.Select(p => p.Type.Id).OrderBy(t => t));
         }
@@ -72,8 +55,7 @@ namespace Qualatra.Tests.App
         public void WithoutALicenceNoLoadingIsStarted()
         {
             var run = new AppRun();
-            run.Tap(Vm<DashboardPageViewModel>(run).HomePageItems.First(t => (string)t.CommandParameter == Pages.ChargementJournalPage).Command, Pages.ChargementJournalPage);
-            var journal = Vm<ChargementJournalPageViewModel>(run);
+            var journal = run.Open<ChargementJournalPageViewModel>(Pages.ChargementJournalPage);
             run.Tap(journal.AddItemCommand);
             Assert.Same(journal, run.Page.BindingContext);
         }

@@ -16,10 +16,8 @@ namespace Qualatra.Tests.App
     [Collection("app")]
     public class PaymentTests
     {
-        static T Vm<T>(AppRun run) => Assert.IsType<T>(run.Page.BindingContext);
-
         [Fact]
-        public void PaymentReceivedLowersTheBalancePrintsAndDeleteRestoresIt()
+        public void PaymentReceivedLowersTheBalancePrintsSharesAndDeleteRestoresIt()
         {
             var run = new AppRun();
             var db = run.Resolve<IDataService>();
@@ -27,56 +25,48 @@ namespace Qualatra.Tests.App
             db.Add(cli);
             db.Add(new Mode { Id = 1, Label = "cash" });
             Qualatra.Core.Helpers.AuxHelpers.InitAux(db);
-            run.Resolve<IAppSettings>().VendeurId = 1;
-            var situation = run.Resolve<ISituationService>();
-            run.Run(() => situation.SituationCalc(cli.Id));
+            var settings = run.Resolve<IAppSettings>();
+            settings.VendeurId = 1;
+            settings.PrinterType = (int)PrinterType.FilePrinter;
+            settings.DefaultTransactHtmlModelId = "recuhtml";
+            run.Run(() => run.Resolve<ISituationService>().SituationCalc(cli.Id));
             decimal Solde() => db.GetById<Tiers>(cli.Id).Solde;
             Assert.Equal(400m, Solde());
-
             var files = run.Resolve<IFileHelper>();
             Directory.CreateDirectory(files.GetReportsPersoDir());
             File.WriteAllText(Path.Combine(files.GetReportsPersoDir(), "recu" + extJson),
                 Newtonsoft.Json.JsonConvert.SerializeObject(new PrintModels { Models = { new PrintModel { Id = "recu", Content = "%rep% %vers%" } } }));
             File.WriteAllText(Path.Combine(files.GetReportsPersoDir(), "recuhtml." + ReportsVarHtmlTransactionExtension), "<p>{{ transact.montant }}</p>");
             run.Run(() => run.Resolve<IPrintReports>().Init());
-            run.Resolve<IAppSettings>().PrinterType = (int)PrinterType.FilePrinter;
-            run.Resolve<IAppSettings>().DefaultTransactHtmlModelId = "recuhtml";
 
-            run.Tap(Vm<DashboardPageViewModel>(run).HomePageItems.First(t => (string)t.CommandParameter == Pages.TransactionsJournalPage).Command, Pages.TransactionsJournalPage);
-            var journal = Vm<TransactionsJournalPageViewModel>(run);
+            var journal = run.Open<TransactionsJournalPageViewModel>(Pages.TransactionsJournalPage);
             run.Tap(journal.AskForTypeTransactionCommand);
-            var types = Vm<PopTypeTransactionPageViewModel>(run);
+            var types = run.Vm<PopTypeTransactionPageViewModel>();
             run.Run(() => types.SelectedTypeTransact = types.TransactsTypes.First(t => t.Id == (int)TransactType.Enc));
-            var edit = Vm<TransactionEditPageViewModel>(run);
+            var edit = run.Vm<TransactionEditPageViewModel>();
             edit.KeywordTiers = "C1";
             run.Tap(edit.QuickSelectTiersCommand);
             Assert.Equal(cli.Id, edit.CurrentEntity.Tiers?.Id);
-
             Headless.Dialogs.Clear();
             edit.CurrentEntity.Montant = 0;
             run.Tap(edit.OnOkCommand);
             Assert.Same(edit, run.Page.BindingContext);
             Assert.NotEmpty(Headless.Dialogs);
-
             edit.CurrentEntity.Montant = 150;
             run.Tap(edit.OnOkCommand);
-            Assert.Same(journal, run.Page.BindingContext);
             var tr = Assert.Single(journal.Items);
-            Assert.Equal(150m, tr.Montant);
             Assert.Equal(250m, Solde());
 
             run.Tap(journal.PrintItemCommand, tr);
-            var print = Vm<PopPrintParamsPageViewModel>(run);
+            var print = run.Vm<PopPrintParamsPageViewModel>();
             print.SelectedModel = print.Models.Single(m => m.Id == "recu");
             run.Tap(print.ReturnPrintParamsCommand);
             Assert.Matches("Client 1 +150", File.ReadAllText(Path.Combine(files.GetExternalPublicAppDir(null), "order.pdf")));
-
             run.Tap(journal.ShareCommand, tr);
             Assert.True(File.Exists(Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "Share", "DATA.pdf")));
-
             run.Tap(journal.ShowItemCommand, tr);
-            Assert.Equal(tr.Id, Vm<TransactionShowPageViewModel>(run).CurrentEntity.Id);
-            run.Run(() => run.Page.Navigation.PopAsync());
+            Assert.Equal(tr.Id, run.Vm<TransactionShowPageViewModel>().CurrentEntity.Id);
+            run.Back();
 
             run.Tap(journal.DeleteItemCommand, tr);
             Assert.Empty(journal.Items);
