@@ -1,0 +1,100 @@
+using System.Linq;
+using Prism.Ioc;
+using Qualatra.Core;
+using Qualatra.Core.Entities;
+using Qualatra.Core.Security;
+using Qualatra.Core.Services.Data;
+using Qualatra.Host;
+using Qualatra.ViewModels;
+using Xunit;
+using static Qualatra.Core.Helpers.Constants;
+
+namespace Qualatra.Tests.App
+{
+    [Collection("app")]
+    public class InventoryTests
+    {
+        static (AppRun, IDataService, InventairesJournalPageViewModel) Start(bool licence, int products)
+        {
+            var run = new AppRun();
+            if (licence) ((IContainerRegistry)run.App.Container).RegisterInstance<ILicenseManager>(new OpenLicence());
+            var db = run.Resolve<IDataService>();
+            db.Add(new Famille { Id = 1, Label = "F1" });
+            db.Add(new Famille { Id = 2, Label = "F2" });
+            for (int i = 1; i <= products; i++) db.Add(new Produit { Code = "p" + i, Designation = "p" + i, FamKey = i % 2 + 1, Dpa = 5, Pmp = 5, Qte = 7 });
+            Qualatra.Core.Helpers.AuxHelpers.InitAux(db);
+            run.Resolve<IAppSettings>().VendeurId = 1;
+            return (run, db, run.Open<InventairesJournalPageViewModel>(Pages.InventairesJournalPage));
+        }
+
+        static void Import(AppRun run, InventaireDetailPageViewModel lines, int famille)
+        {
+            run.Tap(lines.AskForImportParamCommand);
+            var import = run.Vm<PopInventaireImportParamsPageViewModel>();
+            import.SelectedFamille = import.Familles.Single(f => f.Id == famille);
+            run.Tap(import.OnOkCommand);
+        }
+
+        [Fact]
+        public void CountByCodePadLineEditImportTotalAndCancelAll()
+        {
+            var (run, db, journal) = Start(true, 4);
+            run.Tap(journal.AddItemCommand);
+            var head = run.Vm<InventaireEditPageViewModel>();
+            Headless.Dialogs.Clear();
+            run.Tap(head.OnOkCommand);
+            Assert.Contains(Headless.Dialogs, d => d.Contains(InvLabelNotAvailable));
+            head.CurrentEntity.Label = "count 1";
+            run.Tap(head.OnOkCommand);
+            var inv = Assert.Single(journal.Items);
+
+            run.Tap(journal.DisplayDetailInventaireCommand, inv);
+            var lines = run.Vm<InventaireDetailPageViewModel>();
+            foreach (var c in new[] { "p1", "p1", "p2" })
+            {
+                lines.Keyword = c;
+                run.Tap(lines.QuickAddCommand);
+            }
+            InventaireDetail Line(string c) => lines.Items.Single(d => d.Produit.Code == c);
+            run.Tap(lines.ShowQtePadCommand, Line("p2"));
+            var pad = run.Vm<PopQtePadPageViewModel>();
+            pad.Qte = 4;
+            run.Tap(pad.OnOkCommand);
+            Assert.Equal(new[] { 2.0, 4.0 }, new[] { Line("p1").Qte, Line("p2").Qte });
+            run.Tap(lines.EditItemCommand, Line("p2"));
+            var line = run.Vm<InventaireDetailLineEditPageViewModel>();
+            line.CurrentEntity.Qte = 6;
+            run.Tap(line.OnOkCommand);
+            Assert.Equal(6, Line("p2").Qte);
+            var p1 = Line("p1");
+            run.Tap(lines.ChangeStateCommand, p1);
+            Assert.NotEqual(p1.Edited, Line("p1").Edited);
+            Import(run, lines, 2);
+            Assert.Equal(new[] { "p1", "p2", "p3" }, lines.Items.Select(d => d.Produit.Code).OrderBy(c => c));
+
+            run.Back();
+            Assert.Equal(5m * (6 + 7) /* p2 and the imported p3; p1 toggled off */, db.GetById<Inventaire>(inv.Id).Valeur);
+            run.Tap(journal.ShowDetailInventaireCommand, inv);
+            Assert.Equal(inv.Id, run.Vm<InventaireShowPageViewModel>().CurrentEntity.Id);
+            run.Back();
+            run.Tap(journal.DisplayDetailInventaireCommand, inv);
+            run.Tap(run.Vm<InventaireDetailPageViewModel>().CancelAllQtesCommand);
+            Assert.All(db.Get<InventaireDetail>(d => true), d => Assert.Equal(0, d.Qte));
+        }
+
+        [Fact]
+        public void WithoutALicenceNoLineIsAddedAndAnImportKeepsTheCap()
+        {
+            var (run, db, journal) = Start(false, 2 * MaxDetInv + 4);
+            db.Add(new Inventaire { Label = "count" });
+            journal.Load();
+            run.Tap(journal.DisplayDetailInventaireCommand, journal.Items.Single());
+            var lines = run.Vm<InventaireDetailPageViewModel>();
+            lines.Keyword = "p1";
+            run.Tap(lines.QuickAddCommand);
+            Assert.Empty(db.Get<InventaireDetail>(d => true));
+            Import(run, lines, 1);
+            Assert.Equal(MaxDetInv, db.Get<InventaireDetail>(d => true).Count());
+        }
+    }
+}
