@@ -167,8 +167,7 @@ namespace Qualatra.Infrastructure.Services
         #region IPrintReports ==================================================================
 
         /// <summary>
-        /// Failures come back in two forms. An unknown storage type returns a result with Success
-        /// false, while any exception returns null, so callers must check for both.
+        /// An unknown storage type or an exception returns a result with Success false.
         /// </summary>
         public async Task<OperationResults> ImportReportsPerso()
         {
@@ -187,15 +186,16 @@ namespace Qualatra.Infrastructure.Services
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return null;
+                result.Success = false;
+                result.AddMessage(e.Message);
             }
             return result;
         }
 
         /// <summary>
-        /// Handles the same storage choice and null-on-exception rule as ImportReportsPerso.
+        /// Handles the same storage choice and failures as ImportReportsPerso.
         /// </summary>
         public async Task<OperationResults> ImportLogo()
         {
@@ -214,9 +214,10 @@ namespace Qualatra.Infrastructure.Services
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return null;
+                result.Success = false;
+                result.AddMessage(e.Message);
             }
             return result;
         }

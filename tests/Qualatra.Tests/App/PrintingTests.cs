@@ -118,5 +118,22 @@ namespace Qualatra.Tests.App
             foreach (var value in new[] { "Sucre", "PRD-4", "6130000000047", "95" })
                 Assert.Contains(value, received.Result);
         }
+
+        [Fact]
+        public void CustomModelsComeFromTheHeadOfficeServer()
+        {
+            using var ftp = new LocalFtp();
+            var run = new AppRun();
+            var s = run.Resolve<Qualatra.Core.IAppSettings>();
+            s.DataStorage = Constants.DataStorageFtp; s.Server = ftp.Host; s.UserName = LocalFtp.User; s.Password = LocalFtp.Password;
+            s.Timeout = 5000; s.RemoteDirectoryReportsPath = "/reports";
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(ftp.Root, "reports")).FullName, "perso" + Constants.extJson),
+                "{\"Variables\":[],\"Labels\":[],\"Models\":[{\"Id\":\"perso\",\"Target\":\"\",\"Description\":\"Perso\",\"Content\":\"%rep%\"}]}");
+            var vm = run.Resolve<Qualatra.ViewModels.AdvSettingsPageViewModel>();
+            run.Tap(vm.ImportReportsCommand);
+            SynchTests.Until(run, () => vm.PiecePrintModels.Any(m => m.Id == "perso"));
+            Assert.Contains(vm.PiecePrintModels, m => m.Id == "perso");
+            Assert.Contains(vm.PiecePrintModels, m => m.Id == "ticket");
+        }
     }
 }
