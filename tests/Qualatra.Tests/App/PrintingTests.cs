@@ -135,5 +135,23 @@ namespace Qualatra.Tests.App
             Assert.Contains(vm.PiecePrintModels, m => m.Id == "perso");
             Assert.Contains(vm.PiecePrintModels, m => m.Id == "ticket");
         }
+
+        [Fact]
+        public void APaymentPrintsFromItsJournal()
+        {
+            var run = new AppRun();
+            var s = run.Resolve<Qualatra.Core.IAppSettings>();
+            var pay = new Transact { Description = "Reglement facture 12", Montant = 80m, Type = 1, Date = DateTime.Today };
+            run.Resolve<IDataService>().Add(pay);
+            var (port, received) = Listener();
+            s.PrinterType = (int)Constants.PrinterType.NetworkPrinter;
+            s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
+            var journal = (Qualatra.ViewModels.TransactionsJournalPageViewModel)SynchTests.Open(run, "TransactionsJournalPage");
+            run.Tap(journal.PrintItemCommand, pay);
+            var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
+            options.SelectedModel = options.Models.Single(m => m.Id == "recu");
+            run.Tap(options.ReturnPrintParamsCommand);
+            Assert.Contains("Reglement facture 12", received.Result);
+        }
     }
 }
