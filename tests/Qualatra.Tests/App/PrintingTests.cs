@@ -118,5 +118,40 @@ namespace Qualatra.Tests.App
             foreach (var value in new[] { "Sucre", "PRD-4", "6130000000047", "95" })
                 Assert.Contains(value, received.Result);
         }
+
+        [Fact]
+        public void CustomModelsComeFromTheHeadOfficeServer()
+        {
+            using var ftp = new LocalFtp();
+            var run = new AppRun();
+            var s = run.Resolve<Qualatra.Core.IAppSettings>();
+            s.DataStorage = Constants.DataStorageFtp; s.Server = ftp.Host; s.UserName = LocalFtp.User; s.Password = LocalFtp.Password;
+            s.Timeout = 5000; s.RemoteDirectoryReportsPath = "/reports";
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(ftp.Root, "reports")).FullName, "perso" + Constants.extJson),
+                "{\"Variables\":[],\"Labels\":[],\"Models\":[{\"Id\":\"perso\",\"Target\":\"\",\"Description\":\"Perso\",\"Content\":\"%rep%\"}]}");
+            var vm = run.Resolve<Qualatra.ViewModels.AdvSettingsPageViewModel>();
+            run.Tap(vm.ImportReportsCommand);
+            SynchTests.Until(run, () => vm.PiecePrintModels.Any(m => m.Id == "perso"));
+            Assert.Contains(vm.PiecePrintModels, m => m.Id == "perso");
+            Assert.Contains(vm.PiecePrintModels, m => m.Id == "ticket");
+        }
+
+        [Fact]
+        public void APaymentPrintsFromItsJournal()
+        {
+            var run = new AppRun();
+            var s = run.Resolve<Qualatra.Core.IAppSettings>();
+            var pay = new Transact { Description = "Reglement facture 12", Montant = 80m, Type = 1, Date = DateTime.Today };
+            run.Resolve<IDataService>().Add(pay);
+            var (port, received) = Listener();
+            s.PrinterType = (int)Constants.PrinterType.NetworkPrinter;
+            s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
+            var journal = (Qualatra.ViewModels.TransactionsJournalPageViewModel)SynchTests.Open(run, "TransactionsJournalPage");
+            run.Tap(journal.PrintItemCommand, pay);
+            var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
+            options.SelectedModel = options.Models.Single(m => m.Id == "recu");
+            run.Tap(options.ReturnPrintParamsCommand);
+            Assert.Contains("Reglement facture 12", received.Result);
+        }
     }
 }
