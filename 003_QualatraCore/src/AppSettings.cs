@@ -120,7 +120,7 @@ namespace Qualatra.Core
             set => SetProperty(ref quickAddCreatePieceDefType, value);
         }
 
-        public string LastTabName { get => lastTabName; set => SetProperty(ref lastTabName, value); }
+        public int LastTabName { get => lastTabName; set => SetProperty(ref lastTabName, value); }
         /// <summary>
         /// Server and the remote directory paths are plain strings loaded with their own fallbacks.
         /// A property raises no notification when it is set to the same string again.
@@ -746,7 +746,7 @@ GetBool(Constants.PrefsAlwaysMinimizeGeneratedJsonFile, true);
 
             SynthLastUpdateData = prefsService.GetString(Constants.PrefsSynthLastUpdateData, string.Empty);
 
-            LastTabName= prefsService.GetString(Constants.PrefsLastTabName, string.Empty);
+            LastTabName= prefsService.GetInt(Constants.PrefsLastTabName, 0);
 
             DisplayPrintParams = prefsService.GetBool(Constants.PrefsDisplayPrintParams, true);
 
@@ -996,7 +996,7 @@ GetBool(Constants.PrefsAlwaysMinimizeGeneratedJsonFile, true);
 
             // The last tab name is saved with the other values, so it is only persisted when
             // SaveAllSettings runs.
-            prefsService.SetString(Constants.PrefsLastTabName, LastTabName);
+            prefsService.SetInt(Constants.PrefsLastTabName, LastTabName);
 
             prefsService.SetString(Constants.PrefsDefaultEtalageModelId, DefaultEtalageModelId);
             prefsService.SetString(Constants.PrefsDefaultPieceModelId, DefaultPieceModelId);
@@ -1068,7 +1068,7 @@ GetBool(Constants.PrefsAlwaysMinimizeGeneratedJsonFile, true);
         private string remoteDirectoryPhotoPath;
         private string remoteDirectoryReportsPath;
         private string remoteDirectorySynthesesPath;
-        private string lastTabName;
+        private int lastTabName;
         private bool cmdsComptabliserVers;
         private bool initTransactMantantWithSolde;
         private bool liceActivated;

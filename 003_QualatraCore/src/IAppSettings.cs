@@ -18,7 +18,7 @@ namespace Qualatra.Core
         string DbxRefreshToken { get; set; }
         string DbxAccessToken { get; set; }
         string DbxUserId { get; set; }
-        string LastTabName { get; set; }
+        int LastTabName { get; set; }
         string Server { get; set; }
         string DataStorage { get; set; }
         int DefaultPort { get; set; }

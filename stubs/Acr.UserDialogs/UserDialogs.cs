@@ -93,7 +93,7 @@ namespace Acr.UserDialogs
         {
             Console.WriteLine($"[alert] {title}: {message}");
             var page = MainPage;
-            if (page != null) await Device.InvokeOnMainThreadAsync(() => page.DisplayAlert(title, message, okText ?? "OK"));
+            if (page != null) await Device.InvokeOnMainThreadAsync(() => Alert(page, title, message, okText ?? "OK", null));
         }
 
         public async Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null,
@@ -102,7 +102,15 @@ namespace Acr.UserDialogs
             Console.WriteLine($"[confirm] {title}: {message}");
             var page = MainPage;
             return page != null &&
-                   await Device.InvokeOnMainThreadAsync(() => page.DisplayAlert(title, message, okText ?? "OK", cancelText ?? "Cancel"));
+                   await Device.InvokeOnMainThreadAsync(() => Alert(page, title, message, okText ?? "OK", cancelText ?? "Cancel"));
+        }
+
+        // Sent as a page on a device sends it (Page.DisplayAlert holds it back until a platform renders the page).
+        private static Task<bool> Alert(Page page, string title, string message, string accept, string cancel)
+        {
+            var args = new Xamarin.Forms.Internals.AlertArguments(title, message, accept, cancel);
+            MessagingCenter.Send(page, "Xamarin.SendAlert", args);
+            return args.Result.Task;
         }
 
         public async Task<PromptResult> PromptAsync(PromptConfig config, CancellationToken? cancelToken = null)

@@ -299,6 +299,7 @@ namespace Qualatra.ViewModels
             var res = _userManagerService.ChangePwd(OldPwd, NewPwd);
             if (res.Success)
             {
+                _appSettings.CryptedPwd = SecurityUtils.GetHash(NewPwd);
                 OldPwd = string.Empty;
                 NewPwd = string.Empty;
                 ConfirmPwd = string.Empty;

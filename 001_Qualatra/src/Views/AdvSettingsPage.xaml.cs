@@ -1,5 +1,4 @@
-using Qualatra.Core.Helpers;
-using Qualatra.Core.Services;
+using Qualatra.Core;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -8,21 +7,21 @@ namespace Qualatra.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AdvSettingsPage : ContentPage
     {
-        readonly IPrefsService _prefsService;
+        readonly IAppSettings _appSettings;
 
-        public AdvSettingsPage(IPrefsService prefsService)
+        public AdvSettingsPage(IAppSettings appSettings)
         {
-            _prefsService = prefsService;
+            _appSettings = appSettings;
             InitializeComponent();
             // Restores the last tab after InitializeComponent has created TabViewContainer;
             // defaults to the first tab (0) when nothing is stored.
-            TabViewContainer.SelectedIndex = _prefsService.GetInt(Constants.PrefsLastTabName, 0);
+            TabViewContainer.SelectedIndex = _appSettings.LastTabName;
         }
 
         void TabViewContainer_SelectionChanged(object sender, TabSelectionChangedEventArgs e)
         {
-            // Persists every tab change so the page reopens on it.
-            _prefsService.SetInt(Constants.PrefsLastTabName, e.NewPosition);
+            // Kept in the settings, which the view model saves when the page closes.
+            _appSettings.LastTabName = e.NewPosition;
         }
     }
 }

@@ -89,7 +89,7 @@ namespace Qualatra.Infrastructure.Services
                 return result;
             }
 
-            string superAdminCryptedPwd = _prefsService.GetString(PrefsCryptedPwd, "");
+            string superAdminCryptedPwd = _prefsService.GetString(PrefsCryptedPwd, DefaultCryptedPwd);
             if (!Core.Helpers.SecurityUtils.CheckHashEquality(oldPwd, superAdminCryptedPwd))
             {
                 result.Success = false;

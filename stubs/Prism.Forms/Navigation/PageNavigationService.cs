@@ -1,6 +1,7 @@
 // Stand-in for Prism.Navigation.INavigationService and its page navigation (Prism.Forms + Prism.Plugin.Popups):
 // paths of page keys ("A", "A/B", "NavigationPage/A", "/A" absolute, "A?k=v"), pushes on Xamarin.Forms'
-// NavigationPage or the modal stack, PopupPage targets on Rg's popup stack, and the view-model callbacks.
+// NavigationPage or the modal stack, PopupPage targets on Rg's popup stack, and the view-model callbacks
+// (IActiveAware set as a page is shown or popped, as Prism's page behaviours do on Appearing/Disappearing).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,6 +108,7 @@ namespace Prism.Navigation
                 var first = shown[0].Parameters;
                 if (current != null) Invoke<INavigatedAware>(current, a => a.OnNavigatedFrom(first));
                 foreach (var (page, segParams) in shown) Invoke<INavigatedAware>(page, a => a.OnNavigatedTo(segParams));
+                foreach (var (page, _) in shown) Invoke<IActiveAware>(page, a => a.IsActive = true);
                 if (replaced != null) foreach (var p in replaced) Destroy(p);
                 result.Parameters = shown[shown.Count - 1].Parameters;
                 result.Success = true;
@@ -143,6 +145,7 @@ namespace Prism.Navigation
                 Invoke<INavigatedAware>(Leaf(popped), a => a.OnNavigatedFrom(backParams));
                 var target = TopPage();
                 if (target != null) Invoke<INavigatedAware>(target, a => a.OnNavigatedTo(backParams));
+                Invoke<IActiveAware>(Leaf(popped), a => a.IsActive = false);
                 Destroy(popped);
                 result.Success = true;
             }
