@@ -469,9 +469,9 @@ namespace Qualatra.ViewModels
             while (await _notifUserService.DisplayConfirmDialogAsync(Constants.DeleteDatabaseTitle,
                 Constants.DeleteDatabaseMessage))
             {
-                var isDeleteConfigs = await _notifUserService.DisplayConfirmDialogAsync(
+                var importConfigs = await _notifUserService.DisplayConfirmDialogAsync(
                     Constants.ImportConfigsTitle, Constants.ImportConfigsMessage);
-                var res = _databaseManager.ReCreateDatabase(isDeleteConfigs);
+                var res = _databaseManager.ReCreateDatabase(importConfigs);
                 _notifUserService.DisplayToast(Constants.DeleteDatabaseTitle, res.GetAllMessagesFormatted(),
                     res.Success ? Constants.NotifType.NtSuccess : Constants.NotifType.NtProblem);
                 break;

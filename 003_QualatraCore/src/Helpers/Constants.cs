@@ -1232,7 +1232,8 @@ namespace Qualatra.Core.Helpers
         // Read by Infrastructure services, no hidden twin: each holds its own name; FilePattern matches every file.
         public static string FilePattern = "*";
         public static string ProceesEnded = nameof(ProceesEnded);
-        public static string ExtBackupDatabaseFilename = nameof(ExtBackupDatabaseFilename);
+        // The backup files' extension, the one PopBackupsPage lists.
+        public static string ExtBackupDatabaseFilename = ".bak";
         public static string bddName = nameof(bddName);
         public static string InvFilename = nameof(InvFilename);
         public static string TiersJsonFilename = nameof(TiersJsonFilename);
