@@ -252,12 +252,13 @@ namespace Qualatra.ViewModels
         public bool IsPeriodEnabled
         {
             get => isPeriodEnabled;
-            // Setting the flag always triggers a refresh, even when the value does not change.
+            // A change of the flag triggers a refresh; the same value written back by the period
+            // view's two-way binding does not, so two refreshes never add into the same totals.
             // When enabled, a missing bound defaults to today, so the range covers a single day
             // until the user picks dates.
             set
             {
-                SetProperty(ref isPeriodEnabled, value);
+                if (!SetProperty(ref isPeriodEnabled, value)) return;
                 if (value)
                 {
                     // The existing date is kept when one is already set, so toggling the period

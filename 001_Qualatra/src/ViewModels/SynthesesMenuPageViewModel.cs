@@ -129,8 +129,8 @@ namespace Qualatra.ViewModels
                     string SynthessDir = FileHelper.GetSynthesesDir();
                     OperationResults result = FileHelper.DeleteAllFiles(SynthessDir);
                     DService.DisplayToast(Constants.TitleDelete, result.GetAllMessagesFormatted(),result.Success? Constants.NotifType.NtSuccess: Constants.NotifType.NtProblem);
-                    // Rebuilds the list from the .meta files in the template folder, which is not
-                    // the folder just emptied, and refreshes the last update time.
+                    // Rebuilds the list from the .meta files in the template folder, which lies
+                    // inside the folder just emptied, and refreshes the last update time.
                     Load();
 
                 }

@@ -487,8 +487,9 @@ namespace Qualatra.Infrastructure.Services
                                                 Rebex.IO.TransferMethod.Copy,
                                                 Rebex.IO.ActionOnExistingFiles.OverwriteOlder);
                     } else {
-                        await ftp.DownloadAsync(new Rebex.IO.FileSet(photoDir, ResourceStrings.GetString(12553)),
-                                                localPath,
+                        // The hidden mask (ResourceStrings 12553) can't match off its table: every file of the folder is fetched, as on Dropbox.
+                        await ftp.DownloadAsync(photoDir,
+                                                localPath, Rebex.IO.TraversalMode.MatchFilesShallow,
                                                 Rebex.IO.TransferMethod.Copy,
                                                 Rebex.IO.ActionOnExistingFiles.OverwriteOlder);
                     }
