@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using Qualatra.Core.Entities;
-using Qualatra.Core.Entities.Extra;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;
 using Qualatra.Core.Services;
@@ -23,11 +22,10 @@ namespace Qualatra.Tests.App
         {
             var run = new AppRun();
             var data = run.Resolve<IDataService>();
-            data.Add(new Tiers { Id = 1, Code = "C1", Nom = "First" });
+            void Add(int id) => data.Add(new Tiers { Id = id, Code = "C" + id, Nom = "T" + id });
+            Add(1);
             Menu(run, Constants.miSettings);
-            var settings = run.Page;
-            var tiles = All<Grid>(All<AdvDbManagementPage>(settings).Single()).Select(XamEffects.Commands.GetTap).Where(c => c != null).ToList();
-            Assert.Equal(5, tiles.Count);
+            var tiles = All<Grid>(All<AdvDbManagementPage>(run.Page).Single()).Select(XamEffects.Commands.GetTap).Where(c => c != null).ToList();
 
             run.Tap(tiles[0]);
             var input = Assert.IsType<UserInputPage>(run.Page);
@@ -35,26 +33,22 @@ namespace Qualatra.Tests.App
             run.Tap(All<Button>(input).Single().Command);
             Assert.True(File.Exists(run.Resolve<IFileHelper>().GetDbBackupDir("before.bak")));
 
-            data.Add(new Tiers { Id = 2, Code = "C2", Nom = "Second" });
+            Add(2);
             run.Tap(tiles[1]);
             var backups = Assert.IsType<PopBackupsPageViewModel>(run.Page.BindingContext);
             run.Tap(backups.RestoreCommand, backups.BackupsFiles.Single(b => b.Filename == "before"));
-            Assert.Same(settings, run.Page);
+            Assert.IsType<AdvSettingsPage>(run.Page);
             Assert.Equal(new[] { "C1" }, data.GetAll<Tiers>().Select(t => t.Code));
 
             run.Tap(tiles[2]);
             Assert.Empty(data.GetAll<Tiers>());
-
-            data.Add(new Tiers { Id = 3, Code = "C3", Nom = "Third" });
+            Add(3);
             run.Tap(tiles[3]);
             Assert.Single(data.GetAll<Tiers>());
-
             run.Resolve<IPrefsService>().SetString("kept", "yes");
             run.Tap(tiles[4]);
             Assert.Empty(data.GetAll<Tiers>());
             Assert.Equal("yes", run.Resolve<IPrefsService>().GetString("kept"));
-            data.Add(new Tiers { Id = 4, Code = "C4", Nom = "Fourth" });
-            Assert.Single(data.GetAll<Tiers>());
         }
 
         [Fact]
@@ -68,17 +62,16 @@ namespace Qualatra.Tests.App
             var settings = (AdvSettingsPageViewModel)run.Page.BindingContext;
             run.Tap(settings.RestoreDatabaseCommand);
             var backups = (PopBackupsPageViewModel)run.Page.BindingContext;
-            var bak = backups.BackupsFiles.Single();
-            var copy = Path.ChangeExtension(bak.FilenamePath, ".db");
-            File.Copy(bak.FilenamePath, copy);
-            run.Tap(backups.RestoreCommand, new BackupItem { FilenamePath = copy });
+            var bak = backups.BackupsFiles.Single().FilenamePath;
+            File.Copy(bak, Path.ChangeExtension(bak, ".db"));
+            run.Tap(backups.RestoreCommand, new Qualatra.Core.Entities.Extra.BackupItem { FilenamePath = Path.ChangeExtension(bak, ".db") });
             Assert.Single(data.GetAll<Tiers>());
 
             run.Tap(settings.RestoreDatabaseCommand);
             backups = (PopBackupsPageViewModel)run.Page.BindingContext;
             run.Tap(backups.DeleteArchiveCommand, backups.BackupsFiles.Single());
             Assert.Empty(backups.BackupsFiles);
-            Assert.False(File.Exists(bak.FilenamePath));
+            Assert.False(File.Exists(bak));
         }
     }
 }

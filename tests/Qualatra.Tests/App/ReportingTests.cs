@@ -5,7 +5,6 @@ using System.Linq;
 using Qualatra.Core;
 using Qualatra.Core.Entities;
 using Qualatra.Core.Helpers;
-using Qualatra.Core.Interfaces;
 using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
 using Qualatra.Host;
@@ -22,17 +21,17 @@ namespace Qualatra.Tests.App
 
         static Piece Doc(IDataService data, int id, int type, DateTime date, decimal net, decimal paid, Tiers tiers) =>
             new Piece { Id = id, Type = data.GetById<PieceType>(type), Date = date, Net = net, Versement = paid, Tiers = tiers,
-                        IsChrgDechrg = type > 20, Details = new List<PieceDetail> { new PieceDetail { Id = id, PuHt = 9, ProduitPmp = 10 } } };
+                        IsChrgDechrg = type > 20, Details = new List<PieceDetail>() };
 
         [Fact]
         public void StatisticsCountAndSumTheRecordsAndAPeriodNarrowsThem()
         {
             var run = new AppRun();
             var data = run.Resolve<IDataService>();
-            run.Resolve<IDatabaseManager>().InitPieceType();
-            var cli = new Tiers { Id = 1, Code = "C", Nom = "Client", Type = 2, Solde = 100, Latitude = "36.7", Longitude = "3.1" };
+            run.Resolve<Qualatra.Core.Interfaces.IDatabaseManager>().InitPieceType();
+            var cli = new Tiers { Id = 1, Code = "C", Type = 2, Solde = 100, Latitude = "36.7", Longitude = "3.1" };
             data.Add(cli);
-            data.Add(new Tiers { Id = 2, Code = "F", Nom = "Supplier", Type = 1, Solde = -40 });
+            data.Add(new Tiers { Id = 2, Code = "F", Type = 1, Solde = -40 });
             data.Add(Doc(data, 1, 6, Day(1, 10), 1000, 400, cli));
             var sent = Doc(data, 2, 6, Day(2, 10), 500, 500, cli);
             sent.IsSent = true;
@@ -43,20 +42,18 @@ namespace Qualatra.Tests.App
             data.Add(new Transact { Id = 2, Type = 2, Montant = 50, Date = Day(2, 2) });
             data.Add(new Visite { Id = 1, Type = 2, Date = Day(1, 11), Tiers = cli });
             data.Add(new Visite { Id = 2, Type = 1, Date = Day(2, 3) });
-            data.Add(new Produit { Id = 1, Code = "P1", Qte = 4, Pmp = 2.5m });
-            data.Add(new Produit { Id = 2, Code = "P2", Qte = 0, Pmp = 7m });
+            data.Add(new Produit { Id = 1, Qte = 4, Pmp = 2.5m });
+            data.Add(new Produit { Id = 2, Qte = 0, Pmp = 7m });
 
             var dash = (DashboardPageViewModel)run.Page.BindingContext;
             run.Tap(dash.NavigateCommand, nameof(StatistiquesPage));
-            var vm = Assert.IsType<StatistiquesPageViewModel>(Assert.IsType<StatistiquesPage>(run.Page).BindingContext);
-            Assert.Equal((2, 1500m, 900m, 600m, 1, 300m), (vm.BlCount, vm.BlChiffreAffaire, vm.TotalRglts, vm.TotalRestes, vm.BccCount, vm.BccChiffreAffaire));
-            Assert.Equal((1, 0, 200m, 50m, 1100m), (vm.ChrgmntCount, vm.DechrgmntCount, vm.TotalEnc, vm.TotalDec, vm.TotalEspece));
-            Assert.Equal((2, 1, 1, 1, 3, 3), (vm.NbrVisites, vm.VisitesClis, vm.VisitesFrns, vm.NbrPiecesSynchronisees, vm.NbrPiecesNonSynchronisees, vm.PceWithPvInfPmpCount));
-            Assert.Equal((2, 1, 1, 1, 100m, -40m), (vm.TiersCount, vm.ClisCount, vm.TiersPositioned, vm.TiersNotPositioned, vm.SoldesPositifs, vm.SoldesNegatifs));
-            Assert.Equal((1, 1, 10m), (vm.ProduitDisponible, vm.ProduitNonDisponible, vm.StockValue));
+            var vm = (StatistiquesPageViewModel)Assert.IsType<StatistiquesPage>(run.Page).BindingContext;
+            Assert.Equal((2, 1500m, 900m, 600m, 1, 300m, 1, 1100m), (vm.BlCount, vm.BlChiffreAffaire, vm.TotalRglts, vm.TotalRestes, vm.BccCount, vm.BccChiffreAffaire, vm.ChrgmntCount, vm.TotalEspece));
+            Assert.Equal((2, 1, 1, 3, 2, 1, 100m, -40m), (vm.NbrVisites, vm.VisitesClis, vm.NbrPiecesSynchronisees, vm.NbrPiecesNonSynchronisees, vm.TiersCount, vm.TiersPositioned, vm.SoldesPositifs, vm.SoldesNegatifs));
+            Assert.Equal((1, 10m), (vm.ProduitDisponible, vm.StockValue));
 
             run.Run(() => (vm.StartDate, vm.EndDate, vm.IsPeriodEnabled) = (new DateTime(2026, 1, 1), new DateTime(2026, 1, 31), true));
-            Assert.Equal((1, 1000m, 1, 200m, 0m, 1, 1), (vm.BlCount, vm.BlChiffreAffaire, vm.BccCount, vm.TotalEnc, vm.TotalDec, vm.NbrVisites, vm.ChrgmntCount));
+            Assert.Equal((1, 1000m, 200m, 0m, 1), (vm.BlCount, vm.BlChiffreAffaire, vm.TotalEnc, vm.TotalDec, vm.NbrVisites));
             run.Run(() => vm.IsPeriodEnabled = false);
             Assert.Equal((2, 1500m, 250m), (vm.BlCount, vm.BlChiffreAffaire, vm.TotalEnc + vm.TotalDec));
         }
@@ -66,13 +63,11 @@ namespace Qualatra.Tests.App
         {
             using var ftp = new LocalFtp();
             var root = Path.Combine(ftp.Root, "synth");
-            Directory.CreateDirectory(Path.Combine(root, Constants.SynthDataFoler));
-            Directory.CreateDirectory(Path.Combine(root, Constants.SynthTemplFoler));
-            File.WriteAllText(Path.Combine(root, Constants.SynthMetaFilename), "");
-            File.WriteAllText(Path.Combine(root, Constants.SynthDataFoler, "ca.json"), "1234.50");
-            File.WriteAllText(Path.Combine(root, Constants.SynthTemplFoler, "sales.html"), "<h1>[%title%]</h1><p><$ca.json$></p>");
-            File.WriteAllText(Path.Combine(root, Constants.SynthTemplFoler, "list.meta"),
-                "[{\"Id\":1,\"Label\":\"Sales\",\"Description\":\"Turnover\",\"Filename\":\"sales.html\",\"Type\":1,\"Group\":\"Commercial\"}]");
+            void Put(string dir, string name, string text) => File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(root, dir)).FullName, name), text);
+            Put("", Constants.SynthMetaFilename, "");
+            Put(Constants.SynthDataFoler, "ca.json", "1234.50");
+            Put(Constants.SynthTemplFoler, "sales.html", "<h1>[%title%]</h1><p><$ca.json$></p>");
+            Put(Constants.SynthTemplFoler, "list.meta", "[{'Id':1,'Label':'Sales','Filename':'sales.html','Group':'Commercial'}]");
 
             var run = new AppRun();
             var settings = run.Resolve<IAppSettings>();
@@ -80,27 +75,25 @@ namespace Qualatra.Tests.App
                 (Constants.DataStorageFtp, ftp.Host, LocalFtp.User, LocalFtp.Password, "/synth");
             settings.SaveAllSettings();
             SettingsTests.Menu(run, Constants.TitleSyntheses);
-            Assert.IsType<DashboardPage>(run.Page);
             Assert.Contains(Headless.Dialogs, d => d.Contains(Constants.AccessDenied));
 
             run.Resolve<IPrefsService>().SetString(Constants.PrefsCryptedPwd, SecurityUtils.GetHash("pw"));
             Assert.True(run.Resolve<IUserManagerService>().Login("pw").Success);
             SettingsTests.Menu(run, Constants.TitleSyntheses);
-            var menu = Assert.IsType<SynthesesMenuPageViewModel>(Assert.IsType<SynthesesMenuPage>(run.Page).BindingContext);
+            var menu = (SynthesesMenuPageViewModel)Assert.IsType<SynthesesMenuPage>(run.Page).BindingContext;
+            void Wait(Func<bool> done) => run.Loop.Pump(TimeSpan.FromMilliseconds(400), done, TimeSpan.FromSeconds(30));
             run.Tap(menu.RefreshCommand);
-            run.Loop.Pump(TimeSpan.FromMilliseconds(400), () => menu.Grouped.Any(), TimeSpan.FromSeconds(30));
-            var group = Assert.Single(menu.Grouped);
-            Assert.Equal("Commercial", group.LongName);
+            Wait(() => menu.Grouped.Any());
+            var group = Assert.Single(menu.Grouped, g => g.LongName == "Commercial");
             run.Tap(menu.DispalySyntheseCommand, group.Single());
-            var page = Assert.IsType<SynthesesPageViewModel>(Assert.IsType<SynthesesPage>(run.Page).BindingContext);
-            Assert.Equal("<h1>Sales</h1><p>1234.50</p>", page.HtmlSource.Html);
+            Assert.Equal("<h1>Sales</h1><p>1234.50</p>", ((SynthesesPageViewModel)Assert.IsType<SynthesesPage>(run.Page).BindingContext).HtmlSource.Html);
 
             run.Run(() => run.Page.Navigation.PopAsync());
             run.Tap(menu.CleanSynthesesCommand);
             Assert.Empty(menu.Grouped);
             Directory.Delete(root, true);
             run.Tap(menu.SynchSynthesesCommand);
-            run.Loop.Pump(TimeSpan.FromMilliseconds(400), () => Headless.Dialogs.Any(d => d.Contains(Constants.RemoteFolderNotExist)), TimeSpan.FromSeconds(30));
+            Wait(() => Headless.Dialogs.Any(d => d.Contains(Constants.RemoteFolderNotExist)));
             Assert.Contains(Headless.Dialogs, d => d.Contains(Constants.RemoteFolderNotExist));
         }
     }

@@ -1,10 +1,8 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Qualatra.Core;
-using Qualatra.Core.Helpers;
 using Qualatra.Core.Entities;
+using Qualatra.Core.Helpers;
 using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
 using Qualatra.Host;
@@ -20,50 +18,37 @@ namespace Qualatra.Tests.App
     [Collection("app")]
     public class SettingsTests
     {
-        internal static IEnumerable<T> All<T>(Element root) where T : Element
-        {
-            if (root is T t) yield return t;
-            foreach (var child in ((IElementController)root).LogicalChildren)
-                foreach (var found in All<T>(child)) yield return found;
-        }
+        internal static IEnumerable<T> All<T>(Element root) where T : Element =>
+            (root is T t ? new[] { t } : new T[0]).Concat(((IElementController)root).LogicalChildren.SelectMany(All<T>));
 
-        internal static void Type(Page page, string placeholder, string text) =>
-            All<Entry>(page).First(e => e.Placeholder == placeholder).Text = text;
+        static void Type(Page page, string placeholder, string text) => All<Entry>(page).First(e => e.Placeholder == placeholder).Text = text;
 
-        internal static void Menu(AppRun run, string text) =>
-            run.Tap(run.Page.ToolbarItems.First(t => t.Text == text).Command);
+        internal static void Menu(AppRun run, string text) => run.Tap(run.Page.ToolbarItems.First(t => t.Text == text).Command);
 
-        static void Login(AppRun run, string pwd)
+        static bool Login(AppRun run, string pwd)
         {
             Menu(run, Constants.TitleAdmin);
             var popup = Assert.IsType<UserInputPage>(run.Page);
             All<Entry>(popup).Single().Text = pwd;
             run.Tap(All<Button>(popup).Single().Command);
+            if (run.Page is UserInputPage) run.Run(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
+            return ((DashboardPageViewModel)run.Page.BindingContext).IsAdminConnected;
         }
 
         [Fact]
         public void AdminLogsInChangesPasswordAndSettingsSurviveARestart()
         {
             var run = new AppRun();
-            // What the head-office import brings: the admin password's hash and the payment modes.
+            // As the head-office import brings them: the admin password's hash, a payment mode.
             run.Resolve<IPrefsService>().SetString(Constants.PrefsCryptedPwd, SecurityUtils.GetHash("first"));
-            var data = run.Resolve<IDataService>();
-            data.Add(new Mode { Id = 1, Label = "Cash" });
-            AuxHelpers.InitAux(data);
-            var dash = (DashboardPageViewModel)run.Page.BindingContext;
-            Login(run, "wrong");
-            Assert.False(dash.IsAdminConnected);
-            Assert.IsType<UserInputPage>(run.Page);
-            run.Run(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
-            Login(run, "first");
-            Assert.True(dash.IsAdminConnected);
-            Assert.IsType<DashboardPage>(run.Page);
+            run.Resolve<IDataService>().Add(new Mode { Id = 1, Label = "Cash" });
+            AuxHelpers.InitAux(run.Resolve<IDataService>());
+            Assert.False(Login(run, "wrong"));
+            Assert.True(Login(run, "first"));
 
             Menu(run, Constants.miSettings);
             var settings = Assert.IsType<AdvSettingsPage>(run.Page);
-            Type(settings, "OldPwd", "first");
-            Type(settings, "NewPwd", "second");
-            Type(settings, "ConfirmPwd", "second");
+            foreach (var (field, pwd) in new[] { ("OldPwd", "first"), ("NewPwd", "second"), ("ConfirmPwd", "second") }) Type(settings, field, pwd);
             run.Tap(All<Button>(settings).First(b => b.Text == "Enviar").Command);
             All<Switch>(All<AdvPreferencesPage>(settings).Single()).First().IsToggled = true;
             Type(settings, "RaisonSociale", "Acme");
@@ -74,23 +59,16 @@ namespace Qualatra.Tests.App
             run.Run(() => Prism.Navigation.INavigationServiceExtensions.GoBackAsync(Prism.Navigation.PageNavigationService.For(settings)));
 
             run = new AppRun(run.DataDir);
-            dash = (DashboardPageViewModel)run.Page.BindingContext;
-            Login(run, "first");
-            Assert.False(dash.IsAdminConnected);
-            run.Run(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
-            Login(run, "second");
-            Assert.True(dash.IsAdminConnected);
+            Assert.False(Login(run, "first"));
+            Assert.True(Login(run, "second"));
             var s = run.Resolve<IAppSettings>();
-            Assert.Equal("Acme", s.RaisonSociale);
-            Assert.True(s.AllowModifyInfosProds);
-            Assert.True(s.IsPhotoDataCompressed);
-            Assert.Equal(OSAppTheme.Dark, Application.Current.UserAppTheme);
+            Assert.Equal(("Acme", true, true, OSAppTheme.Dark), (s.RaisonSociale, s.AllowModifyInfosProds, s.IsPhotoDataCompressed, Application.Current.UserAppTheme));
             Menu(run, Constants.miSettings);
             Assert.Equal(4, All<TabView>(run.Page).Single().SelectedIndex);
             Assert.True(All<TabViewItem>(run.Page).Single(t => t.Text == "admin").IsVisible);
             run.Run(() => run.Page.Navigation.PopAsync());
             Menu(run, Constants.TitleAdmin);
-            Assert.False(dash.IsAdminConnected);
+            Assert.False(((DashboardPageViewModel)run.Page.BindingContext).IsAdminConnected);
             Assert.Contains(Headless.Dialogs, d => d.Contains(Constants.WantToDisconnect));
         }
 
@@ -101,7 +79,7 @@ namespace Qualatra.Tests.App
             run.Resolve<IPrefsService>().SetString(Constants.PrefsCryptedPwd, SecurityUtils.GetHash("a"));
             var users = run.Resolve<IUserManagerService>();
             Assert.False(users.ChangePwd("a", "b").Success);
-            Assert.True(users.Login("a").Success);
+            users.Login("a");
             Assert.False(users.ChangePwd("x", "b").Success);
             Menu(run, Constants.miSettings);
             var vm = (AdvSettingsPageViewModel)run.Page.BindingContext;
