@@ -299,6 +299,7 @@ namespace Qualatra.ViewModels
             var res = _userManagerService.ChangePwd(OldPwd, NewPwd);
             if (res.Success)
             {
+                _appSettings.CryptedPwd = SecurityUtils.GetHash(NewPwd);
                 OldPwd = string.Empty;
                 NewPwd = string.Empty;
                 ConfirmPwd = string.Empty;
@@ -468,9 +469,9 @@ namespace Qualatra.ViewModels
             while (await _notifUserService.DisplayConfirmDialogAsync(Constants.DeleteDatabaseTitle,
                 Constants.DeleteDatabaseMessage))
             {
-                var isDeleteConfigs = await _notifUserService.DisplayConfirmDialogAsync(
+                var importConfigs = await _notifUserService.DisplayConfirmDialogAsync(
                     Constants.ImportConfigsTitle, Constants.ImportConfigsMessage);
-                var res = _databaseManager.ReCreateDatabase(isDeleteConfigs);
+                var res = _databaseManager.ReCreateDatabase(importConfigs);
                 _notifUserService.DisplayToast(Constants.DeleteDatabaseTitle, res.GetAllMessagesFormatted(),
                     res.Success ? Constants.NotifType.NtSuccess : Constants.NotifType.NtProblem);
                 break;
