@@ -151,6 +151,14 @@ namespace Qualatra.Tests.App
             var run = Behind();
             var piece = Stored(run, 6, 0, 3);
             var journal = Journal(run);
+            var dir = System.IO.Directory.CreateDirectory(run.Resolve<IFileHelper>().GetReportsPersoDir()).FullName;
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "h" + Constants.ReportsVarHtmlPieceExtension), "<p>{{ piece.tiers.nom }}</p>");
+            run.Run(() => run.Resolve<IPrintReports>().Init());
+            run.Resolve<IAppSettings>().DefaultPieceHtmlModelId = "h" + Constants.ReportsVarHtmlPieceExtension;
+            run.Tap(journal.ShareCommand, journal.Items.Single());   // the HTML receipt, as a PDF, reaches the share sheet
+            var pdf = System.IO.Path.Combine(run.DataDir, "Share", "DATA.pdf");
+            SynchTests.Until(run, () => System.IO.File.Exists(pdf));
+            Assert.Contains("(Client)", System.IO.File.ReadAllText(pdf));
             run.Tap(journal.ShowItemCommand, journal.Items.Single());
             var show = Assert.IsType<PieceShowPageViewModel>(Assert.IsType<PieceShowPage>(run.Page).BindingContext);
             Assert.Equal(357m, show.CurrentEntity.Net);
