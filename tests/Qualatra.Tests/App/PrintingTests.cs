@@ -115,7 +115,7 @@ namespace Qualatra.Tests.App
             var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
             options.SelectedModel = options.Models.Single(m => m.Id == "etiquette");
             run.Tap(options.ReturnPrintParamsCommand);
-            foreach (var value in new[] { "Sucre", "PRD-4", "6130000000047", "95" })
+            foreach (var value in new[] { "Sucre", "PRD-4", "\u001D\u006B\u00026130000000047\0", "95" })
                 Assert.Contains(value, received.Result);
         }
 
