@@ -1,5 +1,6 @@
 // Stand-in for ChangeTracking: AsTrackable makes a class proxy (Castle.Core) of the object that carries
 // IChangeTrackable<T>, with the object's state copied in and a JSON snapshot (Newtonsoft) taken as the original.
+// Only property accessors are intercepted, so SetProperty writes its field before it announces the change.
 // IsChanged compares the current JSON with the snapshot; GetOriginal/GetCurrent are plain copies.
 // IList<> properties (on assignment too) become trackable lists whose added, deleted (by reference) and
 // changed (by JSON) items are measured against the items they held when tracking began.
@@ -40,12 +41,13 @@ namespace ChangeTracking
     public static class Core
     {
         private static readonly ProxyGenerator Generator = new ProxyGenerator();
+        private static readonly AccessorsOnly Hook = new AccessorsOnly();
 
         public static T AsTrackable<T>(this T target) where T : class
         {
             if (target is IChangeTrackable<T>) return target;
             var tracker = new Tracker<T>();
-            var options = new ProxyGenerationOptions();
+            var options = new ProxyGenerationOptions(Hook);
             options.AddMixinInstance(tracker);
             var proxy = (T)Generator.CreateClassProxy(target.GetType(), options, new ListInterceptor());
             for (var type = target.GetType(); type != null; type = type.BaseType)
@@ -151,6 +153,13 @@ namespace ChangeTracking
 
         private static bool Holds(IEnumerable<T> list, T item) =>
             list.Any(x => typeof(T).IsValueType ? Equals(x, item) : ReferenceEquals(x, item));
+    }
+
+    /// <summary>Leaves all but property accessors to the object itself (a ref argument is written back only after an intercepted call).</summary>
+    internal sealed class AccessorsOnly : AllMethodsHook
+    {
+        public override bool ShouldInterceptMethod(Type type, MethodInfo methodInfo) =>
+            methodInfo.IsSpecialName && (methodInfo.Name.StartsWith("get_") || methodInfo.Name.StartsWith("set_"));
     }
 
     /// <summary>Makes a list given to an IList&lt;&gt; property setter trackable.</summary>
