@@ -95,6 +95,9 @@ namespace Qualatra.ViewModels
             // Raised again after setting, so the binding refreshes the field even if the value did
             // not change.
             RaisePropertyChanged(nameof(IsDisplayPmp));//Raise property to bind the field 
+            // CanChangePrice is computed from the right and the loaded entity: raised so the tax
+            // button and the price entries follow it.
+            RaisePropertyChanged(nameof(CanChangePrice));
 
             InvalidateCanExecuteCommands();
 

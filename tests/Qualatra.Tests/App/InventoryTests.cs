@@ -29,56 +29,64 @@ namespace Qualatra.Tests.App
 
         static void Import(AppRun run, InventaireDetailPageViewModel lines, int famille)
         {
-            run.Tap(lines.AskForImportParamCommand);
+            run.Press(lines.AskForImportParamCommand);
             var import = run.Vm<PopInventaireImportParamsPageViewModel>();
             import.SelectedFamille = import.Familles.Single(f => f.Id == famille);
-            run.Tap(import.OnOkCommand);
+            run.Press(import.OnOkCommand);
+        }
+
+        /// <summary>The inventory picked in the journal, then its lines opened from the toolbar.</summary>
+        static void Display(AppRun run, InventairesJournalPageViewModel journal, Inventaire inv)
+        {
+            journal.SelectedEntity = inv;
+            run.Press(journal.DisplayDetailInventaireCommand);
         }
 
         [Fact]
         public void CountByCodePadLineEditImportTotalAndCancelAll()
         {
             var (run, db, journal) = Start(true, 4);
-            run.Tap(journal.AddItemCommand);
+            run.Press(journal.AddItemCommand);
             var head = run.Vm<InventaireEditPageViewModel>();
             Headless.Dialogs.Clear();
-            run.Tap(head.OnOkCommand);
+            head.CurrentEntity.Label = " ";
+            run.Press(head.OnOkCommand);
             Assert.Contains(Headless.Dialogs, d => d.Contains(InvLabelNotAvailable));
             head.CurrentEntity.Label = "count 1";
-            run.Tap(head.OnOkCommand);
+            run.Press(head.OnOkCommand);
             var inv = Assert.Single(journal.Items);
 
-            run.Tap(journal.DisplayDetailInventaireCommand, inv);
+            Display(run, journal, inv);
             var lines = run.Vm<InventaireDetailPageViewModel>();
             foreach (var c in new[] { "p1", "p1", "p2" })
             {
                 lines.Keyword = c;
-                run.Tap(lines.QuickAddCommand);
+                run.Press(lines.QuickAddCommand);
             }
             InventaireDetail Line(string c) => lines.Items.Single(d => d.Produit.Code == c);
-            run.Tap(lines.ShowQtePadCommand, Line("p2"));
+            run.Press(lines.ShowQtePadCommand, Line("p2"));
             var pad = run.Vm<PopQtePadPageViewModel>();
             pad.Qte = 4;
-            run.Tap(pad.OnOkCommand);
+            run.Press(pad.OnOkCommand);
             Assert.Equal(new[] { 2.0, 4.0 }, new[] { Line("p1").Qte, Line("p2").Qte });
-            run.Tap(lines.EditItemCommand, Line("p2"));
+            run.Press(lines.EditItemCommand, Line("p2"));
             var line = run.Vm<InventaireDetailLineEditPageViewModel>();
             line.CurrentEntity.Qte = 6;
-            run.Tap(line.OnOkCommand);
+            run.Press(line.OnOkCommand);
             Assert.Equal(6, Line("p2").Qte);
             var p1 = Line("p1");
-            run.Tap(lines.ChangeStateCommand, p1);
+            run.Press(lines.ChangeStateCommand, p1);
             Assert.NotEqual(p1.Edited, Line("p1").Edited);
             Import(run, lines, 2);
             Assert.Equal(new[] { "p1", "p2", "p3" }, lines.Items.Select(d => d.Produit.Code).OrderBy(c => c));
 
             run.Back();
             Assert.Equal(5m * (6 + 7) /* p2 and the imported p3; p1 toggled off */, db.GetById<Inventaire>(inv.Id).Valeur);
-            run.Tap(journal.ShowDetailInventaireCommand, inv);
+            run.Press(journal.ShowDetailInventaireCommand, inv);
             Assert.Equal(inv.Id, run.Vm<InventaireShowPageViewModel>().CurrentEntity.Id);
             run.Back();
-            run.Tap(journal.DisplayDetailInventaireCommand, inv);
-            run.Tap(run.Vm<InventaireDetailPageViewModel>().CancelAllQtesCommand);
+            Display(run, journal, inv);
+            run.Press(run.Vm<InventaireDetailPageViewModel>().CancelAllQtesCommand);
             Assert.All(db.Get<InventaireDetail>(d => true), d => Assert.Equal(0, d.Qte));
         }
 
@@ -88,10 +96,10 @@ namespace Qualatra.Tests.App
             var (run, db, journal) = Start(false, 2 * MaxDetInv + 4);
             db.Add(new Inventaire { Label = "count" });
             journal.Load();
-            run.Tap(journal.DisplayDetailInventaireCommand, journal.Items.Single());
+            Display(run, journal, journal.Items.Single());
             var lines = run.Vm<InventaireDetailPageViewModel>();
             lines.Keyword = "p1";
-            run.Tap(lines.QuickAddCommand);
+            run.Press(lines.QuickAddCommand);
             Assert.Empty(db.Get<InventaireDetail>(d => true));
             Import(run, lines, 1);
             Assert.Equal(MaxDetInv, db.Get<InventaireDetail>(d => true).Count());

@@ -19,12 +19,12 @@ namespace Qualatra.Tests.App
         {
             var run = new AppRun();
             var list = ProductTests.OpenStock(run, ("P1", "Bb", "1", 1), ("P2", "Cc", "2", 1), ("P3", "Aa", "3", 1));
-            run.Tap(run.Page.ToolbarItems.Single(t => t.Command == list.ShowSortPageCommand).Command);
+            run.Press(list.ShowSortPageCommand);
             var sort = Assert.IsType<SortPageViewModel>(Assert.IsType<SortPage>(run.Page).BindingContext);
             Assert.True(sort.IsProdSortEnabled);
-            run.Tap(sort.SelectFieldCommand, sort.ProdsSortInfos.Single(f => f.Id == nameof(Produit.Designation)));
-            run.Tap(sort.SelectSortCommand, sort.SortTypes.Single(t => t.Id == (int)Constants.Sorted.DESC));
-            run.Tap(sort.OkCommand);
+            run.Press(sort.SelectFieldCommand, sort.ProdsSortInfos.Single(f => f.Id == nameof(Produit.Designation)));
+            run.Press(sort.SelectSortCommand, sort.SortTypes.Single(t => t.Id == (int)Constants.Sorted.DESC));
+            run.Press(sort.OkCommand);
             Assert.IsType<ProduitsListingPage>(run.Page);
             Assert.Equal(new[] { "Cc", "Bb", "Aa" }, list.Items.Select(p => p.Designation));
             run.Run(() => run.Page.Navigation.PopAsync());
@@ -40,13 +40,12 @@ namespace Qualatra.Tests.App
             AuxHelpers.InitAux(db);
             foreach (var t in new[] { Constants.EnumPieceType.Livraison, Constants.EnumPieceType.Reception, Constants.EnumPieceType.Livraison })
                 db.Add(new Piece { Date = DateTime.Today, Type = db.GetById<PieceType>((int)t) });
-            run.Tap(((DashboardPageViewModel)run.Page.BindingContext).NavigateCommand, Pages.PieceJournalPage);
-            var journal = Assert.IsType<PieceJournalPageViewModel>(Assert.IsType<PieceJournalPage>(run.Page).BindingContext);
+            var journal = run.Open<PieceJournalPageViewModel>(Pages.PieceJournalPage);
             Assert.Equal(3, journal.Items.Count);
-            run.Tap(journal.DisplayFilersCommand);
+            run.Press(journal.DisplayFilersCommand);
             var filters = Assert.IsType<PopFiltersPageViewModel>(Assert.IsType<PopFiltersPage>(run.Page).BindingContext);
             run.Run(() => filters.SelectedTypePiece = filters.PieceTypes.Single(t => t.Id == (int)Constants.EnumPieceType.Reception));
-            run.Tap(filters.ApplyCommand);
+            run.Press(filters.ApplyCommand);
             Assert.IsType<PieceJournalPage>(run.Page);
             Assert.Equal((int)Constants.EnumPieceType.Reception, Assert.Single(journal.Items).Type.Id);
         }

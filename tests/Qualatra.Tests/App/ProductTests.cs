@@ -10,6 +10,8 @@ using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
 using Qualatra.ViewModels;
 using Qualatra.Views;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
 using Xamarin.Forms;
 using Xunit;
 using ZXing;
@@ -34,9 +36,15 @@ namespace Qualatra.Tests.App
             var db = run.Resolve<IDataService>();
             foreach (var p in prods)
                 db.Add(new Produit { Code = p.code, Designation = p.des, CodeBarre = p.bc, PrixVente1 = p.pv, Reference = "R" + p.code });
-            run.Tap(((DashboardPageViewModel)run.Page.BindingContext).NavigateCommand, Pages.ProduitsListingPage);
-            return Assert.IsType<ProduitsListingPageViewModel>(Assert.IsType<ProduitsListingPage>(run.Page).BindingContext);
+            return run.Open<ProduitsListingPageViewModel>(Pages.ProduitsListingPage);
         }
+
+        /// <summary>The button of the visible page (or its template) that binds the command.</summary>
+        internal static Button ButtonOf(AppRun run, System.Windows.Input.ICommand command) =>
+            Descendants(run.Page).OfType<Button>().Single(b => b.Command == command);
+
+        static System.Collections.Generic.IEnumerable<Element> Descendants(Element e) =>
+            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
 
         [Fact]
         public void StockListSearchesByTextAndByBarcode()
@@ -64,26 +72,31 @@ namespace Qualatra.Tests.App
             var p = new Produit { Code = "P1", Designation = "Vis", PrixVente1 = 10, TaxeId = 3, FamKey = 3, EmplKey = 3, MarqueKey = 3, StatutKey = 3 };
             db.Add(p);
             var list = OpenStock(run);
-            run.Tap(list.EditItemCommand, list.Items[0]);
+            run.Press(list.EditItemCommand, list.Items[0]);
             var edit = Assert.IsType<ProduitEditPageViewModel>(Assert.IsType<ProduitEditPage>(run.Page).BindingContext);
             Assert.Contains("Vis", Qualatra.Host.Headless.Texts(run.Page));
+            Assert.False(ButtonOf(run, edit.OnOkCommand).IsEnabled);
             run.Run(() => edit.CurrentEntity.PrixVente1 = 250);
-            run.Tap(edit.OnOkCommand);
+            Assert.True(ButtonOf(run, edit.OnOkCommand).IsEnabled);
+            run.Press(edit.OnOkCommand);
             Assert.IsType<ProduitsListingPage>(run.Page);
             Assert.Equal(250, list.Items[0].PrixVente1);
             Assert.Contains(250m.ToString("N2"), Qualatra.Host.Headless.Texts(run.Page));
 
-            run.Tap(list.ShowInfosProduitsCommand, list.Items[0]);
+            run.Press(list.ShowInfosProduitsCommand, list.Items[0]);
             Assert.IsType<ProduitInfosPage>(run.Page);
             Assert.Contains("PrixVente1 : " + 250m.ToString("N2"), Qualatra.Host.Headless.Texts(run.Page));
             run.Run(() => run.Page.Navigation.PopAsync());
 
-            run.Tap(list.EditItemCommand, list.Items[0]);
+            run.Press(list.EditItemCommand, list.Items[0]);
             edit = (ProduitEditPageViewModel)run.Page.BindingContext;
             run.Run(() => edit.CurrentEntity.Designation = "");
-            run.Tap(edit.OnOkCommand);
+            run.Press(edit.OnOkCommand);
             Assert.IsType<ProduitEditPage>(run.Page);
             Assert.Equal("Vis", db.GetById<Produit>(p.Id).Designation);
+            run.Press(edit.OnCancelCommand);
+            Assert.IsType<ProduitsListingPage>(run.Page);
+            Assert.Equal("Vis", edit.CurrentEntity.Designation);
         }
     
         [Fact]
@@ -93,8 +106,7 @@ namespace Qualatra.Tests.App
             var db = run.Resolve<IDataService>();
             db.Add(new Produit { Code = "P1", Designation = "Vis inox", Reference = "R", Qte = 7 });
             var p2 = db.Add(new Produit { Code = "P2", Designation = "Vis acier", Reference = "R" });
-            run.Tap(((DashboardPageViewModel)run.Page.BindingContext).NavigateCommand, Pages.ProduitInfosPage);
-            var sheet = Assert.IsType<ProduitInfosPageViewModel>(Assert.IsType<ProduitInfosPage>(run.Page).BindingContext);
+            var sheet = run.Open<ProduitInfosPageViewModel>(Pages.ProduitInfosPage);
             var bar = Find<SearchBarView>(run.Page);
             void Search(string kw) { run.Run(() => bar.Keywords = kw); run.Tap(bar.ReturnCommand); }
 
@@ -111,10 +123,11 @@ namespace Qualatra.Tests.App
             Search("vis");
             var finder = Assert.IsType<ProduitFinderPageViewModel>(Assert.IsType<ProduitFinderPage>(run.Page).BindingContext);
             Assert.Equal(2, finder.Items.Count);
-            run.Tap(finder.SelectEntityCommand, finder.Items.Single(i => i.Code == "P1"));
+            run.Press(finder.SelectEntityCommand, finder.Items.Single(i => i.Code == "P1"));
             Assert.IsType<ProduitInfosPage>(run.Page);
             Assert.Equal("P1", sheet.CurrentEntity.Code);
-            run.Tap(sheet.ViewImageCommand);
+            run.Run(() => ((IMenuItemController)run.Page.ToolbarItems.Single(t => t.Command == null)).Activate());   // photo shown
+            run.Press(sheet.ViewImageCommand);
             Assert.Same(sheet.CurrentEntity, Assert.IsType<PopImageViewerPageViewModel>(Assert.IsType<PopImageViewerPage>(run.Page).BindingContext).CurrentEntity);
         }
     
@@ -132,21 +145,26 @@ namespace Qualatra.Tests.App
             run.Resolve<IDataService>().Add(new Taxe { Id = 3, Label = "T19", Taux = 19 });
             run.Resolve<IPrefsService>().SetBool(Constants.PermAllowAddNewProduit, true);
             var list = OpenStock(run);
-            run.Tap(list.AddItemCommand);
+            run.Press(list.AddItemCommand);
             Assert.IsType<ProduitsListingPage>(run.Page);
             run.Run(() => run.Page.Navigation.PopAsync());
 
             Licensed(run);
             list = OpenStock(run);
-            run.Tap(list.AddItemCommand);
+            run.Press(list.AddItemCommand);
             var edit = Assert.IsType<ProduitEditPageViewModel>(Assert.IsType<ProduitEditPage>(run.Page).BindingContext);
-            run.Tap(edit.SelectTaxeCommand);
+            run.Press(edit.SelectTaxeCommand);
             var taxes = Assert.IsType<PopTaxesPageViewModel>(Assert.IsType<PopTaxesPage>(run.Page).BindingContext);
-            run.Tap(taxes.SelectTaxeCommand, taxes.Taxes.Single());
-            run.Tap(edit.GetBarcodeCommand);
-            Scan(run, "6130000000001");
+            run.Press(taxes.SelectTaxeCommand, taxes.Taxes.Single());
+            var image = System.IO.Path.Combine(run.DataDir, "scan.png");
+            var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.CODE_128, Options = { Width = 300, Height = 80 } }.Write("6130000000001");
+            using (var img = SixLabors.ImageSharp.Image.LoadPixelData<Bgra32>(pixels.Pixels, pixels.Width, pixels.Height)) img.SaveAsPng(image);
+            System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", image);
+            try { run.Press(edit.GetBarcodeCommand); }
+            finally { System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", null); }
+            Assert.Equal("6130000000001", Descendants(run.Page).OfType<Entry>().Single(e => e.Placeholder == "Code").Text);
             run.Run(() => { var e = edit.CurrentEntity; e.Designation = "Neuf"; e.EmplKey = e.FamKey = e.MarqueKey = e.StatutKey = 1; });
-            run.Tap(edit.OnOkCommand);
+            run.Press(edit.OnOkCommand);
             Assert.IsType<ProduitsListingPage>(run.Page);
             var p = Assert.Single(list.Items);
             Assert.Equal(("6130000000001", 3, "Neuf"), (p.Code, p.TaxeId, p.Designation));
@@ -161,7 +179,7 @@ namespace Qualatra.Tests.App
             var (a, b) = (list.Items.Single(i => i.Code == "P1").Id, list.Items.Single(i => i.Code == "P2").Id);
             foreach (var (type, prod, qte) in new[] { (Constants.EnumPieceType.Reception, a, 10.0), (Constants.EnumPieceType.Livraison, a, 4.0) })
                 db.Add(new Piece { Type = new PieceType { Id = (int)type }, Details = new System.Collections.Generic.List<PieceDetail> { new PieceDetail { ProduitId = prod, Qte = qte } } });
-            run.Tap(list.CalcStockCommand);
+            run.Press(list.CalcStockCommand);
             Assert.Equal(6, list.Items.Single(i => i.Id == a).Qte);
             Assert.Equal(0, list.Items.Single(i => i.Id == b).Qte);
 
@@ -169,7 +187,7 @@ namespace Qualatra.Tests.App
             db.Add(new PieceType { Id = 14 });
             run.Run(() => run.Page.Navigation.PopAsync());
             list = OpenStock(run);
-            run.Tap(list.CreateDechargementCommand);
+            run.Press(list.CreateDechargementCommand);
             var unloading = Assert.Single(db.GetAll<Piece>().Where(p => p.IsChrgDechrg));
             var line = Assert.Single(unloading.Details);
             Assert.Equal((14, a, 6.0), (unloading.Type.Id, line.ProduitId, line.Qte));

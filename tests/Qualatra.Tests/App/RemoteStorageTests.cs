@@ -92,7 +92,7 @@ namespace Qualatra.Tests.App
                 File.Delete(Path.Combine(photos, "pack" + Constants.ZipFileExt));
                 run.Run(() => run.Page.Navigation.PopAsync());
                 run.Tap(dash.NavigateCommand, Pages.ProduitsListingPage);
-                run.Tap(((ProduitsListingPageViewModel)run.Page.BindingContext).SynchAllProdsPhotoCommand);
+                run.Press(((ProduitsListingPageViewModel)run.Page.BindingContext).SynchAllProdsPhotoCommand);
                 run.Loop.Pump(TimeSpan.FromMilliseconds(400), () => Directory.GetFiles(photos).Length == 2, TimeSpan.FromSeconds(30));
                 Assert.Equal(new[] { "img p1.jpg", "img p2.jpg" }, Directory.GetFiles(photos).OrderBy(f => f).Select(File.ReadAllText));
             }

@@ -197,7 +197,7 @@ namespace Qualatra.Tests.App
             // Updating products alone imports the products and leaves the customers.
             Put(ftp, "p2" + Constants.extProd, new[] { new { origkey = 902, code = "PRD-2", design = "Sucre", tvaOrigKey = 3 } });
             Put(ftp, "t2" + Constants.extTiers, new[] { new { origkey = 802, code = "CLI-2", nom = "Sud", type = 1 } });
-            run.Tap(prods.UpdateProdListCommand);
+            run.Press(prods.UpdateProdListCommand);
             Until(run, () => log.ToString().Split("[alert] " + Constants.TitleImport).Length > 2);
             Assert.Contains(db.GetAll<Produit>(), p => p.Code == "PRD-2");
             Assert.DoesNotContain(db.GetAll<Tiers>(), t => t.Code == "CLI-2");

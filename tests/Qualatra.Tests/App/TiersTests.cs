@@ -71,7 +71,7 @@ namespace Qualatra.Tests.App
             Search(run, "C200");
             Assert.Equal("Martin Frères", Assert.Single(vm.Items).Nom);
             run.Resolve<Qualatra.Core.IAppSettings>().AlwaysAskEntityReadOnly = false;
-            run.Tap(vm.EditItemCommand, vm.Items[0]);
+            run.Press(vm.EditItemCommand, vm.Items[0]);
             Assert.Equal("Martin Frères", ((ShowEntityViewModel<Tiers>)Assert.IsType<TiersShowPage>(run.Page).BindingContext).CurrentEntity.Nom);
         }
 
@@ -80,16 +80,14 @@ namespace Qualatra.Tests.App
         {
             var run = WithTiers(out var a, out _);
             var list = OpenList(run);
-            run.Tap(list.EditItemCommand, list.Items.First(t => t.Id == a.Id));
+            run.Press(list.EditItemCommand, list.Items.First(t => t.Id == a.Id));
             var edit = Assert.IsType<TiersEditPageViewModel>(Assert.IsType<TiersEditPage>(run.Page).BindingContext);
-            var ok = ((TiersEditPage)run.Page).ToolbarItems.Single().Command;
-
             run.Run(() => edit.CurrentEntity.Nom = "");
-            Assert.Contains(Constants.EmptyName, Said(() => run.Tap(ok)));
+            Assert.Contains(Constants.EmptyName, Said(() => run.Press(edit.OnOkCommand)));
             Assert.IsType<TiersEditPage>(run.Page);
 
             run.Run(() => edit.CurrentEntity.Nom = "Dupont & Fils");
-            run.Tap(ok);
+            run.Press(edit.OnOkCommand);
             Assert.IsType<TiersListingPage>(run.Page);
             Assert.Contains(list.Items, t => t.Nom == "Dupont & Fils");
         }
@@ -99,12 +97,12 @@ namespace Qualatra.Tests.App
         {
             var run = WithTiers(out _, out _);
             run.Resolve<Qualatra.Core.Services.IPrefsService>().SetBool(Constants.PermAllowAddNewTiers, true);
-            run.Tap(OpenList(run).AddNewTiersCommand);
+            run.Press(OpenList(run).AddNewTiersCommand);
             Assert.IsType<TiersListingPage>(run.Page);
             run.Run(() => run.Page.Navigation.PopAsync());
 
             ((IContainerRegistry)run.App.Container).RegisterInstance<ILicenseManager>(new OpenLicence());
-            run.Tap(OpenList(run).AddNewTiersCommand);
+            run.Press(OpenList(run).AddNewTiersCommand);
             var types = Assert.IsType<PopTypeTiersOptionsPageViewModel>(run.Page.BindingContext);
             Environment.SetEnvironmentVariable("QUALATRA_GPS", "36.7,3.1");
             try { run.Run(() => types.SelectedTypeTiers = types.TypeTiers.First(t => t.Id == 2)); }
@@ -128,9 +126,7 @@ namespace Qualatra.Tests.App
             db.Add(frns); db.Add(rec);
             db.Add(new Piece { Type = rec, Tiers = frns, Net = 1000, Versement = 400 });
             db.Add(new Transact { Tiers = frns, Type = (int)Constants.TransactType.Dec, Montant = 100 });
-            var list = OpenList(run);
-            var all = run.Page.ToolbarItems.First(t => (string)t.CommandParameter == Constants.SrcPieceAll);
-            run.Tap(all.Command, all.CommandParameter);
+            run.Press(OpenList(run).CalcSituationCommand, Constants.SrcPieceAll);
             Assert.Equal(450, db.GetById<Tiers>(a.Id).Solde);
             Assert.Equal(-500, db.GetById<Tiers>(frns.Id).Solde);
         }
@@ -146,7 +142,7 @@ namespace Qualatra.Tests.App
             Assert.Equal(a.Id, pin.Tag);
             run.Run(() => vm.TiersMap.SendPinClicked(pin));
             Assert.Equal(a.Id, vm.TappedTiers.Id);
-            Assert.Contains("[phone] call 0550123456", Said(() => run.Tap(vm.MakePhoneCallCommand)));
+            Assert.Contains("[phone] call 0550123456", Said(() => run.Press(vm.MakePhoneCallCommand)));
         }
 
         sealed class OpenLicence : ILicenseManager
