@@ -43,6 +43,8 @@ namespace Qualatra.ViewModels
         private DelegateCommand<string> goToWebSiteCommand;
         public DelegateCommand<string> GoToWebSiteCommand => goToWebSiteCommand ?? (goToWebSiteCommand = new DelegateCommand<string>(LaunchWebSite));
         private void LaunchWebSite(string url) => Launcher.OpenAsync(new System.Uri(url));
+        /// <summary>The settings, for the company site (SiteWeb) that the page offers once it is set.</summary>
+        public Qualatra.Core.IAppSettings Settings => AppSettings;
         /// <summary>
         /// Only acts when the navigation parameters carry a LicRequest under DataParam; other
         /// parameters are ignored.

@@ -637,6 +637,9 @@ namespace Qualatra.ViewModels
 
         #region GoToSettingsCommand
 
+        /// <summary>The settings, for the company site (SiteWeb) that the page offers once it is set.</summary>
+        public Qualatra.Core.IAppSettings Settings => AppSettings;
+
         public DelegateCommand<string> GoToWebSiteCommand
         {
             get
@@ -811,7 +814,7 @@ namespace Qualatra.ViewModels
                 return;
             }
             // Requests all data types but only the records changed since the last exchange.
-            await _synchService.ReceiveData(new ImportInfos { SynchType = SynchType.Clean, DataToGet = DataToGet.All });
+            await _synchService.ReceiveData(new ImportInfos { SynchType = SynchType.Update, DataToGet = DataToGet.All });
         }
 
 

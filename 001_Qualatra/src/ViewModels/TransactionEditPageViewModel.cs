@@ -463,10 +463,10 @@ namespace Qualatra.ViewModels
             _forSoldeTransactInfos = new ForSoldeTransactInfos();
             if (CurrentEntity.Id <= 0)
             {
-                // A new transaction records its full amount unsigned, unlike the edit branch
-                // below, which records a signed difference.
+                // A new transaction records its full amount, signed for its direction as in the
+                // edit branch below: an Enc lowers the balance, any other type raises it.
                 _forSoldeTransactInfos.IsEnc = CurrentEntity.Type == (int) Constants.TransactType.Enc;
-                _forSoldeTransactInfos.Montant = CurrentEntity.Montant;
+                _forSoldeTransactInfos.Montant = _forSoldeTransactInfos.IsEnc ? -1 * CurrentEntity.Montant : CurrentEntity.Montant;
                 _forSoldeTransactInfos.TiersId = CurrentEntity.Tiers?.Id ?? 0;
             }
             else

@@ -54,7 +54,7 @@ namespace Qualatra.ViewModels
             Filters = new VisitesFilters();
         }
 
-        protected override Expression<Func<Visite, object>>[] GetIncludes() { return new Expression<Func<Visite, object>>[] { (x) => x.Tiers }; }
+        protected override Expression<Func<Visite, object>>[] GetIncludes() { return new Expression<Func<Visite, object>>[] { (x) => x.Tiers, (x) => x.StatutVisite }; }
 
 
         #region public

@@ -1111,6 +1111,9 @@ namespace Qualatra.Core.Helpers
         public static string miCalcSituSelect = a.b.aes(4686);
         public static string miCalcSituDispl = a.b.aes(4645);
         public static string miSituationTitle = a.b.aes(4633);
+        public static string miSynchPhotos = nameof(miSynchPhotos);
+        public static string miActions = nameof(miActions);
+        public static string miShare = nameof(miShare);
         public static string popupTitleEnc = a.b.aes(4627);
         public static string popupTitleDec = a.b.aes(4846);
         public static string siEdit = a.b.aes(4286);

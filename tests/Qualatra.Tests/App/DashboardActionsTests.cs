@@ -65,8 +65,43 @@ namespace Qualatra.Tests.App
             run.Run(() => bar.Keywords = "bis");
             run.Tap(bar.ReturnCommand);
             Assert.Single(finder.Items);
-            run.Tap(finder.SelectEntityCommand, finder.Items.Single(t => t.Id == twin.Id));
+            run.Press(finder.SelectEntityCommand, finder.Items.Single(t => t.Id == twin.Id));
             Assert.Equal(twin.Id, PaymentPage(run).CurrentEntity.Tiers.Id);
+        }
+
+        [Fact]
+        public void TheMenuTestsTheServerCleansItFetchesPhotosChoosesAnActionAndTheSiteIsOfferedOnceSet()
+        {
+            using var ftp = new LocalFtp();
+            var run = new AppRun();
+            SynchTests.UseFtp(run, ftp);
+            var settings = run.Resolve<IAppSettings>();
+            settings.RemoteDirectoryPhotoPath = "/photos";
+            var log = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(log));
+            var dash = run.Vm<DashboardPageViewModel>();
+            run.Press(dash.TestConnectionToServerCommand);
+            SynchTests.Until(run, () => log.ToString().Contains("[toast] " + Constants.SuccessfulConnection));
+            Assert.Contains("[toast] " + Constants.SuccessfulConnection, log.ToString());
+            var export = Directory.CreateDirectory(Path.Combine(ftp.Root, "export")).FullName;
+            File.WriteAllText(Path.Combine(export, "a.json"), "{}");
+            run.Press(dash.CleanRemoteDataFolderCommand);
+            SynchTests.Until(run, () => Directory.GetFiles(export).Length == 0);
+            Assert.Empty(Directory.GetFiles(export));
+            run.Press(dash.SynchPhotosCommand);
+            SynchTests.Until(run, () => log.ToString().Contains(Constants.RemotePhotoDirNotExist));
+            Assert.Contains(Constants.RemotePhotoDirNotExist, log.ToString());
+            run.Press(dash.ActionsCommand);
+            Assert.IsType<DefaultCreationPageViewModel>(run.Page.BindingContext);
+            run.Run(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
+
+            // The company site: offered on the dashboard and the about page only once the settings hold it.
+            Assert.ThrowsAny<Xunit.Sdk.XunitException>(() => run.Press(dash.GoToWebSiteCommand));
+            run.Run(() => settings.SiteWeb = "http://127.0.0.1/site");
+            run.Press(dash.GoToWebSiteCommand, settings.SiteWeb);
+            run.Press(dash.NavigateCommand, Pages.AboutPage);
+            run.Press(run.Vm<AboutPageViewModel>().GoToWebSiteCommand, settings.SiteWeb);
+            Assert.Equal(2, log.ToString().Split("[launch] http://127.0.0.1/site").Length - 1);
         }
     }
 }

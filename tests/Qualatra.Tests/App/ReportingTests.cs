@@ -38,6 +38,12 @@ namespace Qualatra.Tests.App
             data.Add(sent);
             data.Add(Doc(data, 3, 12, Day(1, 15), 300, 0, cli));
             data.Add(Doc(data, 4, 23, Day(1, 5), 0, 0, null));
+            foreach (var (id, delivered) in new[] { (5, true), (6, false) })
+            {
+                var order = Doc(data, id, 12, Day(2, 5), 0, 0, cli);
+                (order.IsSynchronized, order.IsLivree) = (true, delivered);
+                data.Add(order);
+            }
             data.Add(new Transact { Id = 1, Type = 1, Montant = 200, Date = Day(1, 12), Tiers = cli });
             data.Add(new Transact { Id = 2, Type = 2, Montant = 50, Date = Day(2, 2) });
             data.Add(new Visite { Id = 1, Type = 2, Date = Day(1, 11), Tiers = cli });
@@ -49,7 +55,8 @@ namespace Qualatra.Tests.App
             run.Tap(dash.NavigateCommand, nameof(StatistiquesPage));
             var vm = (StatistiquesPageViewModel)Assert.IsType<StatistiquesPage>(run.Page).BindingContext;
             Assert.Equal((2, 1500m, 900m, 600m, 1, 300m, 1, 1100m), (vm.BlCount, vm.BlChiffreAffaire, vm.TotalRglts, vm.TotalRestes, vm.BccCount, vm.BccChiffreAffaire, vm.ChrgmntCount, vm.TotalEspece));
-            Assert.Equal((2, 1, 1, 3, 2, 1, 100m, -40m), (vm.NbrVisites, vm.VisitesClis, vm.NbrPiecesSynchronisees, vm.NbrPiecesNonSynchronisees, vm.TiersCount, vm.TiersPositioned, vm.SoldesPositifs, vm.SoldesNegatifs));
+            Assert.Equal((2, 1, 1, 5, 2, 1, 100m, -40m), (vm.NbrVisites, vm.VisitesClis, vm.NbrPiecesSynchronisees, vm.NbrPiecesNonSynchronisees, vm.TiersCount, vm.TiersPositioned, vm.SoldesPositifs, vm.SoldesNegatifs));
+            Assert.Equal((2, 1, 1), (vm.NbrCmdsSynch, vm.NbrCmdsLivrees, vm.NbrCmdsNonLivrees));
             Assert.Equal((1, 10m), (vm.ProduitDisponible, vm.StockValue));
 
             run.Run(() => (vm.StartDate, vm.EndDate, vm.IsPeriodEnabled) = (new DateTime(2026, 1, 1), new DateTime(2026, 1, 31), true));

@@ -42,12 +42,13 @@ namespace Qualatra.Tests.App
     [Collection("app")]
     public class SynchTests
     {
-        static void UseFtp(AppRun run, LocalFtp ftp)
+        internal static void UseFtp(AppRun run, LocalFtp ftp)
         {
             var s = run.Resolve<Qualatra.Core.IAppSettings>();
             s.DataStorage = Constants.DataStorageFtp; s.Server = ftp.Host; s.UserName = LocalFtp.User; s.Password = LocalFtp.Password;
             s.Timeout = 5000; s.MoveImportedData = true;
             s.RemoteDirectoryExportPath = "/export"; s.RemoteDirectoryImportPath = "/import"; s.RemoteDirectoryConfigsPath = "/cfg/configs";
+            s.SaveAllSettings();
             Directory.CreateDirectory(Path.Combine(ftp.Root, "import"));
         }
 
@@ -74,8 +75,16 @@ namespace Qualatra.Tests.App
 
         static void Send(AppRun run, DashboardPageViewModel dash)
         {
-            run.Tap(dash.SynchronizeCommand);
+            run.Press(dash.SynchronizeCommand);
             Until(run, () => !dash.IsBusy);
+        }
+
+        /// <summary>Hands the app the licence double and opens a dashboard made after it, whose view model holds the double.</summary>
+        static DashboardPageViewModel LicensedDashboard(AppRun run)
+        {
+            PassedLicence.BehindTheCheck(run);
+            run.Run(() => Prism.Navigation.PageNavigationService.For(run.Page).NavigateAsync(Qualatra.Pages.DashboardPage));
+            return run.Vm<DashboardPageViewModel>();
         }
 
         internal static object Open(AppRun run, string page)
@@ -103,8 +112,7 @@ namespace Qualatra.Tests.App
             Assert.Contains(Constants.InvalidLicense, log.ToString());
             Assert.Equal("", Sent(export));
 
-            PassedLicence.BehindTheCheck(run);
-            Send(run, run.Resolve<DashboardPageViewModel>());
+            Send(run, LicensedDashboard(run));
             var sent = Sent(export);
             foreach (var value in new[] { "DOC-A", "DOC-B", "P-DOC-A", "C-77", "PAY-1", "40.0", "VIS-1" })
                 Assert.Contains(value, sent);
@@ -117,9 +125,9 @@ namespace Qualatra.Tests.App
             foreach (var f in Directory.GetFiles(export)) File.Delete(f);
             var journal = (PieceJournalPageViewModel)Open(run, "PieceJournalPage");
             journal.SelectedEntity = db.GetById<Piece>(a.Id);
-            run.Tap(journal.MarkSelAsNotSentCommand);
+            run.Press(journal.MarkSelAsNotSentCommand);
             Assert.False(db.GetById<Piece>(a.Id).IsSent);
-            run.Tap(journal.SynchronizeCommand);
+            run.Press(journal.SynchronizeCommand);
             Until(run, () => Sent(export).Contains("DOC-A"));
             Assert.Contains("DOC-A", Sent(export));
             Assert.DoesNotContain("DOC-B", Sent(export));
@@ -134,8 +142,7 @@ namespace Qualatra.Tests.App
             var s = run.Resolve<Qualatra.Core.IAppSettings>();
             s.DataStorage = Constants.DataStorageDbx; s.DbxAppKey = "app"; s.DbxRefreshToken = "token"; s.RemoteDirectoryExportPath = "/export";
             var (a, _, t, _) = Records(run);
-            PassedLicence.BehindTheCheck(run);
-            Send(run, run.Resolve<DashboardPageViewModel>());
+            Send(run, LicensedDashboard(run));
             var sent = Sent(Path.Combine(box, "export"));
             Assert.Contains("DOC-A", sent);
             Assert.Contains("PAY-1", sent);
@@ -179,18 +186,29 @@ namespace Qualatra.Tests.App
             var log = new StringWriter();
             Console.SetOut(log);
 
-            run.Tap(((DashboardPageViewModel)run.Page.BindingContext).ReceiveDataCommand);
+            run.Press(run.Vm<DashboardPageViewModel>().ReceiveDataCommand);
             Assert.Contains(Constants.InvalidLicense, log.ToString());
             Assert.Equal(5, Directory.GetFiles(import).Length);
 
-            PassedLicence.BehindTheCheck(run);
-            run.Tap(run.Resolve<DashboardPageViewModel>().ReceiveDataCommand);
-            Until(run, () => log.ToString().Contains("[alert] " + Constants.TitleImport));
+            var dash = LicensedDashboard(run);
+            int Received() => log.ToString().Split("[alert] " + Constants.TitleImport).Length - 1;
+            run.Press(dash.ReceiveDataCommand);
+            Until(run, () => Received() == 1);
             Assert.True(Directory.GetFiles(import).Length == 0, log.ToString());
+            // The receive updates the records and keeps the settings: the FTP settings are still set, and a second
+            // receive finds the server.
+            var settings = run.Resolve<Qualatra.Core.IAppSettings>();
+            settings.LoadAllSettings();
+            Assert.Equal((Constants.DataStorageFtp, ftp.Host, LocalFtp.User), (settings.DataStorage, settings.Server, settings.UserName));
+            Put(ftp, "t3" + Constants.extTiers, new[] { new { origkey = 803, code = "CLI-3", nom = "Est", type = 1 } });
+            run.Press(dash.ReceiveDataCommand);
+            Until(run, () => Received() == 2);
+            Assert.Empty(Directory.GetFiles(import));
             var prods = (ProduitsListingPageViewModel)Open(run, "ProduitsListingPage");
             Assert.Contains(prods.Items, p => p.Code == "PRD-1" && p.PrixVente1 == 250m);
             var db = run.Resolve<IDataService>();
             Assert.Contains(db.GetAll<Tiers>(), t => t.Code == "CLI-1" && t.Nom == "Epicerie Nord");
+            Assert.Contains(db.GetAll<Tiers>(), t => t.Code == "CLI-3");
             var order = Assert.Single(db.GetAll<Piece>(), p => p.Label == "CMD-701");
             Assert.Equal(500m, order.TotalHt);
 
@@ -198,7 +216,7 @@ namespace Qualatra.Tests.App
             Put(ftp, "p2" + Constants.extProd, new[] { new { origkey = 902, code = "PRD-2", design = "Sucre", tvaOrigKey = 3 } });
             Put(ftp, "t2" + Constants.extTiers, new[] { new { origkey = 802, code = "CLI-2", nom = "Sud", type = 1 } });
             run.Tap(prods.UpdateProdListCommand);
-            Until(run, () => log.ToString().Split("[alert] " + Constants.TitleImport).Length > 2);
+            Until(run, () => Received() == 3);
             Assert.Contains(db.GetAll<Produit>(), p => p.Code == "PRD-2");
             Assert.DoesNotContain(db.GetAll<Tiers>(), t => t.Code == "CLI-2");
         }
@@ -214,11 +232,11 @@ namespace Qualatra.Tests.App
                 new { RaisonSociale = "ACME Distribution", RemoteDirectoryImportPath = "/acme/in", RemoteDirectoryExportPath = "/acme/out" }));
             PassedLicence.BehindTheCheck(run);
             var dashboard = (DashboardPageViewModel)run.Page.BindingContext;
-            run.Tap(dashboard.ImportParamsCommand);
+            run.Press(dashboard.ImportParamsCommand);
             var list = Assert.IsType<ConfigsLstPageViewModel>(run.Page.BindingContext);
             Until(run, () => list.Configs.Any());
             var item = Assert.Single(list.Configs);
-            run.Tap(list.SelectConfigCommand, item);
+            run.Press(list.SelectConfigCommand, item);
             var s = run.Resolve<Qualatra.Core.IAppSettings>();
             Until(run, () => s.RaisonSociale == "ACME Distribution");
             Assert.Equal("ACME Distribution", s.RaisonSociale);

@@ -21,12 +21,12 @@ namespace Qualatra.Tests.App
             db.Add(new StatutVisite { Label = "done" });
             run.Resolve<IAppSettings>().VendeurId = 1;
             var journal = run.Open<VisitesJournalPageViewModel>(Pages.VisitesJournalPage);
-            run.Tap(journal.AskForTiersTypeCommand);
+            run.Press(journal.AskForTiersTypeCommand);
             var types = run.Vm<PopTypeTiersOptionsPageViewModel>();
             run.Run(() => types.SelectedTypeTiers = types.TypeTiers.First(t => t.Id == (int)TiersTypeEnum.Clis));
             var edit = run.Vm<VisiteEditPageViewModel>();
             edit.KeywordTiers = code;
-            run.Tap(edit.QuickSelectTiersCommand);
+            run.Press(edit.QuickSelectTiersCommand);
             edit.SelectecStatus = edit.StatutsVisites.Single();
             return (run, journal, edit);
         }
@@ -35,10 +35,11 @@ namespace Qualatra.Tests.App
         public void VisitRecordedForACustomerAppearsInTheJournalAndItsView()
         {
             var (run, journal, edit) = NewVisit("C1");
+            Assert.Contains("Client 1", PaymentTests.CustomerShown(run));
             edit.CurrentEntity.Rmq = "met the buyer";
             run.Tap(edit.OnOkCommand);
             var v = Assert.Single(journal.Items);
-            Assert.Equal("Client 1", v.Tiers.Nom);
+            Assert.Equal(("Client 1", "done"), (v.Tiers.Nom, v.StatutVisite.Label));
             run.Tap(journal.ShowItemCommand, v);
             var show = run.Vm<VisiteShowPageViewModel>();
             Assert.Equal("met the buyer", show.CurrentEntity.Rmq);

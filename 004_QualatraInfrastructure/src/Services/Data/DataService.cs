@@ -264,7 +264,10 @@ namespace Qualatra.Infrastructure.Services.Data
 
         public int ItemsCount<T>(Expression<Func<T, bool>> predicate)
         {
-            return Context.GetCollection<T>().Query().Where(predicate).Count();
+            // Counted over the documents Find returns, as Get finds them: LiteDB's Count loads only
+            // the fields it sees in the predicate, and it sees none inside an invoked lambda
+            // (PredicateBuilder.And/Or), so such a predicate would count nothing.
+            return Context.GetCollection<T>().Find(predicate).Count();
         }
 
         public int Count<T>(IList<Expression<Func<T, bool>>> predicates)
