@@ -51,9 +51,7 @@ namespace Qualatra.Tests.App
             data.Add(new Produit { Id = 1, Qte = 4, Pmp = 2.5m });
             data.Add(new Produit { Id = 2, Qte = 0, Pmp = 7m });
 
-            var dash = (DashboardPageViewModel)run.Page.BindingContext;
-            run.Tap(dash.NavigateCommand, nameof(StatistiquesPage));
-            var vm = (StatistiquesPageViewModel)Assert.IsType<StatistiquesPage>(run.Page).BindingContext;
+            var vm = run.Open<StatistiquesPageViewModel>(Pages.StatistiquesPage);
             Assert.Equal((2, 1500m, 900m, 600m, 1, 300m, 1, 1100m), (vm.BlCount, vm.BlChiffreAffaire, vm.TotalRglts, vm.TotalRestes, vm.BccCount, vm.BccChiffreAffaire, vm.ChrgmntCount, vm.TotalEspece));
             Assert.Equal((2, 1, 1, 5, 2, 1, 100m, -40m), (vm.NbrVisites, vm.VisitesClis, vm.NbrPiecesSynchronisees, vm.NbrPiecesNonSynchronisees, vm.TiersCount, vm.TiersPositioned, vm.SoldesPositifs, vm.SoldesNegatifs));
             Assert.Equal((2, 1, 1), (vm.NbrCmdsSynch, vm.NbrCmdsLivrees, vm.NbrCmdsNonLivrees));
@@ -89,17 +87,17 @@ namespace Qualatra.Tests.App
             SettingsTests.Menu(run, Constants.TitleSyntheses);
             var menu = (SynthesesMenuPageViewModel)Assert.IsType<SynthesesMenuPage>(run.Page).BindingContext;
             void Wait(Func<bool> done) => run.Loop.Pump(TimeSpan.FromMilliseconds(400), done, TimeSpan.FromSeconds(30));
-            run.Tap(menu.RefreshCommand);
+            run.Press(menu.RefreshCommand);
             Wait(() => menu.Grouped.Any());
             var group = Assert.Single(menu.Grouped, g => g.LongName == "Commercial");
-            run.Tap(menu.DispalySyntheseCommand, group.Single());
+            run.Press(menu.DispalySyntheseCommand, group.Single());
             Assert.Equal("<h1>Sales</h1><p>1234.50</p>", ((SynthesesPageViewModel)Assert.IsType<SynthesesPage>(run.Page).BindingContext).HtmlSource.Html);
 
             run.Run(() => run.Page.Navigation.PopAsync());
-            run.Tap(menu.CleanSynthesesCommand);
+            run.Press(menu.CleanSynthesesCommand);
             Assert.Empty(menu.Grouped);
             Directory.Delete(root, true);
-            run.Tap(menu.SynchSynthesesCommand);
+            run.Press(menu.SynchSynthesesCommand);
             Wait(() => Headless.Dialogs.Any(d => d.Contains(Constants.RemoteFolderNotExist)));
             Assert.Contains(Headless.Dialogs, d => d.Contains(Constants.RemoteFolderNotExist));
         }
