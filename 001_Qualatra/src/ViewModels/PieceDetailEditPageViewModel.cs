@@ -236,8 +236,9 @@ namespace Qualatra.ViewModels
 			if (e.PropertyName == "QteColis")
 			{
 				// Passes false so a quantity typed by the user is converted without the
-				// promotion-aware behaviour used when the packaging or product changes.
-				this.CurrentEntity.SetQte(false);
+				// promotion-aware behaviour used when the packaging or product changes. The packs
+				// typed give the quantity.
+				this.CurrentEntity.SetQteColis(false);
 			}
 
 			if (e.PropertyName == "Colisage")
@@ -247,7 +248,7 @@ namespace Qualatra.ViewModels
 
 			if (e.PropertyName == "Qte")
 			{
-				this.CurrentEntity.SetQteColis(false);
+				this.CurrentEntity.SetQte(false);
 			}
 
 			if (e.PropertyName == "ProduitId")

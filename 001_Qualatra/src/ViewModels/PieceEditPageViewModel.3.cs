@@ -559,6 +559,8 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
     private async void SearchTiersByKeyWordCommand()
     {
+        // The finder's choice comes back through _from, so it must say what is being chosen.
+        _from = FindeFrom.FoTiers;
         await NavigationService.NavigateAsync(Pages.TiersFinderPage, new NavigationParameters
         {
             {Cte.FinderKeywordParam, KeywordTiers}
@@ -572,6 +574,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
 
     private async void SearchProductByKeyWordCommand()
     {
+        _from = FindeFrom.FoProduits;
         await NavigationService.NavigateAsync(Pages.ProduitFinderPage, new NavigationParameters
         {
             {Cte.FinderKeywordParam, Keyword}

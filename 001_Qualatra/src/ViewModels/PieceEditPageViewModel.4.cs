@@ -46,6 +46,11 @@ namespace Qualatra.ViewModels
 
         public DelegateCommand<object> SetQteCommand => wx ??= new DelegateCommand<object>(SetQte);
 
+        /// <summary>
+        /// Tapping a line's quantity opens the quantity pad for that line.
+        /// </summary>
+        public DelegateCommand<PieceDetail> QteChangedCommand => _qteChangedCommand ??= new DelegateCommand<PieceDetail>(DisplayQtePadFor);
+
         private bool CanAutoFill()
         {
             // Auto fill needs the setting on, and applies to type 6 unless the all-types setting

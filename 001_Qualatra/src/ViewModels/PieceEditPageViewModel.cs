@@ -91,6 +91,7 @@ namespace Qualatra.ViewModels
         private PieceDetail _lastAddedDetail;
         private PieceDetail _editedDetail;
         private DelegateCommand<PieceDetail> _removeDetailCommand;
+        private DelegateCommand<PieceDetail> _qteChangedCommand;
         private DelegateCommand _refreshCommand;
         // Fields named as the pieces (.2 to .5) use them.
         private int vu;
@@ -220,11 +221,26 @@ namespace Qualatra.ViewModels
                 return;            
             IsBusy = true;
 
-            // The order matters: rule validation first, then the balance limit, then the model
-            // warning, and the save only if something changed.
+            // The order matters: rule validation first, then the stock availability (checked only
+            // when the save moves stock), then the seller, then the balance limit, and the save only
+            // if something changed.
             ValidationResult valResult = await _validator.ValidateAsync(CurrentEntity);
             if (valResult.IsValid)
             {
+                // CheckAvailability shows the shortages itself.
+                if (InvalidStockAvailability() && !CheckAvailability())
+                {
+                    IsBusy = false;
+                    return;
+                }
+                if (AppSettings.VendeurId <= 0)
+                {
+                    await _notifUserService.DisplayDialogAsync(Constants.Validation, Constants.VendeurNotSpecified);
+                    IsBusy = false;
+                    return;
+                }
+                // The seller is copied onto the entity only after it is known to be positive.
+                CurrentEntity.VendeurId = AppSettings.VendeurId;
                 OperationResults opRes = CheckSoldeMax();
                 if (opRes.Success)
                 {

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Qualatra.Core.Entities;
 using Qualatra.Core.Entities.Extra;
+using Qualatra.Core.Events;
 using Qualatra.Core.Extensions;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;
@@ -176,17 +177,20 @@ namespace Qualatra.ViewModels
         public DelegateCommand<object> ApproveCommand =>
             approveCommand ?? (approveCommand = new DelegateCommand<object>(a =>
             {
-                // Approval runs only when the stock check passes; it moves the van's stock (in for a
-                // loading, out for an unloading). On failure nothing is shown and the piece stays as it was.
-                var methodRes = ValidatePieceStock();
+                // Only a loading or unloading still has its stock to move on approval (in for a loading,
+                // out for an unloading); other documents moved theirs when validated. Approval runs only
+                // when the stock check passes. On failure nothing is shown and the piece stays as it was.
+                var stockToMove = CurrentEntity.IsChrgDechrg;
+                var methodRes = stockToMove ? ValidatePieceStock() : new OperationResultsWithData();
 
                 if (methodRes.Success)
                 {
-                    var approved = dataService.Approve(CurrentEntity.Id, true);
+                    var approved = dataService.Approve(CurrentEntity.Id, stockToMove);
                     notifUserService.DisplayToast(Constants.miApprove, approved.GetAllMessagesFormatted());
 
                     Refresh();
                     CheckCanExecute();
+                    eventAggregator.GetEvent<EntitySavedEvent>().Publish(nameof(Piece));
                 }
             }));
         /// <summary>

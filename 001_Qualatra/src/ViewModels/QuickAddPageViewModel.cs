@@ -579,9 +579,9 @@ namespace Qualatra.ViewModels
 
         private void SpecialSelection(string action)
         {
-            // "enter" (in any case) selects with quantity 1. Any other action deselects everything
-            // that matches the filters.
-            var select = action.ToLower() == "enter";
+            // "true" (in any case), what the select-all item passes, selects with quantity 1. Any
+            // other action deselects everything that matches the filters.
+            var select = action.ToLower() == "true";
 
             var qte = select
                 ? 1

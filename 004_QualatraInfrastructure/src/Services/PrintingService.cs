@@ -689,7 +689,7 @@ namespace Qualatra.Infrastructure.Services
 
             // The default sort is by designation. Unknown keys fall back to sorting by Id, in
             // GetOrderByFunction.
-            var orderBy = printParams.OrderBy.HasValue(1) ? printParams.OrderBy : "p.designation";
+            var orderBy = printParams.OrderBy.HasValue(1) ? printParams.OrderBy : "Désignation";
 
             if (printParams.TypeSort == Sorted.ASC)
             {
@@ -729,12 +729,13 @@ namespace Qualatra.Infrastructure.Services
 
             return lowerCase switch
             {
-                @"p.designation" => c => c.ProduitDesign,
-                @"p.code" => c => c.ProduitCode,
-                @"p.reference" => c => c.ProduitRef,
-                @"p.codebarre" => c => c.ProduitCb,
-                @"dp.qte" => c => c.Qte,
-                @"dp.prixuht" => c => c.PuHt,
+                // The fields offered by the print options (SortHelper.PrintPieceSortFields).
+                @"désignation" => c => c.ProduitDesign,
+                @"code" => c => c.ProduitCode,
+                @"référence" => c => c.ProduitRef,
+                @"code barre" => c => c.ProduitCb,
+                @"qté" => c => c.Qte,
+                @"prix" => c => c.PuHt,
                 _ => c => c.Id
             };
         }

@@ -33,7 +33,7 @@ namespace Qualatra.Tests.App
             foreach (var (code, price) in new[] { ("P1", 100m), ("P2", 50m), ("P3", 10m) })
                 ds.Add(new Produit { Code = code, Designation = code, PrixVente1 = price, TaxeId = 1, Qte = 100 });
             var s = run.Resolve<IAppSettings>();
-            s.TauxTimbre = 1; s.MaxValueTimbre = 2500; s.PieceDisplayQtePadAfterInsert = false;
+            s.TauxTimbre = 1; s.MaxValueTimbre = 2500; s.PieceDisplayQtePadAfterInsert = false; s.VendeurId = 1;
             run.Resolve<IPrefsService>().SetBool(Constants.PermCanCreateStockPieces, true);
             AuxHelpers.InitAux(ds);
             return run;
@@ -41,14 +41,33 @@ namespace Qualatra.Tests.App
 
         internal static PieceEditPageViewModel NewDocument(AppRun run, int type)
         {
-            var dash = (DashboardPageViewModel)run.Page.BindingContext;
-            var tile = dash.HomePageItems.First(t => (string)t.CommandParameter == Pages.PieceJournalPage);
-            run.Tap(tile.Command, tile.CommandParameter);
-            run.Tap(((PieceJournalPageViewModel)run.Page.BindingContext).AskForPieceTypeCommand);
+            run.Press(run.Open<PieceJournalPageViewModel>(Pages.PieceJournalPage).AskForPieceTypeCommand);
             var pop = (PopTypePieceOptionsPageViewModel)run.Page.BindingContext;
-            run.Tap(pop.OnPickedTypeCommand, pop.PieceTypes.First(t => t.Id == type));
+            run.Press(pop.OnPickedTypeCommand, pop.PieceTypes.First(t => t.Id == type));
             return run.Page.BindingContext as PieceEditPageViewModel;
         }
+
+        /// <summary>Taps a tab of the document editor (0 the header, 1 the lines); the tab appears as on a device.</summary>
+        internal static void Tab(AppRun run, int index) => run.Run(() =>
+        {
+            var tabs = (Xamarin.Forms.TabbedPage)run.Page.Parent;
+            ((Xamarin.Forms.IPageController)tabs.CurrentPage).SendDisappearing();
+            tabs.CurrentPage = tabs.Children[index];
+            ((Xamarin.Forms.IPageController)tabs.CurrentPage).SendAppearing();
+        });
+
+        /// <summary>The stand-in camera sees a CODE 128 image of the code.</summary>
+        internal static void Scan(AppRun run, System.Windows.Input.ICommand scan, string code)
+        {
+            var image = System.IO.Path.Combine(run.DataDir, "scan.png");
+            var pixels = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.CODE_128, Options = { Width = 300, Height = 80 } }.Write(code);
+            using (var img = SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Bgra32>(pixels.Pixels, pixels.Width, pixels.Height)) SixLabors.ImageSharp.ImageExtensions.SaveAsPng(img, image);
+            System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", image);
+            try { run.Press(scan); }
+            finally { System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", null); }
+        }
+
+        static double Stock(AppRun run, string code) => run.Resolve<IDataService>().Get<Produit>(p => p.Code == code).Single().Qte;
 
         [Fact]
         public void TheLicenceCheckRefusesANewDocument()
@@ -62,45 +81,110 @@ namespace Qualatra.Tests.App
         public void CreateADeliveryNoteWithThreeLinesAPriceChangeAndAPartialPayment()
         {
             var run = Behind();
+            var ds = run.Resolve<IDataService>();
+            var p1 = ds.Get<Produit>(p => p.Code == "P1").Single();
+            p1.OriginId = 7; p1.PrixVente2 = 80;
+            ds.Update(p1);
+            var p2 = ds.Get<Produit>(p => p.Code == "P2").Single();
+            p2.PrixVente2 = 40;
+            ds.Update(p2);
+            ds.Add(new Colisage { ProduitOriginId = 7, Facteur = 6 });       // P1 is packed by 6
+            var prefs = run.Resolve<IPrefsService>();
+            prefs.SetBool(Constants.PermAllowModifyPrice, true); prefs.SetBool("GestionTarifEditPrice", true);
             var vm = NewDocument(run, (int)Constants.EnumPieceType.Livraison);
             Headless.Dialogs.Clear();
-            run.Tap(vm.ValidateCommand);   // no customer yet: refused with its message
+            run.Press(vm.ValidateCommand);   // no customer yet: refused with its message
             Assert.Contains(Headless.Dialogs, d => d.Contains(Constants.Validation));
             Assert.Equal(0, vm.CurrentEntity.Id);
 
             vm.KeywordTiers = "C1";
-            run.Tap(vm.QuickSelectTiersCommand);                // customer by code
-            vm.Keyword = "P1";
-            run.Tap(vm.QuickAddProduitCommand);                 // by code
-            vm.Keyword = null;
-            run.Tap(vm.OpenProduitFinderCommand);               // by the finder
+            run.Press(vm.QuickSelectTiersCommand);              // customer by code
+            Tab(run, 1);
+            Scan(run, vm.BarcodeSearchCommand, "P2");           // the first product scanned: the finder opens on the code
             var finder = (ProduitFinderPageViewModel)run.Page.BindingContext;
-            run.Tap(finder.SelectEntityCommand, finder.Items.First(p => p.Code == "P2").Id);
+            run.Press(finder.SelectEntityCommand, finder.Items.Single(p => p.Code == "P2"));
+            Assert.Equal(("P2", "Client"), (Assert.Single(vm.CurrentEntity.Details).ProduitCode, vm.CurrentEntity.Tiers.Nom));
+            vm.Keyword = "P1";
+            run.Press(vm.QuickAddProduitCommand);               // by code
             run.Resolve<IAppSettings>().PieceDisplayQtePadAfterInsert = true;
             vm.Keyword = "P3";
-            run.Tap(vm.QuickAddProduitCommand);                 // then the quantity pad
+            run.Press(vm.QuickAddProduitCommand);               // then the quantity pad
             var pad = (PopQtePadPageViewModel)run.Page.BindingContext;
             pad.Qte = 4;
-            run.Tap(pad.OnOkCommand);
+            run.Press(pad.OnOkCommand);
 
-            run.Tap(vm.EditLineCommand, vm.CurrentEntity.Details.Single(d => d.ProduitCode == "P1"));
+            // The line editor works on a tracked copy: each change reaches its handler with the value just set.
+            run.Press(vm.EditLineCommand, vm.CurrentEntity.Details.Single(d => d.ProduitCode == "P1"));
             var line = (PieceDetailEditPageViewModel)run.Page.BindingContext;
-            line.CurrentEntity.PuHtInit = 80;
+            line.CurrentEntity.QteColis = 3;
+            Assert.Equal(18, line.CurrentEntity.Qte);
+            run.Press(line.SelectPriceCommand);
+            var prices = (PopPVsPageViewModel)run.Page.BindingContext;
+            run.Press(prices.SelectPriceCommand, prices.Prices.Single(p => p.TarifIdx == 2));
+            Assert.Equal((80m, 1713.60m), (line.CurrentEntity.PuHt, line.CurrentEntity.SousTotalTtc));   // 18 * 80 * 1.19
             run.Tap(line.OnOkCommand);
+            run.Press(vm.ShowPriceListCommand, vm.CurrentEntity.Details.Single(d => d.ProduitCode == "P2"));   // the line's price, tapped
+            prices = (PopPVsPageViewModel)run.Page.BindingContext;
+            run.Press(prices.SelectPriceCommand, prices.Prices.Single(p => p.TarifIdx == 2));
 
-            run.Tap(vm.ShowVersementCommand);
+            run.Press(vm.ShowVersementCommand);
             var pay = (PopPieceExtraInfosPageViewModel)run.Page.BindingContext;
             pay.Versement = 100;
-            run.Tap(pay.OkCommand);
+            run.Press(pay.OkCommand);
 
-            run.Tap(vm.ValidateCommand);
+            run.Press(vm.ValidateCommand);
             Assert.IsType<PieceShowPage>(run.Page);
             var saved = run.Resolve<IPieceDataService>().GetPieceWithRelatedEntities(vm.CurrentEntity.Id);
-            // (80 + 50 + 4 * 10) * 1.19 = 202.30 TTC; stamp 1 % rounded: 2; net 204.30; paid 100.
+            // (18 * 80 + 40 + 4 * 10) * 1.19 = 1808.80 TTC; stamp 1 % rounded: 18; net 1826.80; paid 100.
             Assert.Equal(3, saved.Details.Count);
-            Assert.Equal(202.30m, saved.TotalTtc);
-            Assert.Equal(2m, saved.Timbre);
-            Assert.Equal(104.30m, saved.Reste);
+            Assert.Equal(1808.80m, saved.TotalTtc);
+            Assert.Equal(18m, saved.Timbre);
+            Assert.Equal(1726.80m, saved.Reste);
+            // Validation moved the stock; approval, from the view the validation opened, doesn't move it again.
+            Assert.Equal(new[] { 82d, 99d, 96d }, new[] { "P1", "P2", "P3" }.Select(c => Stock(run, c)));
+            var show = (PieceShowPageViewModel)run.Page.BindingContext;
+            run.Resolve<IAppSettings>().PrinterType = (int)Constants.PrinterType.FilePrinter;
+            run.Press(show.PrintPieceCommand);                  // the receipt, sorted by quantity descending
+            var options = (PopPrintParamsPageViewModel)run.Page.BindingContext;
+            options.SelectedModel = options.Models.Single(m => m.Id == "ticket");
+            options.SelectedSortField = "Qté";
+            options.SelectedSortType = (int)Constants.Sorted.DESC;
+            run.Press(options.ReturnPrintParamsCommand);
+            var receipt = System.IO.File.ReadAllText(System.IO.Directory.GetFiles(run.DataDir, "order.pdf", System.IO.SearchOption.AllDirectories).Single(), System.Text.Encoding.Latin1);
+            Assert.Equal(new[] { "P1", "P3", "P2" }, new[] { "P1", "P2", "P3" }.OrderBy(c => receipt.IndexOf(c)));
+            run.Press(show.ApproveCommand);
+            Assert.Equal(new[] { 82d, 99d, 96d }, new[] { "P1", "P2", "P3" }.Select(c => Stock(run, c)));
+            while (!(run.Page.BindingContext is PieceJournalPageViewModel)) run.Back();
+            Assert.True(((PieceJournalPageViewModel)run.Page.BindingContext).Items.Single().IsApproved);
+        }
+
+        [Fact]
+        public void ADeliveryBeyondTheStockOrWithoutASellerIsNotSaved()
+        {
+            var run = Behind();
+            var vm = NewDocument(run, (int)Constants.EnumPieceType.Livraison);
+            vm.KeywordTiers = "C1";
+            run.Press(vm.QuickSelectTiersCommand);
+            Tab(run, 1);
+            vm.Keyword = "P1";
+            run.Press(vm.QuickAddProduitCommand);
+            run.Press(vm.QteChangedCommand, vm.CurrentEntity.Details.Single());   // the line's quantity, tapped
+            var pad = (PopQtePadPageViewModel)run.Page.BindingContext;
+            pad.Qte = 150;
+            run.Press(pad.OnOkCommand);
+            Assert.Equal(150, vm.CurrentEntity.Details.Single().Qte);
+            run.Press(vm.ValidateCommand);
+            Assert.IsType<PopDispoPage>(run.Page);           // 150 asked, 100 in stock
+            Assert.Empty(run.Resolve<IDataService>().GetAll<Piece>());
+            Assert.Equal(100, Stock(run, "P1"));
+
+            run.Run(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
+            vm.CurrentEntity.Details.Single().Qte = 5;
+            run.Resolve<IAppSettings>().VendeurId = 0;
+            Headless.Dialogs.Clear();
+            run.Press(vm.ValidateCommand);
+            Assert.Contains(Headless.Dialogs, d => d.Contains(Constants.VendeurNotSpecified));
+            Assert.Empty(run.Resolve<IDataService>().GetAll<Piece>());
         }
     
         internal static Piece Stored(AppRun run, int type, int daysAgo, double qte)
@@ -117,12 +201,7 @@ namespace Qualatra.Tests.App
             return piece;
         }
 
-        static PieceJournalPageViewModel Journal(AppRun run)
-        {
-            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => (string)t.CommandParameter == Pages.PieceJournalPage);
-            run.Tap(tile.Command, tile.CommandParameter);
-            return (PieceJournalPageViewModel)run.Page.BindingContext;
-        }
+        static PieceJournalPageViewModel Journal(AppRun run) => run.Open<PieceJournalPageViewModel>(Pages.PieceJournalPage);
 
         [Fact]
         public void TheJournalFiltersByTypeAndPeriodAndDeletes()
@@ -133,20 +212,20 @@ namespace Qualatra.Tests.App
             Stored(run, 2, 1, 1);
             var journal = Journal(run);
             Assert.Equal(3, journal.Items.Count);
-            run.Tap(journal.DisplayFilersCommand);
+            run.Press(journal.DisplayFilersCommand);
             var filters = (PopFiltersPageViewModel)run.Page.BindingContext;
             filters.SelectedTypePiece = filters.PieceTypes.Single(t => t.Id == 6);
             filters.IsStartDateUsed = true;
             filters.StartDateTime = System.DateTime.Today.AddDays(-7);
-            run.Tap(filters.ApplyCommand);
+            run.Press(filters.ApplyCommand);
             Assert.Equal(recent.Id, Assert.Single(journal.Items).Id);
-            run.Tap(journal.DeleteItemCommand, journal.Items[0]);
+            run.Press(journal.DeleteItemCommand, journal.Items[0]);
             Assert.Empty(journal.Items);
             Assert.Null(run.Resolve<IDataService>().GetById<Piece>(recent.Id));
         }
 
         [Fact]
-        public void TheShowPageDisplaysADocumentAndApprovingMovesTheStock()
+        public void TheJournalSharesAndShowsADocument()
         {
             var run = Behind();
             var piece = Stored(run, 6, 0, 3);
@@ -155,17 +234,14 @@ namespace Qualatra.Tests.App
             System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "h" + Constants.ReportsVarHtmlPieceExtension), "<p>{{ piece.tiers.nom }}</p>");
             run.Run(() => run.Resolve<IPrintReports>().Init());
             run.Resolve<IAppSettings>().DefaultPieceHtmlModelId = "h" + Constants.ReportsVarHtmlPieceExtension;
-            run.Tap(journal.ShareCommand, journal.Items.Single());   // the HTML receipt, as a PDF, reaches the share sheet
+            run.Press(journal.ShareCommand, journal.Items.Single());   // the HTML receipt, as a PDF, reaches the share sheet
             var pdf = System.IO.Path.Combine(run.DataDir, "Share", "DATA.pdf");
             SynchTests.Until(run, () => System.IO.File.Exists(pdf));
             Assert.Contains("(Client)", System.IO.File.ReadAllText(pdf));
-            run.Tap(journal.ShowItemCommand, journal.Items.Single());
+            run.Press(journal.ShowItemCommand, journal.Items.Single());
             var show = Assert.IsType<PieceShowPageViewModel>(Assert.IsType<PieceShowPage>(run.Page).BindingContext);
             Assert.Equal(357m, show.CurrentEntity.Net);
             Assert.Equal("P1", show.CurrentEntity.Details.Single().ProduitCode);
-            run.Tap(show.ApproveCommand);
-            Assert.True(show.CurrentEntity.IsApproved);
-            Assert.Equal(97, run.Resolve<IDataService>().Get<Produit>(p => p.Code == "P1").Single().Qte);
         }
     
         [Fact]
@@ -174,11 +250,13 @@ namespace Qualatra.Tests.App
             var run = Behind();
             var order = Stored(run, (int)Constants.EnumPieceType.CommandeClient, 0, 2);
             var journal = Journal(run);
-            run.Tap(journal.ClonePieceCommand, journal.Items.Single());
+            journal.SelectedEntity = journal.Items.Single();       // the row tapped
+            run.Press(journal.ClonePieceCommand, journal.Items.Single());
             var clone = Assert.IsType<PieceEditPageViewModel>(run.Page.BindingContext);
             Assert.Equal((order.Type.Id, 2d, 0), (clone.CurrentEntity.Type.Id, clone.CurrentEntity.Details.Single().Qte, clone.CurrentEntity.Id));
             run.Run(() => run.Page.Navigation.PopAsync());
-            run.Tap(journal.TransformToBlCommand, journal.Items.Single());
+            journal.SelectedEntity = journal.Items.Single();
+            run.Press(journal.TransformToBlCommand, journal.Items.Single());
             var bl = Assert.IsType<PieceEditPageViewModel>(run.Page.BindingContext);
             Assert.Equal(((int)Constants.EnumPieceType.Livraison, order.Id), (bl.CurrentEntity.Type.Id, bl.CurrentEntity.CmdId));
         }

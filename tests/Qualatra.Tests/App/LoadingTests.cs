@@ -17,6 +17,7 @@ namespace Qualatra.Tests.App
         {
             var run = new AppRun();
             ((IContainerRegistry)run.App.Container).RegisterInstance<ILicenseManager>(new OpenLicence());
+            run.Resolve<Qualatra.Core.IAppSettings>().VendeurId = 1;
             var db = run.Resolve<IDataService>();
             db.Add(new PieceType { Id = 13, IsEntree = true });
             db.Add(new PieceType { Id = 14, IsSortie = true });
@@ -27,26 +28,28 @@ namespace Qualatra.Tests.App
 
             foreach (var type in new[] { 13, 14 })
             {
-                run.Tap(journal.AddItemCommand);
+                run.Press(journal.AddItemCommand);
                 var types = run.Vm<PopTypeChargementPageViewModel>();
                 run.Run(() => types.SelectedTypeChargement = types.ChargementTypes.First(t => t.Id == type));
                 var edit = run.Vm<PieceEditPageViewModel>();
                 for (int i = 0; i < 3; i++)
                 {
                     edit.Keyword = codes[i];
-                    run.Tap(edit.QuickAddProduitCommand);
+                    run.Press(edit.QuickAddProduitCommand);
                     var pad = run.Vm<PopQtePadPageViewModel>();
                     pad.Qte = i + 2;
-                    run.Tap(pad.OnOkCommand);
+                    run.Press(pad.OnOkCommand);
                 }
-                run.Tap(edit.ValidateCommand);
-                while (run.Page.BindingContext != journal) run.Back();
-                run.Tap(journal.ShowItemCommand, journal.Items.Single(p => p.Type.Id == type));
+                run.Press(edit.QteChangedCommand, edit.CurrentEntity.Details.Single(d => d.ProduitCode == "p3"));   // the quantity tapped
+                var padAgain = run.Vm<PopQtePadPageViewModel>();
+                padAgain.Qte = 5;
+                run.Press(padAgain.OnOkCommand);
+                run.Press(edit.ValidateCommand);                // the saved loading opens in its view
                 var show = run.Vm<PieceShowPageViewModel>();
-                Assert.Equal(new[] { 2.0, 3.0, 4.0 }, show.CurrentEntity.Details.Select(d => d.Qte).OrderBy(q => q));
-                run.Tap(show.ApproveCommand);
-                Assert.Equal(type == 13 ? new[] { 12.0, 13.0, 14.0 } : new[] { 10.0, 10.0, 10.0 }, Stock());
-                run.Back();
+                Assert.Equal(new[] { 2.0, 3.0, 5.0 }, show.CurrentEntity.Details.Select(d => d.Qte).OrderBy(q => q));
+                run.Press(show.ApproveCommand);
+                Assert.Equal(type == 13 ? new[] { 12.0, 13.0, 15.0 } : new[] { 10.0, 10.0, 10.0 }, Stock());
+                while (run.Page.BindingContext != journal) run.Back();
             }
             Assert.Equal(new[] { 13, 14 }, journal.Items.Select(p => p.Type.Id).OrderBy(t => t));
         }
@@ -56,7 +59,7 @@ namespace Qualatra.Tests.App
         {
             var run = new AppRun();
             var journal = run.Open<ChargementJournalPageViewModel>(Pages.ChargementJournalPage);
-            run.Tap(journal.AddItemCommand);
+            run.Press(journal.AddItemCommand);
             Assert.Same(journal, run.Page.BindingContext);
         }
     }

@@ -19,16 +19,16 @@ namespace Qualatra.Tests.App
             var order = DocumentTests.Stored(run, (int)Constants.EnumPieceType.CommandeClient, 0, 2);
             order.IsSynchronized = true;            // orders come from head office
             ds.Update(order);
-            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => (string)t.CommandParameter == Pages.CommandsJournalPage);
-            run.Tap(tile.Command, tile.CommandParameter);
-            var journal = (CommandsJournalPageViewModel)run.Page.BindingContext;
-            run.Tap(journal.CreateBlCommand, Assert.Single(journal.Items));
+            var journal = run.Open<CommandsJournalPageViewModel>(Pages.CommandsJournalPage);
+            run.Press(journal.CreateBlCommand, Assert.Single(journal.Items));
             var vm = (PieceEditPageViewModel)run.Page.BindingContext;
-            run.Tap(vm.ValidateCommand);
+            run.Press(vm.ValidateCommand);
             var bl = ds.Get<Piece>(p => p.CmdId == order.Id).Single();
             Assert.Equal((int)Constants.EnumPieceType.Livraison, bl.Type.Id);
             Assert.True(ds.GetById<Piece>(order.Id).IsLivree);
-            run.Tap(journal.SetLivStatusCommand, journal.Items.Single());   // confirmed: back to not delivered
+            while (run.Page.BindingContext != journal) run.Back();
+            journal.SelectedEntity = journal.Items.Single();                // the row tapped
+            run.Press(journal.SetLivStatusCommand);                          // confirmed: back to not delivered
             Assert.False(ds.GetById<Piece>(order.Id).IsLivree);
         }
 
@@ -39,23 +39,29 @@ namespace Qualatra.Tests.App
             var dash = (DashboardPageViewModel)run.Page.BindingContext;
             run.Tap(dash.QuickaddPieceCommand);
             var pop = (PopTypePieceOptionsPageViewModel)run.Page.BindingContext;
-            run.Tap(pop.OnPickedTypeCommand, pop.PieceTypes.First(t => t.Id == (int)Constants.EnumPieceType.Livraison));
+            run.Press(pop.OnPickedTypeCommand, pop.PieceTypes.First(t => t.Id == (int)Constants.EnumPieceType.Livraison));
             var qa = Assert.IsType<QuickAddPageViewModel>(Assert.IsType<QuickAddPage>(run.Page).BindingContext);
-            foreach (var (code, qte) in new[] { ("P1", 2d), ("P2", 3d), ("P3", 5d) })
+            void Pad(double qte)
             {
-                run.Tap(qa.SetQteCommand, qa.Items.Single(p => p.Code == code));
                 var pad = (PopQtePadPageViewModel)run.Page.BindingContext;
                 pad.Qte = qte;
-                run.Tap(pad.OnOkCommand);
+                run.Press(pad.OnOkCommand);
             }
-            Assert.Equal(3, qa.SelectedItems);
-            run.Tap(qa.FastCreatePieceCommand);         // no customer: refused
+            run.Press(qa.SelectionCommand, "true");     // select all, 2 of each
+            Pad(2);
+            Assert.Equal((3, 3), (qa.SelectedItems, qa.Items.Count(p => p.IsSelected && p.QaQte == 2)));
+            foreach (var (code, qte) in new[] { ("P2", 3d), ("P3", 5d) })
+            {
+                run.Press(qa.SetQteCommand, qa.Items.Single(p => p.Code == code));
+                Pad(qte);
+            }
+            run.Press(qa.FastCreatePieceCommand);       // no customer: refused
             Assert.IsType<QuickAddPage>(run.Page);
             qa.KeywordTiers = "C1";
-            run.Tap(qa.DoSearchTiersCommand);
-            run.Tap(qa.FastCreatePieceCommand);
+            run.Press(qa.DoSearchTiersCommand);
+            run.Press(qa.FastCreatePieceCommand);
             var vm = (PieceEditPageViewModel)run.Page.BindingContext;
-            run.Tap(vm.ValidateCommand);
+            run.Press(vm.ValidateCommand);
             var saved = run.Resolve<IPieceDataService>().GetPieceWithRelatedEntities(vm.CurrentEntity.Id);
             Assert.Equal(new[] { 2d, 3d, 5d }, saved.Details.OrderBy(d => d.ProduitCode).Select(d => d.Qte));
             Assert.Equal("Client", saved.Tiers.Nom);

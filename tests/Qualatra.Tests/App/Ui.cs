@@ -35,12 +35,14 @@ namespace Qualatra.Tests.App
         /// <summary>Taps the control of the visible page that binds the command: a toolbar item, button, gesture, swipe item
         /// or entry, on the page, in its template, or in an item template filled with the item given. Without an item, a control
         /// outside the item templates is taken whose parameter is the one given. Fails when the page binds the command nowhere
-        /// that a user can reach, or when the control is disabled.</summary>
+        /// that a user can reach, or when the control is disabled. A tab shows its tabbed page's toolbar too.</summary>
         public static void Press(this AppRun run, System.Windows.Input.ICommand command, object item = null)
         {
-            var control = Controls(run.Page, null, false).FirstOrDefault(c => c.Command == command && (item == null || Equals(c.Parameter, item)));
+            IEnumerable<(ICommand Command, object Parameter, bool Templated)> Reach(object filler) => Controls(run.Page, filler, false)
+                .Concat((run.Page.Parent as TabbedPage)?.ToolbarItems.SelectMany(t => Controls(t, filler, false)) ?? Enumerable.Empty<(ICommand, object, bool)>());
+            var control = Reach(null).FirstOrDefault(c => c.Command == command && (item == null || Equals(c.Parameter, item)));
             if (control.Command == null && item != null)
-                control = Controls(run.Page, item, false).FirstOrDefault(c => c.Command == command && c.Templated);
+                control = Reach(item).FirstOrDefault(c => c.Command == command && c.Templated);
             Assert.True(control.Command != null, $"{run.Page.GetType().Name} binds the command to no control.");
             Assert.True(command.CanExecute(control.Parameter), $"The control of {run.Page.GetType().Name} is disabled.");
             run.Tap(command, control.Parameter);
