@@ -122,7 +122,7 @@ namespace Qualatra.Tests.App
             var prices = (PopPVsPageViewModel)run.Page.BindingContext;
             run.Press(prices.SelectPriceCommand, prices.Prices.Single(p => p.TarifIdx == 2));
             Assert.Equal((80m, 1713.60m), (line.CurrentEntity.PuHt, line.CurrentEntity.SousTotalTtc));   // 18 * 80 * 1.19
-            run.Tap(line.OnOkCommand);
+            run.Press(line.OnOkCommand);
             run.Press(vm.ShowPriceListCommand, vm.CurrentEntity.Details.Single(d => d.ProduitCode == "P2"));   // the line's price, tapped
             prices = (PopPVsPageViewModel)run.Page.BindingContext;
             run.Press(prices.SelectPriceCommand, prices.Prices.Single(p => p.TarifIdx == 2));

@@ -64,7 +64,7 @@ namespace Qualatra.Tests.App
             Assert.Equal(1400m, decimal.Parse(SettingsTests.All<Xamarin.Forms.Entry>(run.Page).Single(e => e.Placeholder == "Montant").Text));
             Headless.Dialogs.Clear();
             edit.CurrentEntity.Montant = 50;
-            run.Tap(edit.OnOkCommand);
+            run.Press(edit.OnOkCommand);
             Assert.Same(edit, run.Page.BindingContext);
             Assert.Contains(Headless.Dialogs, d => d.Contains(SoldeMaxDepasse));
             run.Back();
@@ -73,11 +73,11 @@ namespace Qualatra.Tests.App
             edit = NewReceipt("C1");
             Headless.Dialogs.Clear();
             edit.CurrentEntity.Montant = 0;
-            run.Tap(edit.OnOkCommand);
+            run.Press(edit.OnOkCommand);
             Assert.Same(edit, run.Page.BindingContext);
             Assert.NotEmpty(Headless.Dialogs);
             edit.CurrentEntity.Montant = 150;
-            run.Tap(edit.OnOkCommand);
+            run.Press(edit.OnOkCommand);
             var tr = Assert.Single(journal.Items);
             Assert.Equal(1050m, Solde());
 

@@ -37,7 +37,7 @@ namespace Qualatra.Tests.App
             var (run, journal, edit) = NewVisit("C1");
             Assert.Contains("Client 1", PaymentTests.CustomerShown(run));
             edit.CurrentEntity.Rmq = "met the buyer";
-            run.Tap(edit.OnOkCommand);
+            run.Press(edit.OnOkCommand);
             var v = Assert.Single(journal.Items);
             Assert.Equal(("Client 1", "done"), (v.Tiers.Nom, v.StatutVisite.Label));
             run.Tap(journal.ShowItemCommand, v);
@@ -51,7 +51,7 @@ namespace Qualatra.Tests.App
         {
             var (run, _, edit) = NewVisit(null);
             Headless.Dialogs.Clear();
-            run.Tap(edit.OnOkCommand);
+            run.Press(edit.OnOkCommand);
             Assert.Same(edit, run.Page.BindingContext);
             Assert.Contains(Headless.Dialogs, d => d.Contains(TiersNotAvailable));
         }
@@ -69,7 +69,7 @@ namespace Qualatra.Tests.App
                 var settings = run.Resolve<IAppSettings>();
                 settings.VisiteCheckProximite = settings.VisiteSaveCurrentLocation = true;
                 settings.ToleratedDistance = 100;
-                run.Tap(edit.OnOkCommand);
+                run.Press(edit.OnOkCommand);
                 Assert.Equal(saved, run.Resolve<IDataService>().Get<Visite>(x => true).Count());
             }
             finally { Environment.SetEnvironmentVariable("QUALATRA_GPS", null); }
