@@ -89,10 +89,13 @@ namespace Qualatra.Tests.App
             Assert.Matches("Client 1 +150", File.ReadAllText(Path.Combine(files.GetExternalPublicAppDir(null), "order.pdf")));
             run.Press(journal.ShareCommand, tr);
             Assert.True(File.Exists(Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "Share", "DATA.pdf")));
-            run.Tap(journal.ShowItemCommand, tr);
+            run.Resolve<IAppSettings>().AlwaysAskEntityReadOnly = false;
+            tr.IsSent = true;   // a sent payment opens read-only, in its view
+            run.Press(journal.EditItemCommand, tr);
             Assert.Equal(tr.Id, run.Vm<TransactionShowPageViewModel>().CurrentEntity.Id);
             Assert.Contains(tr.Date.ToString("d"), SettingsTests.All<Xamarin.Forms.Label>(run.Page).Select(l => l.Text));
             run.Back();
+            tr.IsSent = false;
 
             run.Press(journal.DeleteItemCommand, tr);
             Assert.Empty(journal.Items);

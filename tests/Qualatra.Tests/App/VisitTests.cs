@@ -40,7 +40,9 @@ namespace Qualatra.Tests.App
             run.Press(edit.OnOkCommand);
             var v = Assert.Single(journal.Items);
             Assert.Equal(("Client 1", "done"), (v.Tiers.Nom, v.StatutVisite.Label));
-            run.Tap(journal.ShowItemCommand, v);
+            run.Resolve<IAppSettings>().AlwaysAskEntityReadOnly = false;
+            v.IsSent = true;   // a sent visit opens read-only, in its view
+            run.Press(journal.EditItemCommand, v);
             var show = run.Vm<VisiteShowPageViewModel>();
             Assert.Equal("met the buyer", show.CurrentEntity.Rmq);
             Assert.Equal("done", show.CurrentEntity.StatutVisite.Label);
