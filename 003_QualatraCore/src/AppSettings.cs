@@ -698,6 +698,7 @@ GetBool(Constants.PrefsAlwaysMinimizeGeneratedJsonFile, true);
             //V500
             RaisonSociale = prefsService.GetString(Constants.PrefsRaisonSociale, "La Calnevio Private Company ");
             Line2 = prefsService.GetString(Constants.PrefsLine2, "Service Commercial");
+            Adresse = prefsService.GetString(Constants.PrefsAdresse, string.Empty);
             Tel = prefsService.GetString(Constants.PrefsTel, string.Empty);
             Fax = prefsService.GetString(Constants.PrefsFax, string.Empty);
             Email = prefsService.GetString(Constants.PrefsEmail, string.Empty);
@@ -948,6 +949,7 @@ GetBool(Constants.PrefsAlwaysMinimizeGeneratedJsonFile, true);
             //V500
             prefsService.SetString(Constants.PrefsRaisonSociale, RaisonSociale);
             prefsService.SetString(Constants.PrefsLine2, Line2);
+            prefsService.SetString(Constants.PrefsAdresse, Adresse);
             prefsService.SetString(Constants.PrefsTel, Tel);
             prefsService.SetString(Constants.PrefsFax, Fax);
             prefsService.SetString(Constants.PrefsEmail, Email);

@@ -160,6 +160,10 @@ namespace Qualatra.ViewModels
             // The price picker reads AppSettings.PriceToLoad and writes it straight back through
             // the setter. The only effect is a change notification.
             PriceToLoadSelectedIndex = AppSettings.PriceToLoad;
+            // The quantity pickers start from the stored options: the pickers hand their first index
+            // back as soon as they are bound, and it would overwrite the option.
+            _pickerPieceOptQteSelectedIndex = AppSettings.PieceOptQte;
+            _pickerInvOptQteSelectedIndex = AppSettings.InvQteOption;
             LoadDataStorageList();
         }
 
@@ -1497,7 +1501,12 @@ namespace Qualatra.ViewModels
         public int PickerPieceOptQteSelectedIndex
         {
             get => _pickerPieceOptQteSelectedIndex;
-            set => SetProperty(ref _pickerPieceOptQteSelectedIndex, value);
+            set
+            {
+                SetProperty(ref _pickerPieceOptQteSelectedIndex, value);
+                // -1 is the empty picker that ExtraInit starts from, not an option.
+                if (value >= 0) AppSettings.PieceOptQte = value;
+            }
         }
 
         public int PickerInvOptQteSelectedIndex
@@ -1506,6 +1515,7 @@ namespace Qualatra.ViewModels
             set
             {
                 _pickerInvOptQteSelectedIndex = value;
+                if (value >= 0) AppSettings.InvQteOption = value;
                 RaisePropertyChanged();
             }
         }
@@ -2224,6 +2234,7 @@ namespace Qualatra.ViewModels
         public void Init()
         {
             InitReportsConfigurations();
+            PrinterSelectedIndex = AppSettings.PrinterType;
             InitPrinterConfigurations();
         }
 

@@ -400,6 +400,7 @@ namespace Qualatra.ViewModels
                 if (result.Success)
                     result = await dataImporter.LocallyImportConfig(Path.Combine(_fileHelper.GetExternalPrivateAppDir(), Path.GetFileName(configFile)));
             }
+            if (result.Success) _eventAggregator.GetEvent<ConfigChangedEvent>().Publish();
             m_mainService.DisplayToast(Constants.ImportConfigsTitle, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
         }
 

@@ -95,6 +95,7 @@ namespace Qualatra.ViewModels
             // Raised again after setting, so the binding refreshes the field even if the value did
             // not change.
             RaisePropertyChanged(nameof(IsDisplayPmp));//Raise property to bind the field 
+            RaisePropertyChanged(nameof(CanChangePrice));
 
             InvalidateCanExecuteCommands();
 

@@ -36,7 +36,7 @@ namespace Qualatra.Tests.App
             Add(2);
             run.Tap(tiles[1]);
             var backups = Assert.IsType<PopBackupsPageViewModel>(run.Page.BindingContext);
-            run.Tap(backups.RestoreCommand, backups.BackupsFiles.Single(b => b.Filename == "before"));
+            run.Press(backups.RestoreCommand, backups.BackupsFiles.Single(b => b.Filename == "before"));
             Assert.IsType<AdvSettingsPage>(run.Page);
             Assert.Equal(new[] { "C1" }, data.GetAll<Tiers>().Select(t => t.Code));
 
@@ -60,16 +60,16 @@ namespace Qualatra.Tests.App
             data.Add(new Tiers { Id = 1, Code = "C1", Nom = "First" });
             Menu(run, Constants.miSettings);
             var settings = (AdvSettingsPageViewModel)run.Page.BindingContext;
-            run.Tap(settings.RestoreDatabaseCommand);
+            run.Press(settings.RestoreDatabaseCommand);
             var backups = (PopBackupsPageViewModel)run.Page.BindingContext;
             var bak = backups.BackupsFiles.Single().FilenamePath;
             File.Copy(bak, Path.ChangeExtension(bak, ".db"));
-            run.Tap(backups.RestoreCommand, new Qualatra.Core.Entities.Extra.BackupItem { FilenamePath = Path.ChangeExtension(bak, ".db") });
+            run.Press(backups.RestoreCommand, new Qualatra.Core.Entities.Extra.BackupItem { FilenamePath = Path.ChangeExtension(bak, ".db") });
             Assert.Single(data.GetAll<Tiers>());
 
-            run.Tap(settings.RestoreDatabaseCommand);
+            run.Press(settings.RestoreDatabaseCommand);
             backups = (PopBackupsPageViewModel)run.Page.BindingContext;
-            run.Tap(backups.DeleteArchiveCommand, backups.BackupsFiles.Single());
+            run.Press(backups.DeleteArchiveCommand, backups.BackupsFiles.Single());
             Assert.Empty(backups.BackupsFiles);
             Assert.False(File.Exists(bak));
         }

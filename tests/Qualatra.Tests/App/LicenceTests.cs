@@ -32,22 +32,22 @@ namespace Qualatra.Tests.App
                 Assert.True(run.Resolve<IUserManagerService>().Login("admin-pw").Success);
 
                 var dashboard = (DashboardPageViewModel)run.Page.BindingContext;
-                run.Tap(dashboard.NavigateCommand, Pages.AboutPage);
+                run.Press(dashboard.NavigateCommand, Pages.AboutPage);
                 var about = Assert.IsType<AboutPageViewModel>(Assert.IsType<AboutPage>(run.Page).BindingContext);
                 Assert.False(about.LicActivated);
                 var uuid = run.Run(() => SecureStorage.GetAsync(Constants.uuid));
                 Assert.Equal(uuid.Substring(uuid.Length - 5).ToUpper(), about.Device);
 
-                run.Tap(about.DisplayActivationFormCommand);
+                run.Press(about.DisplayActivationFormCommand);
                 var form = Assert.IsType<ActivationFormPageViewModel>(Assert.IsType<ActivationFormPage>(run.Page).BindingContext);
                 form.LicRequest.FullName = "Amina Test";
                 form.LicRequest.Email = "amina@shop.test";
-                run.Tap(form.OnOkCommand);
+                run.Press(form.OnOkCommand);
                 Assert.False(string.IsNullOrEmpty(form.ValidSummary));
                 Assert.IsType<ActivationFormPage>(run.Page);
 
                 form.LicRequest.Description = "Van 3";
-                run.Tap(form.OnOkCommand);
+                run.Press(form.OnOkCommand);
                 Assert.IsType<AboutPage>(run.Page);
                 run.Loop.Pump(TimeSpan.FromMilliseconds(400), () => about.IsRequest, TimeSpan.FromSeconds(30));
                 var sent = Directory.GetFiles(ftp.Root, "*", SearchOption.AllDirectories).Select(File.ReadAllText).Single();
@@ -55,13 +55,13 @@ namespace Qualatra.Tests.App
                 Assert.Contains("Van 3", sent);
                 Assert.Contains(uuid, sent);
 
-                run.Tap(about.CopyActivationCommand);
+                run.Press(about.CopyActivationCommand);
                 run.Loop.Pump(TimeSpan.FromMilliseconds(400), () => log.ToString().Contains("[toast]"), TimeSpan.FromSeconds(30));
                 Assert.Contains("[toast] " + Constants.LicenseNotFound, log.ToString());
                 Assert.False(about.LicActivated);
                 Assert.Null(run.Run(() => SecureStorage.GetAsync(Constants.PrefsLicenseContent)));
 
-                run.Tap(about.CopyActivationCommand);
+                run.Press(about.CopyActivationCommand);
                 Assert.EndsWith("[toast] " + Constants.TryAgainLater, log.ToString().TrimEnd());
             }
             finally
@@ -78,9 +78,9 @@ namespace Qualatra.Tests.App
             try
             {
                 var run = new AppRun();
-                run.Tap(((DashboardPageViewModel)run.Page.BindingContext).NavigateCommand, Pages.AboutPage);
+                run.Press(((DashboardPageViewModel)run.Page.BindingContext).NavigateCommand, Pages.AboutPage);
                 Qualatra.Host.Headless.Dialogs.Clear();
-                run.Tap(((AboutPageViewModel)run.Page.BindingContext).DisplayActivationFormCommand);
+                run.Press(((AboutPageViewModel)run.Page.BindingContext).DisplayActivationFormCommand);
                 Assert.IsType<AboutPage>(run.Page);
                 Assert.Contains(Qualatra.Host.Headless.Dialogs, d => d.Contains(Constants.AdminModeRequired));
             }

@@ -46,16 +46,21 @@ namespace Qualatra.Tests.App
                 Details = new List<PieceDetail> { new PieceDetail { ProduitDesign = "Huile", Qte = 2, PuHt = 250m, SousTotalHt = 500m } } };
             db.Add(piece);
             s.Footer1 = "Merci";
-            var journal = (Qualatra.ViewModels.PieceJournalPageViewModel)SynchTests.Open(run, "PieceJournalPage");
-            run.Tap(journal.ShowItemCommand, db.GetById<Piece>(piece.Id));
-            var show = (Qualatra.ViewModels.PieceShowPageViewModel)run.Page.BindingContext;
-            void Print()
+            Qualatra.ViewModels.PieceShowPageViewModel show = null;
+            void Show()
             {
-                run.Tap(show.PrintPieceCommand);
-                var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
-                options.SelectedModel = options.Models.Single(m => m.Id == "ticket");
-                run.Tap(options.ReturnPrintParamsCommand);
+                var journal = (Qualatra.ViewModels.PieceJournalPageViewModel)SynchTests.Open(run, "PieceJournalPage");
+                run.Tap(journal.ShowItemCommand, run.Resolve<IDataService>().GetById<Piece>(piece.Id));
+                show = (Qualatra.ViewModels.PieceShowPageViewModel)run.Page.BindingContext;
             }
+            void Print(string model = "ticket")
+            {
+                run.Press(show.PrintPieceCommand);
+                var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
+                if (model != null) options.SelectedModel = options.Models.Single(m => m.Id == model);
+                run.Press(options.ReturnPrintParamsCommand);
+            }
+            Show();
 
             var log = new StringWriter();
             Console.SetOut(log);
@@ -77,10 +82,23 @@ namespace Qualatra.Tests.App
             var file = Directory.GetFiles(run.DataDir, "order.pdf", SearchOption.AllDirectories).Single();
             Assert.Equal(sent, Encoding.Latin1.GetString(File.ReadAllBytes(file)));
 
-            s.PrinterType = (int)Constants.PrinterType.BluetoothPrinter;
-            s.BluetoothDeviceAddress = "BT-PRN-7";
+            // The Bluetooth printer and the document model are chosen on the printing tab; a print takes both, after a restart too.
+            run.Back(); run.Back();
+            SettingsTests.Menu(run, Constants.miSettings);
+            var settings = (Qualatra.ViewModels.AdvSettingsPageViewModel)run.Page.BindingContext;
+            SettingsTests.Pick(run.Page, "Printer").SelectedIndex = (int)Constants.PrinterType.BluetoothPrinter;
+            run.Press(settings.RefreshBluetoothDevicesCommand);
+            SettingsTests.All<Xamarin.Forms.Picker>(run.Page).Single(p => p.ItemsSource == settings.Devices).SelectedIndex = 0;
+            SettingsTests.Pick(run.Page, "SelectedPieceModel").SelectedItem = settings.PiecePrintModels.Single(m => m.Id == "ticket");
+            run.Back();
+            Show();
             Print();
-            Assert.Equal(sent, Encoding.Latin1.GetString(File.ReadAllBytes(Path.Combine(run.DataDir, "bluetooth", "BT-PRN-7.bin"))));
+            string Bluetooth() => Encoding.Latin1.GetString(File.ReadAllBytes(Path.Combine(run.DataDir, "bluetooth", "BT-PRN-7.bin")));
+            Assert.Equal(sent, Bluetooth());
+            run = new AppRun(run.DataDir);
+            Show();
+            Print(null);
+            Assert.Equal(sent + sent, Bluetooth());
         }
 
         [Fact]
@@ -89,11 +107,12 @@ namespace Qualatra.Tests.App
             var run = new AppRun();
             var s = run.Resolve<Qualatra.Core.IAppSettings>();
             var (port, received) = Listener();
-            s.PrinterType = (int)Constants.PrinterType.NetworkPrinter;
-            s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
             s.RaisonSociale = "ACME"; s.Footer2 = "A bientot";
-            var vm = run.Resolve<Qualatra.ViewModels.AdvSettingsPageViewModel>();
-            run.Tap(vm.PrintTestTextCommand);
+            SettingsTests.Menu(run, Constants.miSettings);
+            SettingsTests.Pick(run.Page, "Printer").SelectedIndex = (int)Constants.PrinterType.NetworkPrinter;
+            SettingsTests.Type(run.Page, "IP", "127.0.0.1");
+            SettingsTests.Type(run.Page, "Port", port.ToString());
+            run.Press(((Qualatra.ViewModels.AdvSettingsPageViewModel)run.Page.BindingContext).PrintTestTextCommand);
             Assert.Contains("ACME", received.Result);
             Assert.Contains("A bientot", received.Result);
         }
@@ -109,12 +128,12 @@ namespace Qualatra.Tests.App
             s.PrinterType = (int)Constants.PrinterType.NetworkPrinter;
             s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
             var list = (Qualatra.ViewModels.ProduitsListingPageViewModel)SynchTests.Open(run, "ProduitsListingPage");
-            run.Tap(list.ShowItemCommand, prod);
+            run.Press(list.ShowInfosProduitsCommand, list.Items.Single());
             var sheet = (Qualatra.ViewModels.ProduitInfosPageViewModel)run.Page.BindingContext;
-            run.Tap(sheet.PrintLabelCommand);
+            run.Press(sheet.PrintLabelCommand);
             var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
             options.SelectedModel = options.Models.Single(m => m.Id == "etiquette");
-            run.Tap(options.ReturnPrintParamsCommand);
+            run.Press(options.ReturnPrintParamsCommand);
             foreach (var value in new[] { "Sucre", "PRD-4", "\u001D\u006B\u00026130000000047\0", "95" })
                 Assert.Contains(value, received.Result);
         }
@@ -129,8 +148,9 @@ namespace Qualatra.Tests.App
             s.Timeout = 5000; s.RemoteDirectoryReportsPath = "/reports";
             File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(ftp.Root, "reports")).FullName, "perso" + Constants.extJson),
                 "{\"Variables\":[],\"Labels\":[],\"Models\":[{\"Id\":\"perso\",\"Target\":\"\",\"Description\":\"Perso\",\"Content\":\"%rep%\"}]}");
-            var vm = run.Resolve<Qualatra.ViewModels.AdvSettingsPageViewModel>();
-            run.Tap(vm.ImportReportsCommand);
+            SettingsTests.Menu(run, Constants.miSettings);
+            var vm = (Qualatra.ViewModels.AdvSettingsPageViewModel)run.Page.BindingContext;
+            run.Press(vm.ImportReportsCommand);
             SynchTests.Until(run, () => vm.PiecePrintModels.Any(m => m.Id == "perso"));
             Assert.Contains(vm.PiecePrintModels, m => m.Id == "perso");
             Assert.Contains(vm.PiecePrintModels, m => m.Id == "ticket");
@@ -147,10 +167,11 @@ namespace Qualatra.Tests.App
             s.PrinterType = (int)Constants.PrinterType.NetworkPrinter;
             s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
             var journal = (Qualatra.ViewModels.TransactionsJournalPageViewModel)SynchTests.Open(run, "TransactionsJournalPage");
-            run.Tap(journal.PrintItemCommand, pay);
+            run.Run(() => journal.SelectedEntity = journal.Items.Single());
+            run.Press(journal.PrintItemCommand, journal.SelectedEntity);
             var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
             options.SelectedModel = options.Models.Single(m => m.Id == "recu");
-            run.Tap(options.ReturnPrintParamsCommand);
+            run.Press(options.ReturnPrintParamsCommand);
             Assert.Contains("Reglement facture 12", received.Result);
         }
     }

@@ -22,7 +22,7 @@ namespace Qualatra.Tests.App
             Console.SetOut(TextWriter.Synchronized(log));
             var run = new AppRun();
             var dash = (DashboardPageViewModel)run.Page.BindingContext;
-            run.Tap(dash.GoToSettingsCommand);
+            run.Press(dash.GoToSettingsCommand);
             return (run, dash, Assert.IsType<AdvSettingsPageViewModel>(Assert.IsType<AdvSettingsPage>(run.Page).BindingContext), log);
         }
 
@@ -52,7 +52,7 @@ namespace Qualatra.Tests.App
                 vm.RemoteDirectoryPhotoPath = "/photos";
 
                 int n = log.ToString().Length;
-                run.Tap(vm.TestFtpConnectionCommand);
+                run.Press(vm.TestFtpConnectionCommand);
                 Assert.Contains("530", Toast(run, log, n));
 
                 vm.Password = LocalFtp.Password;
@@ -60,7 +60,7 @@ namespace Qualatra.Tests.App
                 run.Tap(dash.SynchPhotosCommand);
                 Assert.Contains(Constants.RemotePhotoDirNotExist, Toast(run, log, n));
                 n = log.ToString().Length;
-                run.Tap(vm.TestFtpConnectionCommand);
+                run.Press(vm.TestFtpConnectionCommand);
                 Assert.Equal("[toast] " + Constants.SuccessfulConnection, Toast(run, log, n).TrimEnd());
                 n = log.ToString().Length;
                 run.Tap(dash.TestConnectionToServerCommand);
@@ -112,7 +112,7 @@ namespace Qualatra.Tests.App
                 Assert.True(vm.DbxDataStorage);
                 Assert.Equal(Constants.DataStorageDbx, dash.Storage);
                 int n = log.ToString().Length;
-                run.Tap(vm.DbxTestConnectionCommand);
+                run.Press(vm.DbxTestConnectionCommand);
                 Toast(run, log, n);
                 Assert.Contains(Constants.DbxClientNull, log.ToString().Substring(n));
                 vm.DbxAppKey = "app-key";
@@ -124,7 +124,7 @@ namespace Qualatra.Tests.App
                 run.Tap(dash.TestConnectionToServerCommand);
                 Assert.Equal("[toast] " + Constants.SuccessfulConnection, Toast(run, log, n).TrimEnd());
 
-                run.Tap(vm.ClearRefreshTokenCommand);
+                run.Press(vm.ClearRefreshTokenCommand);
                 Assert.True(string.IsNullOrEmpty(run.Resolve<IAppSettings>().DbxRefreshToken));
             }
             finally

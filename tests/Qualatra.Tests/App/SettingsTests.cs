@@ -21,7 +21,16 @@ namespace Qualatra.Tests.App
         internal static IEnumerable<T> All<T>(Element root) where T : Element =>
             (root is T t ? new[] { t } : new T[0]).Concat(((IElementController)root).LogicalChildren.SelectMany(All<T>));
 
-        static void Type(Page page, string placeholder, string text) => All<Entry>(page).First(e => e.Placeholder == placeholder).Text = text;
+        /// <summary>The elements a user sees: none under a hidden one (a tab of the admin, a closed panel).</summary>
+        internal static IEnumerable<T> Shown<T>(Element root) where T : Element => root is VisualElement v && !v.IsVisible ? new T[0] :
+            (root is T t ? new[] { t } : new T[0]).Concat(((IElementController)root).LogicalChildren.SelectMany(Shown<T>));
+
+        internal static void Type(Page page, string placeholder, string text) => All<Entry>(page).First(e => e.Placeholder == placeholder).Text = text;
+
+        internal static Picker Pick(Page page, string title) => All<Picker>(page).Single(p => p.Title == title);
+
+        /// <summary>The switch that follows the label of a right on the rights tab.</summary>
+        static Switch Right(Page page, string right) => All<View>(All<AdvDroitAccesPage>(page).Single()).SkipWhile(v => (v as Label)?.Text != right).OfType<Switch>().First();
 
         internal static void Menu(AppRun run, string text) => run.Tap(run.Page.ToolbarItems.First(t => t.Text == text).Command);
 
@@ -50,8 +59,12 @@ namespace Qualatra.Tests.App
             var settings = Assert.IsType<AdvSettingsPage>(run.Page);
             foreach (var (field, pwd) in new[] { ("OldPwd", "first"), ("NewPwd", "second"), ("ConfirmPwd", "second") }) Type(settings, field, pwd);
             run.Tap(All<Button>(settings).First(b => b.Text == "Enviar").Command);
-            All<Switch>(All<AdvPreferencesPage>(settings).Single()).First().IsToggled = true;
+            Right(settings, "AllowModifyInfosProds").IsToggled = Right(settings, "AllowModifyPrice").IsToggled = true;
             Type(settings, "RaisonSociale", "Acme");
+            Type(settings, "Adresse", "12 rue du Port");
+            (Pick(settings, "PickerPieceOptQteSelectedIndex").SelectedIndex, Pick(settings, "PickerInvOptQteSelectedIndex").SelectedIndex) = (1, 2);
+            Pick(settings, "Printer").SelectedIndex = (int)Constants.PrinterType.NetworkPrinter;
+            Type(settings, "IP", "127.0.0.1");
             All<Switch>(All<AdvPhotoPage>(settings).Single()).First().IsToggled = true;
             All<Picker>(settings).Single(p => p.Title == "SelectedTheme").SelectedIndex = 2;
             Assert.Equal(OSAppTheme.Dark, Application.Current.UserAppTheme);
@@ -59,10 +72,29 @@ namespace Qualatra.Tests.App
             run.Run(() => Prism.Navigation.INavigationServiceExtensions.GoBackAsync(Prism.Navigation.PageNavigationService.For(settings)));
 
             run = new AppRun(run.DataDir);
+            var s = run.Resolve<IAppSettings>();
+            Assert.Equal(("Acme", "12 rue du Port", true, true, OSAppTheme.Dark), (s.RaisonSociale, s.Adresse, s.AllowModifyInfosProds, s.IsPhotoDataCompressed, Application.Current.UserAppTheme));
+            void Kept() => Assert.Equal(((int)Constants.PrinterType.NetworkPrinter, "127.0.0.1", 1, 2), (s.PrinterType, s.PrinterIpAddress, s.PieceOptQte, s.InvQteOption));
+            Kept();
+
+            // The seller: the price right lets him type a server product's price; in the settings he changes no right.
+            var prod = new Produit { Code = "P7", Designation = "Farine", OriginId = 7 };
+            run.Resolve<IDataService>().Add(prod);
+            var stock = (ProduitsListingPageViewModel)SynchTests.Open(run, "ProduitsListingPage");
+            run.Press(stock.EditItemCommand, stock.Items.Single());
+            Assert.False(All<Entry>(run.Page).Single(e => e.Placeholder == "PrixVente1").IsReadOnly);
+            run.Back();
+            run.Back();
+            Menu(run, Constants.miSettings);
+            Assert.Equal((1, 1, 2), (Pick(run.Page, "Printer").SelectedIndex, Pick(run.Page, "PickerPieceOptQteSelectedIndex").SelectedIndex, Pick(run.Page, "PickerInvOptQteSelectedIndex").SelectedIndex));
+            foreach (var toggle in Shown<Switch>(run.Page)) toggle.IsToggled = !toggle.IsToggled;
+            run.Back();
+            Kept();
+            var users = run.Resolve<IUserManagerService>();
+            Assert.Equal((true, false), (users.CanAccess(Constants.PermAllowModifyInfosProds), users.CanAccess(Constants.PermCmdMaskAsLivree)));
+
             Assert.False(Login(run, "first"));
             Assert.True(Login(run, "second"));
-            var s = run.Resolve<IAppSettings>();
-            Assert.Equal(("Acme", true, true, OSAppTheme.Dark), (s.RaisonSociale, s.AllowModifyInfosProds, s.IsPhotoDataCompressed, Application.Current.UserAppTheme));
             Menu(run, Constants.miSettings);
             Assert.Equal(4, All<TabView>(run.Page).Single().SelectedIndex);
             Assert.True(All<TabViewItem>(run.Page).Single(t => t.Text == "admin").IsVisible);
@@ -84,7 +116,7 @@ namespace Qualatra.Tests.App
             Menu(run, Constants.miSettings);
             var vm = (AdvSettingsPageViewModel)run.Page.BindingContext;
             (vm.OldPwd, vm.NewPwd, vm.ConfirmPwd) = ("a", "b", "c");
-            run.Tap(vm.ChangePwCommand);
+            run.Press(vm.ChangePwCommand);
             Assert.Contains(Headless.Dialogs, d => d.Contains(Constants.PwdsNottheSame));
             Assert.True(users.Login("a").Success);
         }

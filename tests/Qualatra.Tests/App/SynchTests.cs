@@ -211,7 +211,7 @@ namespace Qualatra.Tests.App
             UseFtp(run, ftp);
             var configs = Directory.CreateDirectory(Path.Combine(ftp.Root, "cfg", "configs")).FullName;
             File.WriteAllText(Path.Combine(configs, "acme" + Constants.ConfigFilenameExt), Newtonsoft.Json.JsonConvert.SerializeObject(
-                new { RaisonSociale = "ACME Distribution", RemoteDirectoryImportPath = "/acme/in", RemoteDirectoryExportPath = "/acme/out" }));
+                new { RaisonSociale = "ACME Distribution", VendeurNom = "Karim", RemoteDirectoryImportPath = "/acme/in", RemoteDirectoryExportPath = "/acme/out" }));
             PassedLicence.BehindTheCheck(run);
             var dashboard = (DashboardPageViewModel)run.Page.BindingContext;
             run.Tap(dashboard.ImportParamsCommand);
@@ -223,6 +223,8 @@ namespace Qualatra.Tests.App
             Until(run, () => s.RaisonSociale == "ACME Distribution");
             Assert.Equal("ACME Distribution", s.RaisonSociale);
             Assert.Equal(("/acme/in", "/acme/out"), (s.RemoteDirectoryImportPath, s.RemoteDirectoryExportPath));
+            Until(run, () => dashboard.VendeurName == "Karim");
+            Assert.Equal("Karim", dashboard.VendeurName);
         }
     }
 }
