@@ -2852,12 +2852,12 @@ namespace Qualatra.ViewModels
             var savedState=_prefsService.GetString(Constants.OAuth2State, "");
             var response = await _pkce.ProcessCodeFlowAsync(new Uri(url), _appSettings.DbxAppKey,
                 Constants.RedirectUri.ToString(), savedState);
-            // Both tokens are written to the injected settings service. Only DbxAccessToken is
-            // re-raised, so bindings on DbxRefreshToken keep their old value until they are read
-            // again.
+            // Both tokens are written to the injected settings service and re-raised, so the
+            // account's log-out button shows at once.
             _appSettings.DbxAccessToken = response.AccessToken;
             _appSettings.DbxRefreshToken = response.RefreshToken;
             RaisePropertyChanged(nameof(DbxAccessToken));
+            RaisePropertyChanged(nameof(DbxRefreshToken));
         }
 
         public DelegateCommand ImportReportsCommand =>

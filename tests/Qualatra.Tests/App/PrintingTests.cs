@@ -139,7 +139,7 @@ namespace Qualatra.Tests.App
         }
 
         [Fact]
-        public void CustomModelsComeFromTheHeadOfficeServer()
+        public void CustomModelsAndTheLogoComeFromTheHeadOfficeServer()
         {
             using var ftp = new LocalFtp();
             var run = new AppRun();
@@ -154,6 +154,13 @@ namespace Qualatra.Tests.App
             SynchTests.Until(run, () => vm.PiecePrintModels.Any(m => m.Id == "perso"));
             Assert.Contains(vm.PiecePrintModels, m => m.Id == "perso");
             Assert.Contains(vm.PiecePrintModels, m => m.Id == "ticket");
+
+            File.WriteAllText(Path.Combine(ftp.Root, "reports", "logo.png"), "logo");
+            run.Press(vm.ImportLogoCommand);
+            SynchTests.Until(run, () => File.Exists(vm.LogoFullPath) && File.ReadAllText(vm.LogoFullPath) == "logo");
+            Assert.Equal("logo", File.ReadAllText(vm.LogoFullPath));
+            run.Press(vm.DeleteLogoCommand);
+            Assert.False(File.Exists(vm.LogoFullPath));
         }
 
         [Fact]
