@@ -160,6 +160,10 @@ namespace Qualatra.ViewModels
             // The price picker reads AppSettings.PriceToLoad and writes it straight back through
             // the setter. The only effect is a change notification.
             PriceToLoadSelectedIndex = AppSettings.PriceToLoad;
+            // The quantity pickers start from the stored options: the pickers hand their first index
+            // back as soon as they are bound, and it would overwrite the option.
+            _pickerPieceOptQteSelectedIndex = AppSettings.PieceOptQte;
+            _pickerInvOptQteSelectedIndex = AppSettings.InvQteOption;
             LoadDataStorageList();
         }
 
@@ -1497,7 +1501,12 @@ namespace Qualatra.ViewModels
         public int PickerPieceOptQteSelectedIndex
         {
             get => _pickerPieceOptQteSelectedIndex;
-            set => SetProperty(ref _pickerPieceOptQteSelectedIndex, value);
+            set
+            {
+                SetProperty(ref _pickerPieceOptQteSelectedIndex, value);
+                // -1 is the empty picker that ExtraInit starts from, not an option.
+                if (value >= 0) AppSettings.PieceOptQte = value;
+            }
         }
 
         public int PickerInvOptQteSelectedIndex
@@ -1506,6 +1515,7 @@ namespace Qualatra.ViewModels
             set
             {
                 _pickerInvOptQteSelectedIndex = value;
+                if (value >= 0) AppSettings.InvQteOption = value;
                 RaisePropertyChanged();
             }
         }
@@ -2224,6 +2234,7 @@ namespace Qualatra.ViewModels
         public void Init()
         {
             InitReportsConfigurations();
+            PrinterSelectedIndex = AppSettings.PrinterType;
             InitPrinterConfigurations();
         }
 
@@ -2841,12 +2852,12 @@ namespace Qualatra.ViewModels
             var savedState=_prefsService.GetString(Constants.OAuth2State, "");
             var response = await _pkce.ProcessCodeFlowAsync(new Uri(url), _appSettings.DbxAppKey,
                 Constants.RedirectUri.ToString(), savedState);
-            // Both tokens are written to the injected settings service. Only DbxAccessToken is
-            // re-raised, so bindings on DbxRefreshToken keep their old value until they are read
-            // again.
+            // Both tokens are written to the injected settings service and re-raised, so the
+            // account's log-out button shows at once.
             _appSettings.DbxAccessToken = response.AccessToken;
             _appSettings.DbxRefreshToken = response.RefreshToken;
             RaisePropertyChanged(nameof(DbxAccessToken));
+            RaisePropertyChanged(nameof(DbxRefreshToken));
         }
 
         public DelegateCommand ImportReportsCommand =>

@@ -229,7 +229,7 @@ namespace Qualatra.Tests.App
             UseFtp(run, ftp);
             var configs = Directory.CreateDirectory(Path.Combine(ftp.Root, "cfg", "configs")).FullName;
             File.WriteAllText(Path.Combine(configs, "acme" + Constants.ConfigFilenameExt), Newtonsoft.Json.JsonConvert.SerializeObject(
-                new { RaisonSociale = "ACME Distribution", RemoteDirectoryImportPath = "/acme/in", RemoteDirectoryExportPath = "/acme/out" }));
+                new { RaisonSociale = "ACME Distribution", VendeurNom = "Karim", RemoteDirectoryImportPath = "/acme/in", RemoteDirectoryExportPath = "/acme/out" }));
             PassedLicence.BehindTheCheck(run);
             var dashboard = (DashboardPageViewModel)run.Page.BindingContext;
             run.Press(dashboard.ImportParamsCommand);
@@ -241,6 +241,8 @@ namespace Qualatra.Tests.App
             Until(run, () => s.RaisonSociale == "ACME Distribution");
             Assert.Equal("ACME Distribution", s.RaisonSociale);
             Assert.Equal(("/acme/in", "/acme/out"), (s.RemoteDirectoryImportPath, s.RemoteDirectoryExportPath));
+            Until(run, () => dashboard.VendeurName == "Karim");
+            Assert.Equal("Karim", dashboard.VendeurName);
         }
     }
 }
