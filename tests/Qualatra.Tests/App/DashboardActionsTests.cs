@@ -70,27 +70,13 @@ namespace Qualatra.Tests.App
         }
 
         [Fact]
-        public void TheMenuTestsTheServerCleansItFetchesPhotosChoosesAnActionAndTheSiteIsOfferedOnceSet()
+        public void TheMenuChoosesAnActionAndTheSiteIsOfferedOnceSet()
         {
-            using var ftp = new LocalFtp();
             var run = new AppRun();
-            SynchTests.UseFtp(run, ftp);
             var settings = run.Resolve<IAppSettings>();
-            settings.RemoteDirectoryPhotoPath = "/photos";
             var log = new StringWriter();
             Console.SetOut(TextWriter.Synchronized(log));
             var dash = run.Vm<DashboardPageViewModel>();
-            run.Press(dash.TestConnectionToServerCommand);
-            SynchTests.Until(run, () => log.ToString().Contains("[toast] " + Constants.SuccessfulConnection));
-            Assert.Contains("[toast] " + Constants.SuccessfulConnection, log.ToString());
-            var export = Directory.CreateDirectory(Path.Combine(ftp.Root, "export")).FullName;
-            File.WriteAllText(Path.Combine(export, "a.json"), "{}");
-            run.Press(dash.CleanRemoteDataFolderCommand);
-            SynchTests.Until(run, () => Directory.GetFiles(export).Length == 0);
-            Assert.Empty(Directory.GetFiles(export));
-            run.Press(dash.SynchPhotosCommand);
-            SynchTests.Until(run, () => log.ToString().Contains(Constants.RemotePhotoDirNotExist));
-            Assert.Contains(Constants.RemotePhotoDirNotExist, log.ToString());
             run.Press(dash.ActionsCommand);
             Assert.IsType<DefaultCreationPageViewModel>(run.Page.BindingContext);
             run.Run(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());

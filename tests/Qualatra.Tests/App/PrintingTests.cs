@@ -50,7 +50,7 @@ namespace Qualatra.Tests.App
             void Show()
             {
                 var journal = (Qualatra.ViewModels.PieceJournalPageViewModel)SynchTests.Open(run, "PieceJournalPage");
-                run.Tap(journal.ShowItemCommand, run.Resolve<IDataService>().GetById<Piece>(piece.Id));
+                run.Press(journal.ShowItemCommand, journal.Items.Single(p => p.Id == piece.Id));
                 show = (Qualatra.ViewModels.PieceShowPageViewModel)run.Page.BindingContext;
             }
             void Print(string model = "ticket")

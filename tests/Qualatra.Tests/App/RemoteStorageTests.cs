@@ -57,20 +57,21 @@ namespace Qualatra.Tests.App
 
                 vm.Password = LocalFtp.Password;
                 n = log.ToString().Length;
-                run.Tap(dash.SynchPhotosCommand);
-                Assert.Contains(Constants.RemotePhotoDirNotExist, Toast(run, log, n));
-                n = log.ToString().Length;
                 run.Press(vm.TestFtpConnectionCommand);
                 Assert.Equal("[toast] " + Constants.SuccessfulConnection, Toast(run, log, n).TrimEnd());
+                run.Back();   // the dashboard's menu
                 n = log.ToString().Length;
-                run.Tap(dash.TestConnectionToServerCommand);
+                run.Press(dash.SynchPhotosCommand);
+                Assert.Contains(Constants.RemotePhotoDirNotExist, Toast(run, log, n));
+                n = log.ToString().Length;
+                run.Press(dash.TestConnectionToServerCommand);
                 Assert.Equal("[toast] " + Constants.SuccessfulConnection, Toast(run, log, n).TrimEnd());
 
                 var export = Directory.CreateDirectory(Path.Combine(ftp.Root, "export")).FullName;
                 File.WriteAllText(Path.Combine(export, "a.json"), "{}");
                 File.WriteAllText(Path.Combine(export, "b.json"), "{}");
                 n = log.ToString().Length;
-                run.Tap(dash.CleanRemoteDataFolderCommand);
+                run.Press(dash.CleanRemoteDataFolderCommand);
                 Toast(run, log, n);
                 Assert.Empty(Directory.GetFiles(export));
 
@@ -81,7 +82,7 @@ namespace Qualatra.Tests.App
                     foreach (var f in new[] { "p1.jpg", "p2.jpg" })
                         using (var w = new StreamWriter(zip.CreateEntry(f).Open())) w.Write("img " + f);
                 n = log.ToString().Length;
-                run.Tap(dash.SynchPhotosCommand);
+                run.Press(dash.SynchPhotosCommand);
                 Assert.Contains(Constants.SynchPhotoCompleted, Toast(run, log, n));
                 foreach (var id in ids)
                 {
@@ -90,9 +91,7 @@ namespace Qualatra.Tests.App
                 }
 
                 File.Delete(Path.Combine(photos, "pack" + Constants.ZipFileExt));
-                run.Run(() => run.Page.Navigation.PopAsync());
-                run.Tap(dash.NavigateCommand, Pages.ProduitsListingPage);
-                run.Press(((ProduitsListingPageViewModel)run.Page.BindingContext).SynchAllProdsPhotoCommand);
+                run.Press(run.Open<ProduitsListingPageViewModel>(Pages.ProduitsListingPage).SynchAllProdsPhotoCommand);
                 run.Loop.Pump(TimeSpan.FromMilliseconds(400), () => Directory.GetFiles(photos).Length == 2, TimeSpan.FromSeconds(30));
                 Assert.Equal(new[] { "img p1.jpg", "img p2.jpg" }, Directory.GetFiles(photos).OrderBy(f => f).Select(File.ReadAllText));
             }
@@ -120,11 +119,13 @@ namespace Qualatra.Tests.App
                 run.Run(() => vm.ProcessCodeFlowAsync(((UrlWebViewSource)vm.WvSource).Url));
                 Assert.False(string.IsNullOrEmpty(run.Resolve<IAppSettings>().DbxRefreshToken));
 
+                run.Back();
                 n = log.ToString().Length;
-                run.Tap(dash.TestConnectionToServerCommand);
+                run.Press(dash.TestConnectionToServerCommand);
                 Assert.Equal("[toast] " + Constants.SuccessfulConnection, Toast(run, log, n).TrimEnd());
 
-                run.Press(vm.ClearRefreshTokenCommand);
+                run.Press(dash.GoToSettingsCommand);
+                run.Press(run.Vm<AdvSettingsPageViewModel>().ClearRefreshTokenCommand);
                 Assert.True(string.IsNullOrEmpty(run.Resolve<IAppSettings>().DbxRefreshToken));
             }
             finally
