@@ -1104,9 +1104,8 @@ namespace Qualatra.Core.Helpers
         public static string miSynchSynth = a.b.aes(4581);
         public static string miAddTransact = a.b.aes(4545);
         public static string miUpdateTiersList = a.b.aes(4521);
-        // The products list's update and photo synch items, no hidden twin.
+        // The products list's update item, no hidden twin.
         public static string miUpdateProdList = nameof(miUpdateProdList);
-        public static string miSynchProdsPhoto = nameof(miSynchProdsPhoto);
         public static string miCall = a.b.aes(4543);
         public static string miAddEnc = a.b.aes(4535);
         public static string miAddDec = a.b.aes(4508);
