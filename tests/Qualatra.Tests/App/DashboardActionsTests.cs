@@ -6,11 +6,8 @@ using Qualatra.Core.Helpers;
 using Qualatra.Infrastructure.ViewModels;
 using Qualatra.ViewModels;
 using Qualatra.Views;
-using SixLabors.ImageSharp;
-using SixLabors.ImageSharp.PixelFormats;
 using Xamarin.Forms;
 using Xunit;
-using ZXing;
 
 namespace Qualatra.Tests.App
 {
@@ -46,12 +43,7 @@ namespace Qualatra.Tests.App
             var settings = run.Resolve<IAppSettings>();
             settings.DisplayActionsPage = false;
             settings.DefaultAction = (int)Constants.DefaultAction.Transact;
-            var image = Path.Combine(run.DataDir, "scan.png");
-            var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.CODE_128, Options = { Width = 300, Height = 80 } }.Write("C200");
-            using (var img = SixLabors.ImageSharp.Image.LoadPixelData<Bgra32>(pixels.Pixels, pixels.Width, pixels.Height)) img.SaveAsPng(image);
-            Environment.SetEnvironmentVariable("QUALATRA_SCAN", image);
-            try { run.Tap(CodeBar<Button>(run).Command); }
-            finally { Environment.SetEnvironmentVariable("QUALATRA_SCAN", null); }
+            run.Scan(CodeBar<Button>(run).Command, "C200");
             Assert.Equal(b.Id, PaymentPage(run).CurrentEntity.Tiers.Id);
             while (!(run.Page is DashboardPage)) run.Run(() => run.Page.Navigation.PopAsync());
 

@@ -56,17 +56,6 @@ namespace Qualatra.Tests.App
             ((Xamarin.Forms.IPageController)tabs.CurrentPage).SendAppearing();
         });
 
-        /// <summary>The stand-in camera sees a CODE 128 image of the code.</summary>
-        internal static void Scan(AppRun run, System.Windows.Input.ICommand scan, string code)
-        {
-            var image = System.IO.Path.Combine(run.DataDir, "scan.png");
-            var pixels = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.CODE_128, Options = { Width = 300, Height = 80 } }.Write(code);
-            using (var img = SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Bgra32>(pixels.Pixels, pixels.Width, pixels.Height)) SixLabors.ImageSharp.ImageExtensions.SaveAsPng(img, image);
-            System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", image);
-            try { run.Press(scan); }
-            finally { System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", null); }
-        }
-
         static double Stock(AppRun run, string code) => run.Resolve<IDataService>().Get<Produit>(p => p.Code == code).Single().Qte;
 
         [Fact]
@@ -100,7 +89,7 @@ namespace Qualatra.Tests.App
             vm.KeywordTiers = "C1";
             run.Press(vm.QuickSelectTiersCommand);              // customer by code
             Tab(run, 1);
-            Scan(run, vm.BarcodeSearchCommand, "P2");           // the first product scanned: the finder opens on the code
+            run.Scan(vm.BarcodeSearchCommand, "P2");           // the first product scanned: the finder opens on the code
             var finder = (ProduitFinderPageViewModel)run.Page.BindingContext;
             run.Press(finder.SelectEntityCommand, finder.Items.Single(p => p.Code == "P2"));
             Assert.Equal(("P2", "Client"), (Assert.Single(vm.CurrentEntity.Details).ProduitCode, vm.CurrentEntity.Tiers.Nom));

@@ -10,8 +10,6 @@ using Qualatra.Core.Services;
 using Qualatra.Core.Services.Data;
 using Qualatra.ViewModels;
 using Qualatra.Views;
-using SixLabors.ImageSharp;
-using SixLabors.ImageSharp.PixelFormats;
 using Xamarin.Forms;
 using Xunit;
 using ZXing;
@@ -156,12 +154,7 @@ namespace Qualatra.Tests.App
             run.Press(edit.SelectTaxeCommand);
             var taxes = Assert.IsType<PopTaxesPageViewModel>(Assert.IsType<PopTaxesPage>(run.Page).BindingContext);
             run.Press(taxes.SelectTaxeCommand, taxes.Taxes.Single());
-            var image = System.IO.Path.Combine(run.DataDir, "scan.png");
-            var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.CODE_128, Options = { Width = 300, Height = 80 } }.Write("6130000000001");
-            using (var img = SixLabors.ImageSharp.Image.LoadPixelData<Bgra32>(pixels.Pixels, pixels.Width, pixels.Height)) img.SaveAsPng(image);
-            System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", image);
-            try { run.Press(edit.GetBarcodeCommand); }
-            finally { System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", null); }
+            run.Scan(edit.GetBarcodeCommand, "6130000000001");
             Assert.Equal("6130000000001", Descendants(run.Page).OfType<Entry>().Single(e => e.Placeholder == "Code").Text);
             run.Run(() => { var e = edit.CurrentEntity; e.Designation = "Neuf"; e.EmplKey = e.FamKey = e.MarqueKey = e.StatutKey = 1; });
             run.Press(edit.OnOkCommand);

@@ -79,6 +79,17 @@ namespace Qualatra.Tests.App
                     yield return control;
         }
 
+        /// <summary>The stand-in camera sees a CODE 128 image of the code.</summary>
+        public static void Scan(this AppRun run, System.Windows.Input.ICommand scan, string code)
+        {
+            var image = System.IO.Path.Combine(run.DataDir, "scan.png");
+            var pixels = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.CODE_128, Options = { Width = 300, Height = 80 } }.Write(code);
+            using (var img = SixLabors.ImageSharp.Image.LoadPixelData<SixLabors.ImageSharp.PixelFormats.Bgra32>(pixels.Pixels, pixels.Width, pixels.Height)) SixLabors.ImageSharp.ImageExtensions.SaveAsPng(img, image);
+            System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", image);
+            try { run.Press(scan); }
+            finally { System.Environment.SetEnvironmentVariable("QUALATRA_SCAN", null); }
+        }
+
         /// <summary>The back button, as Prism handles it on a device: back through the page's navigation service.</summary>
         public static void Back(this AppRun run) => run.Run(() => ((Prism.Navigation.INavigationService)typeof(Qualatra.Infrastructure.ViewModels.NavigationViewModel)
             .GetField("NavigationService", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(run.Page.BindingContext)).GoBackAsync());
