@@ -17,7 +17,7 @@ namespace Qualatra.Tests.App
         static (AppRun, IDataService, InventairesJournalPageViewModel) Start(bool licence, int products)
         {
             var run = new AppRun();
-            if (licence) ((IContainerRegistry)run.App.Container).RegisterInstance<ILicenseManager>(new OpenLicence());
+            if (licence) PassedLicence.BehindTheCheck(run);
             var db = run.Resolve<IDataService>();
             db.Add(new Famille { Id = 1, Label = "F1" });
             db.Add(new Famille { Id = 2, Label = "F2" });
@@ -82,9 +82,18 @@ namespace Qualatra.Tests.App
 
             run.Back();
             Assert.Equal(5m * (6 + 7) /* p2 and the imported p3; p1 toggled off */, db.GetById<Inventaire>(inv.Id).Valeur);
+            using (var ftp = new LocalFtp())
+            {
+                SynchTests.UseFtp(run, ftp);
+                run.Press(journal.SynchronizeSelectionCommand, inv);
+                SynchTests.Until(run, () => db.GetById<Inventaire>(inv.Id).IsSent);
+            }
             run.Press(journal.ShowDetailInventaireCommand, inv);
             Assert.Equal(inv.Id, run.Vm<InventaireShowPageViewModel>().CurrentEntity.Id);
             run.Back();
+            // Back on the journal, the totals are recounted on the count as stored: it stays sent.
+            Assert.True(db.GetById<Inventaire>(inv.Id).IsSent);
+            Assert.Equal((3, 5m * 13), (db.GetById<Inventaire>(inv.Id).Items, db.GetById<Inventaire>(inv.Id).Valeur));
             Display(run, journal, inv);
             run.Press(run.Vm<InventaireDetailPageViewModel>().CancelAllQtesCommand);
             Assert.All(db.Get<InventaireDetail>(d => true), d => Assert.Equal(0, d.Qte));

@@ -46,12 +46,13 @@ namespace Qualatra.Infrastructure.Services.Data
 
 		/// <summary>
 		/// Recomputes line count, edited and unedited counts and total value from the stored lines,
-		/// then saves them on CurrentInventaire. Any exception is returned as a failed result with
-		/// its message.
+		/// then saves them on the count as it is stored now. Any exception is returned as a failed
+		/// result with its message.
 		/// </summary>
 		public OperationResults CalcTotal()
 		{
 			var result = new OperationResults();
+			SetCurrentInv(InvId);
 
 			if (CurrentInventaire == null)
 			{
