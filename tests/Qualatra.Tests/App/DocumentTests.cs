@@ -176,6 +176,37 @@ namespace Qualatra.Tests.App
             Assert.Empty(run.Resolve<IDataService>().GetAll<Piece>());
         }
     
+        [Fact]
+        public void AnImportedPromotionPricesALineOnlyWithPromotionsOn()
+        {
+            var run = Behind();
+            var ds = run.Resolve<IDataService>();
+            // Stored as the import stores it, and read as the synch reads it after an import.
+            ds.Add(new Promotion { Id = 3, PromoType = 0, Formule = "PoTaux::-10", Enabled = true, EnabledTarif1 = true, EnabledPce = true });
+            var p1 = ds.Get<Produit>(p => p.Code == "P1").Single();
+            p1.PromoId = 3;
+            ds.Update(p1);
+            PromoHlpr.Init(ds);
+            decimal Line()
+            {
+                var vm = NewDocument(run, (int)Constants.EnumPieceType.Livraison);
+                Tab(run, 0);
+                vm.KeywordTiers = "C1";
+                run.Press(vm.QuickSelectTiersCommand);
+                Tab(run, 1);
+                vm.Keyword = "P1";
+                run.Press(vm.QuickAddProduitCommand);
+                var pu = vm.CurrentEntity.Details.Single().PuHt;
+                while (!(run.Page.BindingContext is DashboardPageViewModel)) run.Back();
+                return pu;
+            }
+            Assert.Equal(100m, Line());
+            SettingsTests.Menu(run, Constants.miSettings);
+            run.Run(() => SettingsTests.Toggle(run.Page, "PromotionEnabled").IsToggled = true);
+            run.Back();
+            Assert.Equal(90m, Line());
+        }
+
         internal static Piece Stored(AppRun run, int type, int daysAgo, double qte)
         {
             var ds = run.Resolve<IDataService>();

@@ -39,13 +39,12 @@ namespace Qualatra.Tests.App
             Environment.SetEnvironmentVariable("QUALATRA_BT_DEVICE", "BT-PRN-7");
             var run = new AppRun();
             var s = run.Resolve<Qualatra.Core.IAppSettings>();
-            var tiers = new Tiers { Code = "C-9", Nom = "Epicerie Nord" };
+            var tiers = new Tiers { Code = "C-9", Nom = "Épicerie Nord" };
             var db = run.Resolve<IDataService>();
             db.Add(tiers);
             var piece = new Piece { Tiers = tiers, Type = new PieceType { Id = 2 }, Date = DateTime.Today, Net = 500m,
-                Details = new List<PieceDetail> { new PieceDetail { ProduitDesign = "Huile", Qte = 2, PuHt = 250m, SousTotalHt = 500m } } };
+                Details = new List<PieceDetail> { new PieceDetail { ProduitDesign = "Huile", Qte = 2.5, PuHt = 200m, SousTotalHt = 500m } } };
             db.Add(piece);
-            s.Footer1 = "Merci";
             Qualatra.ViewModels.PieceShowPageViewModel show = null;
             void Show()
             {
@@ -53,11 +52,12 @@ namespace Qualatra.Tests.App
                 run.Press(journal.ShowItemCommand, journal.Items.Single(p => p.Id == piece.Id));
                 show = (Qualatra.ViewModels.PieceShowPageViewModel)run.Page.BindingContext;
             }
-            void Print(string model = "ticket")
+            void Print(string copies = null)
             {
                 run.Press(show.PrintPieceCommand);
                 var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
-                if (model != null) options.SelectedModel = options.Models.Single(m => m.Id == model);
+                options.SelectedModel = options.Models.Single(m => m.Id == "ticket");
+                if (copies != null) run.Run(() => SettingsTests.Type(run.Page, "Copies", copies));
                 run.Press(options.ReturnPrintParamsCommand);
             }
             Show();
@@ -69,20 +69,24 @@ namespace Qualatra.Tests.App
             Print();
             Assert.Contains(Constants.IpAdrMustSpecified, log.ToString());
 
+            // 2 copies typed in the popup: the receipt twice; accents removed and the quantity whole by default.
             var (port, received) = Listener();
             s.PrinterIpAddress = "127.0.0.1"; s.PrinterPort = port;
-            Print();
-            var sent = received.Result;
+            Print("2");
+            var sent = received.Result.Substring(0, received.Result.Length / 2);
+            Assert.Equal(sent + sent, received.Result);
             Assert.StartsWith("\x1B@", sent);
-            foreach (var value in new[] { "Epicerie Nord", "Huile", "Merci", "NET", "500" })
+            foreach (var value in new[] { "Epicerie Nord", "Huile", "NET", "500" })
                 Assert.Contains(value, sent);
+            Assert.DoesNotContain("2.500", sent);
 
             s.PrinterType = (int)Constants.PrinterType.FilePrinter;
             Print();
             var file = Directory.GetFiles(run.DataDir, "order.pdf", SearchOption.AllDirectories).Single();
             Assert.Equal(sent, Encoding.Latin1.GetString(File.ReadAllBytes(file)));
 
-            // The Bluetooth printer and the document model are chosen on the printing tab; a print takes both, after a restart too.
+            // The printing tab: the Bluetooth printer, the document model, the footers, accents and decimals kept, no print-options
+            // popup. A print takes them at once, after a restart too.
             run.Back(); run.Back();
             SettingsTests.Menu(run, Constants.miSettings);
             var settings = (Qualatra.ViewModels.AdvSettingsPageViewModel)run.Page.BindingContext;
@@ -90,15 +94,24 @@ namespace Qualatra.Tests.App
             run.Press(settings.RefreshBluetoothDevicesCommand);
             SettingsTests.All<Xamarin.Forms.Picker>(run.Page).Single(p => p.ItemsSource == settings.Devices).SelectedIndex = 0;
             SettingsTests.Pick(run.Page, "SelectedPieceModel").SelectedItem = settings.PiecePrintModels.Single(m => m.Id == "ticket");
+            run.Run(() =>
+            {
+                foreach (var (footer, text) in new[] { ("Footer1", "Merci"), ("Footer2", "À bientôt"), ("Footer3", "Au revoir") }) SettingsTests.Type(run.Page, footer, text);
+                foreach (var (label, on) in new[] { ("RemoveDiacritics", false), ("Decimals", true), ("PrintOptions", false) }) SettingsTests.Toggle(run.Page, label).IsToggled = on;
+            });
             run.Back();
             Show();
-            Print();
+            run.Press(show.PrintPieceCommand);
+            Assert.Same(show, run.Page.BindingContext);
             string Bluetooth() => Encoding.Latin1.GetString(File.ReadAllBytes(Path.Combine(run.DataDir, "bluetooth", "BT-PRN-7.bin")));
-            Assert.Equal(sent, Bluetooth());
+            var printed = Bluetooth();
+            foreach (var value in new[] { "Épicerie Nord", "2.500", "Merci", "À bientôt", "Au revoir" })
+                Assert.Contains(value, printed);
             run = new AppRun(run.DataDir);
             Show();
-            Print(null);
-            Assert.Equal(sent + sent, Bluetooth());
+            run.Press(show.PrintPieceCommand);
+            Assert.Same(show, run.Page.BindingContext);
+            Assert.Equal(printed + printed, Bluetooth());
         }
 
         [Fact]

@@ -29,8 +29,11 @@ namespace Qualatra.Tests.App
 
         internal static Picker Pick(Page page, string title) => All<Picker>(page).Single(p => p.Title == title);
 
+        /// <summary>The switch that follows a label.</summary>
+        internal static Switch Toggle(Element root, string label) => All<View>(root).SkipWhile(v => (v as Label)?.Text != label).OfType<Switch>().First();
+
         /// <summary>The switch that follows the label of a right on the rights tab.</summary>
-        static Switch Right(Page page, string right) => All<View>(All<AdvDroitAccesPage>(page).Single()).SkipWhile(v => (v as Label)?.Text != right).OfType<Switch>().First();
+        static Switch Right(Page page, string right) => Toggle(All<AdvDroitAccesPage>(page).Single(), right);
 
         internal static void Menu(AppRun run, string text) => run.Tap(run.Page.ToolbarItems.First(t => t.Text == text).Command);
 
