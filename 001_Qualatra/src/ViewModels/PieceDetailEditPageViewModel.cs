@@ -224,11 +224,9 @@ namespace Qualatra.ViewModels
 		}
 
 		/// <summary>
-		/// Recomputes dependent fields as a chain: each setter changes another tracked property,
-		/// which raises this handler again for the next step. For example a new TarifIdx resets
-		/// PuHtInit, then RistPourcent, Rist, PuHt and finally SousTotalHt. Every check is a
-		/// separate if, not else-if, so one event may match only one name but the chain continues
-		/// through re-entry.
+		/// Recomputes dependent fields: a field typed in the editor runs the PieceDetail method that
+		/// recomputes after its own change. The fields those methods set raise this handler again,
+		/// but their Calculating guard returns at once, so no second recompute follows.
 		/// </summary>
 		private void CurrentEntity_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
@@ -268,7 +266,7 @@ namespace Qualatra.ViewModels
 
 			if (e.PropertyName == "RistPourcent")
 			{
-				this.CurrentEntity.SetRist();
+				this.CurrentEntity.SetRistPourcent();
 			}
 
 			if (e.PropertyName == "Rist")
@@ -278,7 +276,7 @@ namespace Qualatra.ViewModels
 
 			if (e.PropertyName == "PuHt")
 			{
-				this.CurrentEntity.SetSousTotalHt();
+				this.CurrentEntity.SetPuHt();
 			}
 
 			if (e.PropertyName == "Taxe")
@@ -287,6 +285,11 @@ namespace Qualatra.ViewModels
 			}
 
 			if (e.PropertyName == "PuTtc")
+			{
+				this.CurrentEntity.SetPuTtc();
+			}
+
+			if (e.PropertyName == "SousTotalTtc")
 			{
 				this.CurrentEntity.SetSousTotalTtc();
 			}

@@ -417,9 +417,9 @@ namespace Qualatra.ViewModels {
         }
 
         private void OnEntityPropertyChanged(object sender, PropertyChangedEventArgs e) {
-            // A change of payment mode can change the totals, so they are recomputed before the
-            // commands are refreshed.
-            if (e.PropertyName == nameof(CurrentEntity.ModePaiement))
+            // A change of payment mode or of the discount can change the totals, so they are
+            // recomputed before the commands are refreshed.
+            if (e.PropertyName == nameof(CurrentEntity.ModePaiement) || e.PropertyName == nameof(CurrentEntity.RistPourcent))
                 CurrentEntity.CalcTotals();
             InvalidateTotalsCommand(e.PropertyName);
         }

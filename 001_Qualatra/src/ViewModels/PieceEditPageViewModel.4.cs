@@ -28,6 +28,15 @@ namespace Qualatra.ViewModels
 
         public DelegateCommand<object> TakeOffDetailCommand => _takeOffDetailCommand ??= new DelegateCommand<object>(TakeOffDetail);
 
+        /// <summary>
+        /// The delete swipe of a line: the line is removed and the totals recomputed, as DeleteAll does.
+        /// </summary>
+        public DelegateCommand<object> DeleteItemCommand => _removeDetailCommand ??= new DelegateCommand<object>(d =>
+        {
+            CurrentEntity.Remove(d as PieceDetail);
+            CurrentEntity.CalcTotals();
+        });
+
         public DelegateCommand ClearDetailsCommand => wr ??= new DelegateCommand(() => DeleteAll(null));
 
         public DelegateCommand<object> EditLineCommand => _detailEditCommand ??= new DelegateCommand<object>(DetailEdit);

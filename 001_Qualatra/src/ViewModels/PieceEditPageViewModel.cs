@@ -90,7 +90,7 @@ namespace Qualatra.ViewModels
         private DelegateCommand<object> _deleteDetailCommand;
         private PieceDetail _lastAddedDetail;
         private PieceDetail _editedDetail;
-        private DelegateCommand<PieceDetail> _removeDetailCommand;
+        private DelegateCommand<object> _removeDetailCommand;
         private DelegateCommand<PieceDetail> _qteChangedCommand;
         private DelegateCommand _refreshCommand;
         // Fields named as the pieces (.2 to .5) use them.

@@ -454,8 +454,13 @@ namespace Qualatra.ViewModels
         public Tiers SelectedTiers
         {
             get => _selectedTiers;
-            set => SetProperty(ref _selectedTiers, value);
+            set => SetProperty(ref _selectedTiers, value, () => RaisePropertyChanged(nameof(Tiers)));
         }
+
+        /// <summary>
+        /// The chosen customer under the name InfosTiersView binds.
+        /// </summary>
+        public Tiers Tiers => SelectedTiers;
 
         private void InitializeTiers(int id)
         {

@@ -95,6 +95,11 @@ namespace Qualatra.Tests.App
             Assert.Equal(("P2", "Client"), (Assert.Single(vm.CurrentEntity.Details).ProduitCode, vm.CurrentEntity.Tiers.Nom));
             vm.Keyword = "P1";
             run.Press(vm.QuickAddProduitCommand);               // by code
+            vm.Keyword = "P3";
+            run.Press(vm.QuickAddProduitCommand);
+            var total = vm.CurrentEntity.TotalTtc;
+            run.Press(vm.DeleteItemCommand, vm.CurrentEntity.Details.Single(d => d.ProduitCode == "P3"));   // swiped away
+            Assert.Equal((2, total - 11.90m), (vm.CurrentEntity.Details.Count, vm.CurrentEntity.TotalTtc));
             run.Resolve<IAppSettings>().PieceDisplayQtePadAfterInsert = true;
             vm.Keyword = "P3";
             run.Press(vm.QuickAddProduitCommand);               // then the quantity pad
@@ -111,6 +116,10 @@ namespace Qualatra.Tests.App
             var prices = (PopPVsPageViewModel)run.Page.BindingContext;
             run.Press(prices.SelectPriceCommand, prices.Prices.Single(p => p.TarifIdx == 2));
             Assert.Equal((80m, 1713.60m), (line.CurrentEntity.PuHt, line.CurrentEntity.SousTotalTtc));   // 18 * 80 * 1.19
+            SettingsTests.Type(run.Page, "PuHt", "100");        // a price typed stays, the subtotal follows
+            Assert.Equal((100m, 2142m), (line.CurrentEntity.PuHt, line.CurrentEntity.SousTotalTtc));
+            SettingsTests.Type(run.Page, "RistPourcent", "20"); // 20 % typed on the line at 100
+            Assert.Equal((80m, 20d, 1713.60m), (line.CurrentEntity.PuHt, line.CurrentEntity.RistPourcent, line.CurrentEntity.SousTotalTtc));
             run.Press(line.OnOkCommand);
             run.Press(vm.ShowPriceListCommand, vm.CurrentEntity.Details.Single(d => d.ProduitCode == "P2"));   // the line's price, tapped
             prices = (PopPVsPageViewModel)run.Page.BindingContext;
@@ -120,15 +129,17 @@ namespace Qualatra.Tests.App
             var pay = (PopPieceExtraInfosPageViewModel)run.Page.BindingContext;
             pay.Versement = 100;
             run.Press(pay.OkCommand);
+            Tab(run, 0);
+            SettingsTests.Type(run.Page, "RistPourcent", "20"); // the document's discount, in the info tab
 
             run.Press(vm.ValidateCommand);
             Assert.IsType<PieceShowPage>(run.Page);
             var saved = run.Resolve<IPieceDataService>().GetPieceWithRelatedEntities(vm.CurrentEntity.Id);
-            // (18 * 80 + 40 + 4 * 10) * 1.19 = 1808.80 TTC; stamp 1 % rounded: 18; net 1826.80; paid 100.
+            // (18 * 80 + 40 + 4 * 10) * 1.19 = 1808.80, less 20 %: 1447.04 TTC; stamp 1 % rounded: 14; net 1461.04; paid 100.
             Assert.Equal(3, saved.Details.Count);
-            Assert.Equal(1808.80m, saved.TotalTtc);
-            Assert.Equal(18m, saved.Timbre);
-            Assert.Equal(1726.80m, saved.Reste);
+            Assert.Equal(1447.04m, saved.TotalTtc);
+            Assert.Equal(14m, saved.Timbre);
+            Assert.Equal(1361.04m, saved.Reste);
             // Validation moved the stock; approval, from the view the validation opened, doesn't move it again.
             Assert.Equal(new[] { 82d, 99d, 96d }, new[] { "P1", "P2", "P3" }.Select(c => Stock(run, c)));
             var show = (PieceShowPageViewModel)run.Page.BindingContext;

@@ -40,15 +40,16 @@ namespace Qualatra.Tests.App
                     pad.Qte = i + 2;
                     run.Press(pad.OnOkCommand);
                 }
+                run.Press(edit.DeleteItemCommand, edit.CurrentEntity.Details.Single(d => d.ProduitCode == "p1"));   // swiped away
                 run.Press(edit.QteChangedCommand, edit.CurrentEntity.Details.Single(d => d.ProduitCode == "p3"));   // the quantity tapped
                 var padAgain = run.Vm<PopQtePadPageViewModel>();
                 padAgain.Qte = 5;
                 run.Press(padAgain.OnOkCommand);
                 run.Press(edit.ValidateCommand);                // the saved loading opens in its view
                 var show = run.Vm<PieceShowPageViewModel>();
-                Assert.Equal(new[] { 2.0, 3.0, 5.0 }, show.CurrentEntity.Details.Select(d => d.Qte).OrderBy(q => q));
+                Assert.Equal(new[] { 3.0, 5.0 }, show.CurrentEntity.Details.Select(d => d.Qte).OrderBy(q => q));
                 run.Press(show.ApproveCommand);
-                Assert.Equal(type == 13 ? new[] { 12.0, 13.0, 15.0 } : new[] { 10.0, 10.0, 10.0 }, Stock());
+                Assert.Equal(type == 13 ? new[] { 10.0, 13.0, 15.0 } : new[] { 10.0, 10.0, 10.0 }, Stock());
                 while (run.Page.BindingContext != journal) run.Back();
             }
             Assert.Equal(new[] { 13, 14 }, journal.Items.Select(p => p.Type.Id).OrderBy(t => t));

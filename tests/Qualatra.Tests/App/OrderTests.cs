@@ -59,6 +59,7 @@ namespace Qualatra.Tests.App
             Assert.IsType<QuickAddPage>(run.Page);
             qa.KeywordTiers = "C1";
             run.Press(qa.DoSearchTiersCommand);
+            Assert.Equal(new[] { "c1 -", "Client" }, PaymentTests.CustomerShown(run));   // the customer chosen shows
             run.Press(qa.FastCreatePieceCommand);
             var vm = (PieceEditPageViewModel)run.Page.BindingContext;
             run.Press(vm.ValidateCommand);
