@@ -1,8 +1,6 @@
 using System.Linq;
-using Prism.Ioc;
 using Qualatra.Core;
 using Qualatra.Core.Entities;
-using Qualatra.Core.Security;
 using Qualatra.Core.Services.Data;
 using Qualatra.Host;
 using Qualatra.ViewModels;
