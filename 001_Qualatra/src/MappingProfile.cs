@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using AutoMapper;
 using Qualatra.Core.Entities;
 using Qualatra.Core.Entities.Dto;
@@ -101,11 +102,14 @@ namespace Qualatra
                 config.CreateMap<SousFamilleJson, SousFamille>()
                    .ForMember(x => x.Id, opt => opt.MapFrom(src => src.OrigKey)).MaxDepth(1);
 
-                // LastDate arrives as a string and is parsed with DateTime.Parse under the current
-                // culture, so a null value or a text that culture cannot read throws during
-                // mapping and stops the whole record.
+                // LastDate arrives as a string and is read under the current culture, then the
+                // invariant culture; a null value or an unreadable text leaves LastDate unset.
                 config.CreateMap<HistoPriceJson, HistoPrice>()
-                    .ForMember(x => x.LastDate, opt => opt.MapFrom(src => DateTime.Parse(src.LastDate)))
+                    .ForMember(x => x.LastDate, opt =>
+                    {
+                        opt.Condition(src => ParseDate(src.LastDate).HasValue);
+                        opt.MapFrom(src => ParseDate(src.LastDate).GetValueOrDefault());
+                    })
                     .ForMember(x => x.LastQte, opt => opt.MapFrom(src => src.LastQte))
                     .ForMember(x => x.LastPrice, opt => opt.MapFrom(src => src.LastPrice)).MaxDepth(1);
 
@@ -128,6 +132,15 @@ namespace Qualatra
                 config.CreateMap<Tiers, TiersDto>();
                 config.CreateMap<PieceType, PieceTypeDto>();
             });
+        }
+
+        private static DateTime? ParseDate(string text)
+        {
+            DateTime value;
+            if (DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out value)
+                || DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out value))
+                return value;
+            return null;
         }
     }
 }
