@@ -201,6 +201,8 @@ namespace Qualatra.ViewModels
                 case null:
                 case { Id: 0 }:
                     {
+                        SousFamilles.Clear();
+                        SelectedSousFamille = null;
                         IsFilterSousFamilleUsed = false;
                         return;
                     }
