@@ -244,8 +244,10 @@ namespace Qualatra.ViewModels
                         break;
                     case SrcRist.SrHt:
                         // The percentage is derived from the pre-tax discount against TotalHtInit.
-                        // A zero TotalHtInit makes this decimal division throw
-                        // DivideByZeroException. Example: RistHt 150 on TotalHtInit 1000 gives 15.
+                        // A zero TotalHtInit gives no percentage, so nothing is recalculated.
+                        // Example: RistHt 150 on TotalHtInit 1000 gives 15.
+                        if (PieceExtraInfos.TotalHtInit == 0)
+                            return;
                         RistPourcent = (double)(RistHt / PieceExtraInfos.TotalHtInit) * 100;
                         // By this point RistPourcent is already stored, so a value outside 0..100
                         // stays in the field while the totals keep their earlier values.
@@ -274,6 +276,8 @@ namespace Qualatra.ViewModels
                         // The tax-inclusive discount is divided by the original TTC (TotalTva +
                         // TotalHtInit), and that same fraction is applied to HT and TVA. Example:
                         // RistTtc 119 on 1000 HT + 190 TVA gives 0.1, so RistHt is 100.
+                        if (PieceExtraInfos.TotalHtInit == 0)
+                            return;
                         var pourcentTtc = RistTtc / (PieceExtraInfos.TotalTva + PieceExtraInfos.TotalHtInit);
                         RistHt = pourcentTtc * PieceExtraInfos.TotalHtInit;
                         RistPourcent = (double)(RistHt / PieceExtraInfos.TotalHtInit) * 100;
