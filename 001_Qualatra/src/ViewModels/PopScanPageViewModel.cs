@@ -51,7 +51,7 @@ namespace Qualatra.ViewModels
         /// </value>
         public bool IsAnalyzing
         {
-            get => isAnalyzing; set => isAnalyzing = value;
+            get => isAnalyzing; set => SetProperty(ref isAnalyzing, value);
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Qualatra.ViewModels
         /// </value>
         public bool IsScanning
         {
-            get => isScanning; set => isScanning = value;
+            get => isScanning; set => SetProperty(ref isScanning, value);
         }
 
         /// <summary>
