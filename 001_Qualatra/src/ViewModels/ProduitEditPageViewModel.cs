@@ -294,6 +294,8 @@ namespace Qualatra.ViewModels
             if (SelectedFamille == null)
                 return;
 
+            InitSousFamilles();
+
             // The selection is skipped only when both the stored key and the selected Id are the
             // same value of 0 or less; any other case copies the Id into the entity, placeholder 0
             // included.
@@ -310,9 +312,9 @@ namespace Qualatra.ViewModels
             if (SelectedSousFamille == null)
                 return;
 
-            // With no sub-family key stored, the selection is never copied into the entity; the &&
-            // binds tighter than ||, so the second test only matters for stored keys.
-            if (!CurrentEntity.SousFamKey.HasValue || CurrentEntity.SousFamKey <= 0 && SelectedSousFamille.Id == CurrentEntity.SousFamKey)
+            // A missing sub-family key counts as 0; the selection is skipped only when that key and
+            // the selected Id are the same value of 0 or less.
+            if ((CurrentEntity.SousFamKey ?? 0) <= 0 && SelectedSousFamille.Id == (CurrentEntity.SousFamKey ?? 0))
             {
                 return;
             }
