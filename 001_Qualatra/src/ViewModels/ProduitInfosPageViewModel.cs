@@ -274,6 +274,8 @@ namespace Qualatra.ViewModels
             CurrentFamille = string.Empty;
             CurrentSousFamille = string.Empty;
             CurrentMarque = string.Empty;
+
+            RaisePrintCommandsCanExecuteChanged();
         }
 
         /// <summary>
