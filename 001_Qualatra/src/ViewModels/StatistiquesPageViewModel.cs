@@ -249,6 +249,11 @@ namespace Qualatra.ViewModels
             set => SetProperty(ref endDate, value);
         }
 
+        /// <summary>
+        /// The day after EndDate, so a period ends with the whole of its end day.
+        /// </summary>
+        private DateTime? EndOfPeriod => EndDate?.Date.AddDays(1);
+
         public bool IsPeriodEnabled
         {
             get => isPeriodEnabled;
@@ -363,9 +368,9 @@ namespace Qualatra.ViewModels
             var predicate = PredicateBuilder.True<Transact>();
             if (IsPeriodEnabled)
             {
-                // Both bounds are inclusive. With a single-day range (start = end = today), only
-                // transactions stamped exactly at that DateTime value match.
-                predicate = PredicateBuilder.And(predicate, t => t.Date >= StartDate && t.Date <= EndDate);
+                // The start bound is inclusive and the end bound covers the whole end day, so a
+                // single-day range (start = end = today) matches every transaction of that day.
+                predicate = PredicateBuilder.And(predicate, t => t.Date >= StartDate && t.Date < EndOfPeriod);
             }
 
             // A null result leaves TotalEnc and TotalDec at zero from the reset.
@@ -383,7 +388,7 @@ namespace Qualatra.ViewModels
             if (IsPeriodEnabled)
             {
                 filters.Add(v => v.Date >= StartDate);
-                filters.Add(v => v.Date <= EndDate);
+                filters.Add(v => v.Date < EndOfPeriod);
             }
             NbrVisites = dataService.Count<Visite>(filters);
 
@@ -407,7 +412,7 @@ namespace Qualatra.ViewModels
             if (IsPeriodEnabled)
             {
                 filters.Add(p => p.Date >= StartDate);
-                filters.Add(p => p.Date <= EndDate);
+                filters.Add(p => p.Date < EndOfPeriod);
             }
 
             var chrgFilters = new List<Expression<Func<Piece, bool>>>();
@@ -429,7 +434,7 @@ namespace Qualatra.ViewModels
             var blPredicate = PredicateBuilder.True<Piece>();
             if (IsPeriodEnabled)
             {
-                blPredicate = PredicateBuilder.And(blPredicate, p => p.Date >= StartDate && p.Date <= EndDate);
+                blPredicate = PredicateBuilder.And(blPredicate, p => p.Date >= StartDate && p.Date < EndOfPeriod);
             }
             blPredicate = PredicateBuilder.And(blPredicate, p => p.Type.Id == BlTypeId);
 
@@ -449,7 +454,7 @@ namespace Qualatra.ViewModels
             var bccPredicate = PredicateBuilder.And(PredicateBuilder.True<Piece>(), p => p.Type.Id == BccTypeId && !p.IsSynchronized);
             if (IsPeriodEnabled)
             {
-                bccPredicate = PredicateBuilder.And(bccPredicate, p => p.Date >= StartDate && p.Date <= EndDate);
+                bccPredicate = PredicateBuilder.And(bccPredicate, p => p.Date >= StartDate && p.Date < EndOfPeriod);
             }
 
             var bccs = dataService.Get<Piece>(bccPredicate, false).ToList();
@@ -463,7 +468,7 @@ namespace Qualatra.ViewModels
             var sentPredicate = PredicateBuilder.True<Piece>();
             if (IsPeriodEnabled)
             {
-                sentPredicate = PredicateBuilder.And(sentPredicate, p => p.Date >= StartDate && p.Date <= EndDate);
+                sentPredicate = PredicateBuilder.And(sentPredicate, p => p.Date >= StartDate && p.Date < EndOfPeriod);
             }
             // Every piece in the period, of any type, is split by IsSent, so the two sync counters
             // add up to the total number of pieces.
@@ -473,7 +478,7 @@ namespace Qualatra.ViewModels
             var cmdsPredicate = PredicateBuilder.True<Piece>();
             if (IsPeriodEnabled)
             {
-                cmdsPredicate = PredicateBuilder.And(cmdsPredicate, p => p.Date >= StartDate && p.Date <= EndDate);
+                cmdsPredicate = PredicateBuilder.And(cmdsPredicate, p => p.Date >= StartDate && p.Date < EndOfPeriod);
             }
             cmdsPredicate = PredicateBuilder.And(cmdsPredicate, p => p.Type.Id == BccTypeId && p.IsSynchronized);
 
@@ -490,7 +495,7 @@ namespace Qualatra.ViewModels
             filters.Add(p => p.Type.UsePvs);
             if (IsPeriodEnabled)
             {
-                filters.Add(p => p.Date >= StartDate && p.Date <= EndDate);
+                filters.Add(p => p.Date >= StartDate && p.Date < EndOfPeriod);
             }
 
             // Type is included because the UsePvs filter reads it. Each piece's Details must be
