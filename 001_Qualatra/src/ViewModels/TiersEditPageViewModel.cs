@@ -342,6 +342,8 @@ namespace Qualatra.ViewModels
 
 			CurrentEntity.Longitude = e.Point.Longitude.ToString(CultureInfo.InvariantCulture);
 			CurrentEntity.Latitude = e.Point.Latitude.ToString(CultureInfo.InvariantCulture);
+
+			CurrentEntity.Positioned = true;
 		}
 	}
 }
