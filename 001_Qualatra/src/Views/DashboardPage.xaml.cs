@@ -26,7 +26,7 @@ namespace Qualatra.Views
                      // True only when the user picks the affirmative button.
                      if (task.Result)
                      {
-                         Xamarin.Essentials.AppInfo.ShowSettingsUI();
+                         System.Diagnostics.Process.GetCurrentProcess().Kill();
                      }
                  });
             });
