@@ -52,9 +52,9 @@ namespace Qualatra.Views {
                 editItem.SetDynamicResource(SwipeItem.BackgroundColorProperty, "red");
                 editItem.SetBinding(MenuItem.CommandProperty, new Binding("IsExecuting", source: FindReference(nameScope, "swipeItemsTemplate")));
                 editItem.SetBinding(MenuItem.CommandParameterProperty, new Binding("BindingContext"));
-                // IsVisible is bound straight to ProductTitle, so that value reaches a bool
-                // property with no converter.
-                editItem.SetBinding(SwipeItem.IsVisibleProperty, new Binding("ProductTitle"));
+                // IsVisible is bound to ProductTitle through VisibilityConverter, so the item shows
+                // only when the line has a title.
+                editItem.SetBinding(SwipeItem.IsVisibleProperty, new Binding("ProductTitle", converter: (IValueConverter)FindStaticResource("VisibilityConverter")));
                 editItem.Text = Constants.siEdit;
                 editItem.IconImageSource = CreateIcon("");
 
