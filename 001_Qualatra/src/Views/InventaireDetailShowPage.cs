@@ -45,7 +45,7 @@ namespace Qualatra.Views
       switch (style)
       {
         case Constants.StyleListing.box2:
-          this.itemsCollection.ItemTemplate = (DataTemplate) this.Resources["cvTemplateSecondList"];
+          this.itemsCollection.ItemTemplate = (DataTemplate) this.Resources["cvTemplateBoxList"];
           this.itemsCollection.ItemsLayout = (IItemsLayout) new GridItemsLayout(2, ItemsLayoutOrientation.Vertical)
           {
             // Both grid axes use the same spacing as the linear layouts, so switching layout keeps
@@ -55,7 +55,7 @@ namespace Qualatra.Views
           };
           break;
         case Constants.StyleListing.list2:
-          this.itemsCollection.ItemTemplate = (DataTemplate) this.Resources["cvTemplateBoxListSmall"];
+          this.itemsCollection.ItemTemplate = (DataTemplate) this.Resources["cvTemplateBoxList"];
           this.itemsCollection.ItemsLayout = (IItemsLayout) new LinearItemsLayout(ItemsLayoutOrientation.Vertical)
           {
             ItemSpacing = this.ItemSpacing
