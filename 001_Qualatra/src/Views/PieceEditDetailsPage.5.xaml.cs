@@ -45,9 +45,9 @@ namespace Qualatra.Views {
                 FontFamily = "Ionicons",
                 Glyph = "\uf2ed"
             };
-            // GetStaticResource throws KeyNotFoundException when the key is missing, and the cast
-            // throws when the resource is not a double.
-            deleteIcon.Size = (double)GetStaticResource("Gray300");
+            // GetStaticResource throws KeyNotFoundException when the key is missing, and a
+            // resource that is not a double leaves the default size.
+            deleteIcon.Size = GetStaticResource("Gray300") is double deleteSize ? deleteSize : deleteIcon.Size;
             deleteIcon.SetDynamicResource(FontImageSource.ColorProperty, "Gray300");
             deleteItem.IconImageSource = deleteIcon;
             leftItems.Add(deleteItem);
@@ -63,7 +63,7 @@ namespace Qualatra.Views {
                 FontFamily = "Ionicons",
                 Glyph = "\uf142"
             };
-            editIcon.Size = (double)GetStaticResource("Gray300");
+            editIcon.Size = GetStaticResource("Gray300") is double editSize ? editSize : editIcon.Size;
             editIcon.SetDynamicResource(FontImageSource.ColorProperty, "Gray300");
             editItem.IconImageSource = editIcon;
             rightItems.Add(editItem);
