@@ -36,8 +36,7 @@ namespace Qualatra.Views
                     // Each template key must exist in this page's Resources, or the indexer throws
                     // KeyNotFoundException.
                     produitsView.ItemTemplate = (Xamarin.Forms.DataTemplate)Resources["MinLinearTemplate"];
-                    produitsView.ItemsLayout = new Xamarin.Forms.GridItemsLayout(2, Xamarin.Forms.ItemsLayoutOrientation.Vertical)
-                    { VerticalItemSpacing = ItemSpacing, HorizontalItemSpacing = ItemSpacing };
+                    produitsView.ItemsLayout = new Xamarin.Forms.LinearItemsLayout(Xamarin.Forms.ItemsLayoutOrientation.Vertical) { ItemSpacing = ItemSpacing };
                     break;
                 case Constants.StyleListing.LinearCardRounded:
                     produitsView.ItemTemplate = (Xamarin.Forms.DataTemplate)Resources["CardLinearTemplate"];
