@@ -22,7 +22,6 @@ using Xamarin.CommunityToolkit.Extensions;
 
 namespace Qualatra.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TiersListingPage : BasePage
     {
         private const string IconFontFamily = "FontAwesome";
