@@ -246,7 +246,7 @@ namespace Qualatra.Droid.Services
                     file.Delete();
                 }
 
-                foreach (var dir in di.GetDirectories())
+                foreach (var dir in pattern == null ? di.GetDirectories() : Array.Empty<DirectoryInfo>())
                 {
                     dir.Delete(true);
                 }
