@@ -1,4 +1,5 @@
 using System.Net.Http;
+using System.Net.Security;
 using Qualatra.Core.Interfaces;
 
 namespace Qualatra.Droid.Services
@@ -9,7 +10,7 @@ namespace Qualatra.Droid.Services
         {
             var handler = new HttpClientHandler
             {
-                ServerCertificateCustomValidationCallback = (httpRequestMessage, certificate, chain, policyErrors) => true
+                ServerCertificateCustomValidationCallback = (httpRequestMessage, certificate, chain, policyErrors) => policyErrors == SslPolicyErrors.None
             };
             return handler;
         }
