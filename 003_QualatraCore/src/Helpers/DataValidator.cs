@@ -16,15 +16,15 @@ namespace Qualatra.Core.Helpers
             { Constants.BarcodeType.UPC_E,         new DataConstraint { ValidLengths = new List<int>{ 6, 7, 8, 11, 12 }, ValidChars = "0123456789" }},
             { Constants.BarcodeType.JAN13_EAN13,   new DataConstraint { MinLength = 12, MaxLength = 13, ValidChars = "0123456789" }},
             { Constants.BarcodeType.JAN8_EAN8,     new DataConstraint { MinLength = 7, MaxLength = 8, ValidChars = "0123456789" }},
-            { Constants.BarcodeType.CODE39,        new DataConstraint { MinLength = 1, MaxLength = 255, ValidChars = "0-9A-Z -.$/+%" }},
+            { Constants.BarcodeType.CODE39,        new DataConstraint { MinLength = 1, MaxLength = 255, ValidChars = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ -.$/+%*" }},
             { Constants.BarcodeType.ITF,           new DataConstraint { MinLength = 2, MaxLength = 255, ValidChars = "0123456789" }},
             { Constants.BarcodeType.CODABAR_NW_7,  new DataConstraint { MinLength = 2, MaxLength = 255, ValidChars = "0123456789-$:/.+ABCD" }},
             { Constants.BarcodeType.CODE93,        new DataConstraint { MinLength = 1, MaxLength = 255, ValidChars = "ASCII 0-127"}},
             { Constants.BarcodeType.CODE128,       new DataConstraint { MinLength = 1, MaxLength = 253, ValidChars = "ASCII 0-127"}},
             { Constants.BarcodeType.GS1_128,       new DataConstraint { MinLength = 1, MaxLength = 253, ValidChars = "ASCII 0-127"}},
-            { Constants.BarcodeType.GS1_DATABAR_OMNIDIRECTIONAL,  new DataConstraint { MinLength = 13, MaxLength = 13, ValidChars = "0-9A-Z -.$/+%" }},
-            { Constants.BarcodeType.GS1_DATABAR_TRUNCATED,        new DataConstraint { MinLength = 13, MaxLength = 13, ValidChars = "0-9A-Z -.$/+%" }},
-            { Constants.BarcodeType.GS1_DATABAR_LIMITED,          new DataConstraint { MinLength = 13, MaxLength = 13, ValidChars = "0-9A-Z -.$/+%" }},
+            { Constants.BarcodeType.GS1_DATABAR_OMNIDIRECTIONAL,  new DataConstraint { MinLength = 13, MaxLength = 13, ValidChars = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ -.$/+%" }},
+            { Constants.BarcodeType.GS1_DATABAR_TRUNCATED,        new DataConstraint { MinLength = 13, MaxLength = 13, ValidChars = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ -.$/+%" }},
+            { Constants.BarcodeType.GS1_DATABAR_LIMITED,          new DataConstraint { MinLength = 13, MaxLength = 13, ValidChars = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ -.$/+%" }},
             { Constants.BarcodeType.GS1_DATABAR_EXPANDED,         new DataConstraint { MinLength = 2, MaxLength = 255, ValidChars = "0123456789\u0001\u001d\u009d\u001c" }}
         };
 
