@@ -206,7 +206,7 @@ namespace Qualatra.Core.Helpers
             if (dateDebut.HasValue)
             {
                 TimeSpan? timeSpan = now - promotion.DateDebut;
-                if (timeSpan?.Days <= 0)
+                if (timeSpan?.Ticks < 0)
                 {
                     return false;
                 }
@@ -216,7 +216,7 @@ namespace Qualatra.Core.Helpers
             if (dateFin.HasValue)
             {
                 TimeSpan? timeSpan = promotion.DateFin - now;
-                if (timeSpan?.Days <= 0)
+                if (timeSpan?.Ticks <= 0)
                 {
                     return false;
                 }

@@ -55,7 +55,7 @@ namespace Qualatra.Tests.Core
             { Promo(0, "PoTaux::-10", enabled: false), true },
             { Promo(0, "PoTaux::-10", tarif1: false), true },
             { Promo(0, "PoTaux::-10", pce: false), true },
-            { Promo(0, "PoTaux::-10", debut: DateTime.Now.AddHours(-2)), true },
+            { Promo(0, "PoTaux::-10", debut: DateTime.Now.AddHours(2)), true },
             { Promo(0, "PoTaux::-10", fin: DateTime.Now.AddDays(-1)), true },
             { Promo(0, "PoTaux::-10"), false },
         };
@@ -67,5 +67,9 @@ namespace Qualatra.Tests.Core
         [Fact]
         public void PromotionInItsPeriodApplies()
             => Assert.Equal(90m, Line(Promo(0, "PoTaux::-10", debut: DateTime.Now.AddDays(-2), fin: DateTime.Now.AddDays(2)), 1).PuHtInit);
+
+        [Fact]
+        public void PromotionAppliesOnItsFirstAndLastDay()
+            => Assert.Equal(90m, Line(Promo(0, "PoTaux::-10", debut: DateTime.Now.AddHours(-2), fin: DateTime.Now.AddHours(2)), 1).PuHtInit);
     }
 }
