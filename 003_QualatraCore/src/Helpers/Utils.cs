@@ -110,7 +110,7 @@ namespace Qualatra.Core.Helpers
                 // Cosine of the central angle between the two points.
                 var dist = Math.Sin(Deg2Rad(lat1)) * Math.Sin(Deg2Rad(lat2)) + Math.Cos(Deg2Rad(lat1)) *
                     Math.Cos(Deg2Rad(lat2)) * Math.Cos(Deg2Rad(theta));
-                dist = Math.Acos(dist);
+                dist = Math.Acos(Math.Max(-1.0, Math.Min(1.0, dist)));
                 dist = Rad2Deg(dist);
                 // One degree of arc is taken as 60 nautical miles, and 1.1515 converts those to
                 // statute miles. Example: 1 degree apart gives 69.09 miles.
