@@ -582,10 +582,12 @@ namespace Qualatra.Infrastructure.Services
                         list.Add(JsonConvert.DeserializeObject<ChargementJson>(obj.ToString(), _jSettings));
                     }
                     // The whole file is read into memory before the insert, since documents can
-                    // only be built once all of their rows are known. Only the result of the last
-                    // file is kept.
+                    // only be built once all of their rows are known. A failed file stops the
+                    // remaining files.
                     if (list.Count>0)
                         await Task.Run(() => result = ImportChargements(list));
+                    if (!result.Success)
+                        return result;
                 }
             }
             catch (Exception e)
@@ -618,10 +620,11 @@ namespace Qualatra.Infrastructure.Services
                         list.Add(JsonConvert.DeserializeObject<InputPieceJson>(obj.ToString(), _jSettings));
                     }
                     // The whole file is loaded before grouping, so rows from one document must
-                    // appear in the same file. Each file overwrites the result of the file before
-                    // it.
+                    // appear in the same file. A failed file stops the remaining files.
                     if (list.Count>0)
                         result = ImportPieces(list);
+                    if (!result.Success)
+                        return result;
                 }
             }
             catch (Exception e)
