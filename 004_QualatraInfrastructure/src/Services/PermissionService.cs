@@ -81,9 +81,8 @@ namespace Qualatra.Infrastructure.Services
         }
 
         /// <summary>
-        /// Covers only Calendar through Storage; Speech, LocationAlways, LocationWhenInUse and
-        /// MediaLibrary fall through the switch and come back as Unknown without any request being
-        /// made.
+        /// Maps each PermissionEnum value to its Plugin.Permissions type and requests it. Any value
+        /// not listed here comes back as Unknown without any request being made.
         /// </summary>
         private async Task<PermissionStatus> RequestPermissionsStatus(Constants.PermissionEnum permission)
         {
@@ -122,6 +121,18 @@ namespace Qualatra.Infrastructure.Services
                     break;
                 case Constants.PermissionEnum.Storage:
                     status = await this.permissions.RequestPermissionAsync<StoragePermission>();
+                    break;
+                case Constants.PermissionEnum.Speech:
+                    status = await this.permissions.RequestPermissionAsync<SpeechPermission>();
+                    break;
+                case Constants.PermissionEnum.LocationAlways:
+                    status = await this.permissions.RequestPermissionAsync<LocationAlwaysPermission>();
+                    break;
+                case Constants.PermissionEnum.LocationWhenInUse:
+                    status = await this.permissions.RequestPermissionAsync<LocationWhenInUsePermission>();
+                    break;
+                case Constants.PermissionEnum.MediaLibrary:
+                    status = await this.permissions.RequestPermissionAsync<MediaLibraryPermission>();
                     break;
             }
             return status;
