@@ -45,6 +45,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!results.Success)
             {
                 synchResults.AddMessage(results.GetAllMessagesFormatted());
+                synchResults.Success = false;
                 return synchResults;
             }
 
@@ -65,6 +66,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!newDechargement.Success)
             {
                 synchResults.AddMessage(newDechargement.GetAllMessagesFormatted());
+                synchResults.Success = false;
                 return synchResults;
             }
             // The JSON is sent as UTF-8 bytes from an in-memory stream. The same stream feeds
