@@ -98,7 +98,7 @@ namespace Qualatra.Infrastructure.Views {
             }
         }
 
-        private sealed class PageScope {
+        private sealed partial class PageScope {
             internal object[] ContextValues;
             internal SortPage Page;
 
