@@ -15,7 +15,7 @@ namespace Qualatra.Infrastructure.Views
         /// Builds one option row in code: a two-column grid with an icon and a label, tapped as a
         /// whole to run the bound command.
         /// </summary>
-        private sealed class LayoutBuilder2
+        private sealed partial class LayoutBuilder2
         {
             internal object[] ParentValues;
 
