@@ -39,6 +39,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!res.Success)
             {
                 operationResults.AddMessage(res.GetAllMessagesFormatted());
+                operationResults.Success = false;
                 return operationResults;
             }
 
@@ -61,6 +62,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!dataJsonFile.Success)
             {
                 operationResults.AddMessage(dataJsonFile.GetAllMessagesFormatted());
+                operationResults.Success = false;
                 return operationResults;
             }
 

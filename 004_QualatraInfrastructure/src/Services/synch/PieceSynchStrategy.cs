@@ -46,6 +46,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!result1.Success)
             {
                 occurence.AddMessage(result1.GetAllMessagesFormatted());
+                occurence.Success = false;
                 return occurence;
             }
 
@@ -68,6 +69,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!result.Success)
             {
                 occurence.AddMessage(result.GetAllMessagesFormatted());
+                occurence.Success = false;
                 return occurence;
             }
 

@@ -55,6 +55,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!snchProdRes.Success)
             {
                 res.AddMessage(snchProdRes.GetAllMessagesFormatted());
+                res.Success = false;
                 return res;
             }
 
@@ -77,6 +78,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!fileDataRes.Success)
             {
                 res.AddMessage(fileDataRes.GetAllMessagesFormatted());
+                res.Success = false;
                 return res;
             }
 

@@ -39,6 +39,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!dataResult.Success)
             {
                 result.AddMessage(dataResult.GetAllMessagesFormatted());
+                result.Success = false;
                 return result;
             }
 
@@ -63,6 +64,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!jsonResults.Success)
             {
                 result.AddMessage(jsonResults.GetAllMessagesFormatted());
+                result.Success = false;
                 return result;
             }
 

@@ -36,6 +36,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!resultQueryBuilder.Success)
             {
                 result.AddMessage(resultQueryBuilder.GetAllMessagesFormatted());
+                result.Success = false;
                 return result;
             }
 
@@ -60,6 +61,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!resultAes.Success)
             {
                 result.AddMessage(resultAes.GetAllMessagesFormatted());
+                result.Success = false;
                 return result;
             }
 

@@ -42,6 +42,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!genData.Success)
             {
                 dataResults.AddMessage(genData.GetAllMessagesFormatted());
+                dataResults.Success = false;
                 return dataResults;
             }
             var snchData = genData.Data as SnchData;
@@ -60,6 +61,7 @@ namespace Qualatra.Infrastructure.Services.synch
             if (!getDataResult.Success)
             {
                 dataResults.AddMessage(getDataResult.GetAllMessagesFormatted());
+                dataResults.Success = false;
                 return dataResults;
             }
             // The JSON is sent as UTF-8 bytes, the same encoding the FTP client is set to.
