@@ -61,6 +61,12 @@ namespace Qualatra.Tests.App
             Assert.Equal((1, 1000m, 200m, 0m, 1), (vm.BlCount, vm.BlChiffreAffaire, vm.TotalEnc, vm.TotalDec, vm.NbrVisites));
             run.Run(() => vm.IsPeriodEnabled = false);
             Assert.Equal((2, 1500m, 250m), (vm.BlCount, vm.BlChiffreAffaire, vm.TotalEnc + vm.TotalDec));
+            // A period ends with the whole of its end day: records stamped at 10:00 on that day count.
+            run.Run(() => (vm.StartDate, vm.EndDate, vm.IsPeriodEnabled) = (new DateTime(2026, 1, 10), new DateTime(2026, 1, 12), true));
+            Assert.Equal((1, 200m, 1), (vm.BlCount, vm.TotalEnc, vm.NbrVisites));
+            run.Run(() => vm.IsPeriodEnabled = false);
+            run.Run(() => (vm.EndDate, vm.IsPeriodEnabled) = (new DateTime(2026, 1, 10), true));
+            Assert.Equal((1, 1000m, 0m), (vm.BlCount, vm.BlChiffreAffaire, vm.TotalEnc));
         }
 
         [Fact]

@@ -37,6 +37,16 @@ namespace Qualatra.Tests.Core
             Assert.Equal("Encryption exception", Assert.Throws<Exception>(() => EncryptX.Encrypt("short", text)).Message);
         }
 
+        [Fact]
+        public void DistanceBetweenOnePlaceAndItselfIsZero()
+            => Assert.Equal(0.0, (double)Utils.Distance(5.32, 3.1, 5.32, 3.1).Data);
+
+        [Theory]
+        [InlineData(Constants.BarcodeType.CODE39, "*AB12-Z*")]
+        [InlineData(Constants.BarcodeType.GS1_DATABAR_OMNIDIRECTIONAL, "0123456789012")]
+        public void ValidBarcodesOfEachCharacterSetPass(Constants.BarcodeType type, string barcode)
+            => Assert.True(DataValidator.ValidateBarcode(type, barcode).Success);
+
         const string Ctx = "MaintenanceProduitVM";
 
         [Theory]
