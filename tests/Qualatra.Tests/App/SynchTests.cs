@@ -182,13 +182,14 @@ namespace Qualatra.Tests.App
             Put(ftp, "o" + Constants.extPce, new[] { new { PieceOrigKey = 701, PieceTypeKey = 12, TiersKey = 801, PieceModeKey = 1,
                 PieceDate = DateTime.Today, PieceRef = "R", PieceLbl = "CMD-701", ProdKey = 901, ProdTvaKey = 3, PieceDetQte = 2.0,
                 ColisOrigKey = 0, PieceDetQteColis = 0.0, PieceDetPu = 250m } });
+            Put(ftp, "h" + Constants.extHis, new[] { new { tierskey = 801, produitkey = 901, lastprice = 240m, lastqte = 2.0, lastdate = "" } });   // an empty last date
             var import = Path.Combine(ftp.Root, "import");
             var log = new StringWriter();
             Console.SetOut(log);
 
             run.Press(run.Vm<DashboardPageViewModel>().ReceiveDataCommand);
             Assert.Contains(Constants.InvalidLicense, log.ToString());
-            Assert.Equal(5, Directory.GetFiles(import).Length);
+            Assert.Equal(6, Directory.GetFiles(import).Length);
 
             var dash = LicensedDashboard(run);
             int Received() => log.ToString().Split("[alert] " + Constants.TitleImport).Length - 1;
@@ -211,6 +212,7 @@ namespace Qualatra.Tests.App
             Assert.Contains(db.GetAll<Tiers>(), t => t.Code == "CLI-3");
             var order = Assert.Single(db.GetAll<Piece>(), p => p.Label == "CMD-701");
             Assert.Equal(500m, order.TotalHt);
+            Assert.Contains(db.GetAll<HistoPrice>(), h => h.TiersKey == 801 && h.ProduitKey == 901 && h.LastPrice == 240m);
 
             // Updating products alone imports the products and leaves the customers.
             Put(ftp, "p2" + Constants.extProd, new[] { new { origkey = 902, code = "PRD-2", design = "Sucre", tvaOrigKey = 3 } });
