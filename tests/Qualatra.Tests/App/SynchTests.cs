@@ -224,6 +224,32 @@ namespace Qualatra.Tests.App
         }
 
         [Fact]
+        public void AFailedLoadingFileIsReportedWhenAnotherOneImports()
+        {
+            using var ftp = new LocalFtp();
+            var run = new AppRun();
+            UseFtp(run, ftp);
+            var dash = LicensedDashboard(run);
+            var log = new StringWriter();
+            Console.SetOut(log);
+            object Loading(int prod) => new[] { new { ChgOrigKey = prod, ChgRef = "R", ChgDate = DateTime.Today, ChgLbl = "CHG-" + prod, ProdKey = prod, ChgQte = 1.0, IsChrg = 1 } };
+            // The files are read in the folder's order: the unknown product goes in file a, then in file b, so one of the
+            // two receives reads it before the good file, whatever that order is.
+            foreach (var unknownInA in new[] { true, false })
+            {
+                foreach (var f in Directory.GetFiles(Path.Combine(ftp.Root, "import"))) File.Delete(f);
+                Put(ftp, "p" + Constants.extProd, new[] { new { origkey = 901, code = "PRD-1", design = "Huile", tvaOrigKey = 3 } });
+                Put(ftp, "a" + Constants.extChrg2, Loading(unknownInA ? 999 : 901));
+                Put(ftp, "b" + Constants.extChrg2, Loading(unknownInA ? 901 : 999));
+                var before = log.ToString().Length;
+                string Shown() => log.ToString().Substring(before);
+                run.Press(dash.ReceiveDataCommand);
+                Until(run, () => Shown().Contains("[alert] " + Constants.TitleImport));
+                Assert.Contains(Constants.ChargementProdsNotFound, Shown());
+            }
+        }
+
+        [Fact]
         public void AConfigPickedFromTheListIsApplied()
         {
             using var ftp = new LocalFtp();
