@@ -218,6 +218,24 @@ namespace Qualatra.Tests.App
             Assert.Equal(90m, Line());
         }
 
+        [Fact]
+        public void ADiscountTypedOnADocumentWithoutTotalsLeavesTheTotals()
+        {
+            var run = Behind();
+            var vm = NewDocument(run, (int)Constants.EnumPieceType.Livraison);
+            vm.KeywordTiers = "C1";
+            run.Press(vm.QuickSelectTiersCommand);
+            run.Press(vm.ShowVersementCommand);                 // no line yet: every total is zero
+            var pop = Assert.IsType<PopPieceExtraInfosPageViewModel>(Assert.IsType<PopPieceExtraInfosPage>(run.Page).BindingContext);
+            Xamarin.Forms.Entry Field(string label) => SettingsTests.All<Xamarin.Forms.View>(run.Page)
+                .SkipWhile(v => (v as Xamarin.Forms.Label)?.Text != label).OfType<Xamarin.Forms.Entry>().First();
+            run.Run(() => Field("Remise HT").Text = "10");
+            run.Run(() => Field("Remise TTC").Text = "10");
+            Assert.Equal((0m, 0m, 0m), (pop.TotalHt, pop.TotalTtc, pop.Net));
+            run.Press(pop.OkCommand);
+            Assert.Equal((0m, 0m), (vm.CurrentEntity.TotalTtc, vm.CurrentEntity.Net));
+        }
+
         internal static Piece Stored(AppRun run, int type, int daysAgo, double qte)
         {
             var ds = run.Resolve<IDataService>();
