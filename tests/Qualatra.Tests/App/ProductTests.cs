@@ -98,6 +98,28 @@ namespace Qualatra.Tests.App
         }
     
         [Fact]
+        public void AFamilyThenASubFamilyPickedOnTheEditPageAreSaved()
+        {
+            var run = new AppRun();
+            var db = run.Resolve<IDataService>();
+            db.Add(new Famille { Id = 1, Code = "F1", Label = "Visserie" });
+            db.Add(new Famille { Id = 2, Code = "F2", Label = "Outillage" });
+            db.Add(new SousFamille { Id = 5, Code = "S5", Label = "Pinces", ParentId = 2 });
+            var p = new Produit { Code = "P1", Designation = "Pince", PrixVente1 = 10, TaxeId = 3, FamKey = 1, EmplKey = 3, MarqueKey = 3, StatutKey = 3 };
+            db.Add(p);
+            AuxHelpers.InitAux(db);
+            var list = OpenStock(run);
+            run.Press(list.EditItemCommand, list.Items[0]);
+            var edit = Assert.IsType<ProduitEditPageViewModel>(Assert.IsType<ProduitEditPage>(run.Page).BindingContext);
+            SettingsTests.Choose(run, "Famille", "Outillage");
+            SettingsTests.Choose(run, "SousFamille", "Pinces");
+            run.Press(edit.OnOkCommand);
+            Assert.IsType<ProduitsListingPage>(run.Page);
+            var saved = db.GetById<Produit>(p.Id);
+            Assert.Equal((2, (int?)5), (saved.FamKey, saved.SousFamKey));
+        }
+
+        [Fact]
         public void SheetSearchShowsTheProductAndSeveralHitsArePickedFromAListOrTheFinder()
         {
             var run = new AppRun();

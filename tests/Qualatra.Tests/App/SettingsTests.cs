@@ -29,6 +29,14 @@ namespace Qualatra.Tests.App
 
         internal static Picker Pick(Page page, string title) => All<Picker>(page).Single(p => p.Title == title);
 
+        /// <summary>Picks the entry shown with a label in the picker of a title on the visible page.</summary>
+        internal static void Choose(AppRun run, string title, string label)
+        {
+            var picker = Pick(run.Page, title);
+            Assert.Contains(label, picker.Items);
+            run.Run(() => picker.SelectedIndex = picker.Items.IndexOf(label));
+        }
+
         /// <summary>The switch that follows a label.</summary>
         internal static Switch Toggle(Element root, string label) => All<View>(root).SkipWhile(v => (v as Label)?.Text != label).OfType<Switch>().First();
 
