@@ -32,6 +32,28 @@ namespace Qualatra.Tests.App
         }
 
         [Fact]
+        public void TheFamilySetBackToAllDropsTheSubFamilyFilter()
+        {
+            var run = new AppRun();
+            var db = run.Resolve<IDataService>();
+            db.Add(new Famille { Id = 1, Code = "F1", Label = "Outillage" });
+            db.Add(new SousFamille { Id = 5, Code = "S5", Label = "Pinces", ParentId = 1 });
+            db.Add(new SousFamille { Id = 6, Code = "S6", Label = "Marteaux", ParentId = 1 });
+            db.Add(new Produit { Code = "P1", Designation = "Pince", FamKey = 1, SousFamKey = 5 });
+            db.Add(new Produit { Code = "P2", Designation = "Marteau", FamKey = 1, SousFamKey = 6 });
+            AuxHelpers.InitAux(db);
+            var list = ProductTests.OpenStock(run);
+            run.Press(list.DisplayFilersCommand);
+            var filters = Assert.IsType<PopFiltersPageViewModel>(Assert.IsType<PopFiltersPage>(run.Page).BindingContext);
+            SettingsTests.Choose(run, "Famille", "Outillage");
+            SettingsTests.Choose(run, "SousFamille", "Pinces");
+            SettingsTests.Choose(run, "Famille", "Tous");
+            run.Press(filters.ApplyCommand);
+            Assert.IsType<ProduitsListingPage>(run.Page);
+            Assert.Equal(new[] { "P1", "P2" }, list.Items.Select(p => p.Code).OrderBy(c => c));
+        }
+
+        [Fact]
         public void FilterOnTheDocumentsJournalByTypeNarrowsIt()
         {
             var run = new AppRun();
