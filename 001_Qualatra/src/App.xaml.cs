@@ -84,7 +84,7 @@ namespace Qualatra
         protected override async void OnInitialized()
         {
             InitializeComponent();
-            // Database, settings and device id (App.2.xaml.cs) come before the first page.
+            // Database, settings and device id (App.Startup.xaml.cs) come before the first page.
             await InitializeAsync().ConfigureAwait(true);
             // ConfigureAwait(true) resumes on the UI thread, which navigation requires.
             await Task.Delay(500).ConfigureAwait(true);
