@@ -184,11 +184,11 @@ namespace Qualatra.Core.Entities
                 // The stamp rate is a percentage of the discounted TotalTtc, capped at
                 // maxTauxTimbre and rounded to a whole unit: TotalTtc 12000 at rate 1 gives 120,
                 // and with a cap of 100 it becomes 100.
-                var zz = TotalTtc * (tauxTimbre / 100);
+                var stamp = TotalTtc * (tauxTimbre / 100);
                 // Both stamp settings default to zero until their setters are called, and with a
                 // zero cap every stamp comes out as 0.
-                if (zz > maxTauxTimbre) zz = maxTauxTimbre;
-                Timbre = Math.Round(zz, 0);
+                if (stamp > maxTauxTimbre) stamp = maxTauxTimbre;
+                Timbre = Math.Round(stamp, 0);
             }
             else Timbre = new decimal(0.0);
 

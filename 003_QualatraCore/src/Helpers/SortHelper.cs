@@ -25,17 +25,17 @@ namespace Qualatra.Core.Helpers
     public static IDictionary<string, IList<SortInfo<Inventaire>>> InventaireCtxtSortInfos = new Dictionary<string, IList<SortInfo<Inventaire>>>();
     public static IDictionary<string, IList<SortInfo<InventaireDetail>>> InventaireDetailCtxtSortInfos = new Dictionary<string, IList<SortInfo<InventaireDetail>>>();
     public static IList<string> PrintPieceSortFields = new List<string>();
-    private static IPrefsService fw;
+    private static IPrefsService _prefsService;
     #endregion
 
     #region methods
     /// <summary>
-    /// Must run before GetSortInfos, because fw is only set here. Calling it again clears and
+    /// Must run before GetSortInfos, because _prefsService is only set here. Calling it again clears and
     /// refills every list, so it can be repeated without creating duplicate keys.
     /// </summary>
     public static void Init(IPrefsService prefsService)
     {
-      fw = prefsService;
+      _prefsService = prefsService;
 
       // Clearing first keeps a repeated Init from doubling the choices in SortTypes.
       SortTypes.Clear();
@@ -316,14 +316,14 @@ namespace Qualatra.Core.Helpers
     {
       // Field and direction are stored under separate keys made from the context name, so every
       // list keeps its own sort choice.
-      string fwItemName_SortField = $"{context}{ConstantsKey.Suffix_SortField}";
-      string fwItemName_Sort = $"{context}{ConstantsKey.Suffix_Sort}";
+      string sortFieldKey = $"{context}{ConstantsKey.Suffix_SortField}";
+      string sortKey = $"{context}{ConstantsKey.Suffix_Sort}";
       // With no saved value the default is 1, which is the Id of "Décroissant" in SortTypes, so an
       // unsorted list starts in descending order.
-      Constants.Sorted sort = (Constants.Sorted)fw.GetInt(fwItemName_Sort, 1);
+      Constants.Sorted sort = (Constants.Sorted)_prefsService.GetInt(sortKey, 1);
       // The default field id is "Id", which every context defines, so a first visit still resolves
       // to a real sort field instead of null.
-      string sortFieldId = fw.GetString(fwItemName_SortField, nameof(Produit.Id));
+      string sortFieldId = _prefsService.GetString(sortFieldKey, nameof(Produit.Id));
       // A stored id that no longer exists in the context's list (for example after a field is
       // removed from Init) makes sortField null while sortFieldId keeps the stale value.
       object sortField = GetSortField(context, sortFieldId);

@@ -170,9 +170,9 @@ namespace Qualatra.Infrastructure.Services
             var configsColl = new List<ConfigItem>();
             try
             {
-                var checkConelocal = this.CheckConnection();
+                var connectionCheck = this.CheckConnection();
 
-                if (!checkConelocal.Success)
+                if (!connectionCheck.Success)
                 {
                     opr.Success = false;
                     opr.Data = null;
@@ -445,8 +445,8 @@ namespace Qualatra.Infrastructure.Services
         {
             var opr = new OperationResultsWithData();
 
-            var checkConeexists = this.CheckConnection();
-            if (!checkConeexists.Success)
+            var connectionCheck = this.CheckConnection();
+            if (!connectionCheck.Success)
             {
                 opr.Success = false;
 
@@ -596,10 +596,10 @@ namespace Qualatra.Infrastructure.Services
 
             try
             {
-                var checkConedeleteFilesd = this.CheckConnection();
-                if (!checkConedeleteFilesd.Success)
+                var connectionCheck = this.CheckConnection();
+                if (!connectionCheck.Success)
                 {
-                    return checkConedeleteFilesd;
+                    return connectionCheck;
                 }
 
                 var client = this.DbxClient;

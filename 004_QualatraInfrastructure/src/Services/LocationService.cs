@@ -125,7 +125,7 @@ namespace Qualatra.Infrastructure.Services
 
             try
             {
-                using (var dis = _notifUserService.DisplayLoading(Constants.LoadingMessage))
+                using (var progress = _notifUserService.DisplayLoading(Constants.LoadingMessage))
                 {
                     // When the cached preference is on, a last known position is returned straight
                     // away; a null one falls through to a live fix.

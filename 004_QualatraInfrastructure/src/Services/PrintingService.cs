@@ -770,13 +770,13 @@ namespace Qualatra.Infrastructure.Services
 
             // Sorting by family code before grouping fixes the output order, because groups come
             // out in the order of their first element.
-            var flatRecaped = from a in flatDetail.OrderBy(a => a.CFam).Select(a => a)
+            var recapLines = from a in flatDetail.OrderBy(a => a.CFam).Select(a => a)
                               group a by new { a.Design, a.Pu } into g
                               select new GrpResult { label = g.Key.Design, Qte = g.Sum(a => a.Qte), Pu = g.Key.Pu, SubTotal = g.Key.Pu * (decimal)g.Sum(a => a.Qte) };
 
             pieceDto.Details.Clear();
 
-            foreach (var r in flatRecaped)
+            foreach (var r in recapLines)
             {
                 pieceDto.Details.Add(new PieceDetailDto
                 {
@@ -803,7 +803,7 @@ namespace Qualatra.Infrastructure.Services
 
             var digitNumberPerLine = 12;
 
-            var soldeFgr = this.CalculSolde(pieceDto);
+            var soldes = this.CalculSolde(pieceDto);
             // The quantity total is taken after any grouping. Grouping keeps the sum unchanged.
             var sumQte = 0d;
             pieceDto.Details.ForEach(a => sumQte += a.Qte);
@@ -822,8 +822,8 @@ namespace Qualatra.Infrastructure.Services
                 .Replace(HeaderToken, Prepare(header))
                 .Replace(Table1Token, string.Format("QTE: {0}", sumQte))
                 .Replace(NetToken, Utils.DecimalToText(pieceDto.Net).PadLeft(digitNumberPerLine))
-                .Replace(TotalInitialToken, Utils.DecimalToText(soldeFgr.Item1).PadLeft(digitNumberPerLine))
-                .Replace(NouveauToken, Utils.DecimalToText(soldeFgr.Item2).PadLeft(digitNumberPerLine))
+                .Replace(TotalInitialToken, Utils.DecimalToText(soldes.Item1).PadLeft(digitNumberPerLine))
+                .Replace(NouveauToken, Utils.DecimalToText(soldes.Item2).PadLeft(digitNumberPerLine))
                 .Replace(VersementToken, Utils.DecimalToText(pieceDto.Versement).PadLeft(digitNumberPerLine))
                 .Replace(SoldeToken, Utils.DecimalToText(pieceDto.Tiers?.Solde ?? 0).PadLeft(digitNumberPerLine))
                 .Replace(Footer1Token, Prepare(this.appSettings.Footer1))

@@ -38,11 +38,11 @@ namespace Qualatra.Infrastructure.Services
             // Mirrors the sign rules used when balances are recomputed. An incoming document
             // lowers the balance by its net amount and an outgoing one raises it, and any payment
             // on the document moves the balance the other way.
-            decimal soldeCaclculation;
+            decimal newSolde;
             if (infos.IsEntree)
-                soldeCaclculation = tiers.Solde - infos.PieceNet + infos.Versement;
+                newSolde = tiers.Solde - infos.PieceNet + infos.Versement;
             else
-                soldeCaclculation = tiers.Solde + infos.PieceNet - infos.Versement;
+                newSolde = tiers.Solde + infos.PieceNet - infos.Versement;
             
             // A SoldeMax of zero, within Epsilon, means the account has no limit, so nothing is
             // checked.
@@ -55,20 +55,20 @@ namespace Qualatra.Infrastructure.Services
             // Supplier balances grow negative, so their limit is a lower bound and SoldeMax is
             // expected to be negative.
             if (infos.TypeTiers == Constants.TiersTypeEnum.Clis) {
-                if (soldeCaclculation > tiers.SoldeMax)
+                if (newSolde > tiers.SoldeMax)
                     error = true;
             } else if (infos.TypeTiers == Constants.TiersTypeEnum.Frns) {
-                if (soldeCaclculation < tiers.SoldeMax)
+                if (newSolde < tiers.SoldeMax)
                     error = true;
             } else {
                 // For other account types the sign of SoldeMax picks the direction of the bound.
                 // Zero cannot reach the throw because the Epsilon check above returns first.
                 if (tiers.SoldeMax > 0) {
-                    if (soldeCaclculation > tiers.SoldeMax) {
+                    if (newSolde > tiers.SoldeMax) {
                         error = true;
                     }
                 } else if (tiers.SoldeMax < 0) {
-                    if (soldeCaclculation < tiers.SoldeMax) {
+                    if (newSolde < tiers.SoldeMax) {
                         error = true;
                     }
                 } else {
@@ -110,32 +110,32 @@ namespace Qualatra.Infrastructure.Services
             // Unlike CheckSoldeMax, the amount is always added here, so the caller must pass
             // Montant already signed for the direction of the transaction. The account type comes
             // from the stored record, not from the request.
-            decimal soldeCaclculation = tiers.Solde + infos.Montant;
+            decimal newSolde = tiers.Solde + infos.Montant;
 
             bool error = false;
 
             if (tiers.Type == (int)Constants.TiersTypeEnum.Clis)
             {
-                if (soldeCaclculation > tiers.SoldeMax)
+                if (newSolde > tiers.SoldeMax)
                     error = true;
             }
             else if (tiers.Type == (int)Constants.TiersTypeEnum.Frns)
             {
-                if (soldeCaclculation < tiers.SoldeMax)
+                if (newSolde < tiers.SoldeMax)
                     error = true;
             }
             else
             {
                 if (tiers.SoldeMax > 0)
                 {
-                    if (soldeCaclculation > tiers.SoldeMax)
+                    if (newSolde > tiers.SoldeMax)
                     {
                         error = true;
                     }
                 }
                 else if (tiers.SoldeMax < 0)
                 {
-                    if (soldeCaclculation < tiers.SoldeMax)
+                    if (newSolde < tiers.SoldeMax)
                     {
                         error = true;
                     }

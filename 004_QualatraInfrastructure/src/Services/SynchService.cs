@@ -380,9 +380,9 @@ namespace Qualatra.Infrastructure.Services
         {
             string localDirPath = _fileHelper.GetFromAppDir(Constants.LocalDirectoryImportPath);
             string localTempDirPath = _fileHelper.GetTempLogDir();
-            var tawsFiles = Directory.EnumerateFiles(localDirPath).ToList();
-            if(tawsFiles.Any())
-                return _fileHelper.MoveFiles(tawsFiles, localTempDirPath);
+            var importFiles = Directory.EnumerateFiles(localDirPath).ToList();
+            if(importFiles.Any())
+                return _fileHelper.MoveFiles(importFiles, localTempDirPath);
             return new OperationResults();
         }
         #endregion

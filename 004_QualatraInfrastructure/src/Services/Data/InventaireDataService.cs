@@ -79,21 +79,21 @@ namespace Qualatra.Infrastructure.Services.Data
 					d => !d.Edited
 				};
 
-				var toto = Get(criteriaInv, d => d.Produit, d => d.Inventaire).Count();
+				var itemsCount = Get(criteriaInv, d => d.Produit, d => d.Inventaire).Count();
 				// AddAll merges the count filter into the edited and unedited lists, so both
 				// counts stay within InvId and Items equals EditedCount plus UneditedCount.
 				criteriaEdited.AddAll(criteriaInv);
-				var totoEd = Get(criteriaEdited, d => d.Produit, d => d.Inventaire).Count();
+				var editedCount = Get(criteriaEdited, d => d.Produit, d => d.Inventaire).Count();
 
 				criteriaUnEdited.AddAll(criteriaInv);
 
-				var totoNotEd = Get(criteriaUnEdited, d => d.Produit, d => d.Inventaire).Count();
+				var uneditedCount = Get(criteriaUnEdited, d => d.Produit, d => d.Inventaire).Count();
 
 				var sum = Get(criteriaInv, d => d.Produit, d => d.Inventaire).Sum(a => a.Valeur);
 
-				CurrentInventaire.Items = toto;
-				CurrentInventaire.UneditedCount = totoNotEd;
-				CurrentInventaire.EditedCount = totoEd;
+				CurrentInventaire.Items = itemsCount;
+				CurrentInventaire.UneditedCount = uneditedCount;
+				CurrentInventaire.EditedCount = editedCount;
 				CurrentInventaire.Valeur = sum;
 
 

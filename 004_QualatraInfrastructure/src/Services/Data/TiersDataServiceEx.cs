@@ -24,15 +24,15 @@ namespace Qualatra.Infrastructure.Services.Data
 
         public OperationResults FindOneByCodes(TiersSearchParams tsp, out Tiers tiers, out IList<Tiers> lstTiers)
         {
-            var operationResutls = new OperationResults();
+            var operationResults = new OperationResults();
 
             if (!tsp.SearchKeywords.HasValue())
             {
-                operationResutls.Success = false;
-                operationResutls.AddMessage(Constants.KeywordRequired);
+                operationResults.Success = false;
+                operationResults.AddMessage(Constants.KeywordRequired);
                 tiers = null;
                 lstTiers = null;
-                return operationResutls;
+                return operationResults;
             }
 
             var keyword = tsp.SearchKeywords.Trim().ToLower();
@@ -51,24 +51,24 @@ namespace Qualatra.Infrastructure.Services.Data
             {
                 if (lstTiers.Count == 1)
                 {
-                    operationResutls.Success = true;
+                    operationResults.Success = true;
                     tiers = lstTiers.First();
-                    return operationResutls;
+                    return operationResults;
                 }
 
-                operationResutls.Success = false;
-                operationResutls.AddMessage(Constants.IdSearchMultipleItemsFound);
+                operationResults.Success = false;
+                operationResults.AddMessage(Constants.IdSearchMultipleItemsFound);
                 tiers = null;
-                return operationResutls;
+                return operationResults;
             }
 
-            operationResutls.Success = false;
-            operationResutls.AddMessage(Constants.IdSearchNoItemFound);
+            operationResults.Success = false;
+            operationResults.AddMessage(Constants.IdSearchNoItemFound);
             tiers = null;
             // On no match both outputs are null, not an empty list, so callers must check for null
             // before reading lstTiers.
             lstTiers = null;
-            return operationResutls;
+            return operationResults;
         }
 
         public int Count(TiersSearchParams psp)
@@ -99,15 +99,15 @@ namespace Qualatra.Infrastructure.Services.Data
 
         public OperationResults FindOneByKeyword(TiersSearchParams tsp, out Tiers tiers, out IList<Tiers> lstTiers)
         {
-            var operationResutls = new OperationResults();
+            var operationResults = new OperationResults();
 
             if (!tsp.SearchKeywords.HasValue())
             {
-                operationResutls.Success = false;
-                operationResutls.AddMessage(Constants.KeywordRequired);
+                operationResults.Success = false;
+                operationResults.AddMessage(Constants.KeywordRequired);
                 tiers = null;
                 lstTiers = null;
-                return operationResutls;
+                return operationResults;
             }
 
             var keyword = tsp.SearchKeywords.Trim().ToLower();
@@ -123,22 +123,22 @@ namespace Qualatra.Infrastructure.Services.Data
             {
                 if (lstTiers.Count == 1)
                 {
-                    operationResutls.Success = true;
+                    operationResults.Success = true;
                     tiers = lstTiers.First();
-                    return operationResutls;
+                    return operationResults;
                 }
 
-                operationResutls.Success = false;
-                operationResutls.AddMessage(Constants.IdSearchMultipleItemsFound);
+                operationResults.Success = false;
+                operationResults.AddMessage(Constants.IdSearchMultipleItemsFound);
                 tiers = null;
-                return operationResutls;
+                return operationResults;
             }
 
-            operationResutls.Success = false;
-            operationResutls.AddMessage(Constants.IdSearchNoItemFound);
+            operationResults.Success = false;
+            operationResults.AddMessage(Constants.IdSearchNoItemFound);
             tiers = null;
             lstTiers = null;
-            return operationResutls;
+            return operationResults;
         }
         
         private IList<Expression<Func<Tiers, bool>>> GetPredicates(string keyWord)

@@ -78,19 +78,19 @@ namespace Qualatra.Infrastructure.Services.synch
                 switch (Settings.DataStorage?.ToLower())
                 {
                     case Constants.DataStorageFtp:
-                        using (Ftp objFtp = new Ftp())
+                        using (Ftp ftp = new Ftp())
                         {
                             try
                             {
-                                objFtp.Timeout = Settings.Timeout;
-                                objFtp.Encoding = Encoding.UTF8;
-                                var result =await objFtp.ConnectAsync(Settings.Server, Settings.DefaultPort);
-                                result =await objFtp.LoginAsync(Settings.UserName, Settings.Password);
+                                ftp.Timeout = Settings.Timeout;
+                                ftp.Encoding = Encoding.UTF8;
+                                var result =await ftp.ConnectAsync(Settings.Server, Settings.DefaultPort);
+                                result =await ftp.LoginAsync(Settings.UserName, Settings.Password);
                                 // The remote export folder is created only when it is missing. If
                                 // creating it fails, the method returns before any file is sent.
-                                if (!objFtp.DirectoryExists(Settings.RemoteDirectoryExportPath))
+                                if (!ftp.DirectoryExists(Settings.RemoteDirectoryExportPath))
                                 {
-                                    synchResults = FtpHelper.CreatePath(objFtp, Settings.RemoteDirectoryExportPath);
+                                    synchResults = FtpHelper.CreatePath(ftp, Settings.RemoteDirectoryExportPath);
                                     if (!synchResults.Success)
                                     {
                                         return synchResults;
@@ -100,8 +100,8 @@ namespace Qualatra.Infrastructure.Services.synch
                                 // The export file is uploaded before the database file. If the
                                 // second upload throws, the first stays on the server while the
                                 // records remain unsent.
-                                var ftpResult =await objFtp.PutFileAsync(stream, filename);
-                                ftpResult =await objFtp.PutFileAsync(GetDbFileStream(), JsonBddFilename, null);
+                                var ftpResult =await ftp.PutFileAsync(stream, filename);
+                                ftpResult =await ftp.PutFileAsync(GetDbFileStream(), JsonBddFilename, null);
                                 
                             }
                             catch (NetworkSessionException )

@@ -40,35 +40,35 @@ namespace Qualatra.Infrastructure.Services.synch
         /// </summary>
         public async Task<OperationResults> Synch(IList<int> entitiesIds = null)
         {
-            var occurence = new OperationResults();
+            var synchResults = new OperationResults();
 
             var result1 = GetDataToSynch(entitiesIds);
             if (!result1.Success)
             {
-                occurence.AddMessage(result1.GetAllMessagesFormatted());
-                return occurence;
+                synchResults.AddMessage(result1.GetAllMessagesFormatted());
+                return synchResults;
             }
 
             var snch = result1.Data as SnchData;
             if (snch == null)
             {
-                occurence.AddMessage(Constants.DataInvalid);
-                return occurence;
+                synchResults.AddMessage(Constants.DataInvalid);
+                return synchResults;
             }
             // An empty JSON string means nothing to export, so no upload is attempted and no flags
             // change.
             if (string.IsNullOrEmpty(snch.Json))
             {
-                occurence.AddMessage(Constants.SynchNoPieces);
-                return occurence;
+                synchResults.AddMessage(Constants.SynchNoPieces);
+                return synchResults;
             }
 
             var result = await GetData(snch.Json);
 
             if (!result.Success)
             {
-                occurence.AddMessage(result.GetAllMessagesFormatted());
-                return occurence;
+                synchResults.AddMessage(result.GetAllMessagesFormatted());
+                return synchResults;
             }
 
             // The JSON is uploaded from memory as UTF-8 bytes. The same stream is read only once,
@@ -98,10 +98,10 @@ namespace Qualatra.Infrastructure.Services.synch
                                     // returned, so nothing is uploaded.
                                     if (!ftp.DirectoryExists(Settings.RemoteDirectoryExportPath))
                                     {
-                                        occurence = FtpHelper.CreatePath(ftp, Settings.RemoteDirectoryExportPath);
-                                        if (!occurence.Success)
+                                        synchResults = FtpHelper.CreatePath(ftp, Settings.RemoteDirectoryExportPath);
+                                        if (!synchResults.Success)
                                         {
-                                            return occurence;
+                                            return synchResults;
                                         }
                                     }
 
@@ -117,15 +117,15 @@ namespace Qualatra.Infrastructure.Services.synch
                             }
                             catch (NetworkSessionException)
                             {
-                                occurence.AddMessage(Constants.CheckConnection);
-                                occurence.Success = false;
-                                return occurence;
+                                synchResults.AddMessage(Constants.CheckConnection);
+                                synchResults.Success = false;
+                                return synchResults;
                             }
                             catch (Exception ex)
                             {
-                                occurence.AddMessage($"FTP {Constants.InvalidFormat} : {ex.Message}");
-                                occurence.Success = false;
-                                return occurence;
+                                synchResults.AddMessage($"FTP {Constants.InvalidFormat} : {ex.Message}");
+                                synchResults.Success = false;
+                                return synchResults;
                             }
 
 
@@ -140,17 +140,17 @@ namespace Qualatra.Infrastructure.Services.synch
                             var b = await DropBoxService.UploadBinaryFileAsync(ms, filename);
                             if (!b.Success)
                             {
-                                occurence.AddMessage(b.GetAllMessagesFormatted());
-                                occurence.Success = false;
-                                return occurence;
+                                synchResults.AddMessage(b.GetAllMessagesFormatted());
+                                synchResults.Success = false;
+                                return synchResults;
                             }
 
                             var c = await DropBoxService.UploadBinaryFileAsync(GetDbFileStream(), JsonBddFilename);
                             if (!c.Success)
                             {
-                                occurence.AddMessage(c.GetAllMessagesFormatted());
-                                occurence.Success = false;
-                                return occurence;
+                                synchResults.AddMessage(c.GetAllMessagesFormatted());
+                                synchResults.Success = false;
+                                return synchResults;
                             }
 
 
@@ -161,22 +161,22 @@ namespace Qualatra.Infrastructure.Services.synch
                     // An unknown storage setting aborts the export with nothing uploaded or
                     // flagged.
                     default:
-                        occurence.Success = false;
-                        occurence.AddMessage("Aucun type de stockage DM");
-                        return occurence;
+                        synchResults.Success = false;
+                        synchResults.AddMessage("Aucun type de stockage DM");
+                        return synchResults;
                 }
                 // Flags are set only after every upload succeeded, so a failed export leaves the
                 // pieces eligible for the next run.
                 UpdateSentFlag(snch.LstIds);
-                occurence.AddMessage($"{snch.Count} pièces exportées au format BDD");
-                occurence.Success = true;
-                return occurence;
+                synchResults.AddMessage($"{snch.Count} pièces exportées au format BDD");
+                synchResults.Success = true;
+                return synchResults;
             }
             catch (Exception ex)
             {
-                occurence.Success = false;
-                occurence.AddMessage(ex.Message);
-                return occurence;
+                synchResults.Success = false;
+                synchResults.AddMessage(ex.Message);
+                return synchResults;
             }
         }
 
@@ -189,7 +189,7 @@ namespace Qualatra.Infrastructure.Services.synch
         /// </summary>
         private OperationResultsWithData GetDataToSynch(IList<int> entitiesIds)
         {
-            var occurence = new OperationResultsWithData();
+            var synchResults = new OperationResultsWithData();
             try
             {
                 var lstPieceJson = new List<PieceJson>();
@@ -203,14 +203,14 @@ namespace Qualatra.Infrastructure.Services.synch
                 // When no piece passes the filter, even explicitly requested ids are not exported.
                 if (!lst1.Any())
                 {
-                    occurence.Success = false;
-                    occurence.AddMessage(Constants.SynchNoPieces);
-                    occurence.Data = new SnchData
+                    synchResults.Success = false;
+                    synchResults.AddMessage(Constants.SynchNoPieces);
+                    synchResults.Data = new SnchData
                     {
                         Json = string.Empty,
                         Count = 0
                     };
-                    return occurence;
+                    return synchResults;
                 }
 
                 // Explicit ids are used as given and are not checked against the filter, so
@@ -309,9 +309,9 @@ namespace Qualatra.Infrastructure.Services.synch
                 // the export is refused as a whole.
                 if (!lstPieceJson.Any())
                 {
-                    occurence.Success = false;
-                    occurence.AddMessage(Constants.NoDataToSynch);
-                    return occurence;
+                    synchResults.Success = false;
+                    synchResults.AddMessage(Constants.NoDataToSynch);
+                    return synchResults;
                 }
 
                 var settings = new JsonSerializerSettings();
@@ -330,16 +330,16 @@ namespace Qualatra.Infrastructure.Services.synch
                 // or had no rows.
                 snchData.LstIds.AddRange(entitiesIds);
 
-                occurence.Data = snchData;
+                synchResults.Data = snchData;
 
-                occurence.Success = true;
-                return occurence;
+                synchResults.Success = true;
+                return synchResults;
             }
             catch (Exception ex)
             {
-                occurence.Success = false;
-                occurence.AddMessage(ex.Message);
-                return occurence;
+                synchResults.Success = false;
+                synchResults.AddMessage(ex.Message);
+                return synchResults;
             }
         }
         /// <summary>

@@ -50,9 +50,9 @@ namespace Qualatra.Infrastructure.Services.synch
                 // The busy indicator's handle is disposed when this inner block ends, after the
                 // finally below has already called HideLoading, so hiding runs twice on every
                 // path.
-                using var x = _notifUserService.DisplayLoading(Constants.Synching);
+                using var progress = _notifUserService.DisplayLoading(Constants.Synching);
 
-                await SynchDernirement(srcSynch, ids);
+                await RunSelectedStrategies(srcSynch, ids);
             }
         }
 
@@ -61,7 +61,7 @@ namespace Qualatra.Infrastructure.Services.synch
         /// srcSynch skips its strategy, and with no flags set an empty message dialog is still
         /// shown.
         /// </summary>
-        private async Task SynchDernirement(SrcSynch srcSynch, IList<int> ids = null)
+        private async Task RunSelectedStrategies(SrcSynch srcSynch, IList<int> ids = null)
         {
             // A throw from any strategy stops the remaining ones, and the messages gathered so far
             // are dropped in favour of the exception message.

@@ -134,10 +134,10 @@ namespace Qualatra.Infrastructure.Services.synch
 
                         // A fresh database stream is opened for this upload, separate from the
                         // JSON stream.
-                        var uploadDatabaseFromesults = await DropBoxService.UploadBinaryFileAsync(GetDbFileStream(), JsonBddFilename);
-                        if (!uploadDatabaseFromesults.Success)
+                        var uploadDatabaseResults = await DropBoxService.UploadBinaryFileAsync(GetDbFileStream(), JsonBddFilename);
+                        if (!uploadDatabaseResults.Success)
                         {
-                            result.AddMessage(uploadDatabaseFromesults.GetAllMessagesFormatted());
+                            result.AddMessage(uploadDatabaseResults.GetAllMessagesFormatted());
                             result.Success = false;
                             return result;
                         }

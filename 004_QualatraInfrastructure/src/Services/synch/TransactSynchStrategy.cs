@@ -20,12 +20,12 @@ namespace Qualatra.Infrastructure.Services.synch
 {
     public class TransactSynchStrategy : BaseSynchStrategy<Transact>, ITransactSynchStrategy
     {
-        private readonly IDataService de;
+        private readonly IDataService _dataService;
 
         public TransactSynchStrategy(IDataService dataService, IAppSettings settings,
             ILicenseManager licenseManager, IDropBoxService dropBoxService) : base(dataService, licenseManager, settings, dropBoxService)
         {
-            de = dataService;
+            _dataService = dataService;
         }
 
         public async Task<OperationResults> Synch(IList<int> entitiesIds = null)
@@ -195,7 +195,7 @@ namespace Qualatra.Infrastructure.Services.synch
             {
                 List<TransactJson> listToSynch = new List<TransactJson>();
                 var where = GetFilterPredicate();
-                var transactsIds = de.Get<Transact>(where, true).Select(x => x.Id).ToList();
+                var transactsIds = _dataService.Get<Transact>(where, true).Select(x => x.Id).ToList();
 
                 // With nothing unsent the method fails early, even when the caller passed its own
                 // ids.
@@ -223,7 +223,7 @@ namespace Qualatra.Infrastructure.Services.synch
                 {
                     // Tiers is loaded with the transaction so that the customer fields below can
                     // be read from it.
-                    var transact = de.GetById<Transact>(id, x => x.Tiers);
+                    var transact = _dataService.GetById<Transact>(id, x => x.Tiers);
                     var transactExported = new TransactJson()
                     {
                         TransactKey = transact.Id,

@@ -23,11 +23,11 @@ namespace Qualatra.Infrastructure.Services.synch
 {
     public class VisiteSynchStrategy : BaseSynchStrategy<Visite>, IVisiteSynchStrategy
     {
-        private readonly IDataService de;
+        private readonly IDataService _dataService;
 
         public VisiteSynchStrategy(IDataService dataService, IAppSettings settings, ILicenseManager licenseManager, IDropBoxService dropBoxService) : base(dataService, licenseManager, settings, dropBoxService)
         {
-            de = dataService;
+            _dataService = dataService;
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace Qualatra.Infrastructure.Services.synch
             try
             {
                 var predicate = GetFilterPredicate();
-                var ids = de.Get(predicate, true).Select(x => x.Id).ToList();
+                var ids = _dataService.Get(predicate, true).Select(x => x.Id).ToList();
                 // An empty unsent set returns Success = false with an empty Json, so Synch reports
                 // the message and stops before reaching its own empty-Json check.
                 if (!ids.Any())
@@ -207,7 +207,7 @@ namespace Qualatra.Infrastructure.Services.synch
                 {
                     // Tiers is loaded with the visit so the customer fields below can be copied; a
                     // visit without a customer keeps those fields at their defaults.
-                    var visite = de.GetById<Visite>(id, x => x.Tiers);
+                    var visite = _dataService.GetById<Visite>(id, x => x.Tiers);
                     var visiteJson = new VisiteJson()
                     {
                         VisiteScomPeKey = visite.Id,
