@@ -96,13 +96,13 @@ namespace Qualatra
         {
             // The path "NavigationPage/DashboardPage" makes the dashboard the root inside a
             // navigation page.
-            var nva = await NavigationService
+            var navigationResult = await NavigationService
                 .NavigateAsync(Pages.NavigationPage + "/" + Pages.DashboardPage, null, useModalNavigation: false, animated: false)
                 .ConfigureAwait(true);
 
             // A failed navigation result is shown as a toast instead of throwing.
-            if (!nva.Success)
-                Utilities.MessageHelper.ToastResult(nva);
+            if (!navigationResult.Success)
+                Utilities.MessageHelper.ToastResult(navigationResult);
         }
 
         /// <summary>

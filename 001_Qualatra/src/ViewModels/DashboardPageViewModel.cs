@@ -35,7 +35,7 @@ namespace Qualatra.ViewModels
 
         readonly ITiersDataServiceEx tiersDataService;
         private readonly ITheTheme theTheme;
-        private readonly INotifUserService m_mainService;
+        private readonly INotifUserService _notifUserService;
         private readonly IUserManagerService _userManagerService;
         private readonly ILicenseManager _licenseManager;
         private readonly IPermissionService _permissionService;
@@ -80,7 +80,7 @@ namespace Qualatra.ViewModels
         {
             this.tiersDataService = tiersDataService;
             this.theTheme = theTheme;
-            this.m_mainService = dependencyAg.NotifUserService;
+            this._notifUserService = dependencyAg.NotifUserService;
             this._userManagerService = dependencyAg.UserManager;
             this._licenseManager = dependencyAg.LicenseManager;
             this._permissionService = dependencyAg.PermissionService;
@@ -137,7 +137,7 @@ namespace Qualatra.ViewModels
             // when it is reached through NavigateCommand with a path.
             if (path == Pages.SynthesesMenuPage && !_userManagerService.IsAdminConnected)
             {
-                await m_mainService.DisplayDialogAsync(Constants.AccessDeniedTitle, Constants.AccessDenied);
+                await _notifUserService.DisplayDialogAsync(Constants.AccessDeniedTitle, Constants.AccessDenied);
                 return;
             }
             base.OnNavigate(path);
@@ -324,7 +324,7 @@ namespace Qualatra.ViewModels
             bool canAccessStock = _userManagerService.CanAccess(Constants.PermCanCreateStockPieces, false);
             if((type.IsPieceFisc && !canAccessPfisc) || (type.IsSpecial && !canAccessVrs) || (type.IsStock && !canAccessStock))
             {
-                m_mainService.DisplayToast(Constants.AccessDeniedTitle, Constants.AccessDenied, NotifType.NtProblem, ToastPos.Bottom);
+                _notifUserService.DisplayToast(Constants.AccessDeniedTitle, Constants.AccessDenied, NotifType.NtProblem, ToastPos.Bottom);
                 return false;
             }
             return true;
@@ -360,7 +360,7 @@ namespace Qualatra.ViewModels
             else if (result.MessagesContains(Constants.IdSearchMultipleItemsFound))
                 SearchTiers();
             else
-                m_mainService.DisplayToast(Constants.TitleSearchNoun, Constants.TiersNotFound);
+                _notifUserService.DisplayToast(Constants.TitleSearchNoun, Constants.TiersNotFound);
         }
 
         #region AddPuceForTiers
@@ -392,7 +392,7 @@ namespace Qualatra.ViewModels
         private async void SetStorageFolder(string configFile)
         {
             OperationResults result;
-            using (m_mainService.DisplayLoading(Constants.LoadingMessage))
+            using (_notifUserService.DisplayLoading(Constants.LoadingMessage))
             {
                 result = AppSettings.DataStorage == Constants.DataStorageDbx
                     ? await _dropBoxService.ImportParamsFile(configFile)
@@ -401,7 +401,7 @@ namespace Qualatra.ViewModels
                     result = await dataImporter.LocallyImportConfig(Path.Combine(_fileHelper.GetExternalPrivateAppDir(), Path.GetFileName(configFile)));
             }
             if (result.Success) _eventAggregator.GetEvent<ConfigChangedEvent>().Publish();
-            m_mainService.DisplayToast(Constants.ImportConfigsTitle, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
+            _notifUserService.DisplayToast(Constants.ImportConfigsTitle, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
         }
 
         /// <summary>
@@ -410,13 +410,13 @@ namespace Qualatra.ViewModels
         private async void TestConnectionToServer()
         {
             OperationResults result;
-            using (m_mainService.DisplayLoading(Constants.LoadingMessage))
+            using (_notifUserService.DisplayLoading(Constants.LoadingMessage))
             {
                 result = AppSettings.DataStorage == Constants.DataStorageDbx
                     ? await _dropBoxService.TestConnectionAsync()
                     : await _remoteFileManagerService.TestConnection();
             }
-            m_mainService.DisplayToast(Constants.TitleConnection, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
+            _notifUserService.DisplayToast(Constants.TitleConnection, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
         }
 
         /// <summary>
@@ -426,7 +426,7 @@ namespace Qualatra.ViewModels
         private async void OnSynchPhotos()
         {
             OperationResults result;
-            using (m_mainService.DisplayLoading(Constants.LoadingMessage))
+            using (_notifUserService.DisplayLoading(Constants.LoadingMessage))
             {
                 result = AppSettings.DataStorage == Constants.DataStorageDbx
                     ? await _dropBoxService.GetZipPhotos()
@@ -443,7 +443,7 @@ namespace Qualatra.ViewModels
                     result.AddMessage(Constants.SynchPhotoCompleted);
                 }
             }
-            m_mainService.DisplayToast(Constants.TitleSynchronization, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
+            _notifUserService.DisplayToast(Constants.TitleSynchronization, result.GetAllMessagesFormatted(), result.Success ? NotifType.NtSuccess : NotifType.NtProblem);
         }
 
         #region AddPiecePreProcessCommand
@@ -554,7 +554,7 @@ namespace Qualatra.ViewModels
             // Prevents a second login prompt while an admin session is open.
             if(_userManagerService.IsAdminConnected)
             {
-                m_mainService.DisplayToast(Constants.TitleAdmin, Constants.AdminAlreadyConnected, NotifType.NtNormal, ToastPos.Bottom);
+                _notifUserService.DisplayToast(Constants.TitleAdmin, Constants.AdminAlreadyConnected, NotifType.NtNormal, ToastPos.Bottom);
                 return;
             }
             NavigationParameters parameters = new NavigationParameters();
@@ -599,12 +599,12 @@ namespace Qualatra.ViewModels
             OperationResults result = _userManagerService.Login(userInput);
             if(result.Success)
             {
-                m_mainService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.NtSuccess, ToastPos.Bottom);
+                _notifUserService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.NtSuccess, ToastPos.Bottom);
                 return;
             }
             else
             {
-                m_mainService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.NtProblem, ToastPos.Bottom);
+                _notifUserService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.NtProblem, ToastPos.Bottom);
             }
             LoginAdmin();
         }
@@ -622,18 +622,18 @@ namespace Qualatra.ViewModels
         {
             if(!_userManagerService.IsAdminConnected)
             {
-                m_mainService.DisplayToast(Constants.TitleAdmin, Constants.AdminAlreadyDeconnected, NotifType.NtNormal, ToastPos.Bottom, 1000);
+                _notifUserService.DisplayToast(Constants.TitleAdmin, Constants.AdminAlreadyDeconnected, NotifType.NtNormal, ToastPos.Bottom, 1000);
                 return;
             }
             // Logout needs confirmation. Declining leaves the session untouched and shows no
             // toast.
-            bool resultDialog = await m_mainService.DisplayConfirmDialogAsync(Constants.TitleAdmin, Constants.WantToDisconnect);
+            bool resultDialog = await _notifUserService.DisplayConfirmDialogAsync(Constants.TitleAdmin, Constants.WantToDisconnect);
             if(!resultDialog)
             {
                 return;
             }
             var result = _userManagerService.Logout();
-            m_mainService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.NtNormal, ToastPos.Bottom, 1000);
+            _notifUserService.DisplayToast(Constants.TitleAdmin, result.GetAllMessagesFormatted(), NotifType.NtNormal, ToastPos.Bottom, 1000);
         }
 
         #region GoToSettingsCommand
@@ -691,7 +691,7 @@ namespace Qualatra.ViewModels
         {
             if(!_userManagerService.IsAdminConnected)
             {
-                await m_mainService.DisplayDialogAsync(Constants.AccessDeniedTitle, Constants.AccessDenied);
+                await _notifUserService.DisplayDialogAsync(Constants.AccessDeniedTitle, Constants.AccessDenied);
             }
             else
             {
@@ -742,7 +742,7 @@ namespace Qualatra.ViewModels
             var tiers = tiersDataService.GetById<Tiers>(tiersId);
             if(tiers != null && tiers.IsSpecial)
             {
-                m_mainService.DisplayToast(Constants.TitleTransact, Constants.OpNotAllowed, NotifType.NtNormal, ToastPos.Bottom, 1000);
+                _notifUserService.DisplayToast(Constants.TitleTransact, Constants.OpNotAllowed, NotifType.NtNormal, ToastPos.Bottom, 1000);
                 return;
             }
             // The ActionParam key is always sent. The target page is told of an action by the
@@ -811,7 +811,7 @@ namespace Qualatra.ViewModels
             var op = await _licenseManager.Validate();
             if(!op.Success)
             {
-                m_mainService.DisplayToast(Constants.LicenseTitle, Constants.InvalidLicense, NotifType.NtProblem, ToastPos.Bottom);
+                _notifUserService.DisplayToast(Constants.LicenseTitle, Constants.InvalidLicense, NotifType.NtProblem, ToastPos.Bottom);
                 return;
             }
             // Requests all data types but only the records changed since the last exchange.
@@ -938,22 +938,22 @@ namespace Qualatra.ViewModels
                     // is never asked to confirm a clean-up that cannot run.
                     if(!_connectivityService.IsConnected)
                     {
-                        m_mainService.DisplayToast(Constants.TitleConnection, Constants.TitleDisconnectedState, NotifType.NtProblem, ToastPos.Bottom);
+                        _notifUserService.DisplayToast(Constants.TitleConnection, Constants.TitleDisconnectedState, NotifType.NtProblem, ToastPos.Bottom);
                         return;
                     }
-                    bool resultDialog = await m_mainService.DisplayConfirmDialogAsync(Constants.ClearDataTitle, Constants.ClearFolderMessage);
+                    bool resultDialog = await _notifUserService.DisplayConfirmDialogAsync(Constants.ClearDataTitle, Constants.ClearFolderMessage);
                     if(resultDialog)
                     {
                         OperationResults resultOp;
                         // The loading indicator is disposed as soon as the remote call ends,
                         // before the result toast appears.
-                        using(m_mainService.DisplayLoading(Constants.LoadingMessage))
+                        using(_notifUserService.DisplayLoading(Constants.LoadingMessage))
                         {
                             resultOp = await _remoteFileManagerService.CleanRemoteDataFolder();
                         }
                         // The toast style follows the operation's success flag, and its text lists
                         // every message in the result.
-                        m_mainService.DisplayToast(Constants.TitleFTP, resultOp.GetAllMessagesFormatted(), resultOp.Success ? NotifType.NtSuccess : NotifType.NtProblem, ToastPos.Bottom);
+                        _notifUserService.DisplayToast(Constants.TitleFTP, resultOp.GetAllMessagesFormatted(), resultOp.Success ? NotifType.NtSuccess : NotifType.NtProblem, ToastPos.Bottom);
                     }
                 });
             }

@@ -57,7 +57,7 @@ namespace Qualatra.ViewModels {
             // fast-create key, so that key must be sent with it or the cast fails.
             if (parameters.ContainsKey(Constants.FastCreateDataParam)) {
 
-                vu = (int)parameters[Constants.TypePieceParam];
+                _pieceTypeId = (int)parameters[Constants.TypePieceParam];
 
                 // Without a load type the fast path builds a customer document and needs a
                 // customer id; with one it builds a load document by batch, with no customer.
@@ -80,7 +80,7 @@ namespace Qualatra.ViewModels {
             // repeats the outer one, so it never throws here.
             if (parameters.ContainsKey(Constants.TypeChrgParam)) {
 
-                vu = (int)parameters[Constants.TypeChrgParam];
+                _pieceTypeId = (int)parameters[Constants.TypeChrgParam];
 
                 if (!parameters.ContainsKey(Constants.TypeChrgParam))
                     throw new ArgumentNullException(Constants.DataMustBeGtZero);
@@ -98,9 +98,9 @@ namespace Qualatra.ViewModels {
                 return;
             }
 
-            vu = (int)parameters[Constants.TypePieceParam];
+            _pieceTypeId = (int)parameters[Constants.TypePieceParam];
 
-            if (vu <= 0) {
+            if (_pieceTypeId <= 0) {
                 _notifUserService.DisplayToast(
                     Constants.DataTitle,
                     Constants.DataMustBeGtZero,
@@ -133,7 +133,7 @@ namespace Qualatra.ViewModels {
             var p = new Piece {
                 Date = DateTime.Today,
                 VendeurId = AppSettings.VendeurId,
-                Type = _pieceDataService.GetById<PieceType>(vu),
+                Type = _pieceDataService.GetById<PieceType>(_pieceTypeId),
                 Details = new List<PieceDetail>(),
                 ModePaiement = mode,
             };
@@ -155,7 +155,7 @@ namespace Qualatra.ViewModels {
             var p = new Piece {
                 Date = DateTime.Today,
                 VendeurId = AppSettings.VendeurId,
-                Type = _pieceDataService.GetById<PieceType>(vu),
+                Type = _pieceDataService.GetById<PieceType>(_pieceTypeId),
                 IsChrgDechrg = true,
                 PieceOrigKey = 0,
                 IsSynchronized = default,
@@ -190,7 +190,7 @@ namespace Qualatra.ViewModels {
             var p = new Piece {
                 Date = DateTime.Today,
                 VendeurId = AppSettings.VendeurId,
-                Type = _pieceDataService.GetById<PieceType>(vu),
+                Type = _pieceDataService.GetById<PieceType>(_pieceTypeId),
                 IsChrgDechrg = true,
                 PieceOrigKey = 0,
                 IsSynchronized = default,
@@ -211,7 +211,7 @@ namespace Qualatra.ViewModels {
         /// <summary>
         /// Holds the property names whose change must refresh the commands tied to totals.
         /// </summary>
-        private List<string> _ResetTotals => wl;
+        private List<string> _ResetTotals => _totalsPropertyNames;
 
         private void InvalidateTotalsCommand(string PropertyName) {
             if (_ResetTotals.Contains(PropertyName))
@@ -309,7 +309,7 @@ namespace Qualatra.ViewModels {
             CurrentEntity = new Piece() {
                 Date = DateTime.Today,
                 VendeurId = AppSettings.VendeurId,
-                Type = _pieceDataService.GetById<PieceType>(vu),
+                Type = _pieceDataService.GetById<PieceType>(_pieceTypeId),
                 ModePaiement = mode,
                 Details = new List<PieceDetail>(),
             }.AsTrackable();

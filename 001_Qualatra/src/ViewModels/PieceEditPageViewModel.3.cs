@@ -233,10 +233,10 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // kept for the next search.
         var isBarcode = Keyword.HasValue();
 
-        if (wn && isBarcode)
+        if (_keywordFromScan && isBarcode)
         {
             Keyword = string.Empty;
-            wn = false;
+            _keywordFromScan = false;
         }
     }
 
@@ -263,13 +263,13 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
     {
         // A selected product id of zero or less means no line was chosen before the quantity
         // options were shown.
-        if (tn <= 0)
+        if (_qteOptionProductId <= 0)
         {
             _notifUserService.DisplayToast(Cte.DataTitle, Cte.DataMustBeGtZero);
             return;
         }
 
-        InvokeSetQteCommandWithSelectedOption(tn, qteId);
+        InvokeSetQteCommandWithSelectedOption(_qteOptionProductId, qteId);
     }
 
     private void AddOrcreateDetailWithProductId(int productId)
@@ -290,7 +290,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
             {
                 // The product id is remembered so the option chosen on the next screen can be
                 // applied to this line.
-                tn = productId;
+                _qteOptionProductId = productId;
                 _ = NavigationService.NavigateAsync(Pages.PopQteOptionPage, null, false, UseAnimation);
                 return;
             }
@@ -413,14 +413,14 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
         // setting is on.
         if (CurrentEntity.Type.Id is not (6 or 8 or 10 or 12) || !AppSettings.ShowHistoPrice) return;
 
-        var lk = _pieceDataService.GetLastInfos(CurrentEntity.Tiers.OriginId, detail.ProduitOrigId);
+        var lastInfos = _pieceDataService.GetLastInfos(CurrentEntity.Tiers.OriginId, detail.ProduitOrigId);
 
         // No earlier sale to this customer means the history fields keep their defaults.
-        if (lk == null!) return;
+        if (lastInfos == null!) return;
 
-        detail.LastPrice = lk.LastPrice;
-        detail.LastQte = lk.LastQte;
-        detail.LastDate = lk.LastDate;
+        detail.LastPrice = lastInfos.LastPrice;
+        detail.LastQte = lastInfos.LastQte;
+        detail.LastDate = lastInfos.LastDate;
     }
 
     private PieceDetail GetDetailToDuplicateClone(PieceDetail data)
@@ -540,7 +540,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
             case SearchContext.ScProduit:
                 // Marks the keyword as coming from a barcode so ClearKeyword can empty it after
                 // the line is added.
-                wn = true;
+                _keywordFromScan = true;
                 Keyword = barcode;
                 break;
 

@@ -24,7 +24,7 @@ namespace Qualatra.ViewModels
 {
     public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
     {
-        public DelegateCommand BarcodeTiersSearchCommand => pp ??= new DelegateCommand(() => Scan1(null));
+        public DelegateCommand BarcodeTiersSearchCommand => _barcodeTiersSearchCommand ??= new DelegateCommand(() => ScanTiers(null));
 
         public DelegateCommand<object> TakeOffDetailCommand => _takeOffDetailCommand ??= new DelegateCommand<object>(TakeOffDetail);
 
@@ -37,23 +37,23 @@ namespace Qualatra.ViewModels
             CurrentEntity.CalcTotals();
         });
 
-        public DelegateCommand ClearDetailsCommand => wr ??= new DelegateCommand(() => DeleteAll(null));
+        public DelegateCommand ClearDetailsCommand => _clearDetailsCommand ??= new DelegateCommand(() => DeleteAll(null));
 
         public DelegateCommand<object> EditLineCommand => _detailEditCommand ??= new DelegateCommand<object>(DetailEdit);
 
         public DelegateCommand ValidateCommand => _validateCommand ??= new DelegateCommand(Validate);
 
-        public DelegateCommand QuickAddProduitCommand => wu ??= new DelegateCommand(ExecFindProduit);
+        public DelegateCommand QuickAddProduitCommand => _quickAddProduitCommand ??= new DelegateCommand(ExecFindProduit);
 
-        public DelegateCommand QuickSelectTiersCommand => wv ??= new DelegateCommand(ExecFindTiers);
+        public DelegateCommand QuickSelectTiersCommand => _quickSelectTiersCommand ??= new DelegateCommand(ExecFindTiers);
 
-        public DelegateCommand AutoFillCommand => ww ??= new DelegateCommand(() =>
+        public DelegateCommand AutoFillCommand => _autoFillCommand ??= new DelegateCommand(() =>
         {
             if (!IsEditable()) return;
             AutoFill();
         });
 
-        public DelegateCommand<object> SetQteCommand => wx ??= new DelegateCommand<object>(SetQte);
+        public DelegateCommand<object> SetQteCommand => _setQteCommand ??= new DelegateCommand<object>(SetQte);
 
         /// <summary>
         /// Tapping a line's quantity opens the quantity pad for that line.
@@ -259,9 +259,9 @@ namespace Qualatra.ViewModels
             CurrentEntity.CalcTotals();
         }
 
-        public DelegateCommand<PieceDetail> ShowPriceListCommand => xa ??= new DelegateCommand<PieceDetail>(ShowProductPvs);
+        public DelegateCommand<PieceDetail> ShowPriceListCommand => _showPriceListCommand ??= new DelegateCommand<PieceDetail>(ShowProductPvs);
 
-        public DelegateCommand ShowVersementCommand => xb ??= new DelegateCommand(ShowExtraInfos);
+        public DelegateCommand ShowVersementCommand => _showVersementCommand ??= new DelegateCommand(ShowExtraInfos);
 
         /// <summary>
         /// Unhooks the entity handler so the page's view model is not kept alive by the entity

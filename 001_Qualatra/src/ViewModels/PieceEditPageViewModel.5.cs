@@ -35,7 +35,7 @@ namespace Qualatra.ViewModels
             }
 
         }
-        private async void Scan1(object o)
+        private async void ScanTiers(object o)
         {
             if (await CheckCameraPermissions())
             {
@@ -49,53 +49,53 @@ namespace Qualatra.ViewModels
         /// Adds a line's quantity to _stockChanges under its product: subtracted for a sortie, added for an
         /// entree. Repeated products accumulate.
         /// </summary>
-        private void addsubt(PieceDetail v)
+        private void AddLineStockChange(PieceDetail detail)
         {
             if (CurrentEntity.Type.IsSortie) {
 
-                if (_stockChanges.ContainsKey(v.ProduitId))
+                if (_stockChanges.ContainsKey(detail.ProduitId))
                 {
-                    _stockChanges[v.ProduitId] += -1 * v.Qte;
+                    _stockChanges[detail.ProduitId] += -1 * detail.Qte;
                 }
                 else
                 {
-                    _stockChanges.Add(v.ProduitId, -1 * v.Qte);
+                    _stockChanges.Add(detail.ProduitId, -1 * detail.Qte);
                 }
             }
             if (CurrentEntity.Type.IsEntree) {
-                if (_stockChanges.ContainsKey(v.ProduitId))
+                if (_stockChanges.ContainsKey(detail.ProduitId))
                 {
-                    _stockChanges[v.ProduitId] += v.Qte;
+                    _stockChanges[detail.ProduitId] += detail.Qte;
                 }
                 else
                 {
-                    _stockChanges.Add(v.ProduitId, v.Qte);
+                    _stockChanges.Add(detail.ProduitId, detail.Qte);
                 }
             }
         }
 
         /// <summary>
-        /// Records the difference between a line's quantity in zr and its quantity in v, with the
-        /// sign set by the document type. For a sortie with 10 in zr and 7 in v, _stockChanges gets +3; for an
+        /// Records the difference between a line's quantity in original and its quantity in detail, with the
+        /// sign set by the document type. For a sortie with 10 in original and 7 in detail, _stockChanges gets +3; for an
         /// entree it gets -3. Uses Add, so a product already in _stockChanges throws.
         /// </summary>
-        private void substadd(PieceDetail v, Piece zr)
+        private void AddChangedLineStockChange(PieceDetail detail, Piece original)
         {
-            var l = zr.Details.FirstOrDefault(a => a.ProduitId == v.ProduitId);
+            var originalLine = original.Details.FirstOrDefault(a => a.ProduitId == detail.ProduitId);
 
-            if (l != null) {
-                var vx = l.Qte - v.Qte;
+            if (originalLine != null) {
+                var qteDiff = originalLine.Qte - detail.Qte;
 
                 // Differences within EpsilonDouble are treated as no change and leave _stockChanges
                 // untouched.
-                if (Math.Abs(vx) > Constants.EpsilonDouble) {
+                if (Math.Abs(qteDiff) > Constants.EpsilonDouble) {
                     if (CurrentEntity.Type.IsSortie) {
-                        _stockChanges.Add(v.ProduitId, vx);
+                        _stockChanges.Add(detail.ProduitId, qteDiff);
                     }
 
                     if (CurrentEntity.Type.IsEntree)
                     {
-                        _stockChanges.Add(v.ProduitId, -1 * vx);
+                        _stockChanges.Add(detail.ProduitId, -1 * qteDiff);
                     }
                 }
 

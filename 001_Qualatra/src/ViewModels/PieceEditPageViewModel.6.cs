@@ -145,7 +145,7 @@ namespace Qualatra.ViewModels
                 tiersSearchParams.Predicates.Add(item => item.IsSpecial == CurrentEntity.Type.IsSpecial);
                 tiersSearchParams.Predicates.Add(item => item.Type == enumId);
 
-                var opRes = _tiersDataService.FindOneByCodes(tiersSearchParams, out var tiers, out var tierss);
+                var opRes = _tiersDataService.FindOneByCodes(tiersSearchParams, out var tiers, out var foundTiers);
 
                 if (opRes.Success)
                 {
@@ -158,7 +158,7 @@ namespace Qualatra.ViewModels
                 {
                     _from = FindeFrom.FoTiers;
 
-                    var items = tierss.Select(a => new LookupItem { Id = a.Id, Label = a.Nom, SubLabel = a.Code }).ToList();
+                    var items = foundTiers.Select(a => new LookupItem { Id = a.Id, Label = a.Nom, SubLabel = a.Code }).ToList();
 
                     var navParams = new NavigationParameters();
                     navParams.Add(Constants.ItemsParam, items);
@@ -170,7 +170,7 @@ namespace Qualatra.ViewModels
                     {
                         _from = FindeFrom.FoTiers;
 
-                        opRes = _tiersDataService.FindOneByKeyword(tiersSearchParams, out tiers, out tierss);
+                        opRes = _tiersDataService.FindOneByKeyword(tiersSearchParams, out tiers, out foundTiers);
 
                         if (opRes.Success)
                         {

@@ -93,16 +93,16 @@ namespace Qualatra.ViewModels
         private DelegateCommand<object> _removeDetailCommand;
         private DelegateCommand<PieceDetail> _qteChangedCommand;
         private DelegateCommand _refreshCommand;
-        // Fields named as the pieces (.2 to .5) use them.
-        private int vu;
-        private readonly List<string> wl = new List<string> { nameof(Piece.TotalHt), nameof(Piece.TotalTtc), nameof(Piece.Net) };
-        private bool wn;
-        private int tn;
+        // Fields that the class's other files use.
+        private int _pieceTypeId;
+        private readonly List<string> _totalsPropertyNames = new List<string> { nameof(Piece.TotalHt), nameof(Piece.TotalTtc), nameof(Piece.Net) };
+        private bool _keywordFromScan;
+        private int _qteOptionProductId;
         private bool ph;
         private readonly int wm = Constants.MaxDetInv;
-        private DelegateCommand pp, wr, wu, wv, ww, xb;
-        private DelegateCommand<object> wx;
-        private DelegateCommand<PieceDetail> xa;
+        private DelegateCommand _barcodeTiersSearchCommand, _clearDetailsCommand, _quickAddProduitCommand, _quickSelectTiersCommand, _autoFillCommand, _showVersementCommand;
+        private DelegateCommand<object> _setQteCommand;
+        private DelegateCommand<PieceDetail> _showPriceListCommand;
         private readonly Dictionary<int, double> _stockChanges = new Dictionary<int, double>();
         #endregion
 
@@ -540,12 +540,12 @@ namespace Qualatra.ViewModels
         {
             _stockChanges.Clear();
             var details = CurrentEntity.Details.CastToIChangeTrackableCollection();
-            details.AddedItems.ForEach(addsubt);
+            details.AddedItems.ForEach(AddLineStockChange);
             foreach (var detail in details.DeletedItems)
                 _stockChanges[detail.ProduitId] = _stockChanges.GetValueOrDefault(detail.ProduitId)
                     + (CurrentEntity.Type.IsSortie ? detail.Qte : 0) - (CurrentEntity.Type.IsEntree ? detail.Qte : 0);
             var original = CurrentEntity.CastToIChangeTrackable().GetOriginal();
-            details.ChangedItems.ForEach(detail => substadd(detail, original));
+            details.ChangedItems.ForEach(detail => AddChangedLineStockChange(detail, original));
         }
     }
 }

@@ -25,14 +25,14 @@ namespace Qualatra.ViewModels
     {
         const string filter = @"*.meta";
         private readonly IFileHelper FileHelper;
-        private readonly INotifUserService DService;
+        private readonly INotifUserService _notifUserService;
         private readonly IFtpService Ftp;
         public ObservableCollection<StatsTypeGroup> Grouped => grouped ??= new ObservableCollection<StatsTypeGroup>();
 
         public SynthesesMenuPageViewModel(IDependencyAg dependencyAg) : base(dependencyAg.NavigationService, dependencyAg.AppSettings)
         {
             FileHelper = dependencyAg.FileHelper;
-            DService = dependencyAg.NotifUserService;
+            _notifUserService = dependencyAg.NotifUserService;
             Ftp = dependencyAg.FtpService;
             Title = Constants.TitleListSyntheses;
         }
@@ -103,7 +103,7 @@ namespace Qualatra.ViewModels
             {
                 // Not awaited because this method is synchronous; loading ends while the dialog is
                 // still showing.
-                DService.DisplayDialogAsync(Constants.DataTitle, ex.Message);
+                _notifUserService.DisplayDialogAsync(Constants.DataTitle, ex.Message);
             }
         }
 
@@ -124,11 +124,11 @@ namespace Qualatra.ViewModels
         public DelegateCommand CleanSynthesesCommand =>
             cleanSynthesesCommand ??= new DelegateCommand(async () =>
             {
-                if (await DService.DisplayConfirmDialogAsync(Constants.TitleDelete, Constants.CleanSynthesesFolder))
+                if (await _notifUserService.DisplayConfirmDialogAsync(Constants.TitleDelete, Constants.CleanSynthesesFolder))
                 {
                     string SynthessDir = FileHelper.GetSynthesesDir();
                     OperationResults result = FileHelper.DeleteAllFiles(SynthessDir);
-                    DService.DisplayToast(Constants.TitleDelete, result.GetAllMessagesFormatted(),result.Success? Constants.NotifType.NtSuccess: Constants.NotifType.NtProblem);
+                    _notifUserService.DisplayToast(Constants.TitleDelete, result.GetAllMessagesFormatted(),result.Success? Constants.NotifType.NtSuccess: Constants.NotifType.NtProblem);
                     // Rebuilds the list from the .meta files in the template folder, which lies
                     // inside the folder just emptied, and refreshes the last update time.
                     Load();
@@ -144,18 +144,18 @@ namespace Qualatra.ViewModels
         {
             // Disposing on every exit path, including the early return and exceptions, hides the
             // loading indicator.
-            using var _ = DService.DisplayLoading(Constants.Importing);
+            using var _ = _notifUserService.DisplayLoading(Constants.Importing);
             // Runs the file server transfer off the UI thread so the indicator and screen stay
             // responsive.
             var result = await Task.Run(() => Ftp.GetSyntheses(ForceSync));
             if (!result.Success)
             {
-                await DService.DisplayDialogAsync(Constants.TitleImport, result.GetAllMessagesFormatted());
+                await _notifUserService.DisplayDialogAsync(Constants.TitleImport, result.GetAllMessagesFormatted());
                 return;
             }
             else
             {
-                DService.DisplayToast(Constants.TitleImport, Constants.SynthesesImported);
+                _notifUserService.DisplayToast(Constants.TitleImport, Constants.SynthesesImported);
             }
             RaisePropertyChanged(nameof(SynthLastUpdateData));
         }

@@ -271,8 +271,8 @@ namespace Qualatra.ViewModels
             // shared.
             Transact itemForShare = null;
 
-            if (obj is Transact trSObj)
-                itemForShare = trSObj;
+            if (obj is Transact transact)
+                itemForShare = transact;
             else if (SelectedEntity != null)
                 itemForShare = SelectedEntity;
 

@@ -197,9 +197,9 @@ namespace Qualatra.Infrastructure.ViewModels
         public DelegateCommand OnOkCommand => _OnOkCommand ?? (_OnOkCommand =
          new DelegateCommand(OnOk, CanOnOk));
 
-        private DelegateCommand _OkCommandd;
+        private DelegateCommand _OnCancelCommand;
         public DelegateCommand OnCancelCommand =>
-            _OkCommandd ?? (_OkCommandd = new DelegateCommand(OnCancel));
+            _OnCancelCommand ?? (_OnCancelCommand = new DelegateCommand(OnCancel));
 
         #endregion
     }
