@@ -532,7 +532,7 @@ namespace Qualatra.ViewModels
             // if dpa active in config
             cost = AppSettings.PriceToLoad == 1 ? pro.Dpa : pro.Pmp;
 
-            var data = new InventaireDetail()
+            return new InventaireDetail()
             {
                     Inventaire = m_inv,
                     Produit = pro,
@@ -541,7 +541,6 @@ namespace Qualatra.ViewModels
                     PrixInit = cost,
                     QteInit = pro.Qte
             };
-            return data;
         }
 
         /// <summary>

@@ -355,13 +355,11 @@ namespace Qualatra.ViewModels
 
             // Printing itself starts only when the popup returns PrintParams through back
             // navigation; CollectData then calls PrintPiece.
-            var condions = NavigationService.NavigateAsync(Pages.PopPrintParamsPage, new NavigationParameters
+            await NavigationService.NavigateAsync(Pages.PopPrintParamsPage, new NavigationParameters
             {
                 { Constants.PrintContextParam, Constants.EnumPrintContext.Doc },
                 { Constants.IdParam, SelectedEntity.Id }
             });
-
-            await condions;
         }
 
         private void PrintPiece(int entityId, PrintParams printParams)

@@ -217,8 +217,7 @@ namespace Qualatra.ViewModels
             try
             {
                 string link = Path.Combine(fileHelper.GetSynthDataDir(), fileNameOfJsonData);
-                string jsonFileName = File.ReadAllText(link);
-                return jsonFileName;
+                return File.ReadAllText(link);
             }
             catch (Exception)
             {

@@ -159,9 +159,7 @@ namespace Qualatra.Infrastructure.Services
 
             // Only top-level files of the remote folder are fetched. The listing is a single
             // ListFolder call and subfolders are skipped.
-            var res = await this.DownloadFilesRecursiveAsync(this.appSettings.RemoteDirectoryImportPath, folderName);
-
-            return res;
+            return await this.DownloadFilesRecursiveAsync(this.appSettings.RemoteDirectoryImportPath, folderName);
         }
 
         public async Task<OperationResultsWithData> ReceiveConfigsFiles()
@@ -260,8 +258,7 @@ namespace Qualatra.Infrastructure.Services
                     return opr;
                 }
 
-                var res = await this.DownloadFileAsync(configFile, this.fileHelper.GetExternalPrivateAppDir());
-                return res;
+                return await this.DownloadFileAsync(configFile, this.fileHelper.GetExternalPrivateAppDir());
             }
             catch (Exception e)
             {
@@ -356,9 +353,7 @@ namespace Qualatra.Infrastructure.Services
 
                 // The extension filter is compared exactly against Path.GetExtension of the
                 // lower-cased remote path, so it needs its leading dot and lower case.
-                var list = await this.DownloadFilesRecursiveAsync(this.appSettings.RemoteDirectoryPhotoPath, folderName, Constants.ZipFileExt);
-
-                return list;
+                return await this.DownloadFilesRecursiveAsync(this.appSettings.RemoteDirectoryPhotoPath, folderName, Constants.ZipFileExt);
             }
             catch (Exception e)
             {
@@ -400,9 +395,7 @@ namespace Qualatra.Infrastructure.Services
 
                 // No local cleanup happens here. Files with the same name are overwritten and
                 // other local files stay.
-                var resList = await this.DownloadFilesRecursiveAsync(this.appSettings.RemoteDirectoryPhotoPath, localDir);
-
-                return resList;
+                return await this.DownloadFilesRecursiveAsync(this.appSettings.RemoteDirectoryPhotoPath, localDir);
             }
             catch (Exception e)
             {
@@ -643,8 +636,7 @@ namespace Qualatra.Infrastructure.Services
             {
                 // The logo always comes from a fixed file name inside the reports folder and is
                 // written to one fixed local path.
-                var resDownload = await this.DownloadLogoAsync(this.appSettings.RemoteDirectoryReportsPath + "/logo-png.png", this.fileHelper.GetLocLogoFullPathname());
-                return resDownload;
+                return await this.DownloadLogoAsync(this.appSettings.RemoteDirectoryReportsPath + "/logo-png.png", this.fileHelper.GetLocLogoFullPathname());
 
             }
             catch (Exception e)

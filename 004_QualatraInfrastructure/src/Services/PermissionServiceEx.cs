@@ -13,8 +13,7 @@ namespace Qualatra.Infrastructure.Services
         /// </summary>
         public async Task<PermissionStatus> ChkStatusAsync<TPermission>() where TPermission : BasePermission, new()
         {
-            var status = await Permissions.CheckStatusAsync<TPermission>();
-            return status;
+            return await Permissions.CheckStatusAsync<TPermission>();
         }
 
         /// <summary>
@@ -22,8 +21,7 @@ namespace Qualatra.Infrastructure.Services
         /// </summary>
         public async Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new()
         {
-            var status = await Permissions.RequestAsync<TPermission>();
-            return status;
+            return await Permissions.RequestAsync<TPermission>();
         }
     } 
 }

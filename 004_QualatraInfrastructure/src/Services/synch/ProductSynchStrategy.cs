@@ -211,9 +211,7 @@ namespace Qualatra.Infrastructure.Services.synch
 
             // Combining with the always-true start predicate lets a subclass AND more conditions
             // onto the same root.
-            var finalPred = PredicateBuilder.And(mainPredicate, mainSubPredicate);
-
-            return finalPred;
+            return PredicateBuilder.And(mainPredicate, mainSubPredicate);
         }
 
         private OperationResultsWithData PrepareSynchData(IList<int> entitiesIds)

@@ -7,11 +7,10 @@ namespace Qualatra.Droid.Services
     {
         public HttpClientHandler GetInsecureHandler()
         {
-            var handler = new HttpClientHandler
+            return new HttpClientHandler
             {
                 ServerCertificateCustomValidationCallback = (httpRequestMessage, certificate, chain, policyErrors) => true
             };
-            return handler;
         }
     }
 }
