@@ -124,7 +124,7 @@ namespace Qualatra.ViewModels
             _produitSearchParams.Limit = Constants.PageSize;
             _produitSearchParams.Predicates = GetWhereArray();
             return _produitDataService.GetProduits(_produitSearchParams,
-                (Expression<Func<Produit, object>>)OrderBy(), GetSortOrder());
+                OrderBy(), GetSortOrder());
         }
 
 

@@ -40,7 +40,7 @@ namespace Qualatra.Views
       {
         case Constants.StyleListing.box2:
           this.itemsCollection.ItemTemplate = (DataTemplate) this.Resources["cvTemplateSecondList"];
-          this.itemsCollection.ItemsLayout = (IItemsLayout) new GridItemsLayout(2, ItemsLayoutOrientation.Vertical)
+          this.itemsCollection.ItemsLayout = new GridItemsLayout(2, ItemsLayoutOrientation.Vertical)
           {
             // Both grid axes use the same spacing as the linear layouts, so switching layout keeps
             // the item gaps even.
@@ -50,14 +50,14 @@ namespace Qualatra.Views
           break;
         case Constants.StyleListing.list2:
           this.itemsCollection.ItemTemplate = (DataTemplate) this.Resources["cvTemplateBoxListSmall"];
-          this.itemsCollection.ItemsLayout = (IItemsLayout) new LinearItemsLayout(ItemsLayoutOrientation.Vertical)
+          this.itemsCollection.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical)
           {
             ItemSpacing = this.ItemSpacing
           };
           break;
         case Constants.StyleListing.collectedBox:
           this.itemsCollection.ItemTemplate = (DataTemplate) this.Resources["cvTemplateChecklist"];
-          this.itemsCollection.ItemsLayout = (IItemsLayout) new GridItemsLayout(2, ItemsLayoutOrientation.Vertical)
+          this.itemsCollection.ItemsLayout = new GridItemsLayout(2, ItemsLayoutOrientation.Vertical)
           {
             VerticalItemSpacing = this.ItemSpacing,
             HorizontalItemSpacing = this.ItemSpacing
@@ -65,7 +65,7 @@ namespace Qualatra.Views
           break;
         default:
           this.itemsCollection.ItemTemplate = (DataTemplate) this.Resources["cvTemplateList"];
-          this.itemsCollection.ItemsLayout = (IItemsLayout) new LinearItemsLayout(ItemsLayoutOrientation.Vertical)
+          this.itemsCollection.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical)
           {
             ItemSpacing = this.ItemSpacing
           };
@@ -80,7 +80,7 @@ namespace Qualatra.Views
       // its previous command in place.
       if (!(this.BindingContext is InventaireDetailPageViewModel context))
         return;
-      ((MenuItem) this.SortItem).Command = context.ShowSortPageCommand;
+      this.SortItem.Command = context.ShowSortPageCommand;
     }
   }
 }

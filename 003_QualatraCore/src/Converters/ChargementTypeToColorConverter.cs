@@ -14,7 +14,7 @@ namespace Qualatra.Core.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The value must be a boxed int or null, since any other type throws on the cast.
-            return value == null ? Color.Transparent : (int)value == (int)Constants.EnumPieceType.Chargement ? Constants.ChargementIconColor : (int)value == (int)Constants.EnumPieceType.Dechargement ? Constants.DechargementIconColor : (object)Color.Transparent;
+            return value == null ? Color.Transparent : (int)value == (int)Constants.EnumPieceType.Chargement ? Constants.ChargementIconColor : (int)value == (int)Constants.EnumPieceType.Dechargement ? Constants.DechargementIconColor : Color.Transparent;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -117,7 +117,7 @@ namespace Qualatra.Core.Helpers
                 return;
             }
 
-            decimal price = (decimal)0;
+            decimal price = 0;
             switch (detail.TarifIdx)
             {
                 case 1:
@@ -301,12 +301,12 @@ namespace Qualatra.Core.Helpers
 
         private static bool PoQteValid(double rangeBegin, double rangeEnd, double val)
         {
-            if (rangeBegin >= (double)0 && val - rangeBegin < (double)0)
+            if (rangeBegin >= 0 && val - rangeBegin < 0)
             {
                 return false;
             }
 
-            if (rangeEnd > (double)0 && val - rangeEnd > double.Epsilon)
+            if (rangeEnd > 0 && val - rangeEnd > double.Epsilon)
             {
                 return false;
             }

@@ -29,7 +29,7 @@ namespace Qualatra.Infrastructure.ViewModels
             DefaultActions.AddAll(Utils.GetValues<Constants.DefaultAction>().Select(a => new LookupItem()
             {
                 Id = (int)a,
-                Label = Utils.GetActionText((Constants.DefaultAction)a)
+                Label = Utils.GetActionText(a)
             }).ToList(), false);
 
         }

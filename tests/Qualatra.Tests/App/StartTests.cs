@@ -21,8 +21,8 @@ namespace Qualatra.Tests.App
             foreach (var tile in vm.HomePageItems.Where(t => t.CommandParameter != null))
             {
                 run.Tap(tile.Command, tile.CommandParameter);
-                if (run.Page.GetType().Name != (string)tile.CommandParameter || run.Page.BindingContext == null)
-                    failed.Add((string)tile.CommandParameter);
+                if (run.Page.GetType().Name != tile.CommandParameter || run.Page.BindingContext == null)
+                    failed.Add(tile.CommandParameter);
                 else
                     run.Run(() => run.Page.Navigation.PopAsync());
                 Assert.IsType<DashboardPage>(run.Page);

@@ -89,7 +89,7 @@ namespace Qualatra.Tests.App
 
         internal static object Open(AppRun run, string page)
         {
-            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => (string)t.CommandParameter == page);
+            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => t.CommandParameter == page);
             run.Tap(tile.Command, tile.CommandParameter);
             return run.Page.BindingContext;
         }

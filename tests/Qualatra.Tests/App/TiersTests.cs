@@ -32,7 +32,7 @@ namespace Qualatra.Tests.App
 
         static TiersListingPageViewModel OpenList(AppRun run)
         {
-            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => (string)t.CommandParameter == Pages.TiersListingPage);
+            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => t.CommandParameter == Pages.TiersListingPage);
             run.Tap(tile.Command, tile.CommandParameter);
             return Assert.IsType<TiersListingPageViewModel>(Assert.IsType<TiersListingPage>(run.Page).BindingContext);
         }
@@ -135,7 +135,7 @@ namespace Qualatra.Tests.App
         public void MapShowsPositionedCustomersAndCallsOne()
         {
             var run = WithTiers(out var a, out _);
-            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => (string)t.CommandParameter == Pages.TiersMapPage);
+            var tile = ((DashboardPageViewModel)run.Page.BindingContext).HomePageItems.First(t => t.CommandParameter == Pages.TiersMapPage);
             run.Tap(tile.Command, tile.CommandParameter);
             var vm = Assert.IsType<TiersMapPageViewModel>(Assert.IsType<TiersMapPage>(run.Page).BindingContext);
             var pin = Assert.Single(vm.TiersMap.Pins);

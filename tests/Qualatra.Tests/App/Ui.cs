@@ -28,7 +28,7 @@ namespace Qualatra.Tests.App
         /// <summary>Taps the dashboard tile of a page and returns that page's view model.</summary>
         public static T Open<T>(this AppRun run, string page)
         {
-            run.Tap(run.Vm<DashboardPageViewModel>().HomePageItems.First(t => (string)t.CommandParameter == page).Command, page);
+            run.Tap(run.Vm<DashboardPageViewModel>().HomePageItems.First(t => t.CommandParameter == page).Command, page);
             return run.Vm<T>();
         }
 
