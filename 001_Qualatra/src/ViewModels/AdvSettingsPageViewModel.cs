@@ -2278,8 +2278,8 @@ namespace Qualatra.ViewModels
         private void PrinterTypeSelected()
         {
             AppSettings.PrinterType = PrinterSelectedIndex;
-            IsNetworkPanelVisible = AppSettings.PrinterType == 1;
-            IsListBluetoothDevicesPanelVisible = AppSettings.PrinterType == 0;
+            IsNetworkPanelVisible = AppSettings.PrinterType == (int)Constants.PrinterType.NetworkPrinter;
+            IsListBluetoothDevicesPanelVisible = AppSettings.PrinterType == (int)Constants.PrinterType.BluetoothPrinter;
         }
 
         public bool IsNetworkPanelVisible

@@ -293,7 +293,7 @@ namespace Qualatra.ViewModels
             // Their id is shifted down by ten before it is passed as TypeChrgParam, so 23 becomes
             // 13 and 24 becomes 14. The shifted value is written back into the pieceType field,
             // and ResetTiers below clears it again.
-            if(pieceType == 23 || pieceType == 24)
+            if(pieceType == (int)Constants.EnumPieceType.Chargement || pieceType == (int)Constants.EnumPieceType.Dechargement)
             {
                 pieceType -= 10;
                 parameters.Add(Constants.TypeChrgParam, pieceType);

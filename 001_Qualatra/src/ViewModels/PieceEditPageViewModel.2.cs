@@ -279,7 +279,7 @@ namespace Qualatra.ViewModels {
             var piece = new Piece() {
                 Date = p.Date,
                 VendeurId = AppSettings.VendeurId,
-                Type = _pieceDataService.GetById<PieceType>(6),
+                Type = _pieceDataService.GetById<PieceType>((int)Constants.EnumPieceType.Livraison),
                 ModePaiement = mode,
                 Details = new List<PieceDetail>(),
             };
@@ -357,7 +357,7 @@ namespace Qualatra.ViewModels {
             var piece = new Piece() {
                 Date = p.Date,
                 VendeurId = AppSettings.VendeurId,
-                Type = _pieceDataService.GetById<PieceType>(6),
+                Type = _pieceDataService.GetById<PieceType>((int)Constants.EnumPieceType.Livraison),
                 ModePaiement = mode,
                 Details = new List<PieceDetail>(),
                 CmdId = pieceId

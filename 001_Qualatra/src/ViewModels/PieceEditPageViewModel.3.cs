@@ -411,7 +411,7 @@ public partial class PieceEditPageViewModel : NavigationViewModel, IDestructible
     {
         // Earlier prices are looked up only for document types 6, 8, 10 and 12, and only when the
         // setting is on.
-        if (CurrentEntity.Type.Id is not (6 or 8 or 10 or 12) || !AppSettings.ShowHistoPrice) return;
+        if (CurrentEntity.Type.Id is not ((int)Cte.EnumPieceType.Livraison or (int)Cte.EnumPieceType.RetClient or (int)Cte.EnumPieceType.ProformaClient or (int)Cte.EnumPieceType.CommandeClient) || !AppSettings.ShowHistoPrice) return;
 
         var lastInfos = _pieceDataService.GetLastInfos(CurrentEntity.Tiers.OriginId, detail.ProduitOrigId);
 

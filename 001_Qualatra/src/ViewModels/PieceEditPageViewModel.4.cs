@@ -64,7 +64,7 @@ namespace Qualatra.ViewModels
         {
             // Auto fill needs the setting on, and applies to type 6 unless the all-types setting
             // is on as well.
-            if (!(AppSettings.AutoFillPiece && (AppSettings.AutoFillPieceAllType || CurrentEntity.Type.Id == 6)))
+            if (!(AppSettings.AutoFillPiece && (AppSettings.AutoFillPieceAllType || CurrentEntity.Type.Id == (int)Constants.EnumPieceType.Livraison)))
                 return false;
 
             if (!IsEditable())

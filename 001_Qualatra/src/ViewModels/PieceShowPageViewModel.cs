@@ -114,8 +114,8 @@ namespace Qualatra.ViewModels
             {
                 // Loading and unloading are told apart by type ids 13 and 14; any other type id
                 // keeps whatever Title already holds.
-                Title = CurrentEntity.Type.Id == 13
-                    ? Constants.ChargementAbrLabel : CurrentEntity.Type.Id == 14
+                Title = CurrentEntity.Type.Id == (int)Constants.EnumPieceType.BonEntree
+                    ? Constants.ChargementAbrLabel : CurrentEntity.Type.Id == (int)Constants.EnumPieceType.BonSortie
                     ? Constants.DechargementAbrLabel : Title;
             }
         }

@@ -102,9 +102,9 @@ namespace Qualatra.ViewModels
             ChargementTypes.Clear();
             // Id 13 is what the calling page receives for "Chargement", so it must stay in step
             // with whatever reads TypeChargement there.
-            ChargementTypes.Add(new TypeChargementInfos { Id = 13, Label = "Chargement", Icon = "truck", IconColor = Constants.ChargementIconColor });
+            ChargementTypes.Add(new TypeChargementInfos { Id = (int)Constants.EnumPieceType.BonEntree, Label = "Chargement", Icon = "truck", IconColor = Constants.ChargementIconColor });
             // Id 14 is what the calling page receives for "Déchargement".
-            ChargementTypes.Add(new TypeChargementInfos { Id = 14, Label = "Déchargement", Icon = "truck-loading", IconColor = Constants.DechargementIconColor });
+            ChargementTypes.Add(new TypeChargementInfos { Id = (int)Constants.EnumPieceType.BonSortie, Label = "Déchargement", Icon = "truck-loading", IconColor = Constants.DechargementIconColor });
         }
 
         /// <summary>

@@ -19,12 +19,12 @@ namespace Qualatra.ViewModels
     /// </summary>
     public class StatistiquesPageViewModel : NavigationViewModel
     {
-        private const int ClientType = 2;
-        private const int FournisseurType = 1;
-        private const int EncaissementType = 1;
-        private const int DecaissementType = 2;
-        private const int BlTypeId = 6;
-        private const int BccTypeId = 12;
+        private const int ClientType = (int)Constants.TiersTypeEnum.Clis;
+        private const int FournisseurType = (int)Constants.TiersTypeEnum.Frns;
+        private const int EncaissementType = (int)Constants.TransactType.Enc;
+        private const int DecaissementType = (int)Constants.TransactType.Dec;
+        private const int BlTypeId = (int)Constants.EnumPieceType.Livraison;
+        private const int BccTypeId = (int)Constants.EnumPieceType.CommandeClient;
         private const string UnsetCoordinate = "UNSET";
 
         private int clisCount;

@@ -260,13 +260,13 @@ namespace Qualatra.ViewModels
 				action = TitleModify;
 
 			// Type 1 is a supplier, 2 a client and 3 both. Any other value leaves the title empty.
-			if (CurrentEntity.Type == 1)
+			if (CurrentEntity.Type == (int)Constants.TiersTypeEnum.Frns)
 				Title = action + " " + TitleFournisseur;
 			else
-				if (CurrentEntity.Type == 2)
+				if (CurrentEntity.Type == (int)Constants.TiersTypeEnum.Clis)
 				Title = action + " " + TitleClient;
 			else
-				if (CurrentEntity.Type == 3)
+				if (CurrentEntity.Type == (int)Constants.TiersTypeEnum.ClisFrns)
 				Title = action + " " + TitleClisFrns;
 			else
 				Title = string.Empty;

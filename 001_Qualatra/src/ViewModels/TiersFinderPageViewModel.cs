@@ -75,7 +75,7 @@ namespace Qualatra.ViewModels
             if(_isSpecial.HasValue)
                 _searchParams.Predicates.Add(tiers => tiers.IsSpecial == _isSpecial);
             if (_fiscalType.HasValue)
-                _searchParams.Predicates.Add(tiers => tiers.Type == _fiscalType || tiers.Type == 3);
+                _searchParams.Predicates.Add(tiers => tiers.Type == _fiscalType || tiers.Type == (int)Constants.TiersTypeEnum.ClisFrns);
             return _tiersDataService.GetTiers(_searchParams, tiers => tiers.Nom, Constants.Sorted.ASC);
         }
 

@@ -189,13 +189,13 @@ namespace Qualatra.ViewModels
             // type in a popup. Any other type value does nothing, and no message is shown.
             switch (SelectedEntity.Type)
             {
-                case 2:
+                case (int)Constants.TiersTypeEnum.Clis:
                     GotoTransact(TransactType.Enc);
                     break;
-                case 1:
+                case (int)Constants.TiersTypeEnum.Frns:
                     GotoTransact(TransactType.Dec);
                     break;
-                case 3:
+                case (int)Constants.TiersTypeEnum.ClisFrns:
                     // The popup is expected to come back with TransactTypeId, which CollectData
                     // passes on to GotoTransact.
                     ShowTransactionTypePopup();

@@ -389,13 +389,13 @@ namespace Qualatra.ViewModels
             {
                 // Type 1 and any unlisted type both get a red marker. Only types 2 and 3 are
                 // coloured differently.
-                case 1:
+                case (int)Constants.TiersTypeEnum.Frns:
                     return Xamarin.Forms.GoogleMaps.BitmapDescriptorFactory.DefaultMarker(Xamarin.Forms.Color.Red);
 
-                case 2:
+                case (int)Constants.TiersTypeEnum.Clis:
                     return Xamarin.Forms.GoogleMaps.BitmapDescriptorFactory.DefaultMarker(Xamarin.Forms.Color.Green);
 
-                case 3:
+                case (int)Constants.TiersTypeEnum.ClisFrns:
                     return Xamarin.Forms.GoogleMaps.BitmapDescriptorFactory.DefaultMarker(Xamarin.Forms.Color.Yellow);
 
                 default:

@@ -210,11 +210,11 @@ namespace Qualatra.ViewModels
             decimal solde = 0.1m;
             // For a type 1 counterpart only a negative balance is used, turned positive, so a
             // balance of -250 gives 250.
-            if (CurrentEntity.Tiers.Type == 1 && CurrentEntity.Tiers.Solde < 0)
+            if (CurrentEntity.Tiers.Type == (int)Constants.TiersTypeEnum.Frns && CurrentEntity.Tiers.Solde < 0)
             {
                 solde = -1 * CurrentEntity.Tiers.Solde;
             }
-            else if (CurrentEntity.Tiers.Type == 2 && CurrentEntity.Tiers.Solde > 0)
+            else if (CurrentEntity.Tiers.Type == (int)Constants.TiersTypeEnum.Clis && CurrentEntity.Tiers.Solde > 0)
             {
                 solde = CurrentEntity.Tiers.Solde;
             }

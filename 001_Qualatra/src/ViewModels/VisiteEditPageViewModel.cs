@@ -159,9 +159,9 @@ namespace Qualatra.ViewModels
             {
                 switch (CurrentEntity.Type)
                 {
-                    case 1:
+                    case (int)Constants.TiersTypeEnum.Frns:
                         return Constants.TitleFournisseur;
-                    case 2:
+                    case (int)Constants.TiersTypeEnum.Clis:
                         return Constants.TitleClient;
                     default:
                         return Constants.TitleTiers;

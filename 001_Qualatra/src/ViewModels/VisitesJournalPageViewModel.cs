@@ -108,7 +108,7 @@ namespace Qualatra.ViewModels
         {
             var tiers = this.DataService.GetById<Tiers>(_tiersId);
             if (tiers != null)
-                if (tiers.Type == 3)
+                if (tiers.Type == (int)Constants.TiersTypeEnum.ClisFrns)
                     AskForTiersType();
                 else
                 {

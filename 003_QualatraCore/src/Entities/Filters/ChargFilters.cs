@@ -81,13 +81,13 @@ namespace Qualatra.Core.Entities.Filters
             {
                 switch (TypeChargement.Id)
                 {
-                    case 13:
+                    case (int)Constants.EnumPieceType.BonEntree:
                         // A fresh parameter per lambda is needed, because each condition is a
                         // separate lambda combined by And.
                         p = Expression.Parameter(typeof(Piece), "p");
                         predicate = predicate.And(Expression.Lambda<Func<Piece, bool>>(Expression.Property(Expression.Property(p, typeof(Piece).GetMethod("get_Type")), typeof(PieceType).GetMethod("get_IsEntree")), p));
                         break;
-                    case 14:
+                    case (int)Constants.EnumPieceType.BonSortie:
                         p = Expression.Parameter(typeof(Piece), "p");
                         predicate = predicate.And(Expression.Lambda<Func<Piece, bool>>(Expression.Property(Expression.Property(p, typeof(Piece).GetMethod("get_Type")), typeof(PieceType).GetMethod("get_IsSortie")), p));
                         break;
@@ -173,11 +173,11 @@ namespace Qualatra.Core.Entities.Filters
             {
                 switch (TypeChargement.Id)
                 {
-                    case 13:
+                    case (int)Constants.EnumPieceType.BonEntree:
                         p = Expression.Parameter(typeof(Piece), "p2");
                         criterias.Add(Expression.Lambda<Func<Piece, bool>>(Expression.Property(Expression.Property(p, typeof(Piece).GetMethod("get_Type")), typeof(PieceType).GetMethod("get_IsEntree")), p));
                         break;
-                    case 14:
+                    case (int)Constants.EnumPieceType.BonSortie:
                         p = Expression.Parameter(typeof(Piece), "p2");
                         criterias.Add(Expression.Lambda<Func<Piece, bool>>(Expression.Property(Expression.Property(p, typeof(Piece).GetMethod("get_Type")), typeof(PieceType).GetMethod("get_IsSortie")), p));
                         break;

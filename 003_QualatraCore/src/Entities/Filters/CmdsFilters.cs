@@ -67,7 +67,7 @@ namespace Qualatra.Core.Entities.Filters
             criterias.Add(Expression.Lambda<Func<Piece, bool>>(Expression.Property(p, typeof(Piece).GetMethod("get_IsSynchronized")), p));
             // Reads Type.Id directly. The condition assumes every Piece has a non-null Type when
             // evaluated in memory.
-            criterias.Add(Expression.Lambda<Func<Piece, bool>>(Expression.Equal(Expression.Property(Expression.Property(p, typeof(Piece).GetMethod("get_Type")), typeof(PieceType).GetMethod("get_Id")), Expression.Constant(12)), p));
+            criterias.Add(Expression.Lambda<Func<Piece, bool>>(Expression.Equal(Expression.Property(Expression.Property(p, typeof(Piece).GetMethod("get_Type")), typeof(PieceType).GetMethod("get_Id")), Expression.Constant((int)Constants.EnumPieceType.CommandeClient)), p));
 
             // Id 1 keeps delivered orders (IsLivree), Id 2 keeps pending ones (not IsLivree), and
             // any other Id applies no status condition.
