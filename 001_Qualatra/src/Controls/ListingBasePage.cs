@@ -18,7 +18,7 @@ namespace Qualatra.Controls
         private readonly IPrefsService prefsService;
 
         private readonly IList<StyleListing> list = new List<StyleListing>();
-        private StyleListing cSt;
+        private StyleListing _styleListing;
         private ToolbarItem tItem;
 
         public abstract StyleListing ListingStyles { get; }
@@ -44,10 +44,10 @@ namespace Qualatra.Controls
 
             AddItem();
             // The stored int is cast without checking that it belongs to the enabled styles.
-            cSt = (StyleListing)LastStyle;
+            _styleListing = (StyleListing)LastStyle;
 
-            SetTemplate(cSt);
-            SetFontBar(cSt);
+            SetTemplate(_styleListing);
+            SetFontBar(_styleListing);
         }
 
         protected void InitStyles()
@@ -85,19 +85,19 @@ namespace Qualatra.Controls
 
         protected virtual void Item_Clicked(object sender, EventArgs e)
         {
-            var cur = ChooseOther(cSt);
+            var cur = ChooseOther(_styleListing);
 
             // With one or no enabled style, a click changes and saves nothing.
-            if (cur == cSt) return;
-            cSt = cur;
+            if (cur == _styleListing) return;
+            _styleListing = cur;
 
             // The choice is saved under CtxtListing and in LastStyle, so the next OnAppearing
             // restores it.
-            prefsService.SetInt(CtxtListing, (int)cSt);
-            LastStyle = (int)cSt;
+            prefsService.SetInt(CtxtListing, (int)_styleListing);
+            LastStyle = (int)_styleListing;
 
-            SetTemplate(cSt);
-            SetFontBar(cSt);
+            SetTemplate(_styleListing);
+            SetFontBar(_styleListing);
         }
 
         /// <summary>
@@ -149,8 +149,8 @@ namespace Qualatra.Controls
 
             if (count == 1) return list.First();
 
-            // The wrap is decided by the stored cSt, not the style argument.
-            if (cSt == list.Last()) return list.First();
+            // The wrap is decided by the stored _styleListing, not the style argument.
+            if (_styleListing == list.Last()) return list.First();
 
             var index = list.IndexOf(style);
             return list.ElementAt(++index);

@@ -230,10 +230,10 @@ namespace Qualatra.ViewModels
 
         public override async void DisplayFilers()
         {
-            var nagParams = new NavigationParameters();
+            var navParams = new NavigationParameters();
             // The context name is the key CollectData uses to recognise the returned filters.
-            nagParams.Add($"{FilterContext.Chargs}", Filters);
-            await NavigationService.NavigateAsync(Pages.FiltersPage, nagParams);
+            navParams.Add($"{FilterContext.Chargs}", Filters);
+            await NavigationService.NavigateAsync(Pages.FiltersPage, navParams);
         }
 
         protected override async void PrintItem(object obj)

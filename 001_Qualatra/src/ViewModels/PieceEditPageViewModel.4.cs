@@ -273,10 +273,10 @@ namespace Qualatra.ViewModels
         }
 
         /// <summary>
-        /// Matches by line Id, while GetPredicate1 matches by product. Both need SelectedDetail to
+        /// Matches by line Id, while IsSelectedLineProduct matches by product. Both need SelectedDetail to
         /// be set.
         /// </summary>
-        private bool GetPredicate(PieceDetail arg) => arg.Id == SelectedDetail.Id;
-        private bool GetPredicate1(PieceDetail arg) => arg.ProduitId == SelectedDetail.ProduitId;
+        private bool IsSelectedLine(PieceDetail arg) => arg.Id == SelectedDetail.Id;
+        private bool IsSelectedLineProduct(PieceDetail arg) => arg.ProduitId == SelectedDetail.ProduitId;
     }
 }

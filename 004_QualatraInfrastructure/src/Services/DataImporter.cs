@@ -171,11 +171,11 @@ namespace Qualatra.Infrastructure.Services
                 {
                     // Only the first file with this extension is imported, while products,
                     // customers, packaging, documents and price history take every matching file.
-                    var codeSus = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extCodeSupp);
-                    if (codeSus.HasValue(1))
-                        if (File.Exists(codeSus))
+                    var codeSuppFile = Directory.GetFiles(_fPath).FirstOrDefault(x => Path.GetExtension(x) == Constants.extCodeSupp);
+                    if (codeSuppFile.HasValue(1))
+                        if (File.Exists(codeSuppFile))
                         {
-                            result = await ImportDatas<CodeSuppJson, CodeSupp>(new List<string> {codeSus});
+                            result = await ImportDatas<CodeSuppJson, CodeSupp>(new List<string> {codeSuppFile});
                             if (!result.Success)
                                 return result;
                         }
@@ -327,7 +327,7 @@ namespace Qualatra.Infrastructure.Services
                     var inputpieceFiles = Directory.GetFiles(_fPath).Where(x => Path.GetExtension(x) == Constants.extChrg2).ToList();
                     if (inputpieceFiles.Any())
                     {
-                        result = await ImportDatas2(inputpieceFiles);
+                        result = await ImportChargementFiles(inputpieceFiles);
                         if (!result.Success)
                             return result;
                     }
@@ -563,7 +563,7 @@ namespace Qualatra.Infrastructure.Services
         /// <summary>
         /// Reads load and unload files and turns each into documents.
         /// </summary>
-        private async Task<OperationResults> ImportDatas2(IEnumerable<string> filesDir)
+        private async Task<OperationResults> ImportChargementFiles(IEnumerable<string> filesDir)
         {
             var result =  new OperationResults();
             try
