@@ -8,11 +8,10 @@ namespace Qualatra.Droid.Services
     {
         public HttpClientHandler GetInsecureHandler()
         {
-            var handler = new HttpClientHandler
+            return new HttpClientHandler
             {
                 ServerCertificateCustomValidationCallback = (httpRequestMessage, certificate, chain, policyErrors) => policyErrors == SslPolicyErrors.None
             };
-            return handler;
         }
     }
 }
