@@ -484,8 +484,8 @@ namespace Qualatra.Infrastructure.Services
                         }
                     }
 
-                    // The same stream is passed on every retry pass. Its position after a failed
-                    // pass is whatever the previous attempt left.
+                    // The same stream is passed on every retry pass; it is rewound after a
+                    // rate-limited pass.
                     var response =
                         await client.Files.UploadAsync(dropboxFilepath, WriteMode.Overwrite.Instance, false, null,
                             false, null, false, null, stream);
@@ -499,6 +499,7 @@ namespace Qualatra.Infrastructure.Services
                     // RetryAfter is in seconds and Task.Delay takes milliseconds, so a RetryAfter
                     // of 5 waits 5000 ms before the next pass.
                     await Task.Delay(rLimit.RetryAfter * 1000);
+                    stream.Seek(0, SeekOrigin.Begin);
                 }
                 catch (SocketException)
                 {

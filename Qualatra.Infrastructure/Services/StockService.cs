@@ -169,7 +169,7 @@ namespace Qualatra.Infrastructure.Services
                     IsLivree = false,
                     PieceOrigKey = 0,
                    
-                    Tiers = null,
+                    Tiers = GetById<Tiers>(tiersId),
                    
                     ModePaiement = GetById<Mode>(_appSettings.DefaultModeId),
                     IsApproved = false,

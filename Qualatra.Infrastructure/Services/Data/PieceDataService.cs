@@ -237,11 +237,16 @@ namespace Qualatra.Infrastructure.Services.Data
                 else
                     piece.Details.ForEach(pd => AddQuantity(pieceDetails, pd.ProduitId, -1 * pd.Qte));
 
-                // Stock messages are only passed along and never fail the approval, so the piece
-                // is marked approved even when the stock update reports a problem.
+                // A failed stock update fails the approval, so the piece is not marked approved
+                // without its stock change.
                 var stockUpdateRes = stockService.UpdateStock(pieceDetails);
                 if (stockUpdateRes.HasMsg())
                     results.AddMessage(stockUpdateRes.GetAllMessagesFormatted());
+                if (!stockUpdateRes.Success)
+                {
+                    results.Success = false;
+                    return results;
+                }
 
                 return ApprovePiece(piece);
             }
