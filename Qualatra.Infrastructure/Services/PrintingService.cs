@@ -836,7 +836,8 @@ namespace Qualatra.Infrastructure.Services
         /// type does not affect the party balance, both are the current balance. For party types 2
         /// and 3 the document's net is subtracted and the payment added back. For other types it is
         /// the reverse. For example, a balance of 100, a net of 30 and a payment of 10 give an old
-        /// balance of 80 for type 2, then a new balance of 80 + 30 = 110.
+        /// balance of 80 for type 2, then a new balance of 80 + 30 = 110; for other types the new
+        /// balance is the old one minus the net.
         /// </summary>
         private (decimal, decimal) CalculSolde(PieceDto pieceDto)
         {
@@ -852,7 +853,7 @@ namespace Qualatra.Infrastructure.Services
                 ? pieceDto.Tiers.Solde - pieceDto.Net + pieceDto.Versement
                 : pieceDto.Tiers.Solde + pieceDto.Net - pieceDto.Versement;
 
-            return (solde, solde + pieceDto.Net);
+            return (solde, (pieceDto.Tiers.Type == 2 || pieceDto.Tiers.Type == 3) ? solde + pieceDto.Net : solde - pieceDto.Net);
         }
 
         private string GetDocLabel(PieceDto pieceDto)

@@ -149,14 +149,15 @@ namespace Qualatra.Infrastructure.Services
                         {
                             // Customer tiers (types 2 and 3, as in PrintingService.CalculSolde) undo
                             // the piece as balance minus net plus payment, other types use the
-                            // opposite signs; the new balance is old plus net in both branches.
+                            // opposite signs; the new balance is old plus net for customers and old
+                            // minus net for the others.
                             oldsolde = piece.Tiers.Solde - piece.Net + piece.Versement;
                             newsolde = oldsolde + piece.Net;
                         }
                         else
                         {
                             oldsolde = piece.Tiers.Solde + piece.Net - piece.Versement;
-                            newsolde = oldsolde + piece.Net;
+                            newsolde = oldsolde - piece.Net;
 
                         }
                     }

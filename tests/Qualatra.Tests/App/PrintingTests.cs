@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Qualatra.Core.Entities;
 using Qualatra.Core.Entities.Extra;
+using Qualatra.Core.Services;
 using Qualatra.Core.Helpers;
 using Qualatra.Core.Interfaces;
 using Qualatra.Core.Services.Data;
@@ -112,6 +113,40 @@ namespace Qualatra.Tests.App
             run.Press(show.PrintPieceCommand);
             Assert.Same(show, run.Page.BindingContext);
             Assert.Equal(printed + printed, Bluetooth());
+        }
+
+        [Fact]
+        public void ASupplierReceptionPrintsAndSharesItsNewBalance()
+        {
+            // A supplier with no opening balance, a reception of 1000 paid 400: balance -600, old 0, new -1000.
+            var run = DocumentTests.Behind();
+            var db = run.Resolve<IDataService>();
+            var s = run.Resolve<Qualatra.Core.IAppSettings>();
+            var frn = new Tiers { Code = "F1", Nom = "Fournisseur", Type = (int)Constants.TiersTypeEnum.Frns };
+            db.Add(frn);
+            db.Add(new Piece { Tiers = frn, Type = db.GetById<PieceType>((int)Constants.EnumPieceType.Reception), Date = DateTime.Today, Net = 1000m, Versement = 400m });
+            run.Run(() => run.Resolve<ISituationService>().SituationCalcAll());
+            Assert.Equal(-600m, db.GetById<Tiers>(frn.Id).Solde);
+            var dir = Directory.CreateDirectory(run.Resolve<IFileHelper>().GetReportsPersoDir()).FullName;
+            File.WriteAllText(Path.Combine(dir, "h" + Constants.ReportsVarHtmlPieceExtension), "<p>{{ solde_infos.solde_global }}</p>");
+            run.Run(() => run.Resolve<IPrintReports>().Init());
+            s.DefaultPieceHtmlModelId = "h" + Constants.ReportsVarHtmlPieceExtension;
+            s.PrinterType = (int)Constants.PrinterType.FilePrinter;
+
+            var journal = (Qualatra.ViewModels.PieceJournalPageViewModel)SynchTests.Open(run, "PieceJournalPage");
+            run.Press(journal.ShareCommand, journal.Items.Single());
+            var pdf = Path.Combine(run.DataDir, "Share", "DATA.pdf");
+            SynchTests.Until(run, () => File.Exists(pdf));
+            Assert.Contains("(-1000)", File.ReadAllText(pdf));
+
+            run.Press(journal.ShowItemCommand, journal.Items.Single());
+            var show = (Qualatra.ViewModels.PieceShowPageViewModel)run.Page.BindingContext;
+            run.Press(show.PrintPieceCommand);
+            var options = (Qualatra.ViewModels.PopPrintParamsPageViewModel)run.Page.BindingContext;
+            options.SelectedModel = options.Models.Single(m => m.Id == "recu");   // prints the old and the new balance
+            run.Press(options.ReturnPrintParamsCommand);
+            var printed = File.ReadAllText(Directory.GetFiles(run.DataDir, "order.pdf", SearchOption.AllDirectories).Single());
+            Assert.Matches("NOUVEAU +" + System.Text.RegularExpressions.Regex.Escape(Utils.DecimalToText(-1000m)), printed);
         }
 
         [Fact]
