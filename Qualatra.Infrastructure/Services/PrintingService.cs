@@ -498,7 +498,6 @@ namespace Qualatra.Infrastructure.Services
             // The prefix is added before the length byte is taken, so the length includes it.
             if (lineWordMode == BarcodeType.CODE128)
             {
-                barcodeData = barcodeData.Replace("720", "611");
                 barcodeData = string.Concat($"{{{(char)codeMod}", barcodeData);
             }
 
