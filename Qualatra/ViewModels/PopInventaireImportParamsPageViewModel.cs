@@ -114,8 +114,8 @@ namespace Qualatra.ViewModels
                 if (value == null) return;
 
                 SetProperty(ref selectedFamille, value);
-                // Changing the family rebuilds the sub-family list, which the picker may report as
-                // a null selection; the null guard keeps the old sub-family key.
+                // Changing the family rebuilds the sub-family list and selects its "no preference"
+                // entry, so the old sub-family key is dropped.
                 OnFamilleChanged();
             }
         }
@@ -259,9 +259,10 @@ namespace Qualatra.ViewModels
             // With the "no preference" family (Id 0) this lists only sub-families whose ParentId
             // is 0.
             dataService.Get<SousFamille>(e => e.ParentId == SelectedFamille.Id, false).OrderBy(e => e.Label).ForEach(Add);
-            // No sub-family is selected after the reload, so SousFamilleKey keeps its earlier
-            // value until staff pick again.
+            // The "no preference" entry is selected after the reload, so SousFamilleKey goes back
+            // to 0 until staff pick again.
             SousFamilles.Insert(0, new SousFamille { Id = 0, Code = string.Empty, Label = Constants.All });
+            SelectedSousFamille = SousFamilles[0];
         }
 
         void OnSousFamilleChanged()

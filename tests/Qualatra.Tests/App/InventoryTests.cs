@@ -19,6 +19,7 @@ namespace Qualatra.Tests.App
             var db = run.Resolve<IDataService>();
             db.Add(new Famille { Id = 1, Label = "F1" });
             db.Add(new Famille { Id = 2, Label = "F2" });
+            db.Add(new SousFamille { Id = 5, Label = "S1", ParentId = 1 });
             for (int i = 1; i <= products; i++) db.Add(new Produit { Code = "p" + i, Designation = "p" + i, FamKey = i % 2 + 1, Dpa = 5, Pmp = 5, Qte = 7 });
             Qualatra.Core.Helpers.AuxHelpers.InitAux(db);
             run.Resolve<IAppSettings>().VendeurId = 1;
@@ -75,7 +76,12 @@ namespace Qualatra.Tests.App
             var p1 = Line("p1");
             run.Press(lines.ChangeStateCommand, p1);
             Assert.NotEqual(p1.Edited, Line("p1").Edited);
-            Import(run, lines, 2);
+            // A sub-family of F1 picked, then F2: the import is all of F2, not F2 within that sub-family.
+            run.Press(lines.AskForImportParamCommand);
+            SettingsTests.Choose(run, "Famille", "F1");
+            SettingsTests.Choose(run, "Sous-famille", "S1");
+            SettingsTests.Choose(run, "Famille", "F2");
+            run.Press(run.Vm<PopInventaireImportParamsPageViewModel>().OnOkCommand);
             Assert.Equal(new[] { "p1", "p2", "p3" }, lines.Items.Select(d => d.Produit.Code).OrderBy(c => c));
 
             run.Back();
