@@ -71,6 +71,7 @@ namespace Qualatra.ViewModels
             }
             catch (Exception e)
             {
+                _notifUserService.DisplayToast(Constants.ImportConfigsTitle, e.Message, Constants.NotifType.NtProblem);
             }
         }
 
