@@ -153,8 +153,8 @@ namespace Qualatra.ViewModels
         }
 
         /// <summary>
-        /// Copies the chosen payment mode onto the piece. It only replaces a ModePaiement that is
-        /// already set and has a different Id; a piece whose ModePaiement is null keeps it null.
+        /// Copies the chosen payment mode onto the piece when its ModePaiement is null or has a
+        /// different Id.
         /// </summary>
         private void PieceEditPageViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
@@ -164,7 +164,7 @@ namespace Qualatra.ViewModels
                 var selectedModeToUse = SelectedMode;
                 if (selectedModeToUse != null) 
                 {
-                    if (CurrentEntity?.ModePaiement != null && CurrentEntity.ModePaiement.Id != SelectedMode.Id) 
+                    if (CurrentEntity != null && CurrentEntity.ModePaiement?.Id != SelectedMode.Id) 
                     {
                         CurrentEntity.ModePaiement = SelectedMode;
                     }

@@ -80,7 +80,9 @@ namespace Qualatra.Tests.App
             ds.Add(new Colisage { ProduitOriginId = 7, Facteur = 6 });       // P1 is packed by 6
             var prefs = run.Resolve<IPrefsService>();
             prefs.SetBool(Constants.PermAllowModifyPrice, true); prefs.SetBool("GestionTarifEditPrice", true);
+            run.Resolve<IAppSettings>().DefaultModeId = 9;      // the default mode is no longer among the modes: no mode yet
             var vm = NewDocument(run, (int)Constants.EnumPieceType.Livraison);
+            SettingsTests.Choose(run, "Mode", "cash");          // the payment mode, picked first in the info tab
             Headless.Dialogs.Clear();
             run.Press(vm.ValidateCommand);   // no customer yet: refused with its message
             Assert.Contains(Headless.Dialogs, d => d.Contains(Constants.Validation));
@@ -136,7 +138,7 @@ namespace Qualatra.Tests.App
             Assert.IsType<PieceShowPage>(run.Page);
             var saved = run.Resolve<IPieceDataService>().GetPieceWithRelatedEntities(vm.CurrentEntity.Id);
             // (18 * 80 + 40 + 4 * 10) * 1.19 = 1808.80, less 20 %: 1447.04 TTC; stamp 1 % rounded: 14; net 1461.04; paid 100.
-            Assert.Equal(3, saved.Details.Count);
+            Assert.Equal((3, 1), (saved.Details.Count, saved.ModePaiement.Id));
             Assert.Equal(1447.04m, saved.TotalTtc);
             Assert.Equal(14m, saved.Timbre);
             Assert.Equal(1361.04m, saved.Reste);
