@@ -312,8 +312,8 @@ namespace Qualatra.ViewModels
 
         /// <summary>
         /// async void, so the command finishes before synchronisation ends and errors are not
-        /// observed by the caller. Incoming loadings are sent; outgoing ones are resent only when
-        /// already sent; other pieces are sent only when not yet sent.
+        /// observed by the caller. Incoming and outgoing loadings are sent; other pieces are sent only
+        /// when not yet sent.
         /// </summary>
         protected async void Synchronize()
         {
@@ -328,7 +328,7 @@ namespace Qualatra.ViewModels
                     Refresh();
                     CheckCanExecute();
                 }
-                else if (CurrentEntity.Type.IsSortie && CurrentEntity.IsSent)
+                else if (CurrentEntity.Type.IsSortie)
                 {
                     await syncherService.Synch(
                         Constants.SrcSynch.Charg,

@@ -1,7 +1,5 @@
 using System.Linq;
-using Prism.Ioc;
 using Qualatra.Core.Entities;
-using Qualatra.Core.Security;
 using Qualatra.Core.Services.Data;
 using Qualatra.ViewModels;
 using Xunit;
@@ -15,8 +13,10 @@ namespace Qualatra.Tests.App
         [Fact]
         public void LoadingAndUnloadingApprovedMoveTheStockAndAreListed()
         {
+            using var ftp = new LocalFtp();
             var run = new AppRun();
-            ((IContainerRegistry)run.App.Container).RegisterInstance<ILicenseManager>(new OpenLicence());
+            SynchTests.UseFtp(run, ftp);
+            PassedLicence.BehindTheCheck(run);
             run.Resolve<Qualatra.Core.IAppSettings>().VendeurId = 1;
             var db = run.Resolve<IDataService>();
             db.Add(new PieceType { Id = 13, IsEntree = true });
@@ -50,6 +50,9 @@ namespace Qualatra.Tests.App
                 Assert.Equal(new[] { 3.0, 5.0 }, show.CurrentEntity.Details.Select(d => d.Qte).OrderBy(q => q));
                 run.Press(show.ApproveCommand);
                 Assert.Equal(type == 13 ? new[] { 10.0, 13.0, 15.0 } : new[] { 10.0, 10.0, 10.0 }, Stock());
+                run.Press(show.SynchronizeCommand);             // sent from its view
+                SynchTests.Until(run, () => show.CurrentEntity.IsSent);
+                Assert.True(db.GetById<Piece>(show.CurrentEntity.Id).IsSent);
                 while (run.Page.BindingContext != journal) run.Back();
             }
             Assert.Equal(new[] { 13, 14 }, journal.Items.Select(p => p.Type.Id).OrderBy(t => t));
