@@ -707,7 +707,10 @@ namespace Qualatra.Infrastructure.Services
                                     return result;
                                 }
                             }
-                            await getFiles(remoteDataFolder, localDataFolder);
+                            var resData = await getFiles(remoteDataFolder, localDataFolder);
+                            if (!resData.Success) {
+                                return resData;
+                            }
 
 
                             if (synchAll) {
@@ -726,7 +729,10 @@ namespace Qualatra.Infrastructure.Services
                                         return result;
                                     }
                                 }
-                                await getFiles(remoteTemplFolder, localTemplFolder);
+                                var resTempl = await getFiles(remoteTemplFolder, localTemplFolder);
+                                if (!resTempl.Success) {
+                                    return resTempl;
+                                }
 
                                 await ftp.DownloadAsync(Path.Combine(remoteSynthesesDir, Constants.SynthMetaFilename),
                                        _fileHelper.GetSynthesesDir(),

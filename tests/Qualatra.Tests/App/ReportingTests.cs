@@ -100,6 +100,16 @@ namespace Qualatra.Tests.App
             Assert.Equal("<h1>Sales</h1><p>1234.50</p>", ((SynthesesPageViewModel)Assert.IsType<SynthesesPage>(run.Page).BindingContext).HtmlSource.Html);
 
             run.Run(() => run.Page.Navigation.PopAsync());
+            // A data file the server will not hand over (it leads out of the served folder) fails the download: the user
+            // is told, and no new update time is recorded.
+            File.CreateSymbolicLink(Path.Combine(root, Constants.SynthDataFoler, "out.json"), typeof(ReportingTests).Assembly.Location);
+            var (updated, shown) = (settings.SynthLastUpdateData, Headless.Dialogs.Count);
+            run.Press(menu.SynchSynthesesCommand);
+            Wait(() => Headless.Dialogs.Count > shown || settings.SynthLastUpdateData != updated);
+            Assert.Equal(updated, settings.SynthLastUpdateData);
+            Assert.Equal(updated, run.Resolve<IPrefsService>().GetString(Constants.PrefsSynthLastUpdateData, null));
+            Assert.Contains(Headless.Dialogs.Skip(shown), d => d.Contains(Constants.TitleImport));
+            File.Delete(Path.Combine(root, Constants.SynthDataFoler, "out.json"));
             run.Press(menu.CleanSynthesesCommand);
             Assert.Empty(menu.Grouped);
             Directory.Delete(root, true);
